@@ -1,0 +1,6 @@
+namespace NntpApp.nntp {
+	/// <summary>
+	/// Takes no arguments; listeners read the partner information themselves.
+	/// </summary>
+	public delegate void PartnerInfoChangedHandler();
+}

@@ -1,0 +1,8 @@
+namespace NntpApp
+{
+	public enum DisabledFeature
+	{
+		ChatWritingDisabled,
+		CommentWritingDisabled
+	}
+}

@@ -1,0 +1,9 @@
+using NntpApp.nntp.bookmark;
+
+namespace NntpApp.bookmark
+{
+	public interface BookmarkTab
+	{
+        Bookmark GetBookmark();
+	}
+}

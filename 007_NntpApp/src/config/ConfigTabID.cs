@@ -1,0 +1,14 @@
+namespace NntpApp.config
+{
+	public enum ConfigTabID
+	{
+		tabNone,
+		tabAccount,
+		tabDownload,
+		tabChat,
+		tabMisc,
+		tabNotification,
+		tabProxyserver,
+		tabWeb
+	}
+}

@@ -1,0 +1,7 @@
+namespace NntpApp.config
+{
+	public interface IConfigTabAccount
+	{
+        void ConfigAccount(string username, string password);
+    }
+}

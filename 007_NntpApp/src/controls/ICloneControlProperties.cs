@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace NntpApp.controls
+{
+	public interface ICloneControlProperties
+	{
+        void CloneProperties(Control dst);
+	}
+}

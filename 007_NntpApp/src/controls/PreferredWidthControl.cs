@@ -1,0 +1,7 @@
+namespace NntpApp.controls
+{
+	public interface PreferredWidthControl
+	{
+		int GetPreferredWidth();
+	}
+}

@@ -1,0 +1,10 @@
+namespace NntpApp.forms
+{
+	public enum AFBorder
+	{
+		Top = 0,
+		Left,
+		Bottom,
+		Right
+	}
+}

@@ -1,0 +1,9 @@
+using NntpApp.nntp;
+
+namespace NntpApp.forms
+{
+	public interface IArticleContextMenu
+	{
+		void SetArticleCommands(ArticleCommands cmds);
+	}
+}

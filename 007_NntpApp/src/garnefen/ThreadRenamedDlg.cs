@@ -1,0 +1,6 @@
+using NntpApp.nntp;
+
+namespace NntpApp.garnefen
+{
+	public delegate void ThreadRenamedDlg(Garnefen thread, string newTitle);
+}

@@ -1,0 +1,7 @@
+namespace NntpApp.nntp
+{
+	public interface MouseXButtonListener
+	{
+		void OnMouseXButton(bool isX1, bool isX2);
+	}
+}

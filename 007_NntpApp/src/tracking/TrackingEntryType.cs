@@ -1,0 +1,8 @@
+namespace NntpApp.tracking
+{
+	public enum TrackingEntryType
+	{
+		Info,
+		Click
+	}
+}

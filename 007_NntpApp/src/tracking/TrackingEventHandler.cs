@@ -1,0 +1,4 @@
+namespace NntpApp.tracking
+{
+	public delegate void TrackingEventHandler(object sender);
+}

@@ -1,0 +1,7 @@
+namespace NntpApp.tracking
+{
+	public interface TrackingLogListener
+	{
+		void Log(TrackingLogEntry entry);
+	}
+}

@@ -1,0 +1,9 @@
+namespace NntpApp.util.layout
+{
+	public enum HAlignEnum
+	{
+		Left,
+		Center,
+		Right
+	}
+}

@@ -1,0 +1,10 @@
+namespace NntpApp.wizard
+{
+	public enum FailedStartAction
+	{
+		None,
+		Info,
+		OpenGarnefen,
+		LoadAllFiles
+	}
+}

@@ -1,0 +1,4 @@
+namespace NntpApp.web
+{
+	public delegate void SetVarDlg<T>(T item);
+}
