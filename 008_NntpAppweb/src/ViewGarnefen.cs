@@ -108,7 +108,7 @@ namespace NntpApp.web
             Garnefen fg = WebCache.Instance.GetGarnefen(fgid);
             if (fg == null) {
                 using (RpcClient client = new RpcClient(RpcClient.ServerType.WEB_SERVER_GARNEFEN)) {
-                    List<Article> files = client.GetThreadFiles(fgid, ref fg, ArticleStatusStore.Instance);
+                    List<Article> files = client.GetThreadFiles(fgid, ref fg, ArticleStatus.Instance);
                     if (fg != null) {
                         WebCache.Instance.SetGarnefen(fg);
                     }
@@ -129,7 +129,7 @@ namespace NntpApp.web
             }
             
             using (RpcClient client = new RpcClient(RpcClient.ServerType.WEB_SERVER_GARNEFEN)) {
-                files = client.GetThreadFiles(fg.GarnefenID, ref fg, ArticleStatusStore.Instance);
+                files = client.GetThreadFiles(fg.GarnefenID, ref fg, ArticleStatus.Instance);
                 if (files != null) {
                     Article.SortBySubject(files);
                     WebCache.Instance.SetGarnefenFiles(fg.GarnefenID, files);
@@ -412,7 +412,7 @@ namespace NntpApp.web
                 List<Garnefen> garnefens = new List<Garnefen>();
                 garnefens.Add(fg);
 
-                loader = new DownloadWizardSelectLoader(garnefens, ArticleStatusStore.Instance);
+                loader = new DownloadWizardSelectLoader(garnefens, ArticleStatus.Instance);
                 loader.ItemsChanged += new DownloadWizardSelectLoader.ItemsChangedDlg(loader_ItemsChanged);
                 loader.Finished += new DownloadWizardSelectLoader.FinishedDlg(loader_Finished);
                 loader.Start();

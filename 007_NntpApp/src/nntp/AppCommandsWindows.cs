@@ -951,7 +951,7 @@ namespace NntpApp.nntp
                         Garnefen fg;
                         using (RpcClient client = new RpcClient(RpcClient.ServerType.GetThreadFiles))
                         {
-                            articles = client.GetThreadFiles(threadID, out fg, ArticleStatusStore.Instance);
+                            articles = client.GetThreadFiles(threadID, out fg, ArticleStatus.Instance);
                         }
                         if (articles != null && articles.Count > 0 && fg != null)
                         {

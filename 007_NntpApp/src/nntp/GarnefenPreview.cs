@@ -383,7 +383,7 @@ namespace NntpApp.nntp
 			for (int bugcount=0;bugcount<NumAttempts;bugcount++) {
 				try {
 					using (RpcClient nntpServer = new RpcClient(RpcClient.ServerType.PREVIEW)) {
-						files = nntpServer.GetThreadFiles(threadID,out thread,ArticleStatusStore.Instance);
+						files = nntpServer.GetThreadFiles(threadID,out thread,ArticleStatus.Instance);
 					}
 					return true;
 				}

@@ -289,7 +289,7 @@ namespace NntpApp.wizard
                 try
                 {
                     using (RpcClient nc = new RpcClient(RpcClient.ServerType.AutoDl))
-                        return nc.GetThreadFiles(threadID, out thread, ArticleStatusStore.Instance);
+                        return nc.GetThreadFiles(threadID, out thread, ArticleStatus.Instance);
                 }
                 catch (Exception)
                 {

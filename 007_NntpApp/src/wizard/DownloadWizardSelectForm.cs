@@ -383,7 +383,7 @@ namespace NntpApp.wizard
 
 			SetBusy(true);
 
-			loader = new DownloadWizardSelectLoader(garnefens, ArticleStatusStore.Instance);
+			loader = new DownloadWizardSelectLoader(garnefens, ArticleStatus.Instance);
 			loader.ItemsChanged += new DownloadWizardSelectLoader.ItemsChangedDlg(loader_ItemsChanged);
 			loader.Finished += new DownloadWizardSelectLoader.FinishedDlg(loader_Finished);
 			loader.Start();

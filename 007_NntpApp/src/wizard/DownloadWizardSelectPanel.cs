@@ -484,7 +484,7 @@ namespace NntpApp.wizard {
 
 				infos.Add (this.garnefen);
 
-				loader = new DownloadWizardSelectLoader (infos, ArticleStatusStore.Instance);
+				loader = new DownloadWizardSelectLoader (infos, ArticleStatus.Instance);
 				loader.ItemsChanged += new DownloadWizardSelectLoader.ItemsChangedDlg (loader_ItemsChanged);
 				loader.Finished += new DownloadWizardSelectLoader.FinishedDlg (loader_Finished);
 				loader.Start ();

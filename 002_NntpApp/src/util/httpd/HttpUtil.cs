@@ -1,8 +1,8 @@
 using System.IO;
 using System.Text;
 
-namespace NntpApp.util.httpd {
-    public class HttpUtil {
+namespace NntpApp.util {
+    public partial class HttpUtil {
 	private HttpUtil () {}
 
         public static string ReadLine (Stream stream) {

@@ -364,7 +364,7 @@ namespace ZalraDor.config
 			// Turning the option off clears the stored seen flags, so turning it back on starts
 			// with no groups marked visited.
 			if (bold && !bnew) {
-				NntpApp.nntp.ArticleStatusStore.Instance.ClearGarnefenSeenFlag ();
+				NntpApp.nntp.ArticleStatus.Instance.ClearGarnefenSeenFlag ();
 			}
 			
 			NntpApp.nntp.AppConfig.Instance.SetShowThumbnailSizeInfo(chbShowThumbSize.Checked);

@@ -36,7 +36,7 @@ namespace NntpApp.controls.tablelayer
 			List<Garnefen> garneFens = new List<Garnefen>();
 			garneFens.Add(_Garnefen);
 
-			this._Loader = new DownloadWizardSelectLoader(garneFens, ArticleStatusStore.Instance);
+			this._Loader = new DownloadWizardSelectLoader(garneFens, ArticleStatus.Instance);
 			this._Loader.ItemsChanged += new DownloadWizardSelectLoader.ItemsChangedDlg(Loader_ItemsChanged);
 			this._Loader.Finished += new DownloadWizardSelectLoader.FinishedDlg(Loader_Finished);
 			this._Loader.Start();

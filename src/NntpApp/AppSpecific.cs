@@ -1,0 +1,7 @@
+using System;
+
+namespace NntpApp {
+	public class AppSpecific {
+		public static AppSpecific Instance;
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp {
+	public static class Program {
+	}
+}

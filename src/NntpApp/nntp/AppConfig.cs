@@ -1,0 +1,7 @@
+using System;
+
+namespace NntpApp.nntp {
+	public class AppConfig {
+		public static AppConfig Instance;
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.nntp {
+	public static class AppEvents {
+	}
+}

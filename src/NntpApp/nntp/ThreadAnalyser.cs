@@ -1,0 +1,6 @@
+namespace NntpApp.nntp
+{
+	public class ThreadAnalyser
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace NntpApp.nntp.bookmark {
+	public class BookmarkList {
+		public static BookmarkList Instance;
+	}
+}

@@ -1,0 +1,6 @@
+namespace NntpApp.nntp.codec
+{
+	public class ArticleDecoder
+	{
+	}
+}

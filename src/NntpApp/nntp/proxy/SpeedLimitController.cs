@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.nntp.proxy {
+	public class SpeedLimitController {
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.nntp.rar {
+	public class UnRarPassword {
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.nntp.scheduler {
+	public class SchedulerAction {
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace NntpApp.nntp.server {
+	public class Partner {
+		public static Partner Instance;
+	}
+}

@@ -1,0 +1,6 @@
+namespace NntpApp.nntp.server
+{
+	public class ServerArticle
+	{
+	}
+}

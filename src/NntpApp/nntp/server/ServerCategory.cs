@@ -1,0 +1,8 @@
+using System;
+
+namespace NntpApp.nntp.server
+{
+	public class ServerCategory
+	{
+	}
+}

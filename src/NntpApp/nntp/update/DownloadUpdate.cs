@@ -1,0 +1,8 @@
+using System;
+
+namespace NntpApp.nntp.update
+{
+	public class DownloadUpdate
+	{
+	}
+}

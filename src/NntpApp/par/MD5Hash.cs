@@ -1,0 +1,6 @@
+namespace NntpApp.par
+{
+	public class MD5Hash
+	{
+	}
+}

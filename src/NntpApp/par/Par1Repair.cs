@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.par {
+	public class Par1Repair {
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.task {
+	public class TaskDownload {
+	}
+}

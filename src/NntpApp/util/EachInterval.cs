@@ -1,0 +1,6 @@
+using System;
+
+namespace NntpApp.util {
+	public class EachInterval {
+	}
+}

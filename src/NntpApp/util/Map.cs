@@ -1,0 +1,6 @@
+namespace NntpApp.util
+{
+	public class Map<K, V>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace ZalraDor
+{
+	public class ZalraDorConst
+	{
+	}
+}
