@@ -5,10 +5,8 @@ using System.Threading;
 using NntpApp.nntp.autodl;
 using NntpApp.nntp;
 using NntpApp.nntp.chat;
-using NntpApp.nntp.queue;
 using NntpApp.nntp.server;
 using NntpApp.nntp.thumbnail;
-using NntpApp.nntp.xover;
 using NntpApp.util;
 
 namespace NntpApp.web
@@ -108,7 +106,7 @@ namespace NntpApp.web
             Garnefen fg = WebCache.Instance.GetGarnefen(fgid);
             if (fg == null) {
                 using (RpcClient client = new RpcClient(RpcClient.ServerType.WEB_SERVER_GARNEFEN)) {
-                    List<Article> files = client.GetThreadFiles(fgid, ref fg, ArticleStatus.Instance);
+                    List<Article> files = client.GetThreadFiles(fgid, out fg, ArticleStatus.Instance);
                     if (fg != null) {
                         WebCache.Instance.SetGarnefen(fg);
                     }
@@ -129,7 +127,7 @@ namespace NntpApp.web
             }
             
             using (RpcClient client = new RpcClient(RpcClient.ServerType.WEB_SERVER_GARNEFEN)) {
-                files = client.GetThreadFiles(fg.GarnefenID, ref fg, ArticleStatus.Instance);
+                files = client.GetThreadFiles(fg.GarnefenID, out fg, ArticleStatus.Instance);
                 if (files != null) {
                     Article.SortBySubject(files);
                     WebCache.Instance.SetGarnefenFiles(fg.GarnefenID, files);

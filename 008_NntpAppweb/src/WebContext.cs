@@ -4,7 +4,6 @@ using System.Text;
 using NntpApp.util.httpd;
 using System.IO;
 using NntpApp.util;
-using NntpApp.util.session;
 
 namespace NntpApp.web
 {

@@ -7,7 +7,6 @@ using NntpApp.nntp;
 using NntpApp.task;
 using NntpApp.util;
 using NntpApp.util.httpd;
-using NntpApp.web.view;
 
 namespace NntpApp.web {
 	public class ZalraDorServlet : NntpApp.util.httpd.HttpServlet {

@@ -38,9 +38,10 @@ namespace NntpApp.util {
 						}
 						continue;
 					}
-					// Splits at the first '=', so the value may itself contain '='.
+					// Splits at the first '=', so the value may itself contain '='; a first '=' that
+					// starts "==" is left to the constant lookup below.
 					int pos = line.IndexOf('=');
-					if (pos != -1) {
+					if (pos != -1 && pos != line.IndexOf("==")) {
 						String key = line.Substring(0, pos).Trim();
 						String value = line.Substring(pos + 1).Trim();
 						c[key] = value;

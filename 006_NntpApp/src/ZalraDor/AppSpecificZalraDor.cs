@@ -68,7 +68,7 @@ namespace ZalraDor
                     delegate { DeleteEmptyFoldersThread.Instance.Init(); },
                     delegate { WebServer.Instance.Init(); },
                     delegate { APIServer.Instance.Init(); },
-                    delegate { NntpApp.scheduler.SchedulerTimer.Instance.Init(); },
+                    delegate { NntpApp.nntp.scheduler.SchedulerTimer.Instance.Init(); },
                     delegate { NntpApp.nntp.server.SystemCategoryUtil.DeleteOldNewsgroupWizardCategories(); },
                 });
         }

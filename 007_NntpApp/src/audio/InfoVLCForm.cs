@@ -171,7 +171,7 @@ namespace NntpApp.audio
                         return false;
                     }
                 }
-                if(PlayerWindows.VLCPlayerInstalled())
+                if(nntp.audio.PlayerWindows.VLCPlayerInstalled())
                 {
                     return false;
                 }

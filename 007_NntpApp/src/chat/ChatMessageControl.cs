@@ -1,6 +1,5 @@
 using NntpApp.nntp.chat;
 using NntpApp.nntp;
-using NntpApp.nntp.search;
 
 namespace NntpApp.chat {
     /// <summary>

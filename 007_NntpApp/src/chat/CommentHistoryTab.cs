@@ -6,7 +6,6 @@ using NntpApp.util;
 using NntpApp.nntp;
 using NntpApp.nntp.chat;
 using NntpApp.nntp.config;
-using NntpApp.nntp.download;
 using NntpApp.controls;
 using NntpApp.nntp.server;
 

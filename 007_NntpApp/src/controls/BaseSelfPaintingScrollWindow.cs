@@ -1,5 +1,7 @@
 using System.Windows.Forms;
+#if WXWIDGETS
 using wx;
+#endif
 
 namespace NntpApp.controls
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
+#if WXWIDGETS
 using wx;
+#endif
 using System.Drawing;
 
 namespace NntpApp.controls
@@ -20,9 +22,16 @@ namespace NntpApp.controls
 
         public ComboBoxEx()
             : base()
+#if WXWIDGETS
         {
         }
+#else
+        {
+            DrawMode = DrawMode.OwnerDrawFixed;
+        }
+#endif
 
+#if WXWIDGETS
 		protected override void InitialCreateWxWidgetsControl()
 		{
 			// wxCB_DROPDOWN is always set; Simple and DropDownList add their own flags on top.
@@ -68,6 +77,27 @@ namespace NntpApp.controls
 				return ImageHelper.ConvertToBitmap( GetIcon( Item ) );
 			return null;
 		}
+#else
+		/// <summary>
+		/// Draws each item as its icon (if any) followed by its text.
+		/// </summary>
+		protected override void OnDrawItem( DrawItemEventArgs e )
+		{
+			e.DrawBackground();
+			if( e.Index >= 0 ) {
+				int x = e.Bounds.X + 2;
+				var Icon = GetIcon != null ? GetIcon( Items[ e.Index ] ) : null;
+				if( Icon != null ) {
+					e.Graphics.DrawImage( Icon, x, e.Bounds.Y + ( e.Bounds.Height - Icon.Height ) / 2, Icon.Width, Icon.Height );
+					x += Icon.Width + 2;
+				}
+				var TextBounds = new Rectangle( x, e.Bounds.Y, Math.Max( 0, e.Bounds.Right - x ), e.Bounds.Height );
+				TextRenderer.DrawText( e.Graphics, DoGetText( Items[ e.Index ] ), Font, TextBounds, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix );
+			}
+			e.DrawFocusRectangle();
+			base.OnDrawItem( e );
+		}
+#endif
 
 
 		string DoGetText( object Item )

@@ -15,7 +15,11 @@ namespace NntpApp.controls
         {
             // Handlers are registered through AddEvent, so the wx button event is hooked only once
             // someone subscribes.
+#if WXWIDGETS
             add { AddEvent(EventIdButtonClicked, value); }
+#else
+            add { Events.AddHandler(EventIdButtonClicked, value); }
+#endif
             remove { Events.RemoveHandler(EventIdButtonClicked, value); }
         }
 
@@ -44,6 +48,7 @@ namespace NntpApp.controls
         {
         }
 
+#if WXWIDGETS
         protected override List<string> GetAllEvents()
         {
             var Events = base.GetAllEvents();
@@ -76,6 +81,69 @@ namespace NntpApp.controls
         {
             WxWidgetsControl.EVT_BUTTON(WxWidgetsId, Handle_EVT_BUTTON);
         }
+#else
+        private bool mouseOver;
+        private bool pressed;
+
+        /// <summary>
+        /// Draws the image for the current state (disabled, pressed, mouse over, normal), moved by
+        /// the state's offset.
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            Image image = ImageNormal;
+            Point offset = Point.Empty;
+            if (!Enabled && ImageDisabled != null)
+                image = ImageDisabled;
+            else if (pressed && mouseOver)
+            {
+                image = ImageClick ?? ImageMouseOver ?? ImageNormal;
+                offset = OffsetClick;
+            }
+            else if (mouseOver)
+            {
+                image = ImageMouseOver ?? ImageNormal;
+                offset = OffsetMouseOver;
+            }
+            if (image != null)
+                e.Graphics.DrawImage(image, offset.X, offset.Y, image.Width, image.Height);
+            base.OnPaint(e);
+        }
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            mouseOver = true;
+            Invalidate();
+            base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            mouseOver = false;
+            Invalidate();
+            base.OnMouseLeave(e);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            pressed = true;
+            Invalidate();
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            pressed = false;
+            Invalidate();
+            base.OnMouseUp(e);
+        }
+
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            OnButtonClick(EventArgs.Empty);
+        }
+#endif
 
         protected void OnButtonClick(EventArgs Args)
         {
@@ -84,9 +152,11 @@ namespace NntpApp.controls
                 Handler(this, Args);
         }
 
+#if WXWIDGETS
         void Handle_EVT_BUTTON(object sender, wx.Event e)
         {
             OnButtonClick(EventArgs.Empty);
         }
+#endif
     } // end of ImageButton
 }

@@ -24,13 +24,21 @@ namespace NntpApp.controls
 
 		private class LinkControl
 		{
+#if WXWIDGETS
 			public wx.HyperlinkCtrl Control;
+#else
+			public LinkLabel Control;
+#endif
 			public bool IsLink;
 			public string Text;
 			public bool Visited;
 			public bool Visible;
 
+#if WXWIDGETS
 			public LinkControl( wx.HyperlinkCtrl Control )
+#else
+			public LinkControl( LinkLabel Control )
+#endif
 			{
 				this.Control = Control;
 			}
@@ -58,6 +66,7 @@ namespace NntpApp.controls
 		public int CurrentPage { get; set; }
 		public Font FontText { get; set; }
 
+#if WXWIDGETS
 		protected override void InitialCreateWxWidgetsControl()
 		{
 			base.InitialCreateWxWidgetsControl();
@@ -68,6 +77,13 @@ namespace NntpApp.controls
 		{
 			Invalidate();
 		}
+#else
+		protected override void OnHandleCreated( EventArgs e )
+		{
+			base.OnHandleCreated( e );
+			Invalidate();
+		}
+#endif
 
 		public void Clear()
 		{
@@ -155,6 +171,7 @@ namespace NntpApp.controls
 		/// Reuses wx controls by index: creates only missing ones, updates changed ones and hides
 		/// the surplus, never destroying any.
 		/// </summary>
+#if WXWIDGETS
 		public override void Invalidate()
 		{
 			if ( !CanWxWidgetsControlBeUsed )
@@ -255,5 +272,53 @@ namespace NntpApp.controls
 				return;
 			Link.OnClicked( Link.OnClickedParam );
 		}
+#else
+		public new void Invalidate()
+		{
+			if ( !IsHandleCreated )
+				return;
+
+			SuspendLayout();
+			for ( int i = LinkControls.Count; i < Links.Count; i++ ) {
+				var label = new LinkLabel();
+				label.AutoSize = true;
+				// The label's tag holds its index so the click handler can find the matching Link.
+				label.Tag = i;
+				label.LinkClicked += Handle_LinkClicked;
+				Controls.Add( label );
+				LinkControls.Add( new LinkControl( label ) );
+			}
+			int x = 0;
+			for ( int i = 0; i < LinkControls.Count; i++ ) {
+				var label = LinkControls[ i ].Control;
+				label.Visible = i < Links.Count;
+				if ( !label.Visible )
+					continue;
+				var link = Links[ i ];
+				label.Text = link.Text;
+				label.LinkVisited = link.Visited;
+				label.LinkArea = new LinkArea( 0, link.IsLink ? link.Text.Length : 0 );
+				label.ForeColor = ColorText;
+				label.LinkColor = ColorNormal;
+				label.ActiveLinkColor = ColorMouseOver;
+				label.VisitedLinkColor = ColorVisited;
+				label.Location = new Point( x, 0 );
+				x += label.PreferredWidth + HSpace;
+			}
+			ResumeLayout();
+			base.Invalidate();
+		}
+
+		void Handle_LinkClicked( object Sender, LinkLabelLinkClickedEventArgs E )
+		{
+			int Index = ( int ) ( ( Control ) Sender ).Tag;
+			if( Index < 0 || Index >= Links.Count )
+				return;
+			var Link = Links[Index];
+			if( Link.OnClicked == null )
+				return;
+			Link.OnClicked( Link.OnClickedParam );
+		}
+#endif
 	} // end of class LinkListControl
 } // end of namespace NntpApp.controls

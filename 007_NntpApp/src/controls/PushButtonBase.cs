@@ -1,10 +1,11 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+#if WXWIDGETS
 using wx;
+#endif
 using NntpApp.util;
 using NntpApp.nntp;
-using NntpApp.resources;
 using NntpApp.resources.crossplatform;
 
 namespace NntpApp.controls {
@@ -46,7 +47,9 @@ namespace NntpApp.controls {
             : base() {
                 // Lets the button repaint in the inactive look when its window loses activation.
                 // OnPaint compares against lastIsActive to catch this.
+#if WXWIDGETS
                 this.WXReactToDeactivation = true;
+#endif
 		}
 
 		public override string Text
@@ -61,7 +64,11 @@ namespace NntpApp.controls {
 			}
 		}
 
+#if WXWIDGETS
 		public override bool Enabled
+#else
+		public new bool Enabled
+#endif
 		{
 			get { return base.Enabled; }
 			set
@@ -88,8 +95,14 @@ namespace NntpApp.controls {
 
             // The extent comes from the native control, so the result follows the wx font, not the
             // WinForms font.
+#if WXWIDGETS
             WindowDC dc = new WindowDC(WxWidgetsControl);
             dc.GetTextExtent(s, out labelWidth, out fontHeight);
+#else
+            Size extent = TextRenderer.MeasureText(s, Font);
+            labelWidth = extent.Width;
+            fontHeight = extent.Height;
+#endif
 
             r = new Size(Math.Max(labelWidth + horizMargin * 2, 80), fontHeight + vertMargin * 2);
             return r;
@@ -101,7 +114,11 @@ namespace NntpApp.controls {
         /// </summary>
         public void CalcSize()
 		{
+#if WXWIDGETS
             if (!CanWxWidgetsControlBeUsed) return;
+#else
+            if (!IsHandleCreated) return;
+#endif
 
             calcedSize = DoCalcSize();
 
@@ -110,9 +127,14 @@ namespace NntpApp.controls {
             this.MinimumSize = calcedSize;
             this.MaximumSize = calcedSize;
 
+#if WXWIDGETS
             WxWidgetsControl.Refresh();
+#else
+            Invalidate();
+#endif
 		}
 
+#if WXWIDGETS
 		protected override void AddHandler_Click()
 		{
 			// The click fires on mouse-up, not mouse-down, which the left-up handler below relies
@@ -247,6 +269,40 @@ namespace NntpApp.controls {
 			base.InitialSetProperties();
             CalcSize();
 		}
+#else
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			CalcSize();
+			UpdateButton();
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			pressed = true;
+			pressedstate = true;
+			UpdateButton();
+			base.OnMouseDown(e);
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			if (pressed)
+			{
+				pressedstate = ClientRectangle.Contains(e.Location);
+				UpdateButton();
+			}
+			base.OnMouseMove(e);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			pressed = false;
+			pressedstate = false;
+			UpdateButton();
+		}
+#endif
 
 		public virtual void DoPaintButton(PaintEventArgs args)
 		{
@@ -258,7 +314,11 @@ namespace NntpApp.controls {
 
         protected override void OnPaint(PaintEventArgs args)
         {
+#if WXWIDGETS
             bool active = WxIsActive && Enabled;
+#else
+            bool active = Enabled;
+#endif
 
             if (lastIsActive != active)
             {
@@ -274,7 +334,7 @@ namespace NntpApp.controls {
 		{
             // The pressed text color keeps hue and saturation but inverts lightness (L becomes 1 -
             // L). A text lightness of 0.2 becomes 0.8.
-            Color dimmedColor = PlatformSpecificWX.Instance.GetDimmedColor(textColor);
+            Color dimmedColor = PlatformSpecificNntpApp.Instance.GetDimmedColor(textColor);
             XColor hslColor = XColor.FromArgb(textColor.R, textColor.G, textColor.B);
             double H, S, L;
             hslColor.ToHSL(out H, out S, out L);

@@ -1,15 +1,22 @@
 using System;
 using System.Windows.Forms;
+#if WXWIDGETS
 using wx;
+#endif
 using System.Drawing;
 using NntpApp.nntp;
 
 namespace NntpApp.controls
 {
+#if WXWIDGETS
     public class SearchTextControl : System.Windows.Forms.Control
+#else
+    public class SearchTextControl : System.Windows.Forms.TextBox
+#endif
     {
         public event EventHandler SearchTextChanged;
 
+#if WXWIDGETS
         private wx.SearchCtrl WxWidgetsSearchCtrl { get { return WxWidgetsControl as wx.SearchCtrl; } }
         public int SelectionLength
         {
@@ -63,12 +70,14 @@ namespace NntpApp.controls
             [System.Diagnostics.DebuggerStepThrough]
             set { if (WxWidgetsSearchCtrl != null) WxWidgetsSearchCtrl.Value = value; else InitialText = value; }
         }
+#endif
 
         public SearchTextControl()
             : base()
         {
         }
 
+#if WXWIDGETS
         public void Select(int Start, int Length)
         {
             if (WxWidgetsSearchCtrl != null)
@@ -102,5 +111,13 @@ namespace NntpApp.controls
             if( SearchTextChanged != null )
                 SearchTextChanged(this, null);
         }
+#else
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if( SearchTextChanged != null )
+                SearchTextChanged(this, null);
+        }
+#endif
     } // end of class SearchTextControl
 } // end of namespace NntpApp.controls

@@ -1430,6 +1430,7 @@ namespace NntpApp.controls
 				int dy = -(index - this.ScrollIndex) * ItemHeight;
 				// Blitting only works when the shift is smaller than the visible list; a larger
 				// jump falls back to a full invalidate because nothing on screen can be reused.
+#if WXWIDGETS
 				if (WxWidgetsControl != null && Math.Abs(dy) < this.Height - Header.Height)
 				{
 					// use scroll to improve performance
@@ -1453,6 +1454,7 @@ namespace NntpApp.controls
 					}
 				}
 				else
+#endif
 				{
 					base.Invalidate();
 				}

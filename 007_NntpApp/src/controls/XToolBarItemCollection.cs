@@ -19,6 +19,7 @@ namespace NntpApp.controls
         {
             base.Add(Item);
             // Owner.Parent must be set before the first Add, or this dereference fails.
+#if WXWIDGETS
             if (!Owner.IsWxWidgetControlCreated && Owner.Parent.IsWxWidgetControlCreated)
             {
                 Owner.CreateControl();
@@ -33,6 +34,13 @@ namespace NntpApp.controls
                     Owner.WxWidgetsToolBar.Realize();
                 }
             }
+#else
+            if (Owner.Created)
+            {
+                Owner.CreateItem(Item);
+                Owner.PerformLayout();
+            }
+#endif
         }
 
         /// <summary>
@@ -41,10 +49,16 @@ namespace NntpApp.controls
         /// </summary>
         public override void Clear()
         {
+#if WXWIDGETS
             if (Owner.ToolBarType == ToolBarType.Custom && Owner.WxWidgetsControl != null)
+#else
+            if (Owner.ToolBarType == ToolBarType.Custom)
+#endif
             {
+#if WXWIDGETS
                 Owner.WxWidgetsControl.DestroyChildren();
                 Owner.WxWidgetsControl.Sizer = new wx.BoxSizer(wx.Orientation.wxHORIZONTAL);
+#endif
                 Owner.Controls.Clear();
                 Owner. ControlsAreLayouted.Clear();
             }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+#if WXWIDGETS
 using System.Windows.Forms.Customization;
+#endif
 using NntpApp.util;
 
 namespace NntpApp.controls
@@ -42,18 +44,23 @@ namespace NntpApp.controls
 		{
 			WXSmartFitFormAfterClick = false;
 			ToolBarType = ToolBarType.Custom;
+#if WXWIDGETS
 			WxWidgetsToolBarStyle = wx.ToolBar.wxTB_FLAT |
 			                        wx.ToolBar.wxTB_HORIZONTAL |
 			                        wx.ToolBar.wxTB_TEXT;
+#endif
 
 			ImageTextSpacing = 3;
 			
+#if WXWIDGETS
 			if (Customization == null)
 			{
 				Customization = new wxNntpWindows.controls.Customization.XToolbar();
 			}
+#endif
 		}
 
+#if WXWIDGETS
 		public wx.ToolBar WxWidgetsToolBar
 		{
 			get
@@ -61,6 +68,7 @@ namespace NntpApp.controls
 				return WxWidgetsControl as wx.ToolBar;
 			}
 		}
+#endif
 
 		public List<Control> ControlsAreLayouted
 		{
@@ -70,7 +78,9 @@ namespace NntpApp.controls
 			}
 		}
 
+#if WXWIDGETS
 		public UInt32 WxWidgetsToolBarStyle { get; set; }
+#endif
 
 		public ToolBarType ToolBarType { get; set; }
 
@@ -107,9 +117,17 @@ namespace NntpApp.controls
 		/// Returns early before the native control exists; oldItems is set in CreateControl, so
 		/// this must not run its comparison before that.
 		/// </summary>
+#if WXWIDGETS
 		public override void Invalidate()
+#else
+		public new void Invalidate()
+#endif
 		{
+#if WXWIDGETS
 			if (WxWidgetsControl == null)
+#else
+			if (oldItems == null)
+#endif
 			{
 				return;
 			}
@@ -153,6 +171,7 @@ namespace NntpApp.controls
 			switch (this.ToolBarType)
 			{
 				case NntpApp.controls.ToolBarType.WxWidgetsToolbar:
+#if WXWIDGETS
 				{
 					// WxWidgets Toolbar
 					if (WxWidgetsToolBar != null)
@@ -169,10 +188,15 @@ namespace NntpApp.controls
 
 					break;
 				}
+#endif
 				case NntpApp.controls.ToolBarType.Custom:
 				{
 					// Custom Toolbar
+#if WXWIDGETS
 					if (this.WxWidgetsControl != null && this.ToolBarType == NntpApp.controls.ToolBarType.Custom)
+#else
+					if (IsHandleCreated)
+#endif
 					{
 						foreach (XToolbarItem item in Items)
 						{
@@ -180,17 +204,22 @@ namespace NntpApp.controls
 							// again in InitialSetProperties.
 							item.IsCreated = false;
 						}
+#if WXWIDGETS
 						foreach (Control control in Controls)
 						{
 							control.DestroyWxControl();
 						}
+#endif
 
 						Controls.Clear();
 
 						// The false argument detaches sizer entries without deleting windows; the
 						// children were already destroyed above.
+#if WXWIDGETS
 						this.WxWidgetsControl.Sizer.Clear(false);
+#endif
 						ControlsAreLayouted.Clear();
+#if WXWIDGETS
 						IsLayoutDone = false;
 						InitialSetProperties();
 						InitialCreateChildControls();
@@ -198,6 +227,13 @@ namespace NntpApp.controls
 						InitialLayoutChildren();
 						WXSizeMightHaveChanged();
 						WxWidgetsControl.Refresh();
+#else
+						foreach (XToolbarItem item in Items)
+						{
+							CreateItem(item);
+						}
+						PerformLayout();
+#endif
 					}
 
 					break;
@@ -209,10 +245,12 @@ namespace NntpApp.controls
 
 		protected override void OnResize(EventArgs E)
 		{
+#if WXWIDGETS
 			if (CanWxWidgetsControlBeUsed)
 			{
 				WxWidgetsControl.Layout();
 			}
+#endif
 			base.OnResize(E);
 		}
 
@@ -220,6 +258,7 @@ namespace NntpApp.controls
 		/// A second call does nothing once the native control exists; Load fires only when creation
 		/// actually succeeded.
 		/// </summary>
+#if WXWIDGETS
 		public override void CreateControl()
 		{
 			if (IsWxWidgetControlCreated)
@@ -238,7 +277,26 @@ namespace NntpApp.controls
 				}
 			}
 		}
+#else
+		/// <summary>
+		/// Builds the item controls once the control is created; Load fires afterwards.
+		/// </summary>
+		protected override void OnCreateControl()
+		{
+			base.OnCreateControl();
+			foreach (XToolbarItem item in Items)
+			{
+				CreateItem(item);
+			}
+			RememberItems();
+			if (load != null)
+			{
+				load(this, EventArgs.Empty);
+			}
+		}
+#endif
 
+#if WXWIDGETS
 		protected override void InitialCreateWxWidgetsControl()
 		{
 			switch (ToolBarType)
@@ -306,6 +364,26 @@ namespace NntpApp.controls
 				RegisterEvent("Resize");
 			}
 		}
+#else
+		/// <summary>
+		/// Custom items are laid out left to right, each centred vertically.
+		/// </summary>
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			base.OnLayout(e);
+			int x = MarginLeft;
+			foreach (Control control in Controls)
+			{
+				if (!control.Visible)
+				{
+					continue;
+				}
+				System.Drawing.Size size = control.GetPreferredSize(System.Drawing.Size.Empty);
+				control.SetBounds(x, Math.Max(0, (Height - size.Height) / 2), size.Width, size.Height);
+				x += size.Width + ItemSpacing;
+			}
+		}
+#endif
 
 		/// <summary>
 		/// Idempotent per item through IsCreated.
@@ -326,6 +404,7 @@ namespace NntpApp.controls
 			switch (ToolBarType)
 			{
 				case ToolBarType.WxWidgetsToolbar:
+#if WXWIDGETS
 					{
 						switch (Item.Style)
 						{
@@ -360,6 +439,7 @@ namespace NntpApp.controls
                         Item.IsCreated = true;
 						break;
 					}
+#endif
 				case ToolBarType.Custom:
 					{
 						if (Item.BeginGroup)
@@ -384,7 +464,9 @@ namespace NntpApp.controls
 								ill.Image = Item.Image;
 								ill.Text = Item.Text;
 								ill.TextAlign = Item.TextAlign;
+#if WXWIDGETS
 								ill.WXTooltipText = Item.ToolTipText;
+#endif
 								ill.LinkBehavior = (Item.Style == XToolbarStyle.Link) ? System.Windows.Forms.LinkBehavior.HoverUnderline : System.Windows.Forms.LinkBehavior.NeverUnderline;
 								ill.Visible = Item.Visible;
 								ill.Enabled = Item.Enabled;
@@ -415,10 +497,14 @@ namespace NntpApp.controls
 							case XToolbarStyle.Link:
 								LinkLabel ll = new LinkLabel();
 								ll.Text = Item.Text;
+#if WXWIDGETS
 								ll.WXTooltipText = Item.ToolTipText;
+#endif
 								ll.Visible = Item.Visible;
 								ll.Enabled = Item.Enabled;
+#if WXWIDGETS
 								ll.WXTooltipText = Item.ToolTipText;
+#endif
 								// The item is stored on the link so the shared handler below can
 								// find it without capturing the loop variable.
 								ll.Links[0].LinkData = Item;
@@ -434,13 +520,16 @@ namespace NntpApp.controls
 						Item.IsCreated = true;
 
 						// Forces the next layout pass to include the new control.
+#if WXWIDGETS
 						IsLayoutDone = false;
+#endif
 
 						break;
 					}
 			}
 		}
 
+#if WXWIDGETS
 		private void Handle_EVT_CLICK_WXWIDGETSTOOLBAR(object sender, wx.Event e)
 		{
 			for (int i = 0; i < Items.Count; i++)
@@ -456,5 +545,6 @@ namespace NntpApp.controls
 				TopLevelForm.WxWidgetsControl.SmartFit(true);
 			}
 		}
+#endif
 	}
 }

@@ -33,9 +33,11 @@ namespace NntpApp.controls
 
         public XToolbarItem()
         {
+#if WXWIDGETS
             // Each item gets its own wx ID, which is how native toolbar clicks are matched back to
             // items.
             WxWidgetsID = wx.Window.UniqueID;
+#endif
             Checked = false;
         }
 
@@ -78,9 +80,11 @@ namespace NntpApp.controls
             }
         }
 
+#if WXWIDGETS
         public wx.ToolBarTool WxWidegtsTool { get; set; }
 
         public int WxWidgetsID { get; set; }
+#endif
 
         public bool IsCreated { get; set; }
 

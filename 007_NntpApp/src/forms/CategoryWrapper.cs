@@ -1,6 +1,5 @@
 using System;
 using NntpApp.nntp;
-using NntpApp.nntp.channels;
 
 #region CategoryWrapper
 /* ---------------------  CategoryWrapper  --------------------- */

@@ -7,6 +7,7 @@ using NntpApp.util;
 
 namespace NntpApp.forms
 {
+#if WXWIDGETS
 	/// <summary>
 	/// Diagnostic window listing native wrapper object counts per class, refreshed every two
 	/// seconds while visible, with deltas against the last snapshot.
@@ -400,4 +401,5 @@ namespace NntpApp.forms
 
 		static EventHandler mn;
 	}
+#endif
 }

@@ -4,12 +4,9 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using NntpApp.nntp;
-using NntpApp.nntp.xover;
-using NntpApp.nntp.binary;
 using NntpApp.nntp.server;
 using NntpApp.Properties;
 using NntpApp.util;
-using NntpApp.cache;
 using NntpApp.controls;
 using NntpApp.garnefen;
 

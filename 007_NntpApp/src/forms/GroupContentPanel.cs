@@ -6,7 +6,7 @@ using System.Drawing;
 using NntpApp.controls;
 using NntpApp.nntp;
 using NntpApp.util;
-using NntpApp.controls.XTabControl;
+using static NntpApp.controls.XTabControl;
 using NntpApp.tracking;
 
 namespace NntpApp.forms

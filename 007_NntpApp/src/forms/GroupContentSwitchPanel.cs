@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using NntpApp.nntp;
-using NntpApp.properties;
-using NntpApp.ui;
 using NntpApp.util;
 using NntpApp.controls;
 using NntpApp.forms;

@@ -424,7 +424,11 @@ namespace NntpApp.forms
 			this.SuspendLayout();
 			this.pictureBox.SuspendLayout();
 			AppLog.Log("new size is "+w+", "+h);
+#if WXWIDGETS
 			this.pictureBox.WxWidgetsControl.ClientSize = new Size(w, h);
+#else
+			this.pictureBox.ClientSize = new Size(w, h);
+#endif
 			// The picture is centred on both axes but never placed above the top panel area.
 			this.pictureBox.Location = new Point(minX - this.pictureBox.Width / 2, Math.Max(this.topPanel.Location.Y + minY, midX - this.pictureBox.Height / 2));
 			this.pictureBox.ResumeLayout();
@@ -587,7 +591,9 @@ namespace NntpApp.forms
 			// 
 			// hideTopPanelTimer
 			// 
+#if WXWIDGETS
 			this.hideTopPanelTimer.Name = "hideTopPanelTimer";
+#endif
 			this.hideTopPanelTimer.Interval = 200;
 			this.hideTopPanelTimer.Tick += new System.EventHandler(delegate(object sender, System.EventArgs args)
 			{
@@ -599,20 +605,28 @@ namespace NntpApp.forms
 				{
 					lastPt = p;
 					lastMove = DateTime.Now;
+#if WXWIDGETS
 					if (!topPanel.WxWidgetsControl.IsShown)
 					{
 						topPanel.WxWidgetsControl.ShowWithEffect(wx.ShowEffect.SHOW_EFFECT_BLEND, 500);
 					}
+#else
+					topPanel.Visible = true;
+#endif
 					hDividerControl.Visible = true;
 				}
 				else if ((DateTime.Now - lastMove).TotalMilliseconds > 3000 && IsFullScreen)
 				{
 					if (!topPanel.ClientRectangle.Contains(topPanel.PointToClient(p)))
 					{
+#if WXWIDGETS
 						if (topPanel.WxWidgetsControl.IsShown)
 						{
 							topPanel.WxWidgetsControl.HideWithEffect(wx.ShowEffect.SHOW_EFFECT_BLEND, 500);
 						}
+#else
+						topPanel.Visible = false;
+#endif
 						hDividerControl.Visible = false;
 					}
 				}
@@ -631,7 +645,9 @@ namespace NntpApp.forms
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
+#if WXWIDGETS
 			this.FormMaximizeMethod = System.Windows.Forms.FormMaximizeMethod.WxWindowMaxMethod;
+#endif
 			this.Name = "ImageViewer";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Load += new System.EventHandler(this.ImageViewer_Load);

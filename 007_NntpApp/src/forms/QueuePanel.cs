@@ -279,7 +279,7 @@ namespace NntpApp.forms
         /// </summary>
         XTextStyle colSize(Task task)
         {
-            int size = task.Size;
+            long size = task.Size;
             if (size <= 0)
                 return new XTextStyle("-");
             return NntpUtil.FormatSizeStyle(size);

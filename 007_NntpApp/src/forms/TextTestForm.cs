@@ -1,9 +1,11 @@
 using System.Drawing;
 
+#if WXWIDGETS
 using wx;
 using wx.Events;
 using wx.Runtime;
 using wx.Runtime.Interop;
+#endif
 
 using NntpApp.tracking;
 using NntpApp.controls;

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NntpApp.controls;
 using NntpApp.controls.tablelayer;
-using NntpApp.controls.XTabControl;
+using static NntpApp.controls.XTabControl;
 using NntpApp.nntp;
 using NntpApp.nntp.newzbin;
 using NntpApp.task;

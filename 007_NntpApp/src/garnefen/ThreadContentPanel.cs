@@ -8,7 +8,9 @@ using NntpApp.util;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+#if WXWIDGETS
 using wx;
+#endif
 
 #endregion
 

@@ -472,14 +472,14 @@ namespace NntpApp.nntp
 			// Video inside a rar archive can only be played through the internal VLC form. Without
 			// VLC the user gets the install info instead.
 			if (UnRarUtil.IsRarFile(path)) {
-				if (PlayerWindows.VLCPlayerInstalled()) {
+				if (nntp.audio.PlayerWindows.VLCPlayerInstalled()) {
 					new VideoForm(path);
 				} else {
 					InfoVLCForm.DoShow();
 				}
 			} else {
 				// open external player
-				PlayerWindows.PlayFile(path);
+				nntp.audio.PlayerWindows.PlayFile(path);
 			}
 		}
 		
@@ -510,10 +510,10 @@ namespace NntpApp.nntp
 				WinUtil.MainWindow.Exit();
 			}
 			else if (action.Action == "off" && ShutdownTimer() == true) {
-				PlatformSpecific.Instance.Shutdown(ShutdownMode.PowerOff);
+				PlatformSpecific.Instance.Shutdown(ShutdownMode.Shutdown);
 			}
 			else if (action.Action == "standby" && ShutdownTimer() == true) {
-				PlatformSpecific.Instance.Shutdown(ShutdownMode.Suspend);
+				PlatformSpecific.Instance.Shutdown(ShutdownMode.Standby);
 			}
 			else if (action.Action == "hibernate" && ShutdownTimer() == true) {
 				PlatformSpecific.Instance.Shutdown(ShutdownMode.Hibernate);
@@ -657,7 +657,7 @@ namespace NntpApp.nntp
 			CheckPlaylistAppInstalled(out useVLC);
 			
 			if (useVLC) {
-				PlayerWindows.OpenVLCPlayer(path, FileNameUtil.GetFilenameWithoutFolder(path));
+				nntp.audio.PlayerWindows.OpenVLCPlayer(path, FileNameUtil.GetFilenameWithoutFolder(path));
 			} else {
 				WinUtil.OpenFile(path);
 			}

@@ -9,10 +9,7 @@ using NntpApp.task;
 using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.nntp.newzbin;
-using NntpApp.view;
 using NntpApp.util;
-using NntpApp.util.win;
-using NntpApp.browser;
 using NntpClientLib;
 
 namespace NntpApp.nntp
@@ -255,7 +252,7 @@ namespace NntpApp.nntp
           threadMessageID = thread.MessageID;
         }
         string articleNewsgroup = GetArticleNewsgroup(article);
-        bool started = NntpApp.audio.PlayerWindows.PlayStream(article, articleNewsgroup,
+        bool started = NntpApp.nntp.audio.PlayerWindows.PlayStream(article, articleNewsgroup,
                                              newsgroup, threadMessageID, null);
         // If streaming did not start and the player info form is marked ignored, the command falls
         // back to an external playlist.
@@ -494,7 +491,7 @@ namespace NntpApp.nntp
           threadMessageId = group.MessageID;
         }
 
-        pathPlaylist = NntpApp.audio.ArticleDragAndDrop.CreatePlaylist(articles, GetGroupName(),
+        pathPlaylist = NntpApp.nntp.audio.ArticleDragAndDrop.CreatePlaylist(articles, GetGroupName(),
                                       newsgroup, threadMessageId, pathPlaylist);
         return true;
       }

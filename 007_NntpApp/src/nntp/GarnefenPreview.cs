@@ -182,8 +182,8 @@ namespace NntpApp.nntp
 
 			// Streaming needs both a fast connection and VLC; otherwise a part is downloaded
 			// first.
-			if (IsHighspeedConnection() && NntpApp.audio.PlayerWindows.VLCPlayerInstalled()) {
-				return NntpApp.audio.PlayerWindows.PlayStream(article,thread.Newsgroup,thread.Title,thread.GarnefenID.ToString(),null);
+			if (IsHighspeedConnection() && NntpApp.nntp.audio.PlayerWindows.VLCPlayerInstalled()) {
+				return NntpApp.nntp.audio.PlayerWindows.PlayStream(article,thread.Newsgroup,thread.Title,thread.GarnefenID.ToString(),null);
 			}
 
 			string path = DownloadArticle(article,thread);
@@ -303,11 +303,11 @@ namespace NntpApp.nntp
 
 		private bool OpenVLC(string path)
 		{
-			if (!NntpApp.audio.PlayerWindows.VLCPlayerInstalled()) {
+			if (!NntpApp.nntp.audio.PlayerWindows.VLCPlayerInstalled()) {
 				return NntpApp.audio.InfoVLCForm.DoShow(false);
 			}
 			else {
-				return NntpApp.audio.PlayerWindows.PlayFileInVLC(path);
+				return NntpApp.nntp.audio.PlayerWindows.PlayFileInVLC(path);
 			}
 		}
 

@@ -6,7 +6,7 @@ using NntpApp.nntp;
 using NntpApp.util;
 using NntpApp.controls;
 using System.IO;
-using Errors;
+using static NntpApp.par.Errors;
 using System.ComponentModel;
 using System.Threading;
 using NntpApp.task;

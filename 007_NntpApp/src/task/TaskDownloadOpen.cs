@@ -121,7 +121,7 @@ public class TaskDownloadOpen : Task {
 				return;
 			}
 			if (article.DownloadFile != null && nntp.audio.Player.CanPlayFile(article.DownloadFile) &&
-					audio.PlayerWindows.PlayFile(article.DownloadFile)) {
+					nntp.audio.PlayerWindows.PlayFile(article.DownloadFile)) {
 				article.SetState(originalState);
 				return;
 			}
@@ -129,7 +129,7 @@ public class TaskDownloadOpen : Task {
 			// Pending and the code falls through to the dialog.
 			if (nntp.audio.Player.CanStreamArticle(article, fileName)) {
 				article.SetState(originalState);
-				if (audio.PlayerWindows.PlayStream(article, groupName, thread.Title, thread.MessageID, fileName)) {
+				if (nntp.audio.PlayerWindows.PlayStream(article, groupName, thread.Title, thread.MessageID, fileName)) {
 					return;
 				}
 				article.SetState(ViewState.Pending);

@@ -94,9 +94,11 @@ public static class GraphicsUtil {
                     }
       			Control newControl = (Control) Activator.CreateInstance(newType);
       			
+#if WXWIDGETS
       			if (oldControl.WxWidgetsControl != null) {
       				AppLog.Trace("polycontrols", "ERROR! WxWidgetsControl");
       			}
+#endif
 
       			(oldControl as ICloneControlProperties).CloneProperties(newControl);
       			Control parent = FindImmediateParent(owner, oldControl);

@@ -46,10 +46,12 @@ namespace NntpApp.util
                             try
                             {
                                 image = ResourceDataWindows.CreateImage(ResourceData.Instance, name, nameSpace);
+#if WXWIDGETS
                                 if (image != null)
                                 {
                                     image.fileName = name;
                                 }
+#endif
                             }
                             catch (Exception ex)
                             {

@@ -1,7 +1,9 @@
 using System;
 using System.Windows.Forms;
 using NntpApp.nntp;
+#if WXWIDGETS
 using wx;
+#endif
 
 namespace NntpApp.util {
     public static class NntpUtilWindows {

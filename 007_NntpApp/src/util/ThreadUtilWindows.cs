@@ -1,6 +1,8 @@
 using System;
 using System.Threading;
+#if WXWIDGETS
 using wx.Forms;
+#endif
 using System.Windows.Forms;
 using NntpApp.nntp;
 

@@ -11,7 +11,6 @@ using NntpApp.nntp.verify;
 using NntpApp.nntp.autodl;
 using NntpApp.ui.win;
 using NntpApp.par;
-using NntpApp.nntp.headers;
 using NntpApp;
 
 namespace NntpApp.wizard

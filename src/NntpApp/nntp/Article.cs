@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using NntpApp.util;
-using NntpApp.nntp.server;
 
 namespace NntpApp.nntp
 {
@@ -138,18 +137,22 @@ namespace NntpApp.nntp
 		}
 
 		/// <summary>
-		/// Articles of the provider's index may come without message IDs; these are asked for in one
-		/// call before the message IDs are needed (NZB export, download).
+		/// Makes sure each article has its message ID before the IDs are needed (NZB export,
+		/// download): a multipart file without one takes the lowest ID of its parts.
 		/// </summary>
 		public static void PrefetchMessageIDs(List<Article> articles)
 		{
-			List<ServerArticle> missing = new List<ServerArticle>();
 			foreach (Article a in articles)
 			{
-				ServerArticle sa = a as ServerArticle;
-				if (sa != null && StringUtil.IsEmpty(sa.MessageID)) missing.Add(sa);
+				ArticleMultipart m = a as ArticleMultipart;
+				if (m == null || !StringUtil.IsEmpty(m.MessageID)) continue;
+				foreach (int number in m.Parts.Keys)
+				{
+					Article part = m.Parts[number];
+					if (part != null && !StringUtil.IsEmpty(part.MessageID))
+						m.MessageID = StringUtil.Min(m.MessageID, part.MessageID);
+				}
 			}
-			if (missing.Count > 0) ServerArticle.LoadMessageIDs(missing);
 		}
 		#endregion
 

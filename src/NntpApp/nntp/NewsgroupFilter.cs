@@ -1,6 +1,73 @@
+using System;
+using NntpApp.util;
+using NntpApp.nntp.server;
+
 namespace NntpApp.nntp
 {
-	public class NewsgroupFilter
+	/// <summary>
+	/// Picks newsgroups of a kind: by the provider's preset categories a group of the index lists,
+	/// else by the words of its name (alt.binaries.movies.*, *.mp3, ...).
+	/// </summary>
+	public abstract class NewsgroupFilter
 	{
+		public static readonly NewsgroupFilter AllBinaries = new NewsgroupFilterAllBinary();
+		public static readonly NewsgroupFilter Text = new NewsgroupFilterText();
+		public static readonly NewsgroupFilter Movies = new NewsgroupFilterCategory(PresetGroupCategory.BinaryVideo, "movies", "video", "dvd", "divx", "hdtv", "x264", "tv");
+		public static readonly NewsgroupFilter Pictures = new NewsgroupFilterCategory(PresetGroupCategory.BinaryEroticImage, "pictures", "pics", "images", "photos", "erotica");
+		public static readonly NewsgroupFilter Music = new NewsgroupFilterCategory(PresetGroupCategory.BinaryMusic, "mp3", "music", "sounds", "audio", "flac");
+		public static readonly NewsgroupFilter Games = new NewsgroupFilterCategory(PresetGroupCategory.BinaryGames, "games", "console");
+		public static readonly NewsgroupFilter Applications = new NewsgroupFilterCategory(PresetGroupCategory.BinarySoftware, "apps", "applications", "software", "warez");
+
+		private readonly string name;
+
+		protected NewsgroupFilter(string name)
+		{
+			this.name = name;
+		}
+
+		/// <summary>
+		/// Whether the group is of this kind. A group without a name of its own (a category shown as
+		/// a group) gives whenNoName.
+		/// </summary>
+		public bool Filter(Newsgroup group, bool whenNoName)
+		{
+			if (group == null || group is CategoryNewsgroup || StringUtil.IsEmpty(group.Name)) return whenNoName;
+			return Matches(group);
+		}
+
+		protected abstract bool Matches(Newsgroup group);
+
+		/// <summary>
+		/// File name of the filter's image.
+		/// </summary>
+		public abstract string GetIcon();
+
+		public override string ToString()
+		{
+			return name;
+		}
+
+		/// <summary>
+		/// Whether a binary group: by the index's categories, else by the name.
+		/// </summary>
+		internal static bool IsBinary(Newsgroup group)
+		{
+			if (group.CategoryIDs != null && group.CategoryIDs.Length > 0) return true;
+			string n = group.Name.ToLower();
+			return n.Contains(".binaries") || n.StartsWith("binaries.") || n.Contains(".binaer") || n.Contains(".bin.");
+		}
+
+		/// <summary>
+		/// Whether one of the dot-separated parts of the name starts with one of the words.
+		/// </summary>
+		internal static bool NameHasWord(string groupName, string[] words)
+		{
+			foreach (string part in groupName.ToLower().Split('.'))
+			{
+				foreach (string w in words)
+					if (part.StartsWith(w)) return true;
+			}
+			return false;
+		}
 	}
 }

@@ -1,6 +1,20 @@
 namespace NntpApp.nntp
 {
-	public class NewsgroupFilterText
+	/// <summary>
+	/// Every discussion group (no binaries).
+	/// </summary>
+	public class NewsgroupFilterText : NewsgroupFilter
 	{
+		public NewsgroupFilterText() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["all_text"]) {}
+
+		protected override bool Matches(Newsgroup group)
+		{
+			return !IsBinary(group);
+		}
+
+		public override string GetIcon()
+		{
+			return "type_text.png";
+		}
 	}
 }

@@ -1,6 +1,9 @@
 using System;
 
 namespace NntpApp.par {
-	public class Par1Repair {
+	/// <summary>Checks and repairs a PAR 1.0 set (see ParRepair; par2cmdline reads both).</summary>
+	public class Par1Repair : ParRepair {
+		public Par1Repair(string parFile) : base(parFile) {
+		}
 	}
 }

@@ -1,6 +1,11 @@
 namespace NntpApp.util
 {
-	public class VersionUtil
+	public static class VersionUtil
 	{
+		/// <summary>
+		/// The program's key under HKEY_CLASSES_ROOT; the debug menu's reset of the trial-account
+		/// record (ApplicationMainMenu) names the same ".nx" key.
+		/// </summary>
+		public const string AppRegKey = ".nx";
 	}
 }

@@ -2,11 +2,8 @@ using System.IO;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using NntpCore;
-using NntpApp.nntp.richclient;
 using NntpApp.nntp;
-using NntpApp.yenc;
 using NntpApp.par;
-using NntpApp.fs;
 
 namespace NntpApp.nntp.autodl
 {

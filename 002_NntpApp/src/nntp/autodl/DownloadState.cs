@@ -1,6 +1,7 @@
 namespace NntpApp.nntp.autodl {
 	/// <summary>
-	/// Members are declared in the order a download moves through.
+	/// Members are declared in the order a download moves through; the states after Error came
+	/// later, and the other names are aliases of the states they mean.
 	/// </summary>
 	public enum DownloadState {
 		Initial,
@@ -10,6 +11,41 @@ namespace NntpApp.nntp.autodl {
 		Repair,
 		PostProcess,
 		Finished,
-		Error
+		Error,
+		Queued,
+		Connecting,
+		Waiting,
+		Requested,
+		RequestedPreview,
+		FillingWait,
+		FillingWaitForPar,
+		PartiallyComplete,
+		Stopped,
+		WaitingForUpload,
+		WaitingForWeb,
+		ConfirmDowloadFolder,
+		Init = Initial,
+		New = Initial,
+		LoadingFileList = Scan,
+		Searching = Search,
+		Downloading = Download,
+		WORKING = Download,
+		Repairing = Repair,
+		ParCheck = Repair,
+		PAR_CHECK = Repair,
+		PAR_REPAIR = Repair,
+		FINISHED = Finished,
+		Complete = Finished,
+		Completed = Finished,
+		Done = Finished,
+		Ok = Finished,
+		Incomplete = PartiallyComplete,
+		INCOMPLETE = PartiallyComplete,
+		WAITING = Waiting,
+		WaitingForDownload = Waiting,
+		REQUESTED = Requested,
+		Requesting = Requested,
+		REQUESTED_PREVIEW = RequestedPreview,
+		InQueue = Queued
 	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using NntpApp;
-using NntpApp.error;
-using NntpApp.nntp.client;
 using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.util;

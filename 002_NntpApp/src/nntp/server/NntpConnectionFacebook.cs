@@ -11,8 +11,8 @@ namespace NntpApp.nntp.server
 	{
 		public static bool ChatWriteAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
-					&& !AppConfig.Instance.IsTrialAccount()
+				return AppConfig.Instance.IsAccountConfigured
+					&& !AppConfig.Instance.IsTrialAccount
 					&& !AppConfig.Instance.IsTrialExpired();
 			}
 		}
@@ -22,23 +22,23 @@ namespace NntpApp.nntp.server
 		/// </summary>
 		public static bool ChatKickvotingAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
+				return AppConfig.Instance.IsAccountConfigured
 					&& (Program.RenameAllowed || Program.IsChatAdmin)
 					&& !AppConfig.Instance.IsTrialExpired();
 			}
 		}
 		public static bool GarnefenRenameAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
+				return AppConfig.Instance.IsAccountConfigured
 					&& Program.RenameAllowed
 					&& !AppConfig.Instance.IsTrialExpired();
 			}
 		}
 		public static bool CreateCommentAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
+				return AppConfig.Instance.IsAccountConfigured
 					&& !AppConfig.Instance.IsTrialExpired()
-					&& !AppConfig.Instance.IsTrialAccount()
+					&& !AppConfig.Instance.IsTrialAccount
 					&& !AppConfig.Instance.IsExtraAccount();
 			}
 		}
@@ -47,19 +47,19 @@ namespace NntpApp.nntp.server
 		/// </summary>
 		public static bool CreateUploadAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured();
+				return AppConfig.Instance.IsAccountConfigured;
 			}
 		}
 		public static bool CreateNzbAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
+				return AppConfig.Instance.IsAccountConfigured
 					&& !AppConfig.Instance.IsTrialExpired();
 			}
 		}
 		public static bool FlatrateAvailable {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
-					&& !AppConfig.Instance.IsTrialAccount();
+				return AppConfig.Instance.IsAccountConfigured
+					&& !AppConfig.Instance.IsTrialAccount;
 			}
 		}
 		/// <summary>
@@ -68,7 +68,7 @@ namespace NntpApp.nntp.server
 		/// </summary>
 		public static bool TrialExpired {
 			get {
-				if (!AppConfig.Instance.IsAccountConfigured())
+				if (!AppConfig.Instance.IsAccountConfigured)
 					return false;
 
 				// A disabled account counts as expired regardless of trial or flat-rate state.
@@ -79,7 +79,7 @@ namespace NntpApp.nntp.server
 				// accounts without flat rate enabled; a non-trial flat-rate account keeps going.
 				if (AccountStatusUpdater.Instance.DownloadLimitReached)
 				{
-                    if (AppConfig.Instance.IsTrialAccount() || !AppConfig.Instance.GetFlatrateEnabled())
+                    if (AppConfig.Instance.IsTrialAccount || !AppConfig.Instance.GetFlatrateEnabled())
 						return true;
 				}
 
@@ -88,7 +88,7 @@ namespace NntpApp.nntp.server
 		}
 		public static bool DownloadAllowed {
 			get {
-				return AppConfig.Instance.IsAccountConfigured()
+				return AppConfig.Instance.IsAccountConfigured
 					&& !ServerPermission.TrialExpired;
 			}
 		}

@@ -24,10 +24,11 @@ namespace NntpApp.util.bass
 
 		/// <summary>
 		/// Second binding of the same native entry point, so a null can be passed for the output
-		/// class id instead of a Guid.
+		/// class id instead of a Guid; AsAny passes it as a null pointer (mono cannot marshal a
+		/// plain object).
 		/// </summary>
 		[DllImport(Bass.DllName, EntryPoint = "BASS_Init")]
-		private static extern bool BASS_Init(int Device, int Freq, int Flags, IntPtr Handle, Object ClsID_Output);
+		private static extern bool BASS_Init(int Device, int Freq, int Flags, IntPtr Handle, [MarshalAs(UnmanagedType.AsAny)] Object ClsID_Output);
 
 		[DllImport(Bass.DllName, EntryPoint = "BASS_Free")]
 		private static extern bool BASS_Free();

@@ -284,7 +284,7 @@ namespace NntpApp.nntp
         /// is added to a running total, so the result holds absolute ids, not deltas. Any other
         /// character stops parsing, and the ids read so far are returned.
         /// </summary>
-        private static long[] DecodeNumList(string str)
+        internal static long[] DecodeNumList(string str)
         {
             List<long> ids = new List<long>();
             str = DecodeRLE(str);
@@ -337,7 +337,7 @@ namespace NntpApp.nntp
         /// sorted and unique. Example: {5, 6, 7, 40} gives "f.11bb." before run-length coding, then
         /// "fb1bb." after it. Null or empty input returns null.
         /// </summary>
-        private static string EncodeNumList(long[] ids)
+        internal static string EncodeNumList(long[] ids)
         {
             if (ids == null || ids.Length == 0) return null;
 

@@ -2,10 +2,6 @@ using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.search;
 using NntpApp.util;
-using NntpApp.nntp.service;
-using NntpApp.nntp.binding;
-using NntpApp.nntp.view;
-using NntpApp.appletView;
 using ZalraDor.search;
 
 namespace ZalraDor.nntp {

@@ -62,7 +62,7 @@ namespace NntpApp.forms {
 
 			InitializeComponent();
 			
-			Icon = ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			Text = resource.TranslateAppName(resource.Title, false);
 
 			WinUtil.Translate(resource,

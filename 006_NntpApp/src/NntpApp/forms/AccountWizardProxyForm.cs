@@ -14,7 +14,7 @@ namespace NntpApp.forms {
 
 		private static XResource resource = new XResource("wizard-account-proxy.txt");
 
-		private ConfigTabProxy proxy;
+		private ZalraDor.nntp.config.ConfigTabProxy proxy;
 		private Button btOK;
 		private Button btCancel;
 		private System.ComponentModel.Container components;
@@ -33,7 +33,7 @@ namespace NntpApp.forms {
 
 			InitializeComponent();
 
-			Icon = ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			// A load failure is logged so the dialog still opens with default values.
 			try {
 				proxy.CfgLoad();
@@ -89,7 +89,7 @@ namespace NntpApp.forms {
 		}
 
 		private void InitializeComponent() {
-			proxy = new ConfigTabProxy();
+			proxy = new ZalraDor.nntp.config.ConfigTabProxy();
 			btOK = new Button();
 			btCancel = new Button();
 			SuspendLayout();

@@ -5,7 +5,7 @@ namespace NntpApp.forms
         private System.ComponentModel.IContainer components = null;
 
         private NntpApp.controls.TableArticle articleTable;
-        private ArticleContextMenu contextMenu;
+        private ZalraDor.forms.ArticleContextMenu contextMenu;
         private ArticleButtonsBar buttonsBar;
         private NntpApp.controls.SearchTextControl textboxSearch;
         private System.Windows.Forms.Label labelSearch;
@@ -13,7 +13,7 @@ namespace NntpApp.forms
         private void InitializeComponent()
         {
             this.articleTable = new NntpApp.controls.TableArticle();
-            this.contextMenu = new ArticleContextMenu();
+            this.contextMenu = new ZalraDor.forms.ArticleContextMenu();
             this.buttonsBar = new ArticleButtonsBar();
             this.textboxSearch = new NntpApp.controls.SearchTextControl();
             this.labelSearch = new System.Windows.Forms.Label();

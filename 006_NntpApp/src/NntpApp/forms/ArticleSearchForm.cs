@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using NntpApp.util;
 using NntpApp.nntp;
 using NntpApp.controls;
+using NntpApp.search;
 
 namespace NntpApp.forms
 {

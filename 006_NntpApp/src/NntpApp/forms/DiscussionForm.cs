@@ -36,7 +36,7 @@ namespace NntpApp.forms
 
 			fontLink = new Font(Font, FontStyle.Underline);
             Text = res["Title"];
-			Icon = ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -238,7 +238,7 @@ namespace NntpApp.forms
             int pos = 0, length = 0;  
             while (a.Length > 0)
             {
-                Image img = (Image)Smiley.Instance.FindSmiley(a, ref pos, ref length);
+                Image img = (Image)Smiley.Instance.FindSmiley(a, out pos, out length);
                 if (img == null)
                     break;
                 if (pos > 0)
@@ -286,7 +286,7 @@ namespace NntpApp.forms
             {
                 ElLink l = new ElLink(fontLink, a);
                 l.Param = a;
-                l.Clicked += new BaseElText.ClickedDlg(LinkClicked);
+                l.Clicked += new ElText.ClickedDlg(LinkClicked);
                 els.Add(l);
             }
             else
@@ -351,7 +351,7 @@ namespace NntpApp.forms
             els.Add(new ElImage((Image)imageReply, false, ImageMarginType.Inside));
             ElLink btReply = new ElLink(fontLink, res.GetString("Reply"));
             btReply.Param = msg;
-            btReply.Clicked += new BaseElText.ClickedDlg(btReply_Click);
+            btReply.Clicked += new ElText.ClickedDlg(btReply_Click);
             // A null ToTextStr presumably keeps the reply link out of any text produced from the
             // layout, but that depends on code outside this form.
             btReply.ToTextStr = null;

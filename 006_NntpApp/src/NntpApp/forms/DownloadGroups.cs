@@ -33,7 +33,7 @@ namespace NntpApp.forms
             //
             InitializeComponent();
 
-            this.Icon = ZalraDor.AppIcon;
+            this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
             this.Text = res.Title;
             this.labelText.Text = res["Text"].Replace("\\n", Environment.NewLine);
             this.buttonCancel.Text = res.Cancel;

@@ -176,7 +176,7 @@ namespace NntpApp.forms
         {
             // Trial accounts get a different limit dialog; both are modal over the main window and
             // disposed when closed.
-            if (AppConfig.Instance.IsTrialAccount())
+            if (AppConfig.Instance.IsTrialAccount)
             {
                 using (InfoTestAccountLimitForm form = new InfoTestAccountLimitForm())
                     form.ShowDialog(NntpApp.util.WinUtil.MainWindow.GetForm());

@@ -13,7 +13,7 @@ using NntpApp.util;
 
 namespace NntpApp.forms {
 
-	public partial class GroupListPanel : System.Windows.Forms.UserControl, NntpApp.nntp.bookmark.BookmarkTab
+	public partial class GroupListPanel : System.Windows.Forms.UserControl, NntpApp.bookmark.BookmarkTab
 	, MouseXButtonListener, XTabControl.TabSelectedListener {
 
 		#region resources
@@ -43,13 +43,13 @@ namespace NntpApp.forms {
 		private System.Windows.Forms.ContextMenu systemCategoryMenu;
 		private System.Windows.Forms.MenuItem pwCheckFSK;
 		private System.Windows.Forms.MenuItem pwRestore;
-		private ZalraDorInternetPanel fpIntZalraDor;
-		private NntpApp.forms.NewsgroupTabCategories m_groupCategories;
+		private ZalraDor.forms.ZalraDorInternetPanel fpIntZalraDor;
+		private ZalraDor.forms.NewsgroupTabCategories m_groupCategories;
 		private NntpApp.forms.SearchBoxControl searchPanel;
 		private NntpApp.controls.XToolbar toolbar;
 		private System.Windows.Forms.Label lblSubgroup;
 		private System.Windows.Forms.MenuItem menuItemAddGroups;
-		private NntpApp.forms.SystemCategoriesControl categorySelector;
+		private NntpApp.controls.SystemCategoriesControl categorySelector;
 		private NntpApp.forms.GroupContentSwitchPanel fpTabSwitch;
 
 		#endregion
@@ -121,7 +121,7 @@ namespace NntpApp.forms {
 			if (!PlatformSpecific.Instance.SupportWebbrowser) return;
             
 			try {
-                this.fpIntZalraDor = new ZalraDorInternetPanel();
+                this.fpIntZalraDor = new ZalraDor.forms.ZalraDorInternetPanel();
                 
 				this.fpIntZalraDor.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
                 this.fpIntZalraDor.BackColor = System.Drawing.SystemColors.Control;
@@ -211,8 +211,8 @@ namespace NntpApp.forms {
 			this.toolbar = new NntpApp.controls.XToolbar();
 			this.tableList = new NntpApp.controls.TableNewsgroup();
 			this.lblSubgroup = new System.Windows.Forms.Label();
-			this.categorySelector = new NntpApp.forms.SystemCategoriesControl();
-			this.m_groupCategories = new NntpApp.forms.NewsgroupTabCategories();
+			this.categorySelector = new NntpApp.controls.SystemCategoriesControl();
+			this.m_groupCategories = new ZalraDor.forms.NewsgroupTabCategories();
 			this.fpTabSwitch = new NntpApp.forms.GroupContentSwitchPanel();
 			this.searchPanel = new NntpApp.forms.SearchBoxControl();
 			this.SuspendLayout();
@@ -526,7 +526,7 @@ namespace NntpApp.forms {
 
 		#region web browser
 
-		public ZalraDorInternetPanel OpenStartpage() {
+		public ZalraDor.forms.ZalraDorInternetPanel OpenStartpage() {
 			fpTabSwitch.Visible = false;
 			lblSubgroup.Visible = false;
 
@@ -615,7 +615,7 @@ namespace NntpApp.forms {
 			m_groupCategories.SetNoSelection();
 
 			SystemCategory sc = c as SystemCategory;
-			if (sc != null && sc.IsErotic && !FSKInfoForm.DoShow()) return;
+			if (sc != null && sc.IsErotic && !ZalraDor.forms.FSKInfoForm.DoShow()) return;
 
 			exit_onSelectCategory(c);
 		}
@@ -699,9 +699,11 @@ namespace NntpApp.forms {
 				m_groupCategories.Visible = false;
 			}
 
+#if WXWIDGETS
 			if (m_groupCategories.CanWxWidgetsControlBeUsed) {
 				m_groupCategories.WxParent.Parent.Sizer.Layout();
 			}
+#endif
 		}
 
 		#endregion
@@ -717,7 +719,7 @@ namespace NntpApp.forms {
 
 		public void OnMouseXButton(bool isX1, bool isX2) {
 			if (fpIntZalraDor != null && fpIntZalraDor.Visible) {
-				if (ZalraDor.Instance != null && ZalraDor.Instance.ContainsFocus) {
+				if (ZalraDor.forms.ZalraDorForm.Instance != null && ZalraDor.forms.ZalraDorForm.Instance.ContainsFocus) {
 					if (isX1) {
 						fpIntZalraDor.CmdBack(this, null);
 					} else if (isX2) {

@@ -8,7 +8,7 @@ using NntpApp.nntp.server;
 using NntpApp.util;
 
 namespace NntpApp.forms {
-	public partial class GroupListPanel : System.Windows.Forms.UserControl, NntpApp.nntp.bookmark.BookmarkTab
+	public partial class GroupListPanel : System.Windows.Forms.UserControl, NntpApp.bookmark.BookmarkTab
 	, MouseXButtonListener, XTabControl.TabSelectedListener {
 
 		/* show category content in subwindow */

@@ -47,7 +47,7 @@ namespace NntpApp.forms
 
             InitializeComponent();
 
-            this.Icon = ZalraDor.AppIcon;
+            this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 
             menuItemFS.Text = xresource_[@"menu.fs"];
             menuItemDelete.Text = xresource_[@"menu.delete"];
@@ -106,7 +106,7 @@ namespace NntpApp.forms
             s.viewer = this;
 
             NntpApp.util.ThreadUtilWindows.RunInMainThreadNoWait(
-                ZalraDor.Instance, new ThreadStart(s.run));
+                ZalraDor.forms.ZalraDorForm.Instance, new ThreadStart(s.run));
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace NntpApp.forms
             s.viewer = this;
 
             NntpApp.util.ThreadUtilWindows.RunInMainThreadNoWait(
-                ZalraDor.Instance, new ThreadStart(s.run));
+                ZalraDor.forms.ZalraDorForm.Instance, new ThreadStart(s.run));
         }
 
         private class UpdateProgressData

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using NntpApp.nntp.config;
 using NntpApp.util;
 using NntpApp.nntp;
+using NntpApp.config;
 
 namespace NntpApp.forms
 {

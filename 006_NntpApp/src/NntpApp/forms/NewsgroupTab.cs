@@ -3,6 +3,7 @@ using NntpApp.nntp.bookmark;
 using NntpApp.controls;
 using NntpApp.util;
 using System.Windows.Forms;
+using NntpApp.bookmark;
 
 namespace NntpApp.forms
 {

@@ -10,9 +10,9 @@ using NntpApp.nntp;
 
 using NntpApp.util;
 using NntpApp.nntp.audio;
-using NntpApp.nntp.transfer;
 using NntpApp.nntp.server;
 using NntpApp.nntp.bookmark;
+using NntpApp.bookmark;
 using X=XServer;
 
 namespace NntpApp.forms {

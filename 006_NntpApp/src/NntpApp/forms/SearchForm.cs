@@ -10,6 +10,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
+using NntpApp.search;
+using ZalraDor.search;
+using NntpApp.bookmark;
 
 namespace NntpApp.forms
 {
@@ -170,7 +173,7 @@ namespace NntpApp.forms
 			this.tabFileSearch = new System.Windows.Forms.TabPage();
 			this.useSearchFiles = new NntpApp.nntp.server.ZalraDorSearchForm();
 			this.tabImageSearch = new System.Windows.Forms.TabPage();
-			this.imageSearch = new NntpApp.nntp.server.ZalraDorImageSearchForm();
+			this.imageSearch = new ZalraDor.search.ZalraDorImageSearchForm();
 			this.tabArticleSearch = new System.Windows.Forms.TabPage();
 			this.articleSearch = new NntpApp.forms.ArticleSearchForm();
 			this.tabs.SuspendLayout();
@@ -299,7 +302,7 @@ namespace NntpApp.forms
 			// workaround for XTabControl: close second tab if it should not have been opened
 			if (tabs.SelectedTab == tabImageSearch)
 			{
-				if (!FSKInfoForm.DoShow())
+				if (!ZalraDor.forms.FSKInfoForm.DoShow())
 				{
 					tabs.SelectedTab = tabFileSearch;
 				}
@@ -308,7 +311,7 @@ namespace NntpApp.forms
 
 		public void Close()
 		{
-			ZalraDor.Instance.CloseTab(this);
+			ZalraDor.forms.ZalraDorForm.Instance.CloseTab(this);
 		}
 
 		protected override bool ProcessDialogKey(Keys keyData)

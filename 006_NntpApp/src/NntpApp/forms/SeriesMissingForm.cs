@@ -30,7 +30,7 @@ namespace NntpApp.forms
 		{
 			InitializeComponent();
 
-			this.Icon = ZalraDor.AppIcon;
+			this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 
 			// The list is shown as given, not copied, so changes by the caller appear here.
 			this.missingParts = missingParts;

@@ -39,7 +39,7 @@ namespace NntpApp.forms
 			th = null;
 			components = null;
 			InitializeComponent();
-			base.Icon = ZalraDor.AppIcon;
+			base.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			base.Text = Resource.Title;
 			labelMsg.Text = Resource.TranslateAppName(Resource[App.L("遂朮ݮ堰㶲熴ࡶ")], false);
 			LabelMsg2.Text = Resource[App.L("遘朮ݮ堰㶲熴ࡶସ劺")];

@@ -96,7 +96,7 @@ namespace NntpApp.forms
                                 {
                                     try
                                     {
-                                        ZalraDor.Instance.BeginInvoke(
+                                        ZalraDor.forms.ZalraDorForm.Instance.BeginInvoke(
                                             new ThreadStart(outer_.toolItemAutoNext));
                                     }
                                     catch { }
@@ -105,13 +105,13 @@ namespace NntpApp.forms
                                 {
                                     try
                                     {
-                                        ZalraDor.Instance.BeginInvoke(
+                                        ZalraDor.forms.ZalraDorForm.Instance.BeginInvoke(
                                             new ThreadStart(outer_.stopSlideShowIfEnabled));
                                     }
                                     catch { }
                                     try
                                     {
-                                        ZalraDor.Instance.BeginInvoke(
+                                        ZalraDor.forms.ZalraDorForm.Instance.BeginInvoke(
                                             new ThreadStart(outer_.delayedUnFullScreen));
                                     }
                                     catch { }

@@ -5,7 +5,9 @@ using System;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
+#if WXWIDGETS
 using System.Windows.Forms.Customization;
+#endif
 
 namespace NntpApp.forms
 {
@@ -36,12 +38,14 @@ namespace NntpApp.forms
 				PictureBox1.Image = Image0;
 			}
 			WinUtil.InitColors(this);
+#if WXWIDGETS
 			ICreateWxWidgetsControl createWxWidgetsControl = base.Customization as ICreateWxWidgetsControl;
 			if (createWxWidgetsControl != null)
 			{
 				createWxWidgetsControl.CreateWxWidgetsControl(this);
 				SetIsWxWidgetControlCreated();
 			}
+#endif
 			ThreadUtil.StartThread(App.L("慭堲＞᡼ᑂ吨挊ᅦྎ⭤ᑤỂ"), new ThreadStart(MainThread));
 		}
 
@@ -96,7 +100,11 @@ namespace NntpApp.forms
 				if (!base.IsDisposed && !Close2)
 				{
 					// Closing is queued to the UI loop, since this runs on a background thread.
+#if WXWIDGETS
 					Application.WxWidgetsApplication.Enqueue(new ThreadStart(DoClose));
+#else
+					BeginInvoke(new ThreadStart(DoClose));
+#endif
 				}
 			}
 			catch

@@ -45,7 +45,9 @@ public class TestForm : Form
 	/// </summary>
 	private void Test(object sender, EventArgs e)
 	{
+#if WXWIDGETS
 		wx.Object.BeginTraceAll();
+#endif
 		Dispose();
 	}
 }

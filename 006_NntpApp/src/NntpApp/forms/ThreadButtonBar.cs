@@ -9,6 +9,7 @@ using NntpApp.nntp.bookmark;
 using NntpApp.nntp.server;
 using NntpApp.util;
 using NntpApp.controls;
+using NntpApp.wizard;
 
 namespace NntpApp.forms
 {
@@ -120,7 +121,7 @@ namespace NntpApp.forms
 		
 		private void button1_Click(Object sender, EventArgs e) {
 			if (currentGarnefen != null) {
-				ZalraDorUtil.OpenGarnefen(ZalraDor.Instance, currentGarnefen, false, true);
+				ZalraDorUtil.OpenGarnefen(ZalraDor.forms.ZalraDorForm.Instance, currentGarnefen, false, true);
 			}
 		}
 

@@ -10,6 +10,7 @@ using NntpApp.nntp.autodl;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.server;
 using NntpApp.util;
+using NntpApp.wizard;
 
 namespace NntpApp.forms
 {
@@ -405,7 +406,7 @@ namespace NntpApp.forms
 
     private void PmOpenCommentsClick(object a, EventArgs b)
     {
-      ZalraDorUtil.OpenGarnefen(ZalraDor.Instance, SelectedGarnefen(), GarnefenView.Comments);
+      ZalraDorUtil.OpenGarnefen(ZalraDor.forms.ZalraDorForm.Instance, SelectedGarnefen(), GarnefenView.Comments);
     }
 
     private void AsBookmarkClick(object a, EventArgs e)
@@ -415,7 +416,7 @@ namespace NntpApp.forms
       {
         Bookmark bookmark = ZalraDorUtil.CreateBookmark(file);
         if (bookmark != null)
-          AppCommandsWindows.Instance.AddBookmark(ZalraDor.Instance, bookmark);
+          AppCommandsWindows.Instance.AddBookmark(ZalraDor.forms.ZalraDorForm.Instance, bookmark);
       }
     }
 

@@ -818,7 +818,7 @@ namespace NntpApp.forms
          lastMouseY = e.Y;
          // The mouse over the control takes keyboard focus only while ZalraDor has focus and
          // images are loaded, so focus is not taken from other windows.
-         if (!this.Focused && ZalraDor.Instance.ContainsFocus && thumbImages.Count > 0)
+         if (!this.Focused && ZalraDor.forms.ZalraDorForm.Instance.ContainsFocus && thumbImages.Count > 0)
          {
             this.Focus();
          }
@@ -1361,9 +1361,9 @@ namespace NntpApp.forms
          miSelectAll.Visible = true;
          miDeselectAll.Visible = true;
          miSlideShow.Visible = true;
-         miDownloadThumbnail.Visible = AppConfig.Instance.IsAccountConfigured() && selected.Count >= 1;
-         miDeleteThumbnail.Visible = AppConfig.Instance.IsAccountConfigured() && selected.Count >= 1;
-         toolStripSeparator2.Visible = AppConfig.Instance.IsAccountConfigured() && selected.Count >= 1;
+         miDownloadThumbnail.Visible = AppConfig.Instance.IsAccountConfigured && selected.Count >= 1;
+         miDeleteThumbnail.Visible = AppConfig.Instance.IsAccountConfigured && selected.Count >= 1;
+         toolStripSeparator2.Visible = AppConfig.Instance.IsAccountConfigured && selected.Count >= 1;
       }
 
       private void cmThumbnail_Closing(object sender, ToolStripDropDownClosingEventArgs e)

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using NntpApp.controls;
-using NntpApp.controls.XTabControl;
+using static NntpApp.controls.XTabControl;
 using NntpApp.nntp;
 using NntpApp.nntp.config;
 using NntpApp.nntp.server;

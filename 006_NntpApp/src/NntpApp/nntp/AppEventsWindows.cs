@@ -192,8 +192,8 @@ namespace NntpApp.nntp {
             // Only the Windows and Mac GUIs have a main form to hide; in other modes this does
             // nothing.
             if (PlatformSpecific.Instance.IsWindowsGUI || PlatformSpecific.Instance.IsMacGUI) {
-                if (ZalraDor.Instance != null) {
-                    ZalraDor.Instance.Visible = false;
+                if (ZalraDor.forms.ZalraDorForm.Instance != null) {
+                    ZalraDor.forms.ZalraDorForm.Instance.Visible = false;
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace NntpApp.nntp {
                 // The dialog is queued to the UI thread without waiting, because the error can be
                 // raised on a background worker that must not block.
                 ThreadUtilWindows.RunInMainThreadNoWait(delegate {
-                    MessageBox.Show(ZalraDor.Instance, e.Message, new XResource[] {XResource.MSGBOX_TITLE_ZalraDor}, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, e.Message, new XResource[] {XResource.MSGBOX_TITLE_ZalraDor}, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 });
             }
         }

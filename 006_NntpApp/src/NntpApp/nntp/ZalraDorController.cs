@@ -280,12 +280,12 @@ namespace NntpApp.nntp
         {
             try
             {
-                if (forms.ZalraDor.Instance == null)
+                if (ZalraDor.forms.ZalraDorForm.Instance == null)
                     return ResponseError;
-                if (forms.ZalraDor.Instance.InvokeRequired)
+                if (ZalraDor.forms.ZalraDorForm.Instance.InvokeRequired)
                 {
                     // Invoke process in main thread.
-                    return (String) forms.ZalraDor.Instance.Invoke(
+                    return (String) ZalraDor.forms.ZalraDorForm.Instance.Invoke(
                         new ProcessDelegate(
                         processInUIThread), firstParameter, secondParameter);
                 }
@@ -314,7 +314,7 @@ namespace NntpApp.nntp
                     bool flag = false;
                     try
                     {
-                        if (!ZalraDor.Instance.IsDisposed)
+                        if (!ZalraDor.forms.ZalraDorForm.Instance.IsDisposed)
                         {
                             WinUtil.FlashWindow();
                             flag = true;
@@ -346,7 +346,7 @@ namespace NntpApp.nntp
                         && ZalradorLinkUtil.IsValidLink(secondParameter))
                     {
                         // Valid link, open it.
-                        ZalradorLinkUtil.OpenLink(ZalraDor.Instance, secondParameter,
+                        ZalradorLinkUtil.OpenLink(ZalraDor.forms.ZalraDorForm.Instance, secondParameter,
                             true);
                         // Show window.
                         WinUtil.FlashWindow();

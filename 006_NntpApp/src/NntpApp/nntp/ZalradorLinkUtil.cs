@@ -162,7 +162,7 @@ namespace NntpApp.nntp
                     // Account setup from a link goes ahead only when the caller allows downloads
                     // to start. Otherwise the link does nothing.
                     if (allowStartDownload)
-                        NntpApp.nntp.config.ConfigTabServer.ConfigureNewAccount(link.User, link.Password);
+                        ZalraDor.config.ConfigTabServer.ConfigureNewAccount(link.User, link.Password);
                 }
             }
             catch (Exception x)
@@ -235,11 +235,11 @@ namespace NntpApp.nntp
                 var url = link.ViewParams.Get("url", "");
                 // Runs on a new thread and then blocks on the main thread, so the click that led
                 // here returns before the new-upload window opens.
-                util.ThreadUtil.StartThread("newupload", () => util.ThreadUtilWindows.RunInMainThreadWait(NntpApp.forms.ZalraDor.Instance, () => AppCommandsWindows.Instance.OpenNewUpload(title, url)));
+                util.ThreadUtil.StartThread("newupload", () => util.ThreadUtilWindows.RunInMainThreadWait(ZalraDor.forms.ZalraDorForm.Instance, () => AppCommandsWindows.Instance.OpenNewUpload(title, url)));
             }
             else if (link.View == "upload")
             {
-                NntpApp.util.ThreadUtilWindows.RunInMainThreadNoWait(NntpApp.forms.ZalraDor.Instance, OpenUploadTab);
+                NntpApp.util.ThreadUtilWindows.RunInMainThreadNoWait(ZalraDor.forms.ZalraDorForm.Instance, OpenUploadTab);
             }
         }
 
@@ -254,7 +254,7 @@ namespace NntpApp.nntp
                 g.MessageID = threadID.ToString();
                 g.GarnefenID = threadID;
             }
-            ZalraDorUtil.OpenGarnefen(forms.ZalraDor.Instance, g, strView, startDownload, false);
+            ZalraDorUtil.OpenGarnefen(ZalraDor.forms.ZalraDorForm.Instance, g, strView, startDownload, false);
         }
 
         private static void OpenFileLink(long[] fileIDs, bool startDownload)

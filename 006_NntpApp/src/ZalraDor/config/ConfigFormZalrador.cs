@@ -21,7 +21,7 @@ namespace ZalraDor.config
 			configTabs.Add(ConfigTabID.Download, new ConfigTabDownload());
 			configTabs.Add(ConfigTabID.ZalraDorChat, new ConfigTabChat());
 			configTabs.Add(ConfigTabID.Application, new ConfigTabApplication());
-			configTabs.Add(ConfigTabID.Proxy, new ConfigTabProxy());
+			configTabs.Add(ConfigTabID.Proxy, new ZalraDor.nntp.config.ConfigTabProxy());
 			configTabs.Add(ConfigTabID.Web, new ConfigTabWeb());
 		}
 

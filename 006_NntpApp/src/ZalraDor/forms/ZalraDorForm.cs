@@ -19,7 +19,6 @@ namespace ZalraDor.forms
   using ZalraDor;
   using ZalraDor.nntp;
   using NntpApp.nntp.server;
-  using NntpApp.nntp.io;
 
   public class ZalraDorForm : MainWindow, IMessageFilter
   {
@@ -642,8 +641,8 @@ namespace ZalraDor.forms
 
         // The queue flag is read before RunCommands, so it reflects whether commands were pending
         // at start. If commands were queued, the account wizard check below is skipped.
-        queuedCommands = AppController.Instance.HasQueuedCommands;
-        AppController.Instance.RunCommands();
+        queuedCommands = ZalraDorController.Instance.HasQueuedCommands;
+        ZalraDorController.Instance.RunCommands();
 
         AppEvents.PartnerInfoChanged += new PartnerInfoChangedHandler(this.OnPartnerInfoChanged);
         AppEvents.AccountChanged += new AccountChangedHandler(AccountChanged);
@@ -687,7 +686,11 @@ namespace ZalraDor.forms
       try
       {
         // Windows does obviously not resize dock children after window resize...
+#if WXWIDGETS
         WxLayoutControl();
+#else
+        PerformLayout();
+#endif
 
         int height = 0;
 
@@ -708,7 +711,9 @@ namespace ZalraDor.forms
           // The minimum height keeps the disclaimer at its configured height when the layout is
           // recalculated.
           frmDisclaimer1.MinimumSize = new Size(-1, disclaimerHeightNew);
+#if WXWIDGETS
           frmDisclaimer1.WXSizeMightHaveChanged();
+#endif
         }
 
         frmDisclaimer1.Visible = disclaimerVisible; 
@@ -733,7 +738,7 @@ namespace ZalraDor.forms
         foreach (string fileName in fileNames)
         {
           // Only dropped files with the Newzbin extension are imported; any other file is ignored.
-          if (FileNameUtil.IsExtension(fileName, Newzbin.newzbinSearch.newzbinExtension))
+          if (FileNameUtil.IsExtension(fileName, NntpApp.nntp.newzbin.NewzbinFile.NzbExtension))
           {
             NntpApp.nntp.AppCommandsWindows.Instance.ImportNewzbinFile(fileName);
           }

@@ -5,7 +5,6 @@ using ZalraDor.nntp;
 using NntpApp;
 using NntpApp.controls;
 using NntpApp.forms;
-using NntpApp.forms.element;
 using NntpApp.nntp;
 using NntpApp.tracking;
 using NntpApp.util;

@@ -815,7 +815,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
   }
 
   private void messageComment_UserClicked(string user) {
-    NntpApp.chat.ChatUtilWindows.SetReplyToUser(commentText, user, ref replyUser) ;
+    NntpApp.nntp.chat.ChatUtilWindows.SetReplyToUser(commentText, user, ref replyUser) ;
   }
 
   /// <summary>

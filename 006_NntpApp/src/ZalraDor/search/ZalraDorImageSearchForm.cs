@@ -306,7 +306,7 @@ namespace ZalraDor.search
 
 		private void showNoInputHint()
 		{
-			Program.SetLanguage();
+			NntpApp.Program.SetLanguage();
 			MessageBox.Show(this, res["message.enter_at_least_three_chars"], res["heading.invalid_input"]);
 			comboboxSearchText.Focus();
 		}

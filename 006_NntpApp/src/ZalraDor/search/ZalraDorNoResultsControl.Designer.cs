@@ -55,8 +55,10 @@ namespace ZalraDor.search
         private void ResizeControl(Control[] cs)
         {
             AppLog.Trace("ZalraDorNoResultsControl", "ResizeControl()");
+#if WXWIDGETS
             AppLog.Trace("ZalraDorNoResultsControl", "ResizeControl() this.CanWxWidgetsControlBeUsed=" + this.CanWxWidgetsControlBeUsed);
             AppLog.Trace("ZalraDorNoResultsControl", "ResizeControl() this.WxWidgetsControl = " + (WxWidgetsControl == null ? "NULL" : WxWidgetsControl.Name));
+#endif
             AppLog.Trace("ZalraDorNoResultsControl", "ResizeControl() MaximumSize=" + MaximumSize);
 
             int top = lHeader.Top;

@@ -41,9 +41,9 @@ namespace ZalraDor.upload
             InitializeComponent();
             InitializeTableHeader();
             uploadsCMenuItemDelete.Text = resources["UploadListCMenu.DeleteUpload"];
-            uploadsCMenuItemShowLog.Visible = Program.IsFreezoneAdmin;
-            uploadsCMenuItemToggleAutoupload.Visible = Program.IsFreezoneAdmin;
-            uploadsCMenuItemOpenEditform.Visible = Program.IsFreezoneAdmin;
+            uploadsCMenuItemShowLog.Visible = NntpApp.Program.IsFreezoneAdmin;
+            uploadsCMenuItemToggleAutoupload.Visible = NntpApp.Program.IsFreezoneAdmin;
+            uploadsCMenuItemOpenEditform.Visible = NntpApp.Program.IsFreezoneAdmin;
             uploadsCMenuItemOpenEditform.Text = NewUploadForm.TitleEdit;
 
             WinUtil.InitColors(this);
@@ -184,7 +184,7 @@ namespace ZalraDor.upload
             if (nrSelectedUploads == 0)
                 e.Cancel = true;
             else
-                uploadsCMenuItemOpenEditform.Visible = Program.IsFreezoneAdmin && nrSelectedUploads == 1;
+                uploadsCMenuItemOpenEditform.Visible = NntpApp.Program.IsFreezoneAdmin && nrSelectedUploads == 1;
         }
 
         private void uploadsCMenuItemDelete_Click(object sender, EventArgs e)

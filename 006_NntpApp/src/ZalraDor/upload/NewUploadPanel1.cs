@@ -333,7 +333,7 @@ namespace ZalraDor.upload
 				}
 			}
 
-			if (!NntpApp.chat.ChatUtilWindows.CheckNicknameSet(ParentForm)) 
+			if (!NntpApp.nntp.chat.ChatUtilWindows.CheckNicknameSet(ParentForm)) 
 			{
 				return false;
 			}

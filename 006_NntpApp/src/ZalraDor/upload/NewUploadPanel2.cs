@@ -4,8 +4,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
+#if WXWIDGETS
 using wx;
 using wx.Forms;
+#endif
 
 using NntpApp;
 using NntpApp.controls;
@@ -13,7 +15,6 @@ using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.nntp.upload;
 using NntpApp.util;
-using NntpApp.util.table;
 
 namespace ZalraDor.upload
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using NntpApp.nntp;
 using NntpApp.task;
-using NntpApp.resources;
 using NntpApp.util;
 using System.IO;
 using NntpApp.nntp.autodl;

@@ -8,7 +8,6 @@ using System.Threading;
 using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.util;
-using NntpApp.nntp.loc;
 using NntpApp.controls;
 
 namespace NntpApp.nntp.server

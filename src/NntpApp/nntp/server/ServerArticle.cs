@@ -1,6 +1,18 @@
+using System;
+
 namespace NntpApp.nntp.server
 {
-	public class ServerArticle
+	/// <summary>
+	/// A file as the service's index knows it: its parts plus the index's file id and the id of
+	/// the thread it belongs to.
+	/// </summary>
+	public class ServerArticle : ArticleMultipart
 	{
+		#region Fields
+		public long FileID;
+		public long ThreadID;
+		#endregion
+
+		public ServerArticle() {}
 	}
 }

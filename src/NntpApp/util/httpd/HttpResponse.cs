@@ -18,7 +18,10 @@ namespace NntpApp.util.httpd
 		private Stream connection;
 		private bool headerSent = false;
 
-		internal HttpResponse(Stream connection)
+		/// <summary>
+		/// A response sent over the connection's stream.
+		/// </summary>
+		public HttpResponse(Stream connection)
 		{
 			this.connection = connection;
 			Stream = new BodyStream(this);

@@ -212,8 +212,8 @@ namespace NntpApp.nntp.audio
                     {
                         // Download progress is downloaded over total bytes, clamped to 0..1, e.g.
                         // 512 of 2048 gives 0.25; it is left unchanged while the total is unknown.
-                        long total = stream.GetFilePosition(BassFilePos.END);
-                        long downloaded = stream.GetFilePosition(BassFilePos.DOWNLOAD);
+                        long total = stream.GetFilePosition(BassFilePos.End);
+                        long downloaded = stream.GetFilePosition(BassFilePos.Download);
                         if (total > 0)
                         {
                             info.DownloadedRatio = Math.Max(0, Math.Min(1, (double)downloaded / (double)total));

@@ -8,6 +8,7 @@ using NntpApp.util;
 using NntpApp.nntp.video;
 using NntpApp.nntp.server;
 using NntpApp.nntp;
+using NntpApp.audio;
 
 namespace NntpApp.nntp.audio
 {
@@ -43,7 +44,7 @@ namespace NntpApp.nntp.audio
 			// applied.
 			Instance = this;
 
-			Icon = NntpApp.forms.ZalraDor.Instance.Icon;
+			Icon = ZalraDor.forms.ZalraDorForm.Instance.Icon;
 
 			WinUtil.InitColors(this);
 		}
@@ -244,14 +245,14 @@ namespace NntpApp.nntp.audio
 		{
 			try
 			{
-				if(NntpApp.forms.ZalraDor.Instance.IsDisposed)
+				if(ZalraDor.forms.ZalraDorForm.Instance.IsDisposed)
 				{
 					return null;
 				}
 
 				// Forms must be created on the UI thread, so OpenForm runs through the main
 				// window's Invoke; a disposed main window means no player.
-				object res = NntpApp.forms.ZalraDor.Instance.Invoke(new DeviceNoParam(OpenForm), new object[]{title});
+				object res = ZalraDor.forms.ZalraDorForm.Instance.Invoke(new DeviceNoParam(OpenForm), new object[]{title});
 				return (MediaPlayerForm)res;
 			}
 			catch(Exception)

@@ -567,7 +567,7 @@ public class ChatMessageControl : UserControl {
 
          var linkElement = new ElLink(fontTextUnderline, res.GetString("CHAT_VIEW_COMMENT2" ) );
          linkElement.Param = message;
-         linkElement.Clicked += new BaseElText.ClickedDlg(DisplayMessage_Clicked);
+         linkElement.Clicked += new ElText.ClickedDlg(DisplayMessage_Clicked);
          linkElement.LinkURL = link;
          messageEls.Add( linkElement );
 
@@ -633,7 +633,7 @@ public class ChatMessageControl : UserControl {
       user.ColorTextNormal = WinUtil.ToColor(GetUserColor(message));
       if (userColor != null) {
          user.Param = userColor;
-         user.Clicked += new BaseElText.ClickedDlg(UsernameElement_Clicked);
+         user.Clicked += new ElText.ClickedDlg(UsernameElement_Clicked);
       }
       if (userColor == null) {
          // Messages without a user get black text and no mouse-over colour, so they do not look
@@ -753,7 +753,7 @@ public class ChatMessageControl : UserControl {
       ElChatUsername textElement = new ElChatUsername(fontText, str, nick);
       textElement.ColorTextNormal = color;
       textElement.Param = nick;
-      textElement.Clicked += new BaseElText.ClickedDlg(UsernameElement_Clicked);
+      textElement.Clicked += new ElText.ClickedDlg(UsernameElement_Clicked);
       els.Add(textElement);
    }
 
@@ -834,7 +834,7 @@ public class ChatMessageControl : UserControl {
                   str.Substring( i, 1+user.Nickname.Length), user.Nickname );
                el.ColorTextNormal = WinUtil.ToColor( user.Color );
                el.Param = user.Nickname;
-               el.Clicked += new BaseElText.ClickedDlg(UsernameElement_Clicked);
+               el.Clicked += new ElText.ClickedDlg(UsernameElement_Clicked);
                els.Add(el);
                
                // Skip username
@@ -915,7 +915,7 @@ public class ChatMessageControl : UserControl {
       var linkText = new ElLink(this.fontTextUnderline, title);
       linkText.Param = param;
       linkText.LinkURL = url;
-      linkText.Clicked += new BaseElText.ClickedDlg(Link_Clicked);
+      linkText.Clicked += new ElText.ClickedDlg(Link_Clicked);
       els.Add(linkText);
    }
 
@@ -924,7 +924,7 @@ public class ChatMessageControl : UserControl {
       linkText.Cursor = Cursors.IBeam;
       linkText.Param = param;
       linkText.LinkURL = url;
-      linkText.Clicked += new BaseElText.ClickedDlg(CopyLinkText_Clicked);
+      linkText.Clicked += new ElText.ClickedDlg(CopyLinkText_Clicked);
       els.Add(linkText);
    }
 

@@ -251,10 +251,10 @@ namespace NntpApp.nntp.chat {
             try {
                 // The ban vote prompt appears only while the chat tab is selected. Invoke moves
                 // form creation onto the UI thread.
-                if (!ZalraDor.Instance.IsChatTabSelected()) {
+                if (!ZalraDor.forms.ZalraDorForm.Instance.IsChatTabSelected()) {
                     return;
                 }
-                ZalraDor.Instance.Invoke(new ShowBanVoteDialogDlg(RealShowBanVoteDialog), new object[] { msg });
+                ZalraDor.forms.ZalraDorForm.Instance.Invoke(new ShowBanVoteDialogDlg(RealShowBanVoteDialog), new object[] { msg });
             } catch (Exception e) {
                 AppLog.Log(e);
             }

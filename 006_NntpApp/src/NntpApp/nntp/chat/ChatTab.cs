@@ -614,7 +614,7 @@ namespace NntpApp.nntp.chat
             if (txt.ToLower().StartsWith("/help") || txt.ToLower().StartsWith("/hilfe"))
             {
                 textBox.Text = "";
-                config.ConfigForm.DoShow(NntpApp.nntp.config.ConfigTarget.Help);
+                NntpApp.config.ConfigForm.DoShow(NntpApp.nntp.config.ConfigTarget.Help);
                 return;
             }
 

@@ -7,14 +7,15 @@ using NntpApp.nntp;
 using NntpApp.nntp.config;
 using NntpApp.nntp.server;
 using NntpApp.util;
+using NntpApp.config;
 
 namespace NntpApp.nntp.chat {
 public static class ChatUtilWindows {
     private static XResource res = new XResource("ChatUtil");
 
     public static bool SendMessage(String message) {
-        if (!checkConnected(ZalraDor.Instance)) return false;
-        if (!CheckNicknameSet(ZalraDor.Instance)) return false;
+        if (!checkConnected(ZalraDor.forms.ZalraDorForm.Instance)) return false;
+        if (!CheckNicknameSet(ZalraDor.forms.ZalraDorForm.Instance)) return false;
 
         message = message.Trim();
         new ChatAsyncSend(message, false);
@@ -23,7 +24,7 @@ public static class ChatUtilWindows {
 
     public static void BanUser(String nickname) {
         using (ChatBanForm form = new ChatBanForm(nickname)) {
-            if (form.ShowDialog(ZalraDor.Instance) != DialogResult.OK) return;
+            if (form.ShowDialog(ZalraDor.forms.ZalraDorForm.Instance) != DialogResult.OK) return;
 
             try {
                 using (RpcClient client = new RpcClient(RpcClient.ServerType.Chat)) {
@@ -31,7 +32,7 @@ public static class ChatUtilWindows {
                 }
             }
             catch (Exception ex) {
-                ZalraDorUtil.Error(ZalraDor.Instance, ex);
+                ZalraDorUtil.Error(ZalraDor.forms.ZalraDorForm.Instance, ex);
             }
         }
     }
@@ -39,7 +40,7 @@ public static class ChatUtilWindows {
     public static void OpenLink(String url) {
         if (url.StartsWith("zalrador://")) {
             bool download = askDownloadLink(url);
-            ZalradorLinkUtil.OpenLink(ZalraDor.Instance, url, download);
+            ZalradorLinkUtil.OpenLink(ZalraDor.forms.ZalraDorForm.Instance, url, download);
         }
         else if (url.StartsWith("changenick://")) {
             doChangenickLink(url);
@@ -72,7 +73,7 @@ public static class ChatUtilWindows {
         string toUser, Control parent)
     {
         if (!checkConnected(parent)) return false;
-        if (!CheckNicknameSet(ZalraDor.Instance)) return false;
+        if (!CheckNicknameSet(ZalraDor.forms.ZalraDorForm.Instance)) return false;
 
         message = message.Trim();
         new ChatAsyncSend(message, toUser);
@@ -83,7 +84,7 @@ public static class ChatUtilWindows {
         Control parent)
     {
         if (!checkConnected(parent)) return false;
-        if (!CheckNicknameSet(ZalraDor.Instance)) return false;
+        if (!CheckNicknameSet(ZalraDor.forms.ZalraDorForm.Instance)) return false;
 
         message = message.Trim();
         new ChatAsyncSend(message, true);
@@ -193,7 +194,7 @@ public static class ChatUtilWindows {
         }
 
         if (isDownload) {
-            if (MessageBox.Show(ZalraDor.Instance,
+            if (MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance,
                     res.GetString("LinkDownloadAD"),
                     res.GetString("LinkDownloadTitleAD"),
                     MessageBoxButtons.YesNo,
@@ -302,7 +303,7 @@ public static class ChatUtilWindows {
             }
 
             if (exception != null) {
-                ZalraDorUtil.Error(ZalraDor.Instance, exception);
+                ZalraDorUtil.Error(ZalraDor.forms.ZalraDorForm.Instance, exception);
             }
         }
     }

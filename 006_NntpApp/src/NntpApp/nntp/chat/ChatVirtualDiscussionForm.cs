@@ -35,7 +35,7 @@ namespace NntpApp.nntp.chat
 			tableStringUsers.CaptureFocus=false;
 
 			initColumns();
-			Icon=ZalraDor.AppIcon;
+			Icon=ZalraDor.forms.ZalraDorForm.AppIcon;
 			// History is loaded before the listener is added, so live messages are not mixed into
 			// the initial pass.
 			initMessages(msg);

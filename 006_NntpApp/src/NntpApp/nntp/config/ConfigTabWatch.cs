@@ -10,6 +10,7 @@ using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.nntp.watch;
 using NntpApp.util;
+using NntpApp.config;
 
 namespace NntpApp.nntp.config
 {
@@ -68,7 +69,7 @@ namespace NntpApp.nntp.config
 			// disabled.
 			_cfg = new WatchConfig();
 			
-			if(AppConfig.Instance.IsAccountConfigured())
+			if(AppConfig.Instance.IsAccountConfigured)
 			{
                 _cfg.MailAddress = AppConfig.Instance.GetString("watch.mail.address", "");
                 _cfg.MailDaily = AppConfig.Instance.GetBool("watch.mail.daily", false);
@@ -304,7 +305,7 @@ namespace NntpApp.nntp.config
 			if(_cfg == null) 
 				return;
 			
-			if(!AppConfig.Instance.IsAccountConfigured())
+			if(!AppConfig.Instance.IsAccountConfigured)
 				return;
 			
 			// The address is only checked while notification is on, so an invalid address can be

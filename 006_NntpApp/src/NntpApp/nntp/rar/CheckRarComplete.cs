@@ -96,7 +96,7 @@ namespace NntpApp.nntp.rar
 				return true;
 			}
 			// repairFilename is still null here, so the placeholder is replaced with nothing.
-			DialogResult dialogResult = MessageBox.Show(ZalraDor.Instance, res.GetString("PARMissingMsg").Replace("{%PARFILE}", repairFilename), res.GetString("PARMissingTitle"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+			DialogResult dialogResult = MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, res.GetString("PARMissingMsg").Replace("{%PARFILE}", repairFilename), res.GetString("PARMissingTitle"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 			if (dialogResult == DialogResult.Yes)
 			{
 				SearchForNeededFiles(filename);
@@ -146,7 +146,7 @@ namespace NntpApp.nntp.rar
 			if (baseName != null)
 			{
 				string realURI = ZalraDorLink.NewSearchFileLink("\"" + baseName + ".par2\"", "Verify RAR").ToString();
-				ZalradorLinkUtil.OpenLink(ZalraDor.Instance, realURI, false);
+				ZalradorLinkUtil.OpenLink(ZalraDor.forms.ZalraDorForm.Instance, realURI, false);
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace NntpApp.nntp.rar
 			if (notFound.Count > 0)
 			{
 				notFound = ListUtil.First(10, notFound);
-				MessageBox.Show(ZalraDor.Instance, res["JoinFiles_NotFound"].Replace("{%FILENAMES}", ListUtil.Join(notFound, "\r\n")), res["MsgBoxTitle_Error"], MessageBoxButtons.OK, MessageBoxIcon.Information);
+				MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, res["JoinFiles_NotFound"].Replace("{%FILENAMES}", ListUtil.Join(notFound, "\r\n")), res["MsgBoxTitle_Error"], MessageBoxButtons.OK, MessageBoxIcon.Information);
 				// The constructor returns before Show, so the form never appears when parts are
 				// missing.
 				Close();

@@ -64,7 +64,7 @@ namespace NntpApp.nntp.rar
 		{
 			InitializeComponent();
 
-			this.Icon = ZalraDor.AppIcon;
+			this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			this.sourceFile = sourceFile;
 			rarPassword = new UnRarPassword(sourceFile, true);
 

@@ -28,7 +28,7 @@ namespace NntpApp.nntp.scheduler {
 			components = null;
 			InitializeComponent();
 
-			Icon = ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			
 			Text = lang["Title"];
 			bOK.Text = lang.OK;

@@ -44,7 +44,7 @@ namespace NntpApp.nntp.scheduler {
             this.components = null;
             InitializeComponent();
 
-            base.Icon = ZalraDor.AppIcon;
+            base.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
             this.Text = R["Scheduler"];
             m_btnOk.Text = R.OK;
             m_btnCancel.Text = R.Cancel;

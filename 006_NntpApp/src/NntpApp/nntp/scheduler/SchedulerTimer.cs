@@ -93,7 +93,7 @@ namespace NntpApp.nntp.scheduler {
                     try {
                         // Actions run on the UI thread through the main window, and Invoke blocks
                         // until each one finishes.
-                        ZalraDor.Instance.Invoke(new RunActionHandler(RunAction), new object[] { a });
+                        ZalraDor.forms.ZalraDorForm.Instance.Invoke(new RunActionHandler(RunAction), new object[] { a });
                     } catch (Exception ex) {
                         AppLog.Log("Scheduler.Timer.Invoke " + a.Action, ex);
                     }

@@ -47,7 +47,7 @@ namespace NntpApp.nntp.server {
 			InitColumns();
 			WinUtil.InitColors(this);
 
-			Icon = ZalraDor.Instance.Icon;
+			Icon = ZalraDor.forms.ZalraDorForm.Instance.Icon;
 		}
 
 		void LoadThread() {

@@ -18,7 +18,7 @@ namespace NntpApp.nntp.server {
     public AdminAccountForm() {
       InitializeComponent();
       InitTable();
-      Icon = forms.ZalraDor.AppIcon;
+      Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
       util.WinUtil.InitColors(this);
     }
 

@@ -31,7 +31,7 @@ namespace NntpApp.nntp.server
 
 			// form
 			this.DialogResult = DialogResult.Cancel;
-			this.Icon = ZalraDor.AppIcon;
+			this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			this.Text = res.Title;
 			WinUtil.Translate(res, 
 								commentLabel,

@@ -45,7 +45,7 @@ namespace NntpApp.nntp.server {
 			InitializeComponent();
 			// Default result is No, so a close that sets no result reads as a refusal.
 			DialogResult = System.Windows.Forms.DialogResult.No;
-			this.Icon = ZalraDor.AppIcon;
+			this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			this.Text = Resource.Title;
 			WinUtil.Translate(Resource, new Control [] {
 				m_landingLabel,

@@ -22,7 +22,7 @@ namespace NntpApp.nntp.server {
 			XResource Resource;
 			InitializeComponent();
 			WinUtil.InitColors(this);
-			Icon = ZalraDor.Instance.Icon;
+			Icon = ZalraDor.forms.ZalraDorForm.Instance.Icon;
 			Resource = new XResource("server.forms.DeleteUploaderForm");
 			Text = Resource["Title"];
 			m_deleteButton.Text = Resource.Delete;

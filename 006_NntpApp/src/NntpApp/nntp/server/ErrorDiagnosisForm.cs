@@ -36,7 +36,7 @@ namespace NntpApp.nntp.server
 			errorDiagnosis = null;
 			components = null;
 
-			Icon = forms.ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			Text = resource.Title;
 
 			WinUtil.Translate(resource, buttonMore);
@@ -256,10 +256,10 @@ namespace NntpApp.nntp.server
 
 		private System.Drawing.Image BulletImage(ErrorType error)
 		{
-			if (error == ErrorType.ERROR_NET) return Images.BulletRed;
-			else if (error == ErrorType.INFO)	return Images.BulletBlue;
-			else if (error == ErrorType.SUCC)	return Images.BulletGreen;
-			else if (error == ErrorType.WARN)	return Images.BulletYellow;
+			if (error == ErrorType.Error) return Images.BulletRed;
+			else if (error == ErrorType.Info)	return Images.BulletBlue;
+			else if (error == ErrorType.Success)	return Images.BulletGreen;
+			else if (error == ErrorType.Warning)	return Images.BulletYellow;
 			// Unknown error types fall back to the red bullet, the same as network errors.
 			return Images.BulletRed;
 		}

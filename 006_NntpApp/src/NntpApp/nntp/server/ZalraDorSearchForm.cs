@@ -12,6 +12,9 @@ using NntpApp.nntp.bookmark;
 using NntpApp.nntp.audio;
 using NntpApp.nntp.watch;
 using NntpApp.util;
+using NntpApp.search;
+using ZalraDor.search;
+using NntpApp.bookmark;
 
 namespace NntpApp.nntp.server
 {
@@ -26,7 +29,7 @@ namespace NntpApp.nntp.server
 		private BookmarkList.BookmarksChangedHandler bookmarkHandler;
         private int searchId = -1;
 
-		private NntpApp.forms.ArticleContextMenu articleContextMenu;
+		private ZalraDor.forms.ArticleContextMenu articleContextMenu;
 		private System.Windows.Forms.Label labelSearch;
 		private NntpApp.controls.TableArticle articleList;
 		private System.Windows.Forms.Button butSearch;
@@ -300,7 +303,7 @@ namespace NntpApp.nntp.server
 			this.labelSearch = new System.Windows.Forms.Label();
 			this.articleList = new NntpApp.controls.TableArticle();
 			this.butSearch = new System.Windows.Forms.Button();
-			this.articleContextMenu = new NntpApp.forms.ArticleContextMenu();
+			this.articleContextMenu = new ZalraDor.forms.ArticleContextMenu();
 			this.buttonsBar = new NntpApp.forms.ArticleButtonsBar();
 			this.switchCategory = new System.Windows.Forms.ComboBox();
 			this.labelCategory = new System.Windows.Forms.Label();
@@ -311,7 +314,7 @@ namespace NntpApp.nntp.server
 			this.butSearchFromFile = new System.Windows.Forms.Button();
 			this.threadMenu = new NntpApp.forms.ThreadContextControl();
 			this.threadButtonBar = new NntpApp.forms.ThreadButtonBar();
-			this.uiNoResults = new NntpApp.nntp.server.ZalraDorNoResultsControl();
+			this.uiNoResults = new ZalraDor.search.ZalraDorNoResultsControl();
 			this.langSelect = new LanguageSelectControl();
 			this.SuspendLayout();
 			// 
@@ -770,7 +773,7 @@ namespace NntpApp.nntp.server
 			HideNoResults();
 
 			butSearch.Enabled = true;
-			butSearchFromFile.Visible = refreshOnMoreResults && AppConfig.Instance.IsAccountConfigured();
+			butSearchFromFile.Visible = refreshOnMoreResults && AppConfig.Instance.IsAccountConfigured;
 			buttonsBar.Visible = true;
 
 			articleList.SetNoSelection();
@@ -802,7 +805,7 @@ namespace NntpApp.nntp.server
 			HideNoResults();
 
 			butSearch.Enabled = true;
-			butSearchFromFile.Visible = refreshOnMoreResults && AppConfig.Instance.IsAccountConfigured();
+			butSearchFromFile.Visible = refreshOnMoreResults && AppConfig.Instance.IsAccountConfigured;
 			threadButtonBar.Visible = true;
 
 			garnefenList.SetNoSelection();
@@ -822,7 +825,7 @@ namespace NntpApp.nntp.server
 			threadButtonBar.Visible = false;
 			uiNoResults.SetSearchText(searchText);
 			uiNoResults.Visible = true;
-			butSearchFromFile.Visible = AppConfig.Instance.IsAccountConfigured();
+			butSearchFromFile.Visible = AppConfig.Instance.IsAccountConfigured;
 		}
 		private void HideNoResults()
 		{

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using NntpApp.nntp;
 using NntpApp.util;
-using NntpApp.util.legacy;
 
 namespace NntpApp.nntp.server
 {
@@ -41,7 +40,7 @@ private CaptchaChallenge mCaptchaChallenge;
 
 		InitializeComponent();
 
-		this.Icon=NntpApp.forms.ZalraDor.AppIcon;
+		this.Icon=ZalraDor.forms.ZalraDorForm.AppIcon;
 
 		this.Text=mResource.Title;
 
@@ -328,7 +327,7 @@ private CaptchaChallenge mCaptchaChallenge;
 					if (response=="OK")
 					{
 						MessageBox.Show(
-							NntpApp.forms.ZalraDor.Instance,
+							ZalraDor.forms.ZalraDorForm.Instance,
 							mResource.GetString("THANK_YOU_FOR_REQUESTING_A_TRIAL_ACCOUNT-M1")
 							,mResource.GetString("THANK_YOU_FOR_REQUESTING_A_TRIAL_ACCOUNT-T1")
 							,MessageBoxButtons.OK
@@ -353,7 +352,7 @@ private CaptchaChallenge mCaptchaChallenge;
 					}
 
 					MessageBox.Show(
-						NntpApp.forms.ZalraDor.Instance,
+						ZalraDor.forms.ZalraDorForm.Instance,
 						mResource.GetString("CREATING_THE_TRIAL_ACCOUNT_FAILED-M2").Replace("X",response)
 						,mResource.GetString("CREATING_THE_TRIAL_ACCOUNT_FAILED-T2")
 						,MessageBoxButtons.OK
@@ -366,7 +365,7 @@ private CaptchaChallenge mCaptchaChallenge;
 				catch (Exception ex)
 				{
 					MessageBox.Show(
-						NntpApp.forms.ZalraDor.Instance,
+						ZalraDor.forms.ZalraDorForm.Instance,
 						mResource.TranslateAppName(mResource.GetString("CREATING_THE_TRIAL_ACCOUNT_FAILED-M1").Replace("X",ex.Message),false)
 						,mResource.GetString("CREATING_THE_TRIAL_ACCOUNT_FAILED-T1")
 						,MessageBoxButtons.OK

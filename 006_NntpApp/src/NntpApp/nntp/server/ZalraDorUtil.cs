@@ -9,6 +9,7 @@ using NntpApp.nntp;
 using NntpApp.nntp.autodl;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.chat;
+using NntpApp.wizard;
 
 namespace NntpApp.nntp.server
 {
@@ -105,11 +106,11 @@ namespace NntpApp.nntp.server
 					// The tab may have been closed while the server call was running.
 					if (tab.IsDisposed) return;
 
-					ThreadUtilWindows.RunInMainThreadWait(ZalraDor.Instance, delegate
+					ThreadUtilWindows.RunInMainThreadWait(ZalraDor.forms.ZalraDorForm.Instance, delegate
 					{
 						tab.Open(thread.Newsgroup, thread, view);
-						ZalraDor.Instance.SetTabTitle(tab, thread.Title);
-						ZalraDor.Instance.SetTabIcon(tab, Images.Get(NntpUtil.GetThreadIcon(thread, false, true)));
+						ZalraDor.forms.ZalraDorForm.Instance.SetTabTitle(tab, thread.Title);
+						ZalraDor.forms.ZalraDorForm.Instance.SetTabIcon(tab, Images.Get(NntpUtil.GetThreadIcon(thread, false, true)));
 					});
 
 					if (startDownload) {
@@ -152,7 +153,7 @@ namespace NntpApp.nntp.server
 		{
 			// With no panel given, messages are shown over the main window.
 			if (panel == null) {
-				panel = NntpApp.forms.ZalraDor.Instance;
+				panel = ZalraDor.forms.ZalraDorForm.Instance;
 			}
 
 			// Any exception raised while showing the error is swallowed here.
@@ -402,7 +403,7 @@ namespace NntpApp.nntp.server
 		{
 			if (thread == null) return;
 
-			if (MessageBox.Show(NntpApp.forms.ZalraDor.Instance, I18N["Delete.AskOne", thread.Title], I18N["Delete.Question"], MessageBoxButtons.YesNo) != DialogResult.Yes) {
+			if (MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, I18N["Delete.AskOne", thread.Title], I18N["Delete.Question"], MessageBoxButtons.YesNo) != DialogResult.Yes) {
 				return;
 			}
 			
@@ -414,7 +415,7 @@ namespace NntpApp.nntp.server
 				AdminDeleteFileStatus.Instance.SetGarnefenDeleted(thread);
 				AppEvents.FireStatusChanged();
 			} catch (Exception ex) {
-				MessageBox.Show(NntpApp.forms.ZalraDor.Instance, I18N.GetString("Error.Delete") + ":" + ex.Message, I18N.GetString("Error.Title"));
+				MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, I18N.GetString("Error.Delete") + ":" + ex.Message, I18N.GetString("Error.Title"));
 			}
 		}
 
@@ -432,7 +433,7 @@ namespace NntpApp.nntp.server
 				return;
 			}
 			
-			if (MessageBox.Show(NntpApp.forms.ZalraDor.Instance, I18N["Delete.AskMany", job.threads.Count], I18N["Delete.Question"], MessageBoxButtons.YesNo) == DialogResult.Yes) {
+			if (MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, I18N["Delete.AskMany", job.threads.Count], I18N["Delete.Question"], MessageBoxButtons.YesNo) == DialogResult.Yes) {
 				ThreadUtil.StartThread("DeleteThreads",
 				               new ThreadStart(job.Run));
 			}

@@ -26,7 +26,7 @@ namespace NntpApp.nntp.update
 			this.InitializeComponent();
 			this._mode = mode;
 			this.ShowInfo(info);
-			this.Icon = ZalraDor.AppIcon;
+			this.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			this.Text = _resources.TranslateAppName(_resources.Title, false);
 			this.labelInfo.Text = _resources.TranslateAppName(_resources["Info"], false);
 			this.buttonCancel.Text = _resources.Cancel;
@@ -200,7 +200,7 @@ namespace NntpApp.nntp.update
 
 		public static void ShowMsgNoUpdate()
 		{
-			ZalraDor mainForm = ZalraDor.Instance;
+			ZalraDor.forms.ZalraDorForm mainForm = ZalraDor.forms.ZalraDorForm.Instance;
 			// Static, so it can be called with no dialog open; the message is marshalled onto the
 			// main window's thread and parented to it.
 			ThreadUtilWindows.RunInMainThreadWait(mainForm, new ThreadStart(DownloadUpdateForm.ShowNoUpdateMessage));
@@ -229,7 +229,7 @@ namespace NntpApp.nntp.update
 
 		private static void ShowNoUpdateMessage()
 		{
-			MessageBox.Show(ZalraDor.Instance, _resources.TranslateAppName(_resources["NoUpdate"], false), _resources.TranslateAppName(_resources["NoUpdateTitle"], false));
+			MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, _resources.TranslateAppName(_resources["NoUpdate"], false), _resources.TranslateAppName(_resources["NoUpdateTitle"], false));
 		}
 	}
 }

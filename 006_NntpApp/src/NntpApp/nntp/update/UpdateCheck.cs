@@ -5,6 +5,7 @@ using NntpApp.forms;
 using System.Threading;
 using System.Windows.Forms;
 using NntpApp.nntp.server;
+using NntpApp.update;
 
 namespace NntpApp.nntp.update
 {
@@ -47,7 +48,7 @@ namespace NntpApp.nntp.update
         {
             try
             {
-                if (AppConfig.Instance.IsAccountConfigured() == false)
+                if (AppConfig.Instance.IsAccountConfigured == false)
                 {
                     // login noch nicht konfiguriert => nicht ausfuehren
                     return;
@@ -60,22 +61,22 @@ namespace NntpApp.nntp.update
                     // request or the post-register check tells the user.
                     if (this.mode == UpdateCheckMode.UserRequest || this.mode == UpdateCheckMode.PostRegister) 
                     {
-                        if (!ZalraDor.Instance.IsDisposed)
+                        if (!ZalraDor.forms.ZalraDorForm.Instance.IsDisposed)
                         {
-                            ZalraDor.Instance.Invoke(new ThreadStart(this.ShowMsgNoNewVersion));
+                            ZalraDor.forms.ZalraDorForm.Instance.Invoke(new ThreadStart(this.ShowMsgNoNewVersion));
                         }
                     }
                 }
                 else
                 {
-                    if (!ZalraDor.Instance.IsDisposed)
+                    if (!ZalraDor.forms.ZalraDorForm.Instance.IsDisposed)
                     {
                         // Blocks the check thread until the main window's start phase ends, so the
                         // update dialog never opens during startup.
-                        ZalraDor.Instance.startPhaseFinished.WaitOne();
+                        ZalraDor.forms.ZalraDorForm.Instance.startPhaseFinished.WaitOne();
                         // The dialog is built on the UI thread through Invoke because Exec runs on
                         // a worker thread.
-                        ZalraDor.Instance.Invoke(new ShowNewVersionDelegate(this.ShowNewVersion), new Object[] { nv });
+                        ZalraDor.forms.ZalraDorForm.Instance.Invoke(new ShowNewVersionDelegate(this.ShowNewVersion), new Object[] { nv });
                     }
                 }
             }
@@ -96,8 +97,8 @@ namespace NntpApp.nntp.update
             try 
 	        {
                 NewVersionForm f = new NewVersionForm(newVersion, this.mode);
-                ZalraDor.Instance.AddOwnedForm(f);
-                f.ShowDialog(ZalraDor.Instance);
+                ZalraDor.forms.ZalraDorForm.Instance.AddOwnedForm(f);
+                f.ShowDialog(ZalraDor.forms.ZalraDorForm.Instance);
             }
             catch (Exception e)
             {

@@ -8,6 +8,8 @@ using NntpApp.nntp.server;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.upload;
 using NntpApp.util;
+using ZalraDor.upload;
+using NntpApp.bookmark;
 
 namespace NntpApp.nntp.upload
 {
@@ -286,9 +288,9 @@ namespace NntpApp.nntp.upload
 		{
             this.m_TabControl = new NntpApp.controls.SmallTabControl();
             this.m_UploadTab = new System.Windows.Forms.TabPage();
-            this.m_UploadListCtrl = new NntpApp.nntp.upload.BrowseUploadsListPanel();
+            this.m_UploadListCtrl = new ZalraDor.upload.BrowseUploadsListPanel();
             this.m_SearchTab = new System.Windows.Forms.TabPage();
-            this.m_SearchListCtrl = new NntpApp.nntp.upload.BrowseUploadsListPanel();
+            this.m_SearchListCtrl = new ZalraDor.upload.BrowseUploadsListPanel();
             this.m_TabControl.SuspendLayout();
             this.m_UploadTab.SuspendLayout();
             this.m_SearchTab.SuspendLayout();

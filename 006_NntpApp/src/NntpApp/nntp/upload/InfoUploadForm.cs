@@ -33,7 +33,7 @@ namespace NntpApp.nntp.upload
 		/// </summary>
 		public static void Show(bool isModal, bool showAlways, bool confirmChecked)
 		{
-			Show("UploadInfoform", isModal, showAlways, null, delegate(bool modal)
+			Show("UploadInfoForm", isModal, showAlways, null, delegate(bool modal)
 			{
 				return new InfoUploadForm(isModal, confirmChecked);
 			});

@@ -10,6 +10,8 @@ using NntpApp.nntp.config;
 using NntpApp.nntp.server;
 using NntpApp.nntp.upload;
 using NntpApp.util;
+using ZalraDor.upload;
+using NntpApp.bookmark;
 
 namespace NntpApp.nntp.upload
 {
@@ -179,7 +181,7 @@ namespace NntpApp.nntp.upload
 			toolbar.AddItem(_resource[XU.BrowseUploads], Images.FolderUp, new EventHandler(btnBrowseUploads_Click));
 			// Each optional button appears only if its condition held when the tab was built.
 			// Later changes to the account or permissions do not add or remove buttons.
-			if (AppConfig.Instance.IsAccountConfigured())
+			if (AppConfig.Instance.IsAccountConfigured)
 			{
 				toolbar.AddItem(_resource[XU.MyUploads], Images.MyUploads, new EventHandler(btnMyUploads_Click));
 			}
@@ -319,7 +321,7 @@ namespace NntpApp.nntp.upload
 				Panel_TableControl = panel;
 				panel.Visible = true;
 
-				ZalraDor.Instance.SetTabTitle(this, title);
+				ZalraDor.forms.ZalraDorForm.Instance.SetTabTitle(this, title);
 			}
 		}
 

@@ -4,6 +4,7 @@ using NntpApp.controls;
 using NntpApp.forms;
 using NntpApp.nntp.server;
 using NntpApp.util;
+using ZalraDor.upload;
 
 namespace NntpApp.nntp.upload
 {
@@ -139,7 +140,7 @@ namespace NntpApp.nntp.upload
 				// An empty or missing NFO opens no window, and nothing is reported to the user.
 				if (StringUtil.IsNotEmpty(nfo))
 				{
-					ThreadUtilWindows.RunInMainThreadWait(ZalraDor.Instance, delegate
+					ThreadUtilWindows.RunInMainThreadWait(ZalraDor.forms.ZalraDorForm.Instance, delegate
 					{
 						NfoViewer frm = new NfoViewer(upload.Title, nfo);
 						frm.Show();
@@ -177,7 +178,7 @@ namespace NntpApp.nntp.upload
 			}
 
 			Garnefen garnefen = upload.ToGarnefen();
-			ZalraDorUtil.OpenGarnefen(ZalraDor.Instance, garnefen, false, false);
+			ZalraDorUtil.OpenGarnefen(ZalraDor.forms.ZalraDorForm.Instance, garnefen, false, false);
 			return true;
 		}
 
@@ -204,7 +205,7 @@ namespace NntpApp.nntp.upload
 			{
 				// Only an OK result counts as a change. Cancel or close returns false, and callers
 				// then skip reloading.
-				changed = (frm.ShowDialog(ZalraDor.Instance) == DialogResult.OK);
+				changed = (frm.ShowDialog(ZalraDor.forms.ZalraDorForm.Instance) == DialogResult.OK);
 			}
 			return changed;
 		}

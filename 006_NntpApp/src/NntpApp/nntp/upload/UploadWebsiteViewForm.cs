@@ -28,7 +28,7 @@ namespace NntpApp.nntp.upload
         {
             InitializeComponent();
             WinUtil.InitColors(this);
-            Icon = forms.ZalraDor.Instance.Icon;
+            Icon = ZalraDor.forms.ZalraDorForm.Instance.Icon;
 
             textBoxGoToURL.Text = w.Link;
             textBoxEmail.Text = w.EMail;

@@ -36,7 +36,7 @@ namespace NntpApp.nntp.watch {
       Instance = this;
 
       InitializeComponent();
-      base.Icon = NntpApp.forms.ZalraDor.AppIcon;
+      base.Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
       InitToolbar();
       InitTable();
       this.Text = res.Title;
@@ -156,7 +156,7 @@ namespace NntpApp.nntp.watch {
 
     #region Toolbar handling
     private void OnConfig(object o, EventArgs e) {
-      nntp.config.ConfigForm.DoShow(nntp.config.ConfigTarget.Watch);
+      NntpApp.config.ConfigForm.DoShow(nntp.config.ConfigTarget.Watch);
     }
     private void OnNewWatch(object o, EventArgs e) {
       NewWatch(null);

@@ -2,7 +2,9 @@ using System;
 using System.Threading;
 using System.Collections.Generic;
 
+#if WXWIDGETS
 using wx;
+#endif
 
 namespace NntpApp.nntp.watch
 {
@@ -77,7 +79,7 @@ namespace NntpApp.nntp.watch
 		{
 			try
 			{
-				if ( ! AppConfig.Instance.IsAccountConfigured() )
+				if ( ! AppConfig.Instance.IsAccountConfigured )
 				{
 					return;
 				}
@@ -102,11 +104,11 @@ namespace NntpApp.nntp.watch
 					return;
 				}
 
-				if ( ! forms.ZalraDor.Instance.IsDisposed )
+				if ( ! ZalraDor.forms.ZalraDorForm.Instance.IsDisposed )
 				{
 					// Results are opened on the main form's UI thread; this thread must never
 					// touch controls directly.
-					forms.ZalraDor.Instance.BeginInvoke(
+					ZalraDor.forms.ZalraDorForm.Instance.BeginInvoke(
 							new DelegateGetWatchResults(
 									nntp.AppCommandsWindows.Instance.OpenWatchResults ),
 							wrs, true, true );

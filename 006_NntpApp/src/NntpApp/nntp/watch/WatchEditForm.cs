@@ -53,7 +53,7 @@ namespace NntpApp.nntp.watch
 
 			InitializeComponent();
 
-			Icon = ZalraDor.AppIcon;
+			Icon = ZalraDor.forms.ZalraDorForm.AppIcon;
 			InitItems();
 
 			if ( m_watch == null )

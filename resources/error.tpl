@@ -1,0 +1,6 @@
+[Main]
+{contentBoxBegin}
+<p class="error">{error}</p>
+<pre>{full}</pre>
+{contentBoxEnd}
+[/]

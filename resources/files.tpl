@@ -1,0 +1,3 @@
+[Main]
+<p>Downloaded files are in the download folder.</p>
+[/]

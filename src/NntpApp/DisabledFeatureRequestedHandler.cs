@@ -1,0 +1,3 @@
+namespace NntpApp {
+	public delegate void DisabledFeatureRequestedHandler(DisabledFeature feature);
+}

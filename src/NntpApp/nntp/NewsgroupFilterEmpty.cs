@@ -1,6 +1,0 @@
-namespace NntpApp.nntp
-{
-	public class NewsgroupFilterEmpty
-	{
-	}
-}

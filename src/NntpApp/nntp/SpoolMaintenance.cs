@@ -1,6 +1,0 @@
-using System;
-
-namespace NntpApp.nntp {
-	public class SpoolMaintenance {
-	}
-}

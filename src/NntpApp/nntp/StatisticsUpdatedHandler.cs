@@ -1,0 +1,3 @@
+namespace NntpApp.nntp {
+	public delegate void StatisticsUpdatedHandler();
+}

@@ -1,6 +1,0 @@
-namespace NntpApp.nntp.server
-{
-	public class SystemCategoryUtil
-	{
-	}
-}

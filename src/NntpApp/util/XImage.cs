@@ -1,6 +1,0 @@
-namespace NntpApp.util
-{
-	public class XImage
-	{
-	}
-}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using NntpApp.nntp;
+using NntpApp.nntp.server;
+using NntpApp.util;
+
+namespace NntpApp.Tests
+{
+	/// <summary>
+	/// Points the program at the service stand-in (scripts/rpcserver.sh) and the news server
+	/// (scripts/newsserver.sh) on 127.0.0.1 through the settings, with their ports from the
+	/// environment (RPC_PORT, NNTP_PORT, NNTP_GROUP), and posts test articles to the news server.
+	/// </summary>
+	static class BackendServers
+	{
+		public static readonly string Host = "127.0.0.1";
+
+		private static bool started = false;
+
+		public static int RpcPort {
+			get { return int.Parse(Environment.GetEnvironmentVariable("RPC_PORT") ?? "11190"); }
+		}
+
+		public static int NntpPort {
+			get { return int.Parse(Environment.GetEnvironmentVariable("NNTP_PORT") ?? "11119"); }
+		}
+
+		public static string Group {
+			get { return Environment.GetEnvironmentVariable("NNTP_GROUP") ?? "alt.binaries.test"; }
+		}
+
+		/// <summary>
+		/// Starts the program's parts, maps every server of the service to the stand-in (as the
+		/// server mappings of the settings do) and signs in with its account tester/secret.
+		/// </summary>
+		public static void Init()
+		{
+			WebTestApp.Init();
+			lock (typeof(BackendServers)) {
+				if (!started) {
+					AppSpecific.Instance.InitNntpCore();
+					started = true;
+				}
+			}
+			foreach (string key in new List<string>(UrlMapping.Instance.ServerDefaults.Keys)) {
+				UrlMapping.Instance.OverrideServerAddress(key, Host + ":" + RpcPort);
+			}
+			SignIn("tester", "secret");
+		}
+
+		public static void SignIn(string login, string password)
+		{
+			AppConfig.Instance.SetLogin(login, password);
+		}
+
+		/// <summary>
+		/// Posts a text article to the test group; returns its message id.
+		/// </summary>
+		public static string Post(string subject, string body)
+		{
+			string messageID = "<" + Guid.NewGuid().ToString("N") + "@backend.test>";
+			using (TcpClient tcp = new TcpClient(Host, NntpPort))
+			using (NetworkStream stream = tcp.GetStream())
+			using (StreamReader reader = new StreamReader(stream, Encoding.ASCII))
+			using (StreamWriter writer = new StreamWriter(stream, Encoding.ASCII)) {
+				writer.NewLine = "\r\n";
+				Expect(reader, "20");
+				writer.WriteLine("POST");
+				writer.Flush();
+				Expect(reader, "340");
+				writer.WriteLine("From: tester <tester@backend.test>");
+				writer.WriteLine("Newsgroups: " + Group);
+				writer.WriteLine("Subject: " + subject);
+				writer.WriteLine("Message-ID: " + messageID);
+				writer.WriteLine();
+				writer.WriteLine(body);
+				writer.WriteLine(".");
+				writer.Flush();
+				Expect(reader, "240");
+				writer.WriteLine("QUIT");
+				writer.Flush();
+			}
+			return messageID;
+		}
+
+		private static void Expect(StreamReader reader, string code)
+		{
+			string line = reader.ReadLine();
+			if (line == null || !line.StartsWith(code)) {
+				throw new IOException("news server answered: " + line);
+			}
+		}
+	}
+}

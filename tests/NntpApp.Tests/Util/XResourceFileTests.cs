@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Text;
+using NntpApp.util;
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	public class XResourceFileTests
+	{
+		[Fact]
+		public void SectionsKeysAndConstants()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "strings" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "# utf-8\nAPP = Zeitung f\u00FCr alle\n[Main]\ntitle == APP\nurl = a=b\n# comment\n\n"
+				+ "[Other]\nx=1\n[Main]\nmore=yes\n", new UTF8Encoding(true));
+			try {
+				Map<string, Map<string, string>> res = XResourceFile.Load(file);
+				Assert.Equal("Zeitung f\u00FCr alle", res[""]["APP"]);
+				Assert.Equal("Zeitung f\u00FCr alle", res["Main"]["title"]);
+				Assert.Equal("a=b", res["Main"]["url"]);
+				Assert.Equal("yes", res["Main"]["more"]);
+				Assert.Equal("1", res["Other"]["x"]);
+				Assert.Null(res["Other"]["# comment"]);
+			} finally {
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void MissingFileGivesNoSections()
+		{
+			Assert.Empty(XResourceFile.Load(Path.Combine(Path.GetTempPath(), "none" + Guid.NewGuid().ToString("N"))));
+		}
+	}
+}

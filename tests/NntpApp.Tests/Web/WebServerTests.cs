@@ -1,0 +1,36 @@
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	public class WebServerTests
+	{
+		[Fact]
+		public void LoginPageRefusesWrongPasswordAndAcceptsRightOne()
+		{
+			int port = WebTestApp.StartWebServer();
+
+			string refused = WebTestApp.Request(port, "POST", "/login?r=/transferlist", "username=webuser&password=wrong");
+			Assert.StartsWith("HTTP/1.1 200", refused);
+			Assert.Contains("Login failed", refused);
+			Assert.Contains("name=\"password\"", refused);
+
+			string accepted = WebTestApp.Request(port, "POST", "/login?r=/transferlist", "username=WebUser&password=secret");
+			Assert.StartsWith("HTTP/1.1 301", accepted);
+			Assert.Contains("Location: /transferlist\r\n", accepted);
+			Assert.Contains("Set-Cookie: zalrador=", accepted);
+		}
+
+		[Theory]
+		[InlineData("/res/1/web.css", "HTTP/1.1 200")]
+		[InlineData("/res/1/web.exe", "HTTP/1.1 404")]
+		[InlineData("/res/9/web.css", "HTTP/1.1 404")]
+		[InlineData("/redirect/ftp://example.invalid/", "HTTP/1.1 404")]
+		[InlineData("/redirect/http://example.invalid/a?b=c", "HTTP/1.1 302")]
+		public void ResourcesAndRedirectsAnswerByPath(string path, string statusLine)
+		{
+			int port = WebTestApp.StartWebServer();
+
+			Assert.StartsWith(statusLine, WebTestApp.Request(port, "GET", path, null));
+		}
+	}
+}
