@@ -51,7 +51,7 @@ ERR_UNKNOWN_CALL = 4
 # Chat message types (ChatMessage.MessageTypeEnum of the program).
 MSG_MESSAGE, MSG_USER_ENTER, MSG_USER_LEAVE, MSG_USER_LIST, MSG_PING = 1, 2, 3, 4, 5
 MSG_PRIVATE, MSG_BANNED, MSG_BAN_VOTE, MSG_COMMENT, MSG_FILETRANSFER = 7, 8, 9, 10, 11
-MSG_NOTIFY = 16
+MSG_RENAME, MSG_NOTIFY = 15, 16
 
 # File transfer codes (ChatFileSender / ChatFileReceiver of the program).
 SEND_ERROR, SEND_NOTFOUND_USER, SEND_REQUEST_DATA, SEND_FINISHED = 1, 4, 7, 9
@@ -896,7 +896,7 @@ class Service:
         groups, date, start, end = req.strings(), req.next(), req.next(), req.next()
         self.ix.refresh()
         files = self.ix.images(set(groups))
-        if date:
+        if date > 0:
             files = [f for f in files if f.date and int(time.strftime("%Y%m%d", time.gmtime(f.date / 1000))) == date]
         files.sort(key=lambda f: (-f.date, f.id))
         w.i(0); w_thumbs(w, self.ix, files, start, end)
@@ -1202,6 +1202,19 @@ class Service:
         else:
             w.b(False)
 
+    def GetReleaseSetup(self, w, req):
+        version, variant = req.next(), req.next()
+        with self.st.lock:
+            found = [r for r in self.st.releases if r["version"] == version and r["variant"] == variant]
+        if not found or not found[0].get("setup"):
+            raise RpcError(ERR_GENERAL, "no setup for %s" % version)
+        data = found[0]["setup"]
+        w.i(0); w.l(len(data))
+        for i in range(0, len(data), CHUNK):
+            w.b(True); w.y(data[i:i + CHUNK])
+            w.flush()
+        w.b(False)
+
     def GetUpdateStat(self, w, req):
         with self.st.lock:
             stats = sorted(self.st.update_stats.items(), key=lambda x: -x[1])
@@ -1227,10 +1240,11 @@ class Service:
                      [req.next() for _ in range(8)]))
         setup = req.next()
         now = int(time.time() * 1000)
-        if setup:
-            r["size"] = len(setup)
         with self.st.lock:
             old = [x for x in self.st.releases if x["version"] == r["version"] and x["variant"] == r["variant"]]
+            r["setup"] = setup if setup else (old[0].get("setup") if old else None)
+            if r["setup"]:
+                r["size"] = len(r["setup"])
             r["created"] = old[0]["created"] if old else now
             r["modified"] = now
             for x in old:
@@ -1352,6 +1366,24 @@ class Service:
             self.st.action(req.login, "delete_uploader", p1=poster,
                            undo=lambda: self.set_deleted(files, False))
         w.i(0); w.s(poster if files else None)
+
+    def RenameThread(self, w, req):
+        self.need_login(req)
+        t, title = self.thread(req.next()), req.next()
+        if not self.st.accounts.get(req.login, {}).get("rename"):
+            raise RpcError(ERR_NOT_ALLOWED, "renaming is not allowed for this account")
+        if t is None or not title:
+            raise RpcError(ERR_GENERAL, "no such thread or no title")
+        old = t.title
+        t.title = title
+        self.st.action(req.login, "rename_thread", t.id, 0, t.group, old, title,
+                       undo=lambda: setattr(t, "title", old))
+        with self.st.lock:
+            rooms = set(c.room for c in self.st.chat)
+        for room in rooms:
+            self.st.broadcast(room, chat_msg(MSG_RENAME, self.find_nick(req.login) or req.login, title, room,
+                                             thread=t.id, title=title))
+        w.i(0)
 
     def JoinThreads(self, w, req):
         self.need_login(req)

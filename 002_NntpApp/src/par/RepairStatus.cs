@@ -1,6 +1,7 @@
 namespace NntpApp.par {
 	/// <summary>
-	/// NeedMoreInfo is zero, so a default RepairStatus means undecided.
+	/// NeedMoreInfo is zero, so a default RepairStatus means undecided. The states after Repaired
+	/// came later; the other names are aliases of the states they mean.
 	/// </summary>
 	public enum RepairStatus {
 		NeedMoreInfo,
@@ -9,6 +10,12 @@ namespace NntpApp.par {
 		CanRepair,
 		CanRename,
 		CanRejoin,
-		Repaired
+		Repaired,
+		Searching,
+		RepairFailed,
+		TooManyNeeded = NeedMorePars,
+		TooManyDamaged = NeedMorePars,
+		NothingDamaged = NoRepairNeeded,
+		NothingNeeded = NoRepairNeeded
 	}
 }

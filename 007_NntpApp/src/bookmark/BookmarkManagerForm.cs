@@ -109,7 +109,7 @@ namespace NntpApp.bookmark
 
         private Image colIcon( Bookmark bookmark )
         {
-            return Images.Get( TelvovanBookmarkUtil.GetIcon( bookmark ) );
+            return Images.Get( BookmarkUtil.GetIcon( bookmark ) );
         }
 
         private string colName( Bookmark bookmark )

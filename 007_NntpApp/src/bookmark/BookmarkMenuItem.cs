@@ -21,7 +21,7 @@ namespace NntpApp.bookmark
             Text = bookmark.Name;
 
             // If no image is found, the item is shown without an icon.
-            Image icon = Images.Get( TelvovanBookmarkUtil.GetIcon( bookmark ) );
+            Image icon = Images.Get( BookmarkUtil.GetIcon( bookmark ) );
             if( icon != null )
             {
                 Image = icon;

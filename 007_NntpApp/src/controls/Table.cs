@@ -2034,9 +2034,9 @@ namespace NntpApp.controls
 			{
 				case TextShortenAlgorithm.Default:
 					return ShortenDefaultAlgorithm;
-				case TextShortenAlgorithm.GroupName:
+				case TextShortenAlgorithm.Newsgroup:
 					return GroupShortName.ShortenGroupNameInst;
-				case TextShortenAlgorithm.GroupName2:
+				case TextShortenAlgorithm.NewsgroupAB:
 					return GroupShortName.ShortenGroupName2Inst;
 				default:
 					return ShortenDefaultAlgorithm;

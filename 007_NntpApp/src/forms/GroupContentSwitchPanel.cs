@@ -7,7 +7,6 @@ using NntpApp.nntp;
 using NntpApp.util;
 using NntpApp.controls;
 using NntpApp.forms;
-using NntpApp.controls.ButtonBar;
 using NntpApp.thumbnail;
 using NntpApp.tracking;
 using NntpApp.nntp.bookmark;

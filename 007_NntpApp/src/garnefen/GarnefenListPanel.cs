@@ -122,7 +122,7 @@ public class GarnefenListPanel : UserControl
     private XTextStyle colNewsgroup(Garnefen fg)
     {
 		XTextStyle t = new XTextStyle(fg.Newsgroup);
-		t.Shorten = TextShortenAlgorithm.OneEnd;
+		t.Shorten = TextShortenAlgorithm.NewsgroupAB;
 		return t;
     }
 

@@ -122,7 +122,7 @@ namespace NntpApp.garnefen {
     XTextStyle colNewsgroup(T fg)
     {
       XTextStyle item = new XTextStyle(fg.Newsgroup);
-      item.Shorten = TextShortenAlgorithm.LeftPartial;
+      item.Shorten = TextShortenAlgorithm.Newsgroup;
       return item;
     }
 

@@ -10,7 +10,6 @@ using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.nntp.newzbin;
 using NntpApp.util;
-using NntpClientLib;
 
 namespace NntpApp.nntp
 {

@@ -27,5 +27,34 @@ public class SearchTabBase : UserControl, XTabControl.TabSelectedListener, Bookm
 	public virtual bool IsSearchModified() {
 		return false;
 	}
+
+	/// <summary>
+	/// Nothing to refresh by default; subclasses with a result list override this.
+	/// </summary>
+	public virtual void TabSelected() {
+	}
+
+	/// <summary>
+	/// The base tab has no search to bookmark.
+	/// </summary>
+	public virtual Bookmark GetBookmark() {
+		return null;
+	}
+
+	/// <summary>
+	/// Shows the file, thread, image or full text search of the tab and starts it with the query;
+	/// a null query only shows it. The base tab has none of these searches.
+	/// </summary>
+	public virtual void SetSearchFile(SearchQuery query) {
+	}
+
+	public virtual void SetSearchThread(SearchQuery query) {
+	}
+
+	public virtual void SetSearchImage(SearchQuery query) {
+	}
+
+	public virtual void SetSearchArticle(SearchQuery query) {
+	}
 }
 }

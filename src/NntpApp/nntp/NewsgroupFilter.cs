@@ -12,46 +12,25 @@ namespace NntpApp.nntp
 	{
 		public static readonly NewsgroupFilter AllBinaries = new NewsgroupFilterAllBinary();
 		public static readonly NewsgroupFilter Text = new NewsgroupFilterText();
-		public static readonly NewsgroupFilter Movies = new NewsgroupFilterCategory(PresetGroupCategory.BinaryVideo, "movies", "video", "dvd", "divx", "hdtv", "x264", "tv");
-		public static readonly NewsgroupFilter Pictures = new NewsgroupFilterCategory(PresetGroupCategory.BinaryEroticImage, "pictures", "pics", "images", "photos", "erotica");
-		public static readonly NewsgroupFilter Music = new NewsgroupFilterCategory(PresetGroupCategory.BinaryMusic, "mp3", "music", "sounds", "audio", "flac");
-		public static readonly NewsgroupFilter Games = new NewsgroupFilterCategory(PresetGroupCategory.BinaryGames, "games", "console");
-		public static readonly NewsgroupFilter Applications = new NewsgroupFilterCategory(PresetGroupCategory.BinarySoftware, "apps", "applications", "software", "warez");
-
-		private readonly string name;
-
-		protected NewsgroupFilter(string name)
-		{
-			this.name = name;
-		}
+		public static readonly NewsgroupFilter Movies = new NewsgroupFilterCategory(PresetGroupCategory.BinaryVideo, null, "movies", "video", "dvd", "divx", "hdtv", "x264", "tv");
+		public static readonly NewsgroupFilter Pictures = new NewsgroupFilterCategory(PresetGroupCategory.BinaryEroticImage, null, "pictures", "pics", "images", "photos", "erotica");
+		public static readonly NewsgroupFilter Music = new NewsgroupFilterCategory(PresetGroupCategory.BinaryMusic, null, "mp3", "music", "sounds", "audio", "flac");
+		public static readonly NewsgroupFilter Games = new NewsgroupFilterCategory(PresetGroupCategory.BinaryGames, null, "games", "console");
+		public static readonly NewsgroupFilter Applications = new NewsgroupFilterCategory(PresetGroupCategory.BinarySoftware, null, "apps", "applications", "software", "warez");
 
 		/// <summary>
-		/// Whether the group is of this kind. A group without a name of its own (a category shown as
-		/// a group) gives whenNoName.
+		/// Whether the group is of this kind; isNew tells that the group is new to the caller's list.
 		/// </summary>
-		public bool Filter(Newsgroup group, bool whenNoName)
-		{
-			if (group == null || group is CategoryNewsgroup || StringUtil.IsEmpty(group.Name)) return whenNoName;
-			return Matches(group);
-		}
+		public abstract bool Filter(Newsgroup group, bool isNew);
 
-		protected abstract bool Matches(Newsgroup group);
-
-		/// <summary>
-		/// File name of the filter's image.
-		/// </summary>
-		public abstract string GetIcon();
-
-		public override string ToString()
-		{
-			return name;
-		}
+		public abstract XImage GetIcon();
 
 		/// <summary>
 		/// Whether a binary group: by the index's categories, else by the name.
 		/// </summary>
 		internal static bool IsBinary(Newsgroup group)
 		{
+			if (group == null || StringUtil.IsEmpty(group.Name)) return false;
 			if (group.CategoryIDs != null && group.CategoryIDs.Length > 0) return true;
 			string n = group.Name.ToLower();
 			return n.Contains(".binaries") || n.StartsWith("binaries.") || n.Contains(".binaer") || n.Contains(".bin.");
@@ -62,6 +41,7 @@ namespace NntpApp.nntp
 		/// </summary>
 		internal static bool NameHasWord(string groupName, string[] words)
 		{
+			if (groupName == null) return false;
 			foreach (string part in groupName.ToLower().Split('.'))
 			{
 				foreach (string w in words)

@@ -1,3 +1,5 @@
+using NntpApp.util;
+
 namespace NntpApp.nntp
 {
 	/// <summary>
@@ -5,16 +7,19 @@ namespace NntpApp.nntp
 	/// </summary>
 	public class NewsgroupFilterAllBinary : NewsgroupFilter
 	{
-		public NewsgroupFilterAllBinary() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["all_binary"]) {}
-
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			return IsBinary(group);
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
-			return "type_compressed.png";
+			return XImage.BinOther;
+		}
+
+		public override string ToString()
+		{
+			return XResource.Section("Newsgroup Filter")["all_binary"];
 		}
 	}
 }

@@ -1,3 +1,5 @@
+using NntpApp.util;
+
 namespace NntpApp.nntp
 {
 	/// <summary>
@@ -5,16 +7,19 @@ namespace NntpApp.nntp
 	/// </summary>
 	public class NewsgroupFilterAllGroups : NewsgroupFilter
 	{
-		public NewsgroupFilterAllGroups() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["all"]) {}
-
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			return true;
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
-			return "type_all.png";
+			return XImage.Newspaper;
+		}
+
+		public override string ToString()
+		{
+			return XResource.Section("Newsgroup Filter")["all"];
 		}
 	}
 }

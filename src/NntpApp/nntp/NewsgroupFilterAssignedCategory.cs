@@ -1,3 +1,5 @@
+using NntpApp.util;
+
 namespace NntpApp.nntp
 {
 	/// <summary>
@@ -5,18 +7,21 @@ namespace NntpApp.nntp
 	/// </summary>
 	public class NewsgroupFilterAssignedCategory : NewsgroupFilter
 	{
-		public NewsgroupFilterAssignedCategory() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["category"]) {}
-
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			foreach (NewsgroupList.Category c in NewsgroupList.Subscribed.CategoriesFiltered)
 				if (c.Newsgroups.Contains(group.Name)) return true;
 			return false;
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
-			return "folder.png";
+			return XImage.Folder;
+		}
+
+		public override string ToString()
+		{
+			return XResource.Section("Newsgroup Filter")["category"];
 		}
 	}
 }

@@ -10,23 +10,25 @@ namespace NntpApp.nntp
 	public class NewsgroupFilterCategory : NewsgroupFilter
 	{
 		private readonly PresetGroupCategory category;
+		private readonly string name;
 		private readonly string[] words;
 
 		public NewsgroupFilterCategory(PresetGroupCategory category, string name)
 			: this(category, name, new string[0]) {}
 
-		internal NewsgroupFilterCategory(PresetGroupCategory category, params string[] words)
-			: base(category.Name)
+		/// <summary>
+		/// name null: the category's name.
+		/// </summary>
+		internal NewsgroupFilterCategory(PresetGroupCategory category, string name, params string[] words)
 		{
 			this.category = category;
+			this.name = name;
 			this.words = words;
 		}
 
-		private NewsgroupFilterCategory(PresetGroupCategory category, string name, string[] words)
-			: base(name)
+		public PresetGroupCategory Category
 		{
-			this.category = category;
-			this.words = words;
+			get { return category; }
 		}
 
 		public int CategoryID
@@ -34,15 +36,20 @@ namespace NntpApp.nntp
 			get { return category.ID; }
 		}
 
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			if (group.CategoryIDs != null && Array.IndexOf(group.CategoryIDs, category.ID) >= 0) return true;
 			return words.Length > 0 && IsBinary(group) && NameHasWord(group.Name, words);
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
 			return category.Icon;
+		}
+
+		public override string ToString()
+		{
+			return name ?? category.Name;
 		}
 	}
 }

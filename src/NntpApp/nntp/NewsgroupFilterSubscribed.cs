@@ -1,3 +1,5 @@
+using NntpApp.util;
+
 namespace NntpApp.nntp
 {
 	/// <summary>
@@ -5,16 +7,19 @@ namespace NntpApp.nntp
 	/// </summary>
 	public class NewsgroupFilterSubscribed : NewsgroupFilter
 	{
-		public NewsgroupFilterSubscribed() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["subscribed"]) {}
-
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			return NewsgroupList.Subscribed.Contains(group.Name);
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
-			return "scroll.png";
+			return XImage.Scroll;
+		}
+
+		public override string ToString()
+		{
+			return XResource.Section("Newsgroup Filter")["subscribed"];
 		}
 	}
 }

@@ -1,3 +1,5 @@
+using NntpApp.util;
+
 namespace NntpApp.nntp
 {
 	/// <summary>
@@ -5,16 +7,19 @@ namespace NntpApp.nntp
 	/// </summary>
 	public class NewsgroupFilterText : NewsgroupFilter
 	{
-		public NewsgroupFilterText() : base(NntpApp.util.XResource.Section("Newsgroup Filter")["all_text"]) {}
-
-		protected override bool Matches(Newsgroup group)
+		public override bool Filter(Newsgroup group, bool isNew)
 		{
 			return !IsBinary(group);
 		}
 
-		public override string GetIcon()
+		public override XImage GetIcon()
 		{
-			return "type_text.png";
+			return XImage.TypeText;
+		}
+
+		public override string ToString()
+		{
+			return XResource.Section("Newsgroup Filter")["all_text"];
 		}
 	}
 }

@@ -351,6 +351,11 @@ namespace NntpApp.util
 			return XImage.RatingX_S + 2 + Math.Max(0, GetThreadRatingInt(avgRating) - 1);
 		}
 
+		public static XImage GetUploadRatingStars(NntpApp.nntp.upload.Upload upload)
+		{
+			return GetThreadRatingStarsSmall(0, upload.Rating);
+		}
+
 		/// <summary>
 		/// A comment's rating: below 0 bad, 0 neutral, above good.
 		/// </summary>

@@ -104,6 +104,32 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void LogWritesToItsWritersAndTracesOnlyChosenTopics()
+		{
+			string file = Path.Combine(cfg, "log.txt");
+			AppLogWriterToFile writer = new AppLogWriterToFile(file);
+			AppLog.Writers.Add(writer);
+			AppLog.Masks.Add("appframe-on");
+			try {
+				AppLog.Log("plain line");
+				AppLog.Trace("appframe-on", "traced line");
+				AppLog.Trace("appframe-off", "hidden line");
+				AppLog.Log("failed", new InvalidOperationException("boom"));
+				AppLog.FlushLogFile();
+			} finally {
+				AppLog.Writers.Remove(writer);
+				AppLog.Masks.Remove("appframe-on");
+			}
+			string text;
+			using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				text = reader.ReadToEnd();
+			Assert.Contains("plain line", text);
+			Assert.Contains("[appframe-on] traced line", text);
+			Assert.DoesNotContain("hidden line", text);
+			Assert.Contains("failed: System.InvalidOperationException: boom", text);
+		}
+
+		[Fact]
 		public void EventsReachTheirSubscribers()
 		{
 			List<bool> pauses = new List<bool>();

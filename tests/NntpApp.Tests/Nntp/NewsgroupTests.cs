@@ -32,18 +32,16 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
-		public void FiltersUseTheIndexCategoriesAndTheFallbackForCategories()
+		public void FiltersUseTheIndexCategories()
 		{
 			// The provider's category wins over a name that says nothing.
 			Newsgroup g = group("alt.binaries.misc", PresetGroupCategory.BinaryMusic.ID);
 			Assert.True(NewsgroupFilter.Music.Filter(g, false));
 			Assert.True(new NewsgroupFilterCategory(PresetGroupCategory.BinaryMusic, "music").Filter(g, false));
 			Assert.False(new NewsgroupFilterCategory(PresetGroupCategory.BinaryGames, "games").Filter(g, false));
-
-			// A category shown as a group has no name of its own: the caller's value is taken.
-			CategoryNewsgroup cat = new CategoryNewsgroup(new NewsgroupList.Category("mine"));
-			Assert.True(NewsgroupFilter.AllBinaries.Filter(cat, true));
-			Assert.False(NewsgroupFilter.AllBinaries.Filter(cat, false));
+			// A group filed under no category counts as binary only by its name.
+			Assert.False(NewsgroupFilter.AllBinaries.Filter(group("alt.misc"), false));
+			Assert.True(NewsgroupFilter.AllBinaries.Filter(group("alt.misc", PresetGroupCategory.BinaryBooks.ID), false));
 		}
 
 		private static Article post(string subject, long size)

@@ -45,14 +45,17 @@ namespace NntpApp.Tests
 		public void DelayedTaskFoldsCallsIntoOneRun()
 		{
 			int runs = 0;
-			DelayedTask task = new DelayedTask(100, delegate { Interlocked.Increment(ref runs); });
+			AutoResetEvent ran = new AutoResetEvent(false);
+			DelayedTask task = new DelayedTask(100, delegate { Interlocked.Increment(ref runs); ran.Set(); });
 			for (int i = 0; i < 5; i++)
 				task.Run();
 			Assert.Equal(0, runs);
-			Thread.Sleep(400);
+			Assert.True(ran.WaitOne(5000));
+			Thread.Sleep(200);
 			Assert.Equal(1, runs);
+
 			task.Run();
-			Thread.Sleep(400);
+			Assert.True(ran.WaitOne(5000));
 			Assert.Equal(2, runs);
 		}
 	}

@@ -244,7 +244,7 @@ namespace NntpApp.forms
                 if (pos > 0)
                     AddText(els, a.Substring(0, pos), type);
 
-                els.Add(new ElImage(img, false, ImageMarginType.Inside));
+                els.Add(new ElImage(img, false, 3));
                 // Removes everything up to and including the matched smiley, then searches the
                 // rest again. pos and length are reset by FindSmiley on every call.
                 a = a.Substring(pos + length);
@@ -348,7 +348,7 @@ namespace NntpApp.forms
         private void AddButtons(List<Element> els, Message msg)
         {
             // The Message object is kept in Param and cast back to Message in btReply_Click.
-            els.Add(new ElImage((Image)imageReply, false, ImageMarginType.Inside));
+            els.Add(new ElImage((Image)imageReply, false, 3));
             ElLink btReply = new ElLink(fontLink, res.GetString("Reply"));
             btReply.Param = msg;
             btReply.Clicked += new ElText.ClickedDlg(btReply_Click);

@@ -246,7 +246,7 @@ namespace NntpApp.forms
 				
 				var hasFiles = !isCategory && mNewsgroup != null && mNewsgroup.NumFiles > 0;
 				var hasGarnefens = isCategory || mNewsgroup.NumGarneFens > 0;
-				var hasThreads =  !isCategory && AppConfig.Instance.IsAccountConfigured();
+				var hasThreads =  !isCategory && AppConfig.Instance.IsAccountConfigured;
 
                 bool hasThumbnails;
                 if (mNewsgroup is CategoryNewsgroup)

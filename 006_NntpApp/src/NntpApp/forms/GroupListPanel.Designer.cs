@@ -170,7 +170,7 @@ namespace NntpApp.forms {
 
 		private XTextStyle groupText(Newsgroup n) {
 			XTextStyle t = new XTextStyle();
-			t.Shorten = TextShortenAlgorithm.ShortenWord;
+			t.Shorten = TextShortenAlgorithm.Newsgroup;
 
 			Newsgroup g = (Newsgroup)n;
 

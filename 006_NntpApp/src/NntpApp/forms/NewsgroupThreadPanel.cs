@@ -122,7 +122,7 @@ namespace NntpApp.forms {
 		}
 		private XTextStyle GetGroup(Garnefen item) {
 			XTextStyle st = new XTextStyle(item.Newsgroup);
-			st.Shorten = NntpApp.util.TextShortenAlgorithm.SingleEllipse;
+			st.Shorten = NntpApp.util.TextShortenAlgorithm.Newsgroup;
 			
 			return st;
 		}

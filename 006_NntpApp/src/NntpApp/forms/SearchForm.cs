@@ -2,7 +2,6 @@ using NntpApp.controls;
 using NntpApp.nntp;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.server;
-using NntpApp.nntp.zalrador;
 using NntpApp.util;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,7 @@ namespace NntpApp.forms
 	/// Hosts the file, image and full-text search tabs; searchPanel always tracks the panel whose
 	/// text is carried over when the tab changes.
 	/// </summary>
-	public class SearchForm : UserControl, BookmarkTab, XTabControl.TabSelectedListener
+	public class SearchForm : SearchTabBase, BookmarkTab, XTabControl.TabSelectedListener
 	{
 		private static XResource tx = new XResource("SearchForm");
 		private SmallTabControl tabs;
@@ -397,6 +396,31 @@ namespace NntpApp.forms
 			else
 			{
 				useSearchFiles.OpenSearchThread(searchText, category, startSearch);
+			}
+		}
+
+		public override void SetSearchFile(SearchQuery query)
+		{
+			SetSearchFile(query == null ? null : query.SearchText, null);
+		}
+
+		public override void SetSearchThread(SearchQuery query)
+		{
+			SetSearchThread(query == null ? null : query.SearchText, null);
+		}
+
+		public override void SetSearchImage(SearchQuery query)
+		{
+			SetSearchImage(query == null ? null : query.SearchText);
+		}
+
+		public override void SetSearchArticle(SearchQuery query)
+		{
+			tabs.SelectedTab = tabArticleSearch;
+			if (query != null && StringUtil.IsNotEmpty(query.SearchText))
+			{
+				articleSearch.SetSearchText(query.SearchText);
+				articleSearch.CmdStartSearch();
 			}
 		}
 

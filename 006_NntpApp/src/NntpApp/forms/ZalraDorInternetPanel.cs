@@ -60,7 +60,7 @@ namespace NntpApp.forms {
 
       cmdPartner = toolbar.AddItem(Undlof8H["PartnerText"], null, new EventHandler(CmdPartner));
       // Hidden until an account is configured. The AccountChanged handler updates it later.
-      cmdPartner.Visible = AppConfig.Instance.IsAccountConfigured();
+      cmdPartner.Visible = AppConfig.Instance.IsAccountConfigured;
       
       
       cmdPartner.OffsetY = yOffset;
@@ -206,7 +206,7 @@ namespace NntpApp.forms {
         // Only runs outside the designer, so no global handlers are hooked and no page is loaded
         // at design time. A blocked account, or a trial at its download limit, gets the disabled
         // page in place of the default one.
-        if (AccountStatusUpdater.Instance.IsAccountDisabled || (AccountStatusUpdater.Instance.DownloadLimitReached && AppConfig.Instance.IsTrialAccount()))
+        if (AccountStatusUpdater.Instance.IsAccountDisabled || (AccountStatusUpdater.Instance.DownloadLimitReached && AppConfig.Instance.IsTrialAccount))
           checkDisabledAccount();
         else
           openDefaultURL();
@@ -222,7 +222,7 @@ namespace NntpApp.forms {
     private void AppEvents_AccountStatusChanged(AccountStatusEnum status, long limit, bool isFlatrate) {
       // These statuses lead to the disabled page. A reached limit counts only for trial accounts.
       if (status == AccountStatusEnum.Disabled ||
-        (status == AccountStatusEnum.LimitReached && AppConfig.Instance.IsTrialAccount()) ||
+        (status == AccountStatusEnum.LimitReached && AppConfig.Instance.IsTrialAccount) ||
         (status == AccountStatusEnum.CreditCardEarlyExpiraton))
         checkDisabledAccount();
     }
@@ -352,7 +352,7 @@ namespace NntpApp.forms {
 
     private void updateLoggedInAccountName() {
       if (cmdPartner != null) {
-        cmdPartner.Visible = AppConfig.Instance.IsAccountConfigured();
+        cmdPartner.Visible = AppConfig.Instance.IsAccountConfigured;
         toolbar.Invalidate();
       }
     }

@@ -59,7 +59,7 @@ namespace NntpApp.forms
             menuWindow = AddMenuItem(resource["m_tools_download_notification"], Images.Notification, MenuOpenSystemTrayWindow_Click);
             // Shown only while an account is configured; OnAccountChanged keeps this in step
             // later.
-            menuWindow.Visible = nntp.AppConfig.Instance.IsAccountConfigured();
+            menuWindow.Visible = nntp.AppConfig.Instance.IsAccountConfigured;
 			AddMenuItem(resource["m_tools_comment_center"], Images.Comments, delegate{nntp.AppCommandsWindows.Instance.OpenCommentHistory();});
 			//
 			//Stream2Usenet
@@ -491,7 +491,7 @@ namespace NntpApp.forms
             // event is not blocked by the UI.
             ThreadUtilWindows.RunInMainThreadNoWait(this, 
                 delegate {
-                        menuWindow.Visible=nntp.AppConfig.Instance.IsAccountConfigured();
+                        menuWindow.Visible=nntp.AppConfig.Instance.IsAccountConfigured;
                     });
         }
         #endregion

@@ -125,7 +125,7 @@ namespace NntpApp.forms
 		/// </summary>
 		private void InitStyle()
 		{
-			this.order_button.Visible = nntp.AppConfig.Instance.IsTrialAccount();
+			this.order_button.Visible = nntp.AppConfig.Instance.IsTrialAccount;
 			// The toolbar is repainted because changing an item's visibility alone does not redraw
 			// it.
 			this.panel_toolbar.Invalidate();

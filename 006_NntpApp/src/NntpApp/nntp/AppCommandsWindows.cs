@@ -114,8 +114,8 @@ public class AppCommandsWindows : AppCommands
         {
           // Only a configured account that is not a trial is sent to renewal. Trial and
           // unconfigured accounts go to the disabled-account page.
-          if (AppConfig.Instance.IsAccountConfigured() &&
-              !AppConfig.Instance.IsTrialAccount())
+          if (AppConfig.Instance.IsAccountConfigured &&
+              !AppConfig.Instance.IsTrialAccount)
           {
             p.OpenAccountRenewalURL();
           }
@@ -1008,7 +1008,7 @@ public class AppCommandsWindows : AppCommands
 
   bool IsAccountConfigured()
   {
-    return AppConfig.Instance.IsAccountConfigured() &&
+    return AppConfig.Instance.IsAccountConfigured &&
            !AccountStatusUpdater.Instance.IsAccountInvalid;
   }
 

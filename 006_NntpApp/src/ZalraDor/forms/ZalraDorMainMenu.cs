@@ -106,7 +106,7 @@ public class ZalraDorMainMenu: ApplicationMainMenu {
 
         if(NntpApp.nntp.Settings.DeveloperFeaturesEnabled) {
             AddMenuItem(string.Empty, "Test: Zeige FSK-Info", null, delegate { FSKInfoForm.DoShow(); });
-            AddMenuItem(string.Empty, "Test: Zeige Info-Fenster für nicht verfügbares Feature", null, delegate { InfoFeatureNotAvailable.DoShow(DisabledFeature.MyLoad); });
+            AddMenuItem(string.Empty, "Test: Zeige Info-Fenster für nicht verfügbares Feature", null, delegate { InfoFeatureNotAvailable.DoShow(DisabledFeature.ChatWritingDisabled); });
             // Despite its label, this entry gets the public key from the server over RPC, stores
             // it in the app config and saves it. The using block closes the RPC client even if the
             // call throws.

@@ -944,7 +944,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
       ldMyRatingNeutral.Checked = false;
       ratingPictures.SelectedStar = 0;
       ratingAudio.SelectedStar = 0;
-      AppSpecific.Instance.OnDisabledFeatureRequested(DisabledFeature.COMMENTS);
+      AppSpecific.Instance.OnDisabledFeatureRequested(DisabledFeature.CommentWritingDisabled);
       return false;
     } finally {
       // The reset runs after the clearing, so only the nested calls during this one pass are

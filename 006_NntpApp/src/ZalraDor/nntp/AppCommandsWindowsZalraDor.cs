@@ -243,7 +243,7 @@ namespace ZalraDor.nntp
 
 		public void ShowActionLog()
 		{
-			NntpApp.admin.ActionLogForm log = new NntpApp.admin.ActionLogForm();
+			NntpApp.nntp.server.ActionLogForm log = new NntpApp.nntp.server.ActionLogForm();
 			log.Show();
 		}
 

@@ -10,7 +10,7 @@ using NntpApp.controls;
 using NntpApp.nntp;
 
 using ZalraDor.nntp;
-using ZalraDor.util;
+using NntpApp.nntp.server;
 
 namespace ZalraDor.search
 {

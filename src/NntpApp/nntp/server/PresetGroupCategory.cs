@@ -9,19 +9,19 @@ namespace NntpApp.nntp.server
 	/// </summary>
 	public class PresetGroupCategory
 	{
-		public static readonly PresetGroupCategory BinaryGerman = new PresetGroupCategory(10, "german", "nw_b_german.png");
-		public static readonly PresetGroupCategory BinaryEroticVideo = new PresetGroupCategory(11, "erotic_video", "nw_b_xxxmovies.png");
-		public static readonly PresetGroupCategory BinaryEroticImage = new PresetGroupCategory(12, "erotic_image", "nw_b_xxximages.png");
-		public static readonly PresetGroupCategory BinaryMusic = new PresetGroupCategory(14, "music", "nw_b_music.png");
-		public static readonly PresetGroupCategory BinaryVideo = new PresetGroupCategory(15, "video", "nw_b_movies.png");
-		public static readonly PresetGroupCategory BinarySoftware = new PresetGroupCategory(16, "software", "nw_b_software.png");
-		public static readonly PresetGroupCategory BinaryGames = new PresetGroupCategory(17, "games", "nw_b_games.png");
-		public static readonly PresetGroupCategory BinaryBooks = new PresetGroupCategory(18, "books", "nw_b_books.png");
-		public static readonly PresetGroupCategory BinaryFrench = new PresetGroupCategory(20, "french", "nw_b_french.png");
-		public static readonly PresetGroupCategory BinaryDutch = new PresetGroupCategory(21, "dutch", "nw_b_dutch.png");
-		public static readonly PresetGroupCategory BinaryItalian = new PresetGroupCategory(22, "italian", "nw_b_italian.png");
-		public static readonly PresetGroupCategory BinarySpanish = new PresetGroupCategory(23, "spanish", "nw_b_spanish.png");
-		public static readonly PresetGroupCategory BinaryEnglish = new PresetGroupCategory(24, "english", "nw_b_english.png");
+		public static readonly PresetGroupCategory BinaryGerman = new PresetGroupCategory(10, "german", XImage.BinGerman);
+		public static readonly PresetGroupCategory BinaryEroticVideo = new PresetGroupCategory(11, "erotic_video", XImage.BinEroticVideos);
+		public static readonly PresetGroupCategory BinaryEroticImage = new PresetGroupCategory(12, "erotic_image", XImage.BinEroticImages);
+		public static readonly PresetGroupCategory BinaryMusic = new PresetGroupCategory(14, "music", XImage.BinMusic);
+		public static readonly PresetGroupCategory BinaryVideo = new PresetGroupCategory(15, "video", XImage.BinVideo);
+		public static readonly PresetGroupCategory BinarySoftware = new PresetGroupCategory(16, "software", XImage.BinSoftware);
+		public static readonly PresetGroupCategory BinaryGames = new PresetGroupCategory(17, "games", XImage.BinGames);
+		public static readonly PresetGroupCategory BinaryBooks = new PresetGroupCategory(18, "books", XImage.BinBooks);
+		public static readonly PresetGroupCategory BinaryFrench = new PresetGroupCategory(20, "french", XImage.BinFrench);
+		public static readonly PresetGroupCategory BinaryDutch = new PresetGroupCategory(21, "dutch", XImage.BinDutch);
+		public static readonly PresetGroupCategory BinaryItalian = new PresetGroupCategory(22, "italian", XImage.BinItalian);
+		public static readonly PresetGroupCategory BinarySpanish = new PresetGroupCategory(23, "spanish", XImage.BinSpanish);
+		public static readonly PresetGroupCategory BinaryEnglish = new PresetGroupCategory(24, "english", XImage.BinEnglish);
 
 		/// <summary>Every binary category, content kinds first, then languages.</summary>
 		public static readonly PresetGroupCategory[] AllBinary = {
@@ -31,9 +31,9 @@ namespace NntpApp.nntp.server
 
 		public readonly int ID;
 		private readonly string key;
-		public readonly string Icon;
+		public readonly XImage Icon;
 
-		private PresetGroupCategory(int id, string key, string icon)
+		private PresetGroupCategory(int id, string key, XImage icon)
 		{
 			ID = id;
 			this.key = key;

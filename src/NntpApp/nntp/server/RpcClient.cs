@@ -1198,6 +1198,26 @@ namespace NntpApp.nntp.server
 			return ReadVersionInfo();
 		}
 
+		/// <summary>
+		/// Writes the setup of the release to the stream as it comes, telling the percent done.
+		/// </summary>
+		public void GetReleaseSetup(UpdateVersionInfo info, System.IO.Stream output, UpdateProgressDlg progress)
+		{
+			BeginAnonymous("GetReleaseSetup");
+			str.SendString(info.Version);
+			str.SendInt((int)info.Variant);
+			NoReceiveTimeout();
+			CheckError();
+			long total = str.GetLong();
+			long done = 0;
+			while (str.GetBool()) {
+				byte[] chunk = str.GetByteArray(MaxBytes);
+				output.Write(chunk, 0, chunk.Length);
+				done += chunk.Length;
+				progress(info, total > 0 ? (int)(done * 100 / total) : 100);
+			}
+		}
+
 		public List<UpdateStat> GetUpdateStat()
 		{
 			Begin("GetUpdateStat");
@@ -1372,6 +1392,17 @@ namespace NntpApp.nntp.server
 			str.SendString(poster);
 			CheckError();
 			return str.GetString();
+		}
+
+		/// <summary>
+		/// Gives the thread a new title; the chat room is told.
+		/// </summary>
+		public void RenameThread(long threadID, string title)
+		{
+			Begin("RenameThread");
+			str.SendLong(threadID);
+			str.SendString(title);
+			CheckError();
 		}
 
 		public void JoinThreads(long[] threadIDs, string title)

@@ -1,4 +1,5 @@
 using System;
+using NntpApp.util;
 
 namespace NntpApp.nntp.thumbnail
 {
@@ -48,6 +49,22 @@ namespace NntpApp.nntp.thumbnail
 			get { return ThumbHeight; }
 		}
 		#endregion
+
+		/// <summary>
+		/// Sorts by file name, then by file id.
+		/// </summary>
+		public class SortFileName : DelegateComparer<Thumbnail>
+		{
+			public override IComparable Get(Thumbnail t)
+			{
+				return t.FileName;
+			}
+
+			public override IComparable Get2(Thumbnail t)
+			{
+				return t.FileID;
+			}
+		}
 
 		/// <summary>
 		/// The file the picture shows, the same object each time.

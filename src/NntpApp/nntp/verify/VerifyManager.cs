@@ -91,10 +91,14 @@ namespace NntpApp.nntp.verify {
 			return list;
 		}
 
-		/// <summary>Checks a file against its description.</summary>
+		/// <summary>
+		/// Checks a file against its description: shorter than described is Incomplete (a partial
+		/// download), other differences are Damaged.
+		/// </summary>
 		public static VerifyStatus Verify(VerifyFileInfo inf, string path) {
 			FileInfo fi = new FileInfo(path);
 			if (!fi.Exists) return VerifyStatus.NotFound;
+			if (inf.IsSize && fi.Length < inf.Size) return VerifyStatus.Incomplete;
 			if (inf.IsSize && fi.Length != inf.Size) return VerifyStatus.Damaged;
 			if (inf.IsMD5) {
 				using (MD5 md5 = MD5.Create())

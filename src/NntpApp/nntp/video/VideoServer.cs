@@ -96,7 +96,7 @@ namespace NntpApp.nntp.video
 					port = p;
 					error = null;
 					state = StateEnum.started;
-					ThreadUtil.StartThread("VideoServer", Run);
+					ThreadUtil.StartThread("VideoServer", Run, delegate { s.Stop(); });
 					AppLog.Log("VideoServer started on port " + port);
 				}
 				catch (Exception ex)

@@ -59,7 +59,7 @@ public class ChatMessageControl : UserControl {
    // Mark messages from a username:
    private Map<string, List<ChatMessage>> userToMessages = new Map<string, List<ChatMessage>>();
    private string highlightUser = null;
-   public Color ColorHighlight = GraphicsUtil.ColorFromXColor(PlatformSpecific.Instance.GetTextMarkerColor());
+   public Color ColorHighlight = GraphicsUtil.ColorFromXColor(PlatformSpecificNntpApp.Instance.GetTextMarkerColor());
 
    // Fonts
    private Font fontText = null;

@@ -9,7 +9,7 @@ using NntpApp.nntp;
 using NntpApp.nntp.server;
 using NntpApp.util;
 using NntpApp.controls;
-using NntpApp.nntp.server.RpcClient;
+using static NntpApp.nntp.server.RpcClient;
 
 namespace NntpApp.nntp.chat {
 	//---------------------------------------------------------------------------

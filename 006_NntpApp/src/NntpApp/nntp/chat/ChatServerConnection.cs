@@ -224,7 +224,7 @@ namespace NntpApp.nntp.chat {
 
         private void ConnectAndRunLoop() {
             // Without a configured account, the ChatRead server type is used.
-            reader = new RpcClient(!AppConfig.Instance.IsAccountConfigured() ? RpcClient.ServerType.ChatRead : RpcClient.ServerType.Default);
+            reader = new RpcClient(!AppConfig.Instance.IsAccountConfigured ? RpcClient.ServerType.ChatRead : RpcClient.ServerType.Default);
 
             connected = true;
 

@@ -905,7 +905,7 @@ namespace NntpApp.nntp.chat
             if (! ServerPermission.ChatWriteAllowed)
             {
                 this.textBox.Text = "";
-                forms.InfoFeatureNotAvailable.DoShow(forms.InfoFeatureNotAvailable.Message.ChatWritingDisabled);
+                ZalraDor.forms.InfoFeatureNotAvailable.DoShow(DisabledFeature.ChatWritingDisabled);
                 return false;
             }
             return true;

@@ -492,7 +492,7 @@ namespace NntpApp.nntp.config
 
 					RpcClient.TestResultEnum tr;
 					
-					bool configured = AppConfig.Instance.IsAccountConfigured();
+					bool configured = AppConfig.Instance.IsAccountConfigured;
 					if (configured)
 					{
 						using (RpcClient mub = new RpcClient())

@@ -112,7 +112,7 @@ namespace NntpApp.nntp.config
 			oldLogin = AppConfig.Instance.GetLogin();
 			if (oldLogin == null)
 				oldLogin = "";
-			oldPassword = PlatformSpecific.Instance.GetUser();
+			oldPassword = PlatformSpecific.Instance.GetPassword();
 			if (oldPassword == null)
 				oldPassword = "";
 			txtUser.Text = oldLogin;

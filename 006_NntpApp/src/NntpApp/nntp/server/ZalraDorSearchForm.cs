@@ -237,7 +237,7 @@ namespace NntpApp.nntp.server
 		private XTextStyle GetGroupStyle( string group )
 		{
 			XTextStyle r = new XTextStyle( group );
-			r.Shorten = TextShortenAlgorithm.NewsgroupShortener;
+			r.Shorten = TextShortenAlgorithm.Newsgroup;
 			return r;
 		}
 		

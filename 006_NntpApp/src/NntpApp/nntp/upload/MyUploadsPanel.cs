@@ -221,7 +221,7 @@ namespace NntpApp.nntp.upload
                 List<Upload> uploads;
                 // Without a configured account there is no server call. An empty list is shown
                 // instead.
-                if (AppConfig.Instance.IsAccountConfigured())
+                if (AppConfig.Instance.IsAccountConfigured)
                 {
                     using (RpcClient rpcClient = new RpcClient(RpcClient.ServerType.UPLOAD))
                     {

@@ -352,7 +352,7 @@ namespace NntpApp.nntp.watch
 		private XTextStyle GetNewsgroupStyle(string a)
 		{
 			XTextStyle s = new XTextStyle(a);
-			s.Shorten = TextShortenAlgorithm.Path;
+			s.Shorten = TextShortenAlgorithm.Newsgroup;
 			return s;
 		}
 

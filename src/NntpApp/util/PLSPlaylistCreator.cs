@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
-namespace NntpApp.nntp.audio
+namespace NntpApp.util
 {
 	/// <summary>
 	/// Writes a playlist in the PLS format that media players read: a [playlist] section with

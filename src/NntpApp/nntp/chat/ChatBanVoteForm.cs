@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace NntpApp.nntp.chat
+{
+	public class ChatBanVoteForm : Form
+	{
+	}
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using NntpApp.nntp;
+using NntpApp.task;
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	/// <summary>
+	/// The download queue: a download fetches the parts of a post from the news server
+	/// (scripts/newsserver.sh, found through the settings) and joins them into the file; while the
+	/// downloads or the task are paused nothing starts, and a canceled task leaves the queue.
+	/// </summary>
+	public class TaskDownloadTests
+	{
+		private static readonly object sync = new object();
+
+		private static void Init()
+		{
+			WebTestApp.Init();
+			AppConfig.Instance.Set(NewsServerList.KeyNntpServer, "127.0.0.1");
+			AppConfig.Instance.SetNntpPort(int.Parse(Environment.GetEnvironmentVariable("NNTP_PORT") ?? "11119"));
+			AppConfig.Instance.SetNntpConnections(2);
+		}
+
+		private static Task WaitFinished(Task task, int seconds)
+		{
+			ManualResetEvent done = new ManualResetEvent(false);
+			TaskManager.TaskFinishedHandler h = delegate(Task t) { if (t == task) done.Set(); };
+			TaskManager.Instance.TaskFinished += h;
+			try {
+				if (!TaskManager.Instance.GetVisibleTasks().Contains(task)) return task;
+				return done.WaitOne(seconds * 1000) ? task : null;
+			} finally {
+				TaskManager.Instance.TaskFinished -= h;
+			}
+		}
+
+		[Fact]
+		public void DownloadJoinsThePartsIntoTheFile()
+		{
+			lock (sync) {
+				Init();
+				string group = Environment.GetEnvironmentVariable("NNTP_GROUP") ?? "alt.binaries.test.zalrador";
+				string folder = Path.Combine(Path.GetTempPath(), "dl-" + Guid.NewGuid().ToString("N"));
+				AppConfig.Instance.SetDownloadFolder(folder);
+				ArticleMultipart file = new ArticleMultipart();
+				file.Subject = "[1/1] - \"testfile.bin\" yEnc (1/3) 3000";
+				file.Newsgroup = group;
+				file.TotalParts = 3;
+				for (int i = 1; i <= 3; i++) {
+					Article part = new Article();
+					part.MessageID = "<zalrador-yenc-" + i + "@zalrador.test>";
+					part.Subject = "[1/1] - \"testfile.bin\" yEnc (" + i + "/3) 3000";
+					part.Newsgroup = group;
+					part.Size = 1400;
+					file.Add(part, i);
+				}
+
+				List<Task> created = new List<Task>();
+				TaskManager.TaskCreatedListHandler h = delegate(List<Task> list) { created.AddRange(list); };
+				TaskManager.Instance.TaskCreatedList += h;
+				try {
+					new TaskDownload(group, "<thread@zalrador.test>", "test thread", new List<Article> { file }, true).Run();
+				} finally {
+					TaskManager.Instance.TaskCreatedList -= h;
+				}
+				TaskDownload task = (TaskDownload)Assert.Single(created);
+				Assert.NotNull(WaitFinished(task, 30));
+
+				Assert.Null(task.Error);
+				Assert.Equal(100, task.Progress);
+				byte[] expected = new byte[3000];
+				for (int i = 0; i < expected.Length; i++) expected[i] = (byte)((i * 7 + i / 256) % 256);
+				Assert.Equal(Path.Combine(folder, "testfile.bin"), file.DownloadFile);
+				Assert.Equal(expected, File.ReadAllBytes(file.DownloadFile));
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void PausedDownloadWaitsAndCanceledLeavesTheQueue()
+		{
+			lock (sync) {
+				Init();
+				Article article = new Article();
+				article.MessageID = "<paused-" + Guid.NewGuid().ToString("N") + "@zalrador.test>";
+				article.Subject = "paused.bin";
+				article.Newsgroup = "alt.binaries.test.zalrador";
+				TaskDownload task = new TaskDownload(article.Newsgroup, "<t@zalrador.test>", "paused", article);
+				AppEvents.SetPauseDownloads(true);
+				try {
+					task.Start();
+					Thread.Sleep(1500);
+					Assert.Equal(DateTime.MinValue, task.DateStarted);
+					Assert.Contains(task, TaskManager.Instance.GetVisibleTasks());
+
+					// The task's own pause holds it when the downloads resume.
+					task.Paused = true;
+					AppEvents.SetPauseDownloads(false);
+					Thread.Sleep(1500);
+					Assert.Equal(DateTime.MinValue, task.DateStarted);
+
+					task.Canceled = true;
+					Assert.NotNull(WaitFinished(task, 10));
+					Assert.DoesNotContain(task, TaskManager.Instance.GetVisibleTasks());
+					Assert.Equal(DateTime.MinValue, task.DateStarted);
+				} finally {
+					AppEvents.SetPauseDownloads(false);
+				}
+			}
+		}
+	}
+}
