@@ -60,7 +60,7 @@ namespace NntpApp.controls
 			InitToolbar();
 			WinUtil.InitColors(this);
 
-			toolbar.InheritBackColor(this);
+			WinUtil.InheritBackColor(this, toolbar);
 		}
 
 		void InitToolbar()

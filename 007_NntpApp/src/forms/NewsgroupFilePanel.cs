@@ -198,7 +198,7 @@ namespace NntpApp.forms
             Controls.Remove(articleContextMenu);
 
             InitTable();
-            audio.ArticleDragAndDrop.SetupDragAndDropForTable(table, articleCommands);
+            nntp.audio.ArticleDragAndDrop.SetupDragAndDropForTable(table, articleCommands);
 
             myStatusChangedHandler = new StatusChangedHandler(StatusChanged);
             // Static event; Dispose must unsubscribe or the panel stays reachable and keeps

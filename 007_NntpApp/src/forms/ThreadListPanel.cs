@@ -127,7 +127,7 @@ namespace NntpApp.forms
 
 		private Image GetIcon(Garnefen fg)
 		{
-			string icon = NntpUtil.GetThreadIcon(fg, false, true);
+			XImage icon = NntpUtil.GetThreadIcon(fg, false, true);
 			return Images.Get(icon);
 		}
 

@@ -18,7 +18,7 @@ public class GarnefenToolbar : UserControl
     {
 		InitializeComponent();
         InitToolbar();
-		toolbar.InheritBackColor(this);
+		WinUtil.InheritBackColor(this, toolbar);
     }
 
     private void InitToolbar()

@@ -89,7 +89,7 @@ namespace NntpApp.garnefen {
 
     Image colStatus(T fg)
     {
-      string name = NntpUtil.GetThreadIcon(fg, true, true);
+      XImage name = NntpUtil.GetThreadIcon(fg, true, true);
       return Images.Get(name);
     }
 

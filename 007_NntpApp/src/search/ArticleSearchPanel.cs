@@ -40,7 +40,7 @@ namespace NntpApp.search {
 			// Back and forward act on the embedded browser's own history.
 			this.toolbarNav.AddItem("bArrowLeft", resources, null, Images.ArrowLeftGreen, new EventHandler(delegate (object sender, EventArgs e) { webbrowserControl.GoBack(); }));
 			this.toolbarNav.AddItem("bArrowRight", resources, null, Images.ArrowRightGreen, new EventHandler(delegate (object sender, EventArgs e) { webbrowserControl.GoForward(); }));
-			this.toolbarNav.InheritBackColor(this);
+			WinUtil.InheritBackColor(this, this.toolbarNav);
 		}
 
 		protected override void Dispose(bool disposing) {

@@ -53,12 +53,17 @@ namespace NntpApp.nntp
 			}
 		}
 
+		/// <summary>
+		/// Marked downloaded, or its downloaded file is still there.
+		/// </summary>
 		public bool IsDownloaded
 		{
 			get
 			{
 				ViewState state = GetState();
-				return state == ViewState.Downloaded || state == ViewState.Opened;
+				if (state == ViewState.Downloaded || state == ViewState.Opened) return true;
+				string file = DownloadFile;
+				return file != null && File.Exists(file);
 			}
 		}
 

@@ -153,7 +153,7 @@ namespace NntpApp.task {
 				ArticleDecoder probe = new ArticleDecoder();
 				decoder = probe;
 				probe.LimitDecodedParts = 1;
-				probe.Decode(groupName, article, NntpClient.Priority.Normal, null);
+				probe.Decode(groupName, article, NntpClient.Priority.DOWNLOAD, null);
 				if (Canceled || Paused) return StopTry(before);
 				if (!probe.IsFile) {
 					// A text post has no file to store.
@@ -163,12 +163,32 @@ namespace NntpApp.task {
 				string path = NntpUtil.GetDownloadPath(article, groupName, probe.FileName, threadTitle);
 				FileUtil.CreateFolder(FileNameUtil.GetFolder(path));
 
+				// The thread's entry counts this download as active with its size; the decoder adds
+				// the bytes done.
+				DownloadProgress.ProgressEntry entry = DownloadProgress.GetEntry(threadID, groupName, true);
+				lock (entry) {
+					entry.BeginUpdate();
+					entry.CountActive++;
+					entry.BytesTotal += article.Size;
+					entry.EndUpdate();
+				}
 				ArticleDecoder full = new ArticleDecoder();
 				decoder = full;
-				full.Progress = DownloadProgress.GetEntry(threadID, groupName, true);
+				full.Progress = entry;
 				full.ProgressTask = this;
-				full.Decode(groupName, article, NntpClient.Priority.Normal, path);
-				if (Canceled || Paused) return StopTry(before);
+				bool stopped;
+				try {
+					full.Decode(groupName, article, NntpClient.Priority.DOWNLOAD, path);
+				} finally {
+					stopped = Canceled || Paused;
+					lock (entry) {
+						entry.BeginUpdate();
+						entry.CountActive--;
+						if (stopped) entry.BytesTotal -= article.Size;
+						entry.EndUpdate();
+					}
+				}
+				if (stopped) return StopTry(before);
 
 				path = full.GetDownloadPath();
 				article.DownloadFile = path;

@@ -396,12 +396,7 @@ namespace NntpApp.util
 		/// </summary>
 		public static string GetDownloadPath(Article article, string newsgroup, string fileName, string threadTitle)
 		{
-			string folder = AppConfig.Instance.GetDownloadFolder();
-			string group = article.GetNewsgroup(newsgroup);
-			if (AppConfig.Instance.GetDownloadFolderNewsgroup() && StringUtil.IsNotEmpty(group))
-				folder = Path.Combine(folder, FileNameUtil.FixDownloadFilename(group));
-			if (AppConfig.Instance.GetDownloadFolderGarnefen() && StringUtil.IsNotEmpty(threadTitle))
-				folder = Path.Combine(folder, FileNameUtil.FixDownloadFilename(threadTitle));
+			string folder = AppConfig.Instance.GetDownloadFolder(article, article.GetNewsgroup(newsgroup), threadTitle);
 			return Path.Combine(folder, FileNameUtil.FixDownloadFilename(fileName));
 		}
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using NntpApp.nntp;
+using NntpApp.nntp.newzbin;
 using NntpApp.task;
 using Xunit;
 
@@ -72,11 +73,86 @@ namespace NntpApp.Tests
 
 				Assert.Null(task.Error);
 				Assert.Equal(100, task.Progress);
-				byte[] expected = new byte[3000];
-				for (int i = 0; i < expected.Length; i++) expected[i] = (byte)((i * 7 + i / 256) % 256);
 				Assert.Equal(Path.Combine(folder, "testfile.bin"), file.DownloadFile);
-				Assert.Equal(expected, File.ReadAllBytes(file.DownloadFile));
+				Assert.Equal(ExpectedTestFile(), File.ReadAllBytes(file.DownloadFile));
 				Directory.Delete(folder, true);
+			}
+		}
+
+		private static byte[] ExpectedTestFile()
+		{
+			byte[] expected = new byte[3000];
+			for (int i = 0; i < expected.Length; i++) expected[i] = (byte)((i * 7 + i / 256) % 256);
+			return expected;
+		}
+
+		[Fact]
+		public void ImportedNzbIsDownloaded()
+		{
+			lock (sync) {
+				Init();
+				string group = Environment.GetEnvironmentVariable("NNTP_GROUP") ?? "alt.binaries.test.zalrador";
+				string folder = Path.Combine(Path.GetTempPath(), "nzb-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				AppConfig.Instance.SetDownloadFolder(folder);
+				NewzbinFile.NFile file = new NewzbinFile.NFile();
+				file.Subject = "[1/1] - \"testfile.bin\" yEnc (1/3) 3000";
+				file.Poster = "Zalrador Test <test@zalrador.test>";
+				file.Groups.Add(group);
+				for (int i = 1; i <= 3; i++) {
+					NewzbinFile.NSegment seg = new NewzbinFile.NSegment();
+					seg.Number = i;
+					seg.Bytes = 1400;
+					seg.MessageID = "zalrador-yenc-" + i + "@zalrador.test";
+					file.Segments.Add(seg);
+				}
+				string nzb = Path.Combine(folder, "import.nzb");
+				new NewzbinFileCreate().Export(new List<NewzbinFile.NFile> { file }, nzb);
+
+				List<Task> created = new List<Task>();
+				TaskManager.TaskCreatedListHandler h = delegate(List<Task> list) { created.AddRange(list); };
+				TaskManager.Instance.TaskCreatedList += h;
+				try {
+					NewzbinFile loaded = new NewzbinFile();
+					loaded.Load(nzb);
+					NewzbinUtil.ImportNewzbinFiles(loaded.Files, nzb);
+				} finally {
+					TaskManager.Instance.TaskCreatedList -= h;
+				}
+				TaskDownload task = (TaskDownload)Assert.Single(created);
+				Assert.NotNull(WaitFinished(task, 30));
+				Assert.Null(task.Error);
+				Assert.Equal(ExpectedTestFile(), File.ReadAllBytes(task.GetArticle().DownloadFile));
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void MovedTasksGoToTheTopOrBottomOfTheQueue()
+		{
+			lock (sync) {
+				Init();
+				AppEvents.SetPauseDownloads(true);
+				List<Task> tasks = new List<Task>();
+				try {
+					for (int i = 0; i < 3; i++) {
+						Article a = new Article();
+						a.MessageID = "<order-" + i + "-" + Guid.NewGuid().ToString("N") + "@zalrador.test>";
+						a.Subject = "order" + i;
+						a.Newsgroup = "alt.binaries.test.zalrador";
+						TaskDownload t = new TaskDownload(a.Newsgroup, "<t@zalrador.test>", "order", a);
+						t.Start();
+						tasks.Add(t);
+					}
+					TaskDownloadScheduler.Instance.MoveTasks(new List<Task> { tasks[2] }, true);
+					TaskDownloadScheduler.Instance.MoveTasks(new List<Task> { tasks[0] }, false);
+					List<Task> queue = TaskManager.Instance.GetVisibleTasks().FindAll(t => tasks.Contains(t));
+					Assert.Equal(new[] { tasks[2], tasks[1], tasks[0] }, queue.ToArray());
+				} finally {
+					foreach (Task t in tasks) t.Canceled = true;
+					AppEvents.SetPauseDownloads(false);
+				}
+				foreach (Task t in tasks) Assert.NotNull(WaitFinished(t, 10));
 			}
 		}
 

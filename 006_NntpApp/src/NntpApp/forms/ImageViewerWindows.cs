@@ -85,7 +85,7 @@ namespace NntpApp.forms
                 new System.EventHandler(toolItemClickPrevious));
             itemNext = toolbar.AddItem(xresource_["tool.next"], NntpApp.Images.ArrowRightGreen,
                 new System.EventHandler(toolItemClickNext));
-            itemNext.Style = controls.XToolbarStyle.SwitchItem;
+            itemNext.Style = controls.XToolbarStyle.Check;
             itemWindowFS = toolbar.AddItem(xresource_["tool.fs"], NntpApp.Images.Window,
                 new System.EventHandler(toolItemClickFS));
             itemWindowFS.BeginGroup = true;

@@ -11,7 +11,6 @@ using NntpApp.nntp.config;
 using NntpApp.nntp.server;
 using NntpApp.nntp.thumbnail;
 using NntpApp.util;
-using NntpUN.ex;
 
 namespace NntpApp.forms {
 public class ThumbnailPanel : UserControl, IThumbnailPanel, TabSelectedListener

@@ -31,7 +31,7 @@ namespace ZalraDor.config
 		public override void InitToolbar()
 		{
 			toolbar.BackColor = WinUtil.ColorControlLight;
-			toolbar.DefaultStyle = NntpApp.controls.XToolbarStyle.Small;
+			toolbar.DefaultStyle = NntpApp.controls.XToolbarStyle.ImageLeft;
 
 			AddToolbarItem(ConfigTabID.Account, resources, resources[@"Toolbar.Account"], Images.Identity_32x32);
 			AddToolbarItem(ConfigTabID.Download, resources, resources[@"Toolbar.Download"], Images.ToolbarTransferlist);

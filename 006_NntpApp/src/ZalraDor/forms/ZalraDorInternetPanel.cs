@@ -64,7 +64,7 @@ namespace ZalraDor.forms {
 
 			int bannerYOffset = 2;
 
-			toolbar.DefaultStyle = XToolbarStyle.Copyright;
+			toolbar.DefaultStyle = XToolbarStyle.Link;
 			tbiPromotion = toolbar.AddItem(null, resToolbarFontBold, null, null, new EventHandler(HandleClickPromo));
 			tbiPromotion.Visible = false;
 			tbiPromotion.OffsetY = bannerYOffset;

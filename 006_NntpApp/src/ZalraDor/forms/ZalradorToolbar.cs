@@ -37,7 +37,7 @@ public class ZalradorToolbar : UserControl {
 
         // The style is set before the items are added, so it can serve as the default for each
         // one.
-        toolbar.DefaultStyle = XToolbarStyle.IconOnly;
+        toolbar.DefaultStyle = XToolbarStyle.ImageLeft;
         toolbar.AddItem("tool.newsgroups", text, text["text"], Images.ToolbarNewsgroups, delegate { AppCommandsWindowsZalraDor.Instance.OpenGroupListTab(); });
         toolbar.AddItem("tool.search", text, text["text"], Images.ToolbarSearch, delegate { AppCommandsWindows.Instance.OpenSearchTab(); });
         toolbar.AddItem("tool.upload", text, text["text"], Images.ToolbarTransferlist, delegate { AppCommandsWindows.Instance.OpenQueueTab(); });

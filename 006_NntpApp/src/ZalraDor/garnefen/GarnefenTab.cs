@@ -251,7 +251,7 @@ namespace ZalraDor.garnefen
             if (StringUtil.IsNotEmpty(this.groupNane))
             {
                 XToolbarItem item = Toolbar.AddItem(Messages.SectionMisc, resMisc, this.groupNane, Images.Folder, TabPageGarnefen_Click);
-                item.Style = XToolbarStyle.TextLink;
+                item.Style = XToolbarStyle.Link;
             }
 
             // A size of zero or less leaves out the size item.
@@ -259,7 +259,7 @@ namespace ZalraDor.garnefen
             {
                 XTextStyle size = NntpUtil.FormatSizeStyle(garnefen.Size);
                 XToolbarItem item = Toolbar.AddItem(Messages.SectionGarnefen, resMisc, size.Text, null, TabPageContentNfo_Click);
-                item.Style = XToolbarStyle.TextLink;
+                item.Style = XToolbarStyle.Link;
                 item.Color = WinUtil.ToColor(size.Color);
             }
 
@@ -287,7 +287,7 @@ namespace ZalraDor.garnefen
                 }
 
                 XToolbarItem item = Toolbar.AddItem(Messages.SectionMisc, resMisc, text, Images.Get(star), TabPageMeta_Click);
-                item.Style = XToolbarStyle.ImageTextLink;
+                item.Style = XToolbarStyle.Link;
             }
 
             // The author field is overwritten here and later used by Author_Click, so the author
@@ -299,7 +299,7 @@ namespace ZalraDor.garnefen
                 if (NntpUtil.IsValidAuthor(author))
                 {
                     XToolbarItem item = Toolbar.AddItem(Messages.SectionGarnefen, resMisc, author, null, Author_Click);
-                    item.Style = XToolbarStyle.TextLink;
+                    item.Style = XToolbarStyle.Link;
                 }
             }
 

@@ -10,6 +10,7 @@ using NntpApp.nntp.autodl;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.chat;
 using NntpApp.wizard;
+using NntpApp.garnefen;
 
 namespace NntpApp.nntp.server
 {
