@@ -35,7 +35,7 @@ namespace NntpApp.controls
 	{
 	}
 
-	public class TableRarItem : Table<NntpApp.rar.UnRarForm.RarItem>
+	public class TableRarItem : Table<NntpApp.nntp.rar.UnRarForm.RarItem>
 	{
 	}
     

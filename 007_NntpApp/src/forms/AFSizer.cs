@@ -60,7 +60,7 @@ namespace NntpApp.forms
         public AFSizerItem Add(int width, int height)
         {
             // Creates a fixed spacer that does not grow.
-            Add(new AFSizerItem(width, height, 0, new AFSizerFlags()));
+            items.Add(new AFSizerItem(width, height, 0, new AFSizerFlags()));
             return this.LastItem;
         }
 

@@ -126,12 +126,12 @@ namespace NntpApp.forms
             // Adjust for borders
             pos.X += LeftBorder;
             pos.Y += TopBorder;
-            // Only the right and bottom borders are subtracted from size, so the left and top ones
-            // only move the position.
-            size.Width -= RightBorder;
-            size.Height -= BottomBorder;
+            // All four borders are taken from the size; the left and top ones also move the
+            // position.
+            size.Width -= LeftBorder + RightBorder;
+            size.Height -= TopBorder + BottomBorder;
             // Give some more space to control if GROW flag is set
-            if ((this.Flags | AFSizerFlags.Expand) != 0)
+            if ((this.Flags & AFSizerFlags.Expand) != 0)
             {
 
             }
@@ -143,20 +143,20 @@ namespace NntpApp.forms
                 minSize.Width = Math.Min(size.Width, minSize.Width);
                 minSize.Height = Math.Min(size.Height, minSize.Height);
                 // Adjust X position wrt alignment type
-                if ((Alignment | AFAlignment.AlignCenterHorizontal) != 0)
+                if (Alignment == AFAlignment.AlignCenterHorizontal || Alignment == AFAlignment.AlignCenter)
                 {
                     pos.X += (size.Width - minSize.Width) / 2;
                 }
-                else if ((Alignment | AFAlignment.AlignRight) != 0)
+                else if (Alignment == AFAlignment.AlignRight)
                 {
                     pos.X += size.Width - minSize.Width;
                 }
                 // Adjust Y position wrt alignment type
-                if ((Alignment | AFAlignment.AlignCenterVertical) != 0)
+                if (Alignment == AFAlignment.AlignCenterVertical || Alignment == AFAlignment.AlignCenter)
                 {
                     pos.Y += (size.Height - minSize.Height) / 2;
                 }
-                else if ((Alignment | AFAlignment.AlignBottom) != 0)
+                else if (Alignment == AFAlignment.AlignBottom)
                 {
                     pos.Y += size.Height - minSize.Height;
                 }

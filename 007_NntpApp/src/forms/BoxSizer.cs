@@ -29,7 +29,7 @@ namespace NntpApp.forms
         {
             // The spacer takes space only along the main axis, so a horizontal sizer gets spacer x
             // 0 and a vertical one 0 x spacer.
-            Add(new AFSizerItem(Orientation != BoxSizerOrientation.Horizontal ? 0 : spacer,
+            Items.Add(new AFSizerItem(Orientation != BoxSizerOrientation.Horizontal ? 0 : spacer,
                 Orientation != BoxSizerOrientation.Vertical ? 0 : spacer, 0, 0));
         }
 
@@ -96,12 +96,21 @@ namespace NntpApp.forms
                 // The denominator shrinks along with the remaining space, so the last proportional
                 // item takes exactly what is left.
                 proportionSum -= item.Proportion;
-                if(Orientation == BoxSizerOrientation.Horizontal)
+                // Across the orientation every item gets the sizer's full extent and aligns or
+                // expands in it.
+                if(Orientation == BoxSizerOrientation.Horizontal) {
                     size.Width += grow;
-                else
+                    size.Height = this.Size.Height;
+                } else {
                     size.Height += grow;
-                // Every item is given the same pos, which is never advanced along the orientation.
+                    size.Width = this.Size.Width;
+                }
+                // Items follow one another along the orientation.
                 item.SetDimension(pos, size);
+                if(Orientation == BoxSizerOrientation.Horizontal)
+                    pos.X += size.Width;
+                else
+                    pos.Y += size.Height;
             }
         }
 

@@ -106,7 +106,7 @@ namespace NntpApp.garnefen {
     XTextStyle colCount(T fg)
     {
       XTextStyle item = new XTextStyle(fg.CountFiles.ToString());
-      item.Align = TextAlign.Right;
+      item.Align = 2;
       // Groups with 0 or 1 files are greyed out.
       if (fg.CountFiles <= 1) {
         item.Color = XColor.DimGray;

@@ -20,7 +20,6 @@ using NntpApp.nntp.autodl;
 using NntpApp.nntp.newzbin;
 using NntpApp.nntp.server;
 using NntpApp.nntp.update;
-using NntpApp.rar;
 using NntpApp.scheduler;
 using NntpApp.task;
 using NntpApp.update;

@@ -479,7 +479,9 @@ namespace NntpApp.util
 
             if (control is Form)
             {
+#if WXWIDGETS
                 control.ApplyBackColor = true;
+#endif
                 control.BackColor = ColorControl;
             }
             

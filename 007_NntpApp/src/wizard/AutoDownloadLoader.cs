@@ -9,7 +9,6 @@ using NntpApp.nntp;
 using NntpApp.task;
 using NntpApp.nntp.verify;
 using NntpApp.nntp.autodl;
-using NntpApp.ui.win;
 using NntpApp.par;
 using NntpApp;
 

@@ -1,7 +1,5 @@
 using NntpApp.nntp;
-using NntpApp.ui.controls;
 using NntpApp.nntp.autodl;
-using NntpApp.ui.win;
 
 namespace NntpApp.wizard
 {

@@ -169,7 +169,7 @@ namespace NntpApp.wizard
 		private XTextStyle colTaskFiles(DownloadWizardSelectLoader.DownloadItem item)
 		{
 			XTextStyle style = new XTextStyle(item.NumFiles.ToString());
-			style.Align = HorizontalAlignment.Right;
+			style.Align = 2;
 			return style;
 		}
 

@@ -147,7 +147,7 @@ namespace NntpApp.wizard {
 
 		private XTextStyle colTaskFiles (DownloadWizardSelectLoader.DownloadItem item) {
 			XTextStyle xts = new XTextStyle (item.NumFiles.ToString ());
-			xts.Align = StringAlignment.Center;
+			xts.Align = (int)StringAlignment.Center;
 			return xts;
 		}
 

@@ -25,6 +25,11 @@ namespace NntpApp.nntp
 
 		public const int ThreadTypeContainsPar = 1024;
 
+		public const int FLAG_UPLOAD = 1;
+		public const int FLAG_CONTAINS_THUMBNAILS = 2;
+		public const int FLAG_UPDATING = 4;
+		public const int FLAG_DELETING = 8;
+
 		#region Fields
 		public long GarnefenID;
 		public string MessageID;
@@ -41,10 +46,12 @@ namespace NntpApp.nntp
 		public int AvgRating = -1;
 		public int ThreadType;
 		public bool IsNfo;
-		public bool FlagUpload;
-		public bool FlagContainsThumbnails;
-		public bool FlagUpdating;
-		public bool FlagDeleting;
+		/// <summary>Whether the thread is an index of other threads' files.</summary>
+		public bool IsIndex;
+		/// <summary>The FLAG_* bits.</summary>
+		public int Flags;
+		/// <summary>The upload the thread was made from, or null.</summary>
+		public NntpApp.nntp.upload.Upload Upload;
 		public long HighlightCommentID;
 		private string niceTitle;
 		#endregion
@@ -68,6 +75,39 @@ namespace NntpApp.nntp
 		public bool ContainsThumbnails
 		{
 			get { return FlagContainsThumbnails; }
+		}
+
+		/// <summary>Posted through the provider's upload area.</summary>
+		public bool FlagUpload
+		{
+			get { return (Flags & FLAG_UPLOAD) != 0; }
+			set { setFlag(FLAG_UPLOAD, value); }
+		}
+
+		public bool FlagContainsThumbnails
+		{
+			get { return (Flags & FLAG_CONTAINS_THUMBNAILS) != 0; }
+			set { setFlag(FLAG_CONTAINS_THUMBNAILS, value); }
+		}
+
+		/// <summary>The service is changing the thread.</summary>
+		public bool FlagUpdating
+		{
+			get { return (Flags & FLAG_UPDATING) != 0; }
+			set { setFlag(FLAG_UPDATING, value); }
+		}
+
+		/// <summary>The service is deleting the thread.</summary>
+		public bool FlagDeleting
+		{
+			get { return (Flags & FLAG_DELETING) != 0; }
+			set { setFlag(FLAG_DELETING, value); }
+		}
+
+		private void setFlag(int flag, bool on)
+		{
+			if (on) Flags |= flag;
+			else Flags &= ~flag;
 		}
 		#endregion
 

@@ -53,7 +53,11 @@ namespace NntpApp.task {
 		/// threads up to the number of connections.
 		/// </summary>
 		public void Notify() {
+			List<Task> canceled = new List<Task>();
 			lock (this) {
+				// Canceled tasks that are not running leave the queue at once.
+				foreach (Task t in queue) if (t.Canceled && !running.Contains(t)) canceled.Add(t);
+				foreach (Task t in canceled) queue.Remove(t);
 				int max = GetMaxThreads();
 				while (threads < max && threads < CountStartable()) {
 					threads++;
@@ -64,6 +68,7 @@ namespace NntpApp.task {
 				}
 				Monitor.PulseAll(this);
 			}
+			foreach (Task t in canceled) TaskManager.Instance.FireTaskFinished(t);
 		}
 
 		public bool NoTasksRunning() {
@@ -144,11 +149,8 @@ namespace NntpApp.task {
 		private void WorkerLoop() {
 			while (true) {
 				Task task = null;
-				List<Task> canceled = new List<Task>();
 				lock (this) {
-					foreach (Task t in queue) if (t.Canceled && !running.Contains(t)) canceled.Add(t);
-					foreach (Task t in canceled) queue.Remove(t);
-					if (threads > GetMaxThreads() && canceled.Count == 0) {
+					if (threads > GetMaxThreads()) {
 						threads--;
 						return;
 					}
@@ -160,20 +162,18 @@ namespace NntpApp.task {
 							}
 						}
 					}
-					if (task == null && canceled.Count == 0) {
+					if (task == null) {
 						// Paused or nothing to do: wait for a Notify, then look again; a thread
 						// with no work at all ends.
-						if (CountStartable() == 0 && !AppEvents.IsPaused && !HasPaused()) {
+						if (!AppEvents.IsPaused && !HasPaused()) {
 							threads--;
 							return;
 						}
 						Monitor.Wait(this, 1000);
 						continue;
 					}
-					if (task != null) running.Add(task);
+					running.Add(task);
 				}
-				foreach (Task t in canceled) TaskManager.Instance.FireTaskFinished(t);
-				if (task == null) continue;
 				bool done = false;
 				try {
 					task.DateStarted = DateTime.Now;

@@ -11,7 +11,7 @@ namespace NntpApp.nntp.codec
 	/// <summary>
 	/// Loads the parts of an article from the news server and decodes them: yEnc (each part
 	/// checked by its size and CRC32), UU (each line checked by its length), or plain text. Without
-	/// a target path only the first part is read, to learn whether the article is a file and its
+	/// a target path only the first part the server has is read, to learn whether the article is a file and its
 	/// name and size. A file is written under its name plus ".incomplete" and renamed when every
 	/// part arrived intact; otherwise it keeps that extension.
 	/// </summary>
@@ -83,9 +83,11 @@ namespace NntpApp.nntp.codec
 			Format format = Format.Text;
 			StringBuilder text = new StringBuilder();
 			long written = 0;
+			int fetched = 0;
 			try
 			{
-				for (int i = 1; i <= limit && !canceled; i++)
+				// Parts missing on the server are skipped; a probe then reads the next one.
+				for (int i = 1; (i <= limit || fetched == 0 && i <= parts) && !canceled; i++)
 				{
 					Article part = article.GetPart(i);
 					if (part == null || part.MessageID == null)
@@ -108,7 +110,7 @@ namespace NntpApp.nntp.codec
 						if (parts == 1) throw;
 						continue;
 					}
-					if (i == 1 || written == 0 && text.Length == 0) format = detect(lines);
+					if (fetched++ == 0) format = detect(lines);
 					if (format == Format.Text)
 					{
 						foreach (byte[] l in lines) text.Append(decodeText(l)).Append("\r\n");
@@ -130,6 +132,7 @@ namespace NntpApp.nntp.codec
 			{
 				if (output != null) output.Close();
 			}
+			if (fetched == 0 && !canceled) throw new IOException("no part of " + article.Subject + " is on the server");
 			if (format == Format.Text)
 			{
 				Text = text.ToString();
