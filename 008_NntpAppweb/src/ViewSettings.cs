@@ -224,7 +224,7 @@ namespace NntpApp.web
 				string server = ctx.GetParam("server");
 				if (server != null)
 					cfg.ProxyServer = server;
-				if (cfg.ProxyType != ProxyType.NONE && StringUtil.IsEmpty(server)) {
+				if (cfg.ProxyType != ProxyType.NoProxy && StringUtil.IsEmpty(server)) {
 					SetError(ctx, ctx.GetResource("Config: Proxy", "missing_server"));
 				} else {
 					SetSettingsSaved(ctx);
@@ -381,31 +381,31 @@ namespace NntpApp.web
 		}
 
 		/// <summary>
-		/// Both mappings fall back to NONE and "proxy_none"; the strings must match the combo entry
+		/// Both mappings fall back to NoProxy and "proxy_none"; the strings must match the combo entry
 		/// ids.
 		/// </summary>
 		private string GetProxyTypeFromEnum(ProxyType proxyType) {
-			if (proxyType == ProxyType.NONE)
+			if (proxyType == ProxyType.NoProxy)
 				return "proxy_none";
-			if (proxyType == ProxyType.SOCKS4)
+			if (proxyType == ProxyType.Socks4)
 				return "proxy4";
-			if (proxyType == ProxyType.SOCKS5)
+			if (proxyType == ProxyType.Socks5)
 				return "proxy5";
-			if (proxyType == ProxyType.HTTP)
+			if (proxyType == ProxyType.Http)
 				return "http";
 			return "proxy_none";
 		}
 
 		private ProxyType GetProxyTypeFromString(string proxyType) {
 			if (proxyType == "proxy_none")
-				return ProxyType.NONE;
+				return ProxyType.NoProxy;
 			if (proxyType == "proxy4")
-				return ProxyType.SOCKS4;
+				return ProxyType.Socks4;
 			if (proxyType == "proxy5")
-				return ProxyType.SOCKS5;
+				return ProxyType.Socks5;
 			if (proxyType == "http")
-				return ProxyType.HTTP;
-			return ProxyType.NONE;
+				return ProxyType.Http;
+			return ProxyType.NoProxy;
 		}
 	}
 }

@@ -52,6 +52,7 @@ ERR_UNKNOWN_CALL = 4
 MSG_MESSAGE, MSG_USER_ENTER, MSG_USER_LEAVE, MSG_USER_LIST, MSG_PING = 1, 2, 3, 4, 5
 MSG_PRIVATE, MSG_BANNED, MSG_BAN_VOTE, MSG_COMMENT, MSG_FILETRANSFER = 7, 8, 9, 10, 11
 MSG_RENAME, MSG_NOTIFY = 15, 16
+MSG_WELCOME = 12
 
 # File transfer codes (ChatFileSender / ChatFileReceiver of the program).
 SEND_ERROR, SEND_NOTFOUND_USER, SEND_REQUEST_DATA, SEND_FINISHED = 1, 4, 7, 9
@@ -556,6 +557,7 @@ class State:
         self.nick_owner = {}
         self.nick_token = {}
         self.chat_admins = set()
+        self.welcome = {}
         self.bans = {}
         self.transfers = {}
         self.watches = {}
@@ -960,6 +962,8 @@ class Service:
         with self.st.lock:
             self.st.chat.append(client)
         client.queue.put(chat_msg(MSG_USER_LIST, "", "", room, users=self.users_of(room)))
+        if self.st.welcome.get(room):
+            client.queue.put(chat_msg(MSG_WELCOME, "", self.st.welcome[room], room))
         try:
             while True:
                 try:
@@ -1057,6 +1061,16 @@ class Service:
         with self.st.lock:
             self.st.chat_admins.add(nickname)
         w.i(0); w.b(True)
+
+    def ChatSetWelcome(self, w, req):
+        self.need_admin(req)
+        room, text = req.next(), req.next()
+        with self.st.lock:
+            old = self.st.welcome.get(room)
+            self.st.welcome[room] = text
+        self.st.action(req.login, "chat_set_welcome", p1=text or "",
+                       undo=lambda: self.st.welcome.__setitem__(room, old))
+        w.i(0)
 
     def ChatSendFile(self, w, req):
         to, room, name, size = req.next(), req.next(), req.next(), req.next()

@@ -636,7 +636,7 @@ namespace NntpApp.admin
     {
       // Runs the normal update check in automatic mode, as the client would, to test the published
       // releases.
-      UpdateCheck.Instance.Run(UpdateCheckMode.Automatic);
+      UpdateCheck.Instance.Run(UpdateCheckMode.Silent);
     }
 
     /// <summary>

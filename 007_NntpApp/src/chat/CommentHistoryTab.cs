@@ -132,7 +132,7 @@ namespace NntpApp.chat {
         private void AddMessage(ChatMessage msg) {
             if (msg.MessageType == ChatMessage.MessageTypeEnum.Comment)
                 chatMessageControl.AddMessage(msg);
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.Rename)
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.RenameGarnefen)
                 chatMessageControl.AddMessage(msg);
         }
     }

@@ -165,7 +165,7 @@ namespace NntpApp.controls
 			curMenu = toolStripMenuItem2;
 			AddMenuItem(string.Empty, "Show DownloadUpdateForm", null, delegate
 			{
-				new DownloadUpdateForm(new UpdateVersionInfo(), UpdateCheckMode.ManualCheck).Show();
+				new DownloadUpdateForm(new UpdateVersionInfo(), UpdateCheckMode.UserRequest).Show();
 			});
 			AddMenuItem(string.Empty, "Test Modal", null, delegate
 			{

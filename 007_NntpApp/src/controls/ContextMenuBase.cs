@@ -3,12 +3,21 @@ using System.Windows.Forms;
 namespace NntpApp.controls
 {
 	/// <summary>
-	/// Empty UserControl base with no members or behaviour of its own.
+	/// UserControl base of the context menus: a subclass builds its menu and hands it out through
+	/// GetContextMenu.
 	/// </summary>
 	public class ContextMenuBase : UserControl
 	{
 		public ContextMenuBase()
 		{
+		}
+
+		/// <summary>
+		/// The menu for the table the control serves; the base has none.
+		/// </summary>
+		public virtual ContextMenuStrip GetContextMenu()
+		{
+			return null;
 		}
 	}
 }

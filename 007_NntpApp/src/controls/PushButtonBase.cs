@@ -6,7 +6,6 @@ using wx;
 #endif
 using NntpApp.util;
 using NntpApp.nntp;
-using NntpApp.resources.crossplatform;
 
 namespace NntpApp.controls {
 

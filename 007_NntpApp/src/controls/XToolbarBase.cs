@@ -224,6 +224,14 @@ namespace NntpApp.controls
             // the old defaults.
             return AddItem(name, resources, label, image, DefaultStyle, Color.Transparent, onClick);
         }
+
+        /// <summary>
+        /// adds an Item named after its label, with DefaultStyle and DefaultColor
+        /// </summary>
+        public virtual XToolbarItem AddItem(string label, Image image, EventHandler onClick)
+        {
+            return AddItem(label, null, label, image, DefaultStyle, Color.Transparent, onClick);
+        }
         #endregion
     }
 

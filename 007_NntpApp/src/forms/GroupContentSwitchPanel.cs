@@ -7,7 +7,6 @@ using NntpApp.nntp;
 using NntpApp.util;
 using NntpApp.controls;
 using NntpApp.forms;
-using NntpApp.thumbnail;
 using NntpApp.tracking;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.server;
@@ -386,7 +385,7 @@ namespace NntpApp.forms {
             this.tabFiles = new System.Windows.Forms.TabPage();
             this.newsgroupFilePanel = new NntpApp.forms.NewsgroupFilePanel();
             this.tabThumbs = new System.Windows.Forms.TabPage();
-            this.thumbnailPanel = new NntpApp.thumbnail.ThumbnailPanel();
+            this.thumbnailPanel = new NntpApp.forms.ThumbnailPanel();
             this.tabArticles = new System.Windows.Forms.TabPage();
             this.groupContentPanel = new NntpApp.forms.GroupContentPanel();
             this.tabControl.SuspendLayout();

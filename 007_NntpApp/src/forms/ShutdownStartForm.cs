@@ -42,14 +42,14 @@ public class ShutdownStartForm : Form {
 		}
 
 		ShutdownMode sharingMode = AppConfig.Instance.GetShutdownMode();
-		// 0 = Reply, 1 = Return, 2 = NoClose, and any other mode selects index 3 (Close).
-		if (sharingMode == ShutdownMode.Reply) {
+		// 0 = Shutdown, 1 = Hibernate, 2 = Standby, and any other mode selects index 3 (Exit).
+		if (sharingMode == ShutdownMode.Shutdown) {
 			// This fires SelectedIndexChanged, because the handler is already attached, so the
 			// current mode is saved again as the form opens.
 			comboBoxShutdownType.SelectedIndex = 0;
-		} else if (sharingMode == ShutdownMode.Return) {
+		} else if (sharingMode == ShutdownMode.Hibernate) {
 			comboBoxShutdownType.SelectedIndex = 1;
-		} else if (sharingMode == ShutdownMode.NoClose) {
+		} else if (sharingMode == ShutdownMode.Standby) {
 			comboBoxShutdownType.SelectedIndex = 2;
 		} else {
 			comboBoxShutdownType.SelectedIndex = 3;
@@ -176,16 +176,16 @@ public class ShutdownStartForm : Form {
 	/// Every change is saved at once, so the mode is kept even if the dialog is then cancelled.
 	/// </summary>
 	private void comboBoxShutdownType_SelectedIndexChanged(object sender, System.EventArgs e) {
-		// NoClose is the result for any index outside 0 to 3, such as -1.
-		ShutdownMode sharingMode = ShutdownMode.NoClose;
+		// Standby is the result for any index outside 0 to 3, such as -1.
+		ShutdownMode sharingMode = ShutdownMode.Standby;
 		if (comboBoxShutdownType.SelectedIndex == 0) {
-			sharingMode = ShutdownMode.Reply;
+			sharingMode = ShutdownMode.Shutdown;
 		} else if (comboBoxShutdownType.SelectedIndex == 1) {
-			sharingMode = ShutdownMode.Return;
+			sharingMode = ShutdownMode.Hibernate;
 		} else if (comboBoxShutdownType.SelectedIndex == 2) {
-			sharingMode = ShutdownMode.NoClose;
+			sharingMode = ShutdownMode.Standby;
 		} else if (comboBoxShutdownType.SelectedIndex == 3) {
-			sharingMode = ShutdownMode.Close;
+			sharingMode = ShutdownMode.Exit;
 		}
 		AppConfig.Instance.SetShutdownMode(sharingMode);
 		AppConfig.Instance.Save();

@@ -17,7 +17,7 @@ namespace NntpApp.garnefen
         private static XResource resources = new XResource("Garnefen Thumbnails");
         private NavigationButton navigationButtons;
         private LinkListControl linkListPage;
-        private global::NntpApp.thumbnail.ThumbnailControl thumbnailControl;
+        private global::NntpApp.forms.ThumbnailControl thumbnailControl;
         private ImageButtonBar imageButtonBar;
         private Label labelPage;
         private IContainer components;
@@ -63,7 +63,7 @@ namespace NntpApp.garnefen
             this.navigationButtons = new NntpApp.controls.NavigationButton();
             this.linkListPage = new NntpApp.controls.LinkListControl();
             this.labelPage = new System.Windows.Forms.Label();
-            this.thumbnailControl = new NntpApp.thumbnail.ThumbnailControl();
+            this.thumbnailControl = new NntpApp.forms.ThumbnailControl();
             this.imageButtonBar = new NntpApp.controls.ImageButtonBar();
             this.SuspendLayout();
             // 

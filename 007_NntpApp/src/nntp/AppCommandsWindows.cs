@@ -547,7 +547,7 @@ namespace NntpApp.nntp
 
 		public override void RunUpdateCheck()
 		{
-			UpdateCheck.Instance.Run(UpdateCheckMode.PortableAppOnly);
+			UpdateCheck.Instance.Run(UpdateCheckMode.UserRequest);
 		}
 
 		public override void OpenNewsgroup(string groupname)

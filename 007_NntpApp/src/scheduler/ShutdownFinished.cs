@@ -121,7 +121,7 @@ public class ShutdownFinished {
 		AppLog.Trace("app", "DoShutDown2: invoke required= " + WinUtil.MainWindow.GetForm().InvokeRequired);
 		try {
 			ShutdownMode mode = AppConfig.Instance.GetShutdownMode();
-			if (mode == ShutdownMode.Close) {
+			if (mode == ShutdownMode.Exit) {
 				// Skip the close prompt so the window can close with nobody present.
 				WinUtil.MainWindow.CloseConfirmation = false;
 				WinUtil.MainWindow.GetForm().Close();

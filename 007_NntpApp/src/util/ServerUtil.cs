@@ -94,29 +94,29 @@ namespace NntpApp.util {
 					status = client.GetAccountStatus(out days, out managed);
 				}
 			} catch(Exception e) {
-				// An exception from the status call is treated as TECH_ERROR and shows the
+				// An exception from the status call is treated as OtherError and shows the
 				// no-connection message.
-				status = AccountStatusEnum.TECH_ERROR;
+				status = AccountStatusEnum.OtherError;
 				AppLog.Log(e);
 			}
 
 			try {
-				if(status == AccountStatusEnum.INVALID || status == AccountStatusEnum.INVALID_AGAIN) {
+				if(status == AccountStatusEnum.InvalidName || status == AccountStatusEnum.PasswordIncorrect) {
 					AppCommands.Instance.ShowAccountInvalidInfo();
 					return false;
 				}
 
-				if(status == AccountStatusEnum.NOT_EXISTS) {
+				if(status == AccountStatusEnum.NotExists) {
 					AppCommands.Instance.ShowAccountNotExistsInfo();
 					return false;
 				}
 
-				if(status == AccountStatusEnum.DISABLED || status == AccountStatusEnum.DISABLED_USAGE) {
+				if(status == AccountStatusEnum.Disabled || status == AccountStatusEnum.TrialExpired) {
 					AppCommands.Instance.ShowAccountDisabledInfo();
 					return false;
 				}
 
-				if(status == AccountStatusEnum.TECH_ERROR) {
+				if(status == AccountStatusEnum.OtherError) {
 					var resources = new XResource("Config: Server");
 					MessageBox.Show(WinUtil.MainWindow.GetForm(), resources["no_connect1"] + "\n" + resources["no_connect2"],
 					                new XResource("Config")["error_title"], MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -315,7 +315,7 @@ namespace NntpApp.util {
 			bookmark.Link = LinkFactory.Instance.NewThreadLink(garnefen.GarnefenID, false).ToString();
 
 			bookmark.Name = garnefen.Title;
-			bookmark.TargetType = BookmarkType.THREAD;
+			bookmark.TargetType = BookmarkType.Garnefen;
 			bookmark.Garnefen = garnefen;
 			return bookmark;
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using NntpApp.nntp;
 using NntpApp.util;
@@ -8,9 +7,9 @@ using NntpApp.util;
 namespace NntpApp.forms
 {
 	/// <summary>
-	/// Asks what to do with a file about to be loaded: open it, or save it to the download folder.
-	/// After the dialog, ResultOkClicked tells whether the user went on and ResultDownload whether
-	/// the file is to be saved.
+	/// Asks what to do with a file of an article that is opened: open it, or only save it to the
+	/// download folder. ResultOkClicked tells whether the user chose at all; ResultDownload
+	/// whether the choice was to save only.
 	/// </summary>
 	public class DownloadFileForm : Form
 	{
@@ -33,6 +32,7 @@ namespace NntpApp.forms
 		private RadioButton saveDisk;
 		private Button buttonOK;
 		private Button buttonCancel;
+		private ToolTip toolTip;
 		#endregion
 
 		#region constructor
@@ -44,14 +44,17 @@ namespace NntpApp.forms
 			this.buttonOK.Text = res.OK;
 			this.buttonCancel.Text = res.Cancel;
 
-			string extension = Path.GetExtension(fileName ?? string.Empty).TrimStart('.').ToLower();
 			this.filename.Text = fileName;
-			this.labelExtension.Text = extension.ToUpper();
-			this.type.Text = res.Get("type." + extension, res["typeUnknown"]);
-			this.labelSize.Text = NntpUtil.FormatSize(fileSize);
-			this.fileicon.Image = Images.Get(NntpUtil.GetArticleIcon(article, false, thread));
-			new ToolTip().SetToolTip(this.saveDisk, downloadPath);
-			this.openFile.Checked = true;
+			// the folder the file goes to, for a look before choosing
+			this.toolTip.SetToolTip(this.filename, downloadPath);
+			string extension = FileNameUtil.GetExtension(fileName);
+			this.labelExtension.Text = extension;
+			this.type.Text = res.GetString("typeUnknown");
+			this.labelSize.Text = fileSize > 0 ? NntpUtil.FormatSize(fileSize) : "";
+			if (article != null)
+			{
+				this.fileicon.Image = Images.Get(NntpUtil.GetArticleIcon(article, false, thread));
+			}
 			if (WinUtil.MainWindow != null)
 			{
 				this.Icon = WinUtil.MainWindow.GetIcon();
@@ -61,16 +64,24 @@ namespace NntpApp.forms
 		#endregion
 
 		#region results
+		/// <summary>
+		/// True when the dialog was closed with OK.
+		/// </summary>
 		public bool ResultOkClicked
 		{
 			get { return resultOkClicked; }
 		}
 
+		/// <summary>
+		/// True when the file is only to be saved, false when it is to be opened.
+		/// </summary>
 		public bool ResultDownload
 		{
 			get { return resultDownload; }
 		}
+		#endregion
 
+		#region events
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
 			resultOkClicked = true;
@@ -95,72 +106,79 @@ namespace NntpApp.forms
 			this.saveDisk = new RadioButton();
 			this.buttonOK = new Button();
 			this.buttonCancel = new Button();
+			this.toolTip = new ToolTip();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// label1
-			this.label1.Location = new Point(10, 10);
+			this.label1.Location = new Point(12, 12);
 			this.label1.Name = "label1";
-			this.label1.Size = new Size(380, 20);
+			this.label1.Size = new Size(376, 18);
 			// fileicon
-			this.fileicon.Location = new Point(54, 38);
+			this.fileicon.Location = new Point(12, 38);
 			this.fileicon.Name = "fileicon";
 			this.fileicon.Size = new Size(16, 16);
 			this.fileicon.SizeMode = PictureBoxSizeMode.CenterImage;
 			// filename
 			this.filename.AutoEllipsis = true;
-			this.filename.Location = new Point(80, 38);
+			this.filename.Font = new Font(this.Font, FontStyle.Bold);
+			this.filename.Location = new Point(36, 38);
 			this.filename.Name = "filename";
-			this.filename.Size = new Size(310, 16);
+			this.filename.Size = new Size(352, 16);
 			// label2
-			this.label2.Location = new Point(10, 62);
+			this.label2.Location = new Point(12, 62);
 			this.label2.Name = "label2";
-			this.label2.Size = new Size(62, 16);
-			this.label2.TextAlign = ContentAlignment.TopRight;
+			this.label2.Size = new Size(60, 16);
 			// labelExtension
-			this.labelExtension.AutoSize = true;
 			this.labelExtension.Location = new Point(80, 62);
 			this.labelExtension.Name = "labelExtension";
+			this.labelExtension.Size = new Size(60, 16);
 			// type
-			this.type.AutoSize = true;
-			this.type.Location = new Point(130, 62);
+			this.type.Location = new Point(150, 62);
 			this.type.Name = "type";
+			this.type.Size = new Size(238, 16);
 			// size
-			this.size.Location = new Point(10, 84);
+			this.size.Location = new Point(12, 84);
 			this.size.Name = "size";
-			this.size.Size = new Size(62, 16);
-			this.size.TextAlign = ContentAlignment.TopRight;
+			this.size.Size = new Size(60, 16);
 			// labelSize
-			this.labelSize.AutoSize = true;
 			this.labelSize.Location = new Point(80, 84);
 			this.labelSize.Name = "labelSize";
+			this.labelSize.Size = new Size(150, 16);
 			// openFile
-			this.openFile.AutoSize = true;
-			this.openFile.Location = new Point(12, 22);
+			this.openFile.Checked = true;
+			this.openFile.Location = new Point(12, 20);
 			this.openFile.Name = "openFile";
+			this.openFile.Size = new Size(350, 20);
+			this.openFile.TabIndex = 0;
 			// saveDisk
-			this.saveDisk.AutoSize = true;
-			this.saveDisk.Location = new Point(12, 48);
+			this.saveDisk.Location = new Point(12, 46);
 			this.saveDisk.Name = "saveDisk";
+			this.saveDisk.Size = new Size(350, 20);
+			this.saveDisk.TabIndex = 1;
 			// groupBox1
 			this.groupBox1.Controls.Add(this.openFile);
 			this.groupBox1.Controls.Add(this.saveDisk);
-			this.groupBox1.Location = new Point(10, 110);
+			this.groupBox1.Location = new Point(12, 110);
 			this.groupBox1.Name = "groupBox1";
-			this.groupBox1.Size = new Size(380, 80);
+			this.groupBox1.Size = new Size(376, 76);
+			this.groupBox1.TabIndex = 0;
+			this.groupBox1.TabStop = false;
 			// buttonOK
-			this.buttonOK.Location = new Point(234, 202);
+			this.buttonOK.Location = new Point(232, 198);
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Size = new Size(75, 23);
+			this.buttonOK.TabIndex = 1;
 			this.buttonOK.Click += new EventHandler(this.buttonOK_Click);
 			// buttonCancel
 			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.Location = new Point(315, 202);
+			this.buttonCancel.Location = new Point(313, 198);
 			this.buttonCancel.Name = "buttonCancel";
 			this.buttonCancel.Size = new Size(75, 23);
+			this.buttonCancel.TabIndex = 2;
 			// DownloadFileForm
 			this.AcceptButton = this.buttonOK;
 			this.CancelButton = this.buttonCancel;
-			this.ClientSize = new Size(400, 235);
+			this.ClientSize = new Size(400, 233);
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.fileicon);
 			this.Controls.Add(this.filename);
@@ -179,8 +197,8 @@ namespace NntpApp.forms
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.groupBox1.ResumeLayout(false);
-			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 		#endregion
 	}

@@ -7,8 +7,9 @@ using NntpApp.util;
 namespace NntpApp.forms
 {
 	/// <summary>
-	/// Opens a link typed or pasted by the user (a program link or a web address). A text that is
-	/// no valid link keeps the dialog open with a message.
+	/// Asks for a link of the program (zalrador://...) and opens it through the program's link
+	/// code, with downloads allowed. A link already on the clipboard is filled in. A text that
+	/// is no valid link keeps the dialog open with a message.
 	/// </summary>
 	public class OpenLinkForm : Form
 	{
@@ -25,13 +26,21 @@ namespace NntpApp.forms
 		public OpenLinkForm()
 		{
 			InitializeComponent();
-			this.Text = res.TranslateAppName(res.Title, false);
-			this.labelLink.Text = res.TranslateAppName(res["labelLink"], false);
+			this.Text = res.Title;
+			WinUtil.Translate(res, labelLink);
 			this.buttonOK.Text = res.OK;
 			this.buttonCancel.Text = res.Cancel;
-			if (Clipboard.ContainsText() && Link.IsValidLink(Clipboard.GetText().Trim()))
+			try
 			{
-				this.textBoxLink.Text = Clipboard.GetText().Trim();
+				string text = Clipboard.GetText();
+				if (text != null && Link.IsValidLink(text.Trim()))
+				{
+					this.textBoxLink.Text = text.Trim();
+				}
+			}
+			catch (Exception)
+			{
+				// the clipboard is not readable now: start empty
 			}
 			if (WinUtil.MainWindow != null)
 			{
@@ -44,14 +53,16 @@ namespace NntpApp.forms
 		#region events
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
-			if (AppCommandsWindows.Instance.OpenIfValidLink(this, textBoxLink.Text.Trim(), true))
+			string link = textBoxLink.Text.Trim();
+			// The link is opened over the dialog's owner, which stays when the dialog closes.
+			Control owner = this.Owner != null ? (Control)this.Owner : this;
+			if (!AppCommandsWindows.Instance.OpenIfValidLink(owner, link, true))
 			{
-				DialogResult = DialogResult.OK;
+				MessageBox.Show(this, res.GetString("invalidLink"), res.Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				DialogResult = DialogResult.None;
+				return;
 			}
-			else
-			{
-				MessageBox.Show(this, res["invalidLink"], Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-			}
+			DialogResult = DialogResult.OK;
 		}
 		#endregion
 
@@ -70,21 +81,24 @@ namespace NntpApp.forms
 			// textBoxLink
 			this.textBoxLink.Location = new Point(12, 34);
 			this.textBoxLink.Name = "textBoxLink";
-			this.textBoxLink.Size = new Size(456, 20);
+			this.textBoxLink.Size = new Size(426, 20);
+			this.textBoxLink.TabIndex = 0;
 			// buttonOK
-			this.buttonOK.Location = new Point(312, 68);
+			this.buttonOK.Location = new Point(282, 68);
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Size = new Size(75, 23);
+			this.buttonOK.TabIndex = 1;
 			this.buttonOK.Click += new EventHandler(this.buttonOK_Click);
 			// buttonCancel
 			this.buttonCancel.DialogResult = DialogResult.Cancel;
-			this.buttonCancel.Location = new Point(393, 68);
+			this.buttonCancel.Location = new Point(363, 68);
 			this.buttonCancel.Name = "buttonCancel";
 			this.buttonCancel.Size = new Size(75, 23);
+			this.buttonCancel.TabIndex = 2;
 			// OpenLinkForm
 			this.AcceptButton = this.buttonOK;
 			this.CancelButton = this.buttonCancel;
-			this.ClientSize = new Size(480, 103);
+			this.ClientSize = new Size(450, 103);
 			this.Controls.Add(this.labelLink);
 			this.Controls.Add(this.textBoxLink);
 			this.Controls.Add(this.buttonOK);

@@ -115,6 +115,7 @@ namespace NntpApp.nntp
 					break;
 				}
 				case ProxyType.Socks5:
+				case ProxyType.Socks5Auth:
 				{
 					bool auth = StringUtil.IsNotEmpty(proxy.ProxyLogin);
 					write(auth ? new byte[] { 5, 2, 0, 2 } : new byte[] { 5, 1, 0 });

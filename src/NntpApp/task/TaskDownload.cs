@@ -29,6 +29,7 @@ namespace NntpApp.task {
 		private readonly List<Article> articles;
 		private readonly bool force;
 		private ArticleDecoder decoder;
+		private volatile bool interrupted;
 
 		public ActionFinishedEnum ActionFinished = ActionFinishedEnum.NONE;
 		/// <summary>Why the last try failed; null while it has not failed.</summary>
@@ -75,20 +76,14 @@ namespace NntpApp.task {
 			get { return base.Paused; }
 			set {
 				base.Paused = value;
-				if (value) {
-					ArticleDecoder d = decoder;
-					if (d != null) d.Cancel();
-				}
+				if (value) Interrupt();
 			}
 		}
 
 		public override bool Canceled {
 			get { return base.Canceled; }
 			set {
-				if (value) {
-					ArticleDecoder d = decoder;
-					if (d != null) d.Cancel();
-				}
+				if (value) Interrupt();
 				base.Canceled = value;
 			}
 		}
@@ -132,6 +127,13 @@ namespace NntpApp.task {
 			if (list.Count > 0) TaskDownloadScheduler.Instance.AddList(list);
 		}
 
+		/// <summary>Stops the running download at the decoder's next check.</summary>
+		internal void Interrupt() {
+			interrupted = true;
+			ArticleDecoder d = decoder;
+			if (d != null) d.Cancel();
+		}
+
 		/// <summary>Queues a failed download again.</summary>
 		public void RetryDownload() {
 			Error = null;
@@ -145,6 +147,7 @@ namespace NntpApp.task {
 		/// </summary>
 		internal bool Download() {
 			if (Canceled) return true;
+			interrupted = false;
 			Error = null;
 			ViewState before = article.GetState();
 			try {
@@ -154,7 +157,7 @@ namespace NntpApp.task {
 				decoder = probe;
 				probe.LimitDecodedParts = 1;
 				probe.Decode(groupName, article, NntpClient.Priority.DOWNLOAD, null);
-				if (Canceled || Paused) return StopTry(before);
+				if (interrupted) return StopTry(before);
 				if (!probe.IsFile) {
 					// A text post has no file to store.
 					article.SetState(before == ViewState.Requested ? ViewState.Seen : before);
@@ -180,7 +183,7 @@ namespace NntpApp.task {
 				try {
 					full.Decode(groupName, article, NntpClient.Priority.DOWNLOAD, path);
 				} finally {
-					stopped = Canceled || Paused;
+					stopped = interrupted;
 					lock (entry) {
 						entry.BeginUpdate();
 						entry.CountActive--;
@@ -196,11 +199,11 @@ namespace NntpApp.task {
 				Progress = 100;
 				AppEvents.FireFileDownloaded(path);
 				if (ActionFinished != ActionFinishedEnum.NONE) {
-					AppCommandsWindows.Instance.OpenFile(path, false, new List<string>(), null);
+					AppCommands.Instance.OpenFile(path, false, new List<string>(), null);
 				}
 				return true;
 			} catch (Exception ex) {
-				if (Canceled || Paused) return StopTry(before);
+				if (interrupted) return StopTry(before);
 				AppLog.Log("TaskDownload " + QueueText, ex);
 				Error = ex.Message;
 				article.SetState(ViewState.Error);

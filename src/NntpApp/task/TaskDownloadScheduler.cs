@@ -20,6 +20,13 @@ namespace NntpApp.task {
 		#endregion
 
 		private TaskDownloadScheduler() {
+			// Pausing all downloads also stops the running ones; they start again on resume.
+			AppEvents.PauseChanged += delegate(bool paused) {
+				if (paused) {
+					lock (this) foreach (Task t in running) ((TaskDownload)t).Interrupt();
+				}
+				Notify();
+			};
 		}
 
 		#region Queue
@@ -59,7 +66,7 @@ namespace NntpApp.task {
 				foreach (Task t in queue) if (t.Canceled && !running.Contains(t)) canceled.Add(t);
 				foreach (Task t in canceled) queue.Remove(t);
 				int max = GetMaxThreads();
-				while (threads < max && threads < CountStartable()) {
+				while (threads < max && threads < running.Count + CountStartable()) {
 					threads++;
 					Thread t = new Thread(new ThreadStart(WorkerLoop));
 					t.IsBackground = true;

@@ -24,6 +24,8 @@ namespace NntpApp.Tests
 			AppConfig.Instance.Set(NewsServerList.KeyNntpServer, "127.0.0.1");
 			AppConfig.Instance.SetNntpPort(int.Parse(Environment.GetEnvironmentVariable("NNTP_PORT") ?? "11119"));
 			AppConfig.Instance.SetNntpConnections(2);
+			AppConfig.Instance.SetDownloadFolderNewsgroup(false);
+			AppConfig.Instance.SetDownloadFolderGarnefen(false);
 		}
 
 		private static Task WaitFinished(Task task, int seconds)

@@ -1,4 +1,5 @@
 using System.Drawing;
+using NntpApp.par;
 using NntpApp.util;
 using Xunit;
 
@@ -57,6 +58,15 @@ namespace NntpApp.Tests
 		public void CategoryIconNumberIsThePositionInTheChooser(int id, string icon)
 		{
 			Assert.Equal(icon, CategoryIcon.GetById(id).GetIcon());
+		}
+
+		[Fact]
+		public void FindMoreFilesSearchesTheWordsAllFileNamesShare()
+		{
+			string[] names = { "My.Holiday.Video.part01.rar", "my.holiday.video.part02.rar", "My.Holiday.Video.vol03+04.par2" };
+			Assert.Equal(new[] { "Holiday", "Video" }, FindMoreFilesUtil.FindKeywords(names, 4));
+			Assert.Equal(new[] { "Holiday" }, FindMoreFilesUtil.FindKeywords(names, 1));
+			Assert.Empty(FindMoreFilesUtil.FindKeywords(new string[0], 4));
 		}
 	}
 }

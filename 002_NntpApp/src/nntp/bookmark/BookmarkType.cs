@@ -1,6 +1,6 @@
 namespace NntpApp.nntp.bookmark {
 	/// <summary>
-	/// GarnefenThumbnails is last, so adding members earlier shifts its value.
+	/// Stored as numbers, so new members go at the end and no value shifts.
 	/// </summary>
 	public enum BookmarkType {
 		Garnefen,
@@ -8,6 +8,12 @@ namespace NntpApp.nntp.bookmark {
 		SearchThread,
 		SearchImage,
 		Newsgroup,
-		GarnefenThumbnails
+		GarnefenThumbnails,
+		// An NZB file, a web page (plain, YouTube, Vevo) and a bookmark folder.
+		NZB,
+		PAGE,
+		YOUTUBE,
+		VEVO,
+		Directory
 	}
 }

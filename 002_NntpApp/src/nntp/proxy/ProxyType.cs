@@ -6,6 +6,8 @@ namespace NntpApp.nntp.proxy {
 		NoProxy,
 		Socks4,
 		Socks5,
-		Http
+		Http,
+		// SOCKS5 with login and password.
+		Socks5Auth
 	}
 }

@@ -10,6 +10,10 @@ namespace NntpApp.nntp.server {
 		DownloadLimit = 4,
 		OK = 5,
 		OtherError = 6,
-		TrialExpired = 7
+		TrialExpired = 7,
+		// A test account is already in use from this address.
+		IpInUse = 8,
+		// Set by the client when the login or password field is empty; never sent by the server.
+		LoginAndPasswordEmpty = 9
 	}
 }

@@ -18,6 +18,10 @@ namespace NntpApp.nntp.update {
 		/// <summary>
 		/// Forced update
 		/// </summary>
-		Forced
+		Forced,
+		/// <summary>
+		/// Check right after the account is registered
+		/// </summary>
+		PostRegister
 	}
 }

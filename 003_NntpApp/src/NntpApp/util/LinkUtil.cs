@@ -44,6 +44,14 @@ namespace NntpApp.util
         }
 
         /// <summary>
+        /// Finds start of the first link in given string, or -1 if there is none.
+        /// </summary>
+        public static int FindLinkStart(string str)
+        {
+            return LinkUtil.FirstIndexOf(str, LinkUtil.LinkPrefixes);
+        }
+
+        /// <summary>
         /// Finds end of link in given string.
         /// </summary>
         /// <param name="str">Input string</param>

@@ -296,17 +296,17 @@ namespace NntpApp.forms {
 						status = client.GetAccountStatus(out expires, out flag);
 					}
 				} catch (Exception ex) {
-					status = AccountStatusEnum.Error;
+					status = AccountStatusEnum.OtherError;
 					AppLog.Log(ex);
 				}
-				if (status == AccountStatusEnum.WrongPassword || status == AccountStatusEnum.NotExisting || status == AccountStatusEnum.Locked) {
+				if (status == AccountStatusEnum.PasswordIncorrect || status == AccountStatusEnum.NotExists || status == AccountStatusEnum.Disabled) {
 					tbAccountName.Focus();
 					using (InfoAccountInvalidForm form = new InfoAccountInvalidForm()) {
 						form.ShowDialog();
 					}
 					throw new ConfigException();
 				}
-				if (status == AccountStatusEnum.Error) {
+				if (status == AccountStatusEnum.OtherError) {
 					throw new ConfigException(resource["ConnectError"] + "\n\n" + resource["TryAgain"]);
 				}
 			} catch (Exception err) {

@@ -76,7 +76,7 @@ namespace NntpApp.forms {
 				UpdateCategories();
 
 				categorySelector.OnSelectedCategoryChanged += new EventHandler(onCategoryChanged);
-				m_groupCategories.OnCategorySelected += new NewsgroupTabCategories.CategorySelectedDlg(onSelectCategory);
+				m_groupCategories.OnCategorySelected += new ZalraDor.forms.NewsgroupTabCategories.CategorySelectedDlg(onSelectCategory);
 
 				if (fpIntZalraDor != null) {
 					fpIntZalraDor.Top = searchPanel.Top;
@@ -574,7 +574,7 @@ namespace NntpApp.forms {
 					b = new Bookmark();
 					b.Name = selectedNewsgroup.Name;
 					b.Link = NntpApp.nntp.ZalraDorLink.NewNewsgroupLink(selectedNewsgroup.Name).ToString();
-					b.TargetType = BookmarkType.NEWSGROUP;
+					b.TargetType = BookmarkType.Newsgroup;
 					b.Newsgroup = selectedNewsgroup;
 				}
 			}

@@ -360,7 +360,7 @@ namespace NntpApp.forms {
 			this.tblGarnefen.Anchor = (System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
 				| System.Windows.Forms.AnchorStyles.Right);
-			this.tblGarnefen.BackColor = System.Windows.Forms.SystemColors.Control;
+			this.tblGarnefen.BackColor = System.Drawing.SystemColors.Control;
 			this.tblGarnefen.CanChangeSelection = true;
 			this.tblGarnefen.Font = new System.Drawing.Font(X.x("EzEYNQkbKgQLADE=", 460), 8.25F);
 			this.tblGarnefen.HeaderHeight = 18;

@@ -432,7 +432,7 @@ namespace NntpApp.forms
 
 			// start search together with search text
 			bool startSearch = StringUtil.IsNotEmpty(searchText);
-			imageSearch.OpenSearchImage(searchText, startSearch);
+			imageSearch.OpenSearchImage(new SearchQueryZalraDor(searchText), startSearch);
 		}
 
 		public Bookmark GetBookmark()

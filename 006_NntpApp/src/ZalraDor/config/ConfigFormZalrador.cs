@@ -17,12 +17,12 @@ namespace ZalraDor.config
 		/// </summary>
 		public override void DoInitConfigTabs()
 		{
-			configTabs.Add(ConfigTabID.Account, new ConfigTabServer());
-			configTabs.Add(ConfigTabID.Download, new ConfigTabDownload());
-			configTabs.Add(ConfigTabID.ZalraDorChat, new ConfigTabChat());
-			configTabs.Add(ConfigTabID.Application, new ConfigTabApplication());
-			configTabs.Add(ConfigTabID.Proxy, new ZalraDor.nntp.config.ConfigTabProxy());
-			configTabs.Add(ConfigTabID.Web, new ConfigTabWeb());
+			configTabs.Add(ConfigTabID.tabAccount, new ConfigTabServer());
+			configTabs.Add(ConfigTabID.tabDownload, new ConfigTabDownload());
+			configTabs.Add(ConfigTabID.tabChat, new ConfigTabChat());
+			configTabs.Add(ConfigTabID.tabMisc, new ConfigTabApplication());
+			configTabs.Add(ConfigTabID.tabProxyserver, new ZalraDor.nntp.config.ConfigTabProxy());
+			configTabs.Add(ConfigTabID.tabWeb, new ConfigTabWeb());
 		}
 
 		/// <summary>
@@ -33,12 +33,12 @@ namespace ZalraDor.config
 			toolbar.BackColor = WinUtil.ColorControlLight;
 			toolbar.DefaultStyle = NntpApp.controls.XToolbarStyle.ImageLeft;
 
-			AddToolbarItem(ConfigTabID.Account, resources, resources[@"Toolbar.Account"], Images.Identity_32x32);
-			AddToolbarItem(ConfigTabID.Download, resources, resources[@"Toolbar.Download"], Images.ToolbarTransferlist);
-			AddToolbarItem(ConfigTabID.ZalraDorChat, resources, resources[@"Toolbar.ZalraDorChat"], Images.ToolbarChat);
-			AddToolbarItem(ConfigTabID.Application, resources, resources[@"Toolbar.Application"], Images.ToggleLog_32x32);
-			AddToolbarItem(ConfigTabID.Proxy, resources, resources[@"Toolbar.Proxy"], Images.Window_32x32);
-			AddToolbarItem(ConfigTabID.Web, resources, resources[@"Toolbar.Web"], Images.Browser_32x32);
+			AddToolbarItem(ConfigTabID.tabAccount, resources, resources[@"Toolbar.Account"], Images.Identity_32x32);
+			AddToolbarItem(ConfigTabID.tabDownload, resources, resources[@"Toolbar.Download"], Images.ToolbarTransferlist);
+			AddToolbarItem(ConfigTabID.tabChat, resources, resources[@"Toolbar.ZalraDorChat"], Images.ToolbarChat);
+			AddToolbarItem(ConfigTabID.tabMisc, resources, resources[@"Toolbar.Application"], Images.ToggleLog_32x32);
+			AddToolbarItem(ConfigTabID.tabProxyserver, resources, resources[@"Toolbar.Proxy"], Images.Window_32x32);
+			AddToolbarItem(ConfigTabID.tabWeb, resources, resources[@"Toolbar.Web"], Images.Browser_32x32);
 		}
 	}
 }

@@ -163,7 +163,7 @@ namespace ZalraDor.config
 							status = client.GetAccountStatus(out certificateExpirationDate, out isSomewhereElse);
 						}
 					} catch ( Exception e ) {
-						status = AccountStatusEnum.ErrSomethingWentWrong;
+						status = AccountStatusEnum.OtherError;
 						AppLog.Log(e);
 					} finally {
 						WinUtil.SetBusy(this,false);
@@ -176,28 +176,28 @@ namespace ZalraDor.config
 
 				try
 				{
-					if ( status == AccountStatusEnum.Unknown
-						|| status == AccountStatusEnum.LoginOrPasswordWrong )
+					if ( status == AccountStatusEnum.InvalidName
+						|| status == AccountStatusEnum.PasswordIncorrect )
 					{
 						tbLogin.Focus();
 						AppCommands.Instance.ShowAccountInvalidInfo();
 						throw new ConfigException();  // revert & go back
 					}
 
-					// Ok and LoginAndPasswordEmpty match no branch here, so both leave the new
+					// OK and LoginAndPasswordEmpty match no branch here, so both leave the new
 					// credentials in place without a message.
-					if ( status == AccountStatusEnum.Ok )
+					if ( status == AccountStatusEnum.OK )
 					{
 						// handled by caller
 					}
-					else if ( status == AccountStatusEnum.UnknownLoginOrPassword)
+					else if ( status == AccountStatusEnum.NotExists)
 					{
 						AppCommands.Instance.ShowAccountNotExistsInfo();
 						throw new ConfigException();  // revert & go back
 					}
 					else if (
 						status == AccountStatusEnum.Disabled
-						|| status == AccountStatusEnum.CertificateExpired )
+						|| status == AccountStatusEnum.TrialExpired )
 					{
 						AppCommands.Instance.ShowAccountDisabledInfo();
 						throw new ConfigException();  // revert & go back
@@ -210,7 +210,7 @@ namespace ZalraDor.config
 						}
 						throw new ConfigException();  // revert & go back
 					}
-					else if ( status == AccountStatusEnum.ErrSomethingWentWrong )
+					else if ( status == AccountStatusEnum.OtherError )
 					{
 						// A failed or throwing status query reverts the credentials too. It
 						// carries a message, where the other branches throw an empty
@@ -264,20 +264,20 @@ namespace ZalraDor.config
 			}
 			catch (Exception exc)
 			{
-				status = AccountStatusEnum.ErrSomethingWentWrong;
+				status = AccountStatusEnum.OtherError;
 				AppLog.Log(exc);
 			}
 
 			try
 			{
-				if ( status == AccountStatusEnum.Unknown
-					|| status == AccountStatusEnum.LoginOrPasswordWrong )
+				if ( status == AccountStatusEnum.InvalidName
+					|| status == AccountStatusEnum.PasswordIncorrect )
 				{
 					AppCommands.Instance.ShowAccountInvalidInfo();
 					return false;
 				}
 
-				if ( status == AccountStatusEnum.Ok )
+				if ( status == AccountStatusEnum.OK )
 				{
 					MessageBox.Show(
 						WinUtil.MainWindow.GetForm(),
@@ -287,14 +287,14 @@ namespace ZalraDor.config
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Information);
 				}
-				else if ( status == AccountStatusEnum.UnknownLoginOrPassword)
+				else if ( status == AccountStatusEnum.NotExists)
 				{
 					AppCommands.Instance.ShowAccountNotExistsInfo();
 					return false;
 				}
 				else if (
 					status == AccountStatusEnum.Disabled
-					|| status == AccountStatusEnum.CertificateExpired )
+					|| status == AccountStatusEnum.TrialExpired )
 				{
 					AppCommands.Instance.ShowAccountDisabledInfo();
 					return false;
@@ -307,7 +307,7 @@ namespace ZalraDor.config
 					}
 					return false;
 				}
-				else if ( status == AccountStatusEnum.ErrSomethingWentWrong )
+				else if ( status == AccountStatusEnum.OtherError )
 				{
 					MessageBox.Show(
 						WinUtil.MainWindow.GetForm(),

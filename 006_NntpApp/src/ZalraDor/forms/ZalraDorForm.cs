@@ -634,7 +634,7 @@ namespace ZalraDor.forms
 
         if ( NntpApp.util.PlatformSpecific.Instance.IsWindowsGUI || NntpApp.util.PlatformSpecific.Instance.IsMacGUI )
         {
-          UpdateCheck.Instance.Run(UpdateCheckMode.AutomaticCheck);
+          UpdateCheck.Instance.Run(UpdateCheckMode.Silent);
         }
 
         SetWindowTitle();

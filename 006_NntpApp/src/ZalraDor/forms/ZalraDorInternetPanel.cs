@@ -201,11 +201,11 @@ namespace ZalraDor.forms {
 		}
 
 		private void OnAccountStatusChanged(Nntp.server.AccountStatusEnum status, long numberOfDaysLeft, bool newsServerModified) {
-			// && binds tighter than ||, so the trial check applies only to Expired; Disabled and
-			// SystemLimitReached redirect for any account type.
+			// && binds tighter than ||, so the trial check applies only to TrialExpired; Disabled and
+			// DownloadLimit redirect for any account type.
 			if (status == Nntp.server.AccountStatusEnum.Disabled
-				|| status == Nntp.server.AccountStatusEnum.Expired && Nntp.AppConfig.Instance.IsTrialAccount
-				|| status == Nntp.server.AccountStatusEnum.SystemLimitReached) {
+				|| status == Nntp.server.AccountStatusEnum.TrialExpired && Nntp.AppConfig.Instance.IsTrialAccount
+				|| status == Nntp.server.AccountStatusEnum.DownloadLimit) {
 				InitAccount();
 			}
 		}

@@ -69,7 +69,7 @@ public class ZalraDorMainMenu: ApplicationMainMenu {
 
         AddMenuItem(resources["menu.help.manual"], resources.TranslateAppName("menu.help.manual"), Images.HelpEarth, delegate { AppCommandsWindowsZalraDor.Instance.OpenManual(); });
         AddMenuItem(resources["menu.help.faq"], Images.QuestionAnswer, delegate { AppCommandsWindowsZalraDor.Instance.ShowFAQ(); });
-        AddMenuItem(resources["menu.help.updateCheck"], Images.HelpEarth, delegate { UpdateCheck.Instance.Run(UpdateCheckMode.MANUAL); });
+        AddMenuItem(resources["menu.help.updateCheck"], Images.HelpEarth, delegate { UpdateCheck.Instance.Run(UpdateCheckMode.UserRequest); });
         AddMenuItem(resources["menu.help.errorDiagnosis"], Images.GearWarning, delegate { AppCommandsWindows.Instance.OpenErrorDiagnosis(); });
         AddMenuItem(resources["menu.help.support"], resources.TranslateAppName("menu.help.support"), Images.HelpEarth, delegate { AppCommandsWindows.Instance.OpenSupportPage(); });
         // miAbout is a base class field as well. Here the text for the about box is passed as the

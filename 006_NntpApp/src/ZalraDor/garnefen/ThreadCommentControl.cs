@@ -186,7 +186,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
       if(comments.Count == 0  &&  AppSpecific.Instance.DoDisplayThreadCommentWelcomeMessage()){
         ChatMessage msg = new ChatMessage();
         msg.Message = RESOURCE["WELCOME_MESSAGE"];
-        msg.MessageType = ChatMessage.MessageTypeEnum.ADMIN_WELCOME_USER;
+        msg.MessageType = ChatMessage.MessageTypeEnum.Welcome;
         messageComment.AddMessage(msg);
       }
       if (highusr != null) {
@@ -232,7 +232,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
   private ChatMessage commentToChat(Comment comment, bool show_rating_is_true) {
     ChatMessage msg = new ChatMessage();
     msg.Message  = comment.Text.Trim();
-    msg.MessageType = ChatMessage.MessageTypeEnum.TEXT;
+    msg.MessageType = ChatMessage.MessageTypeEnum.Message;
     msg.User = comment.Author;
     msg.Image = XImage.NONE;
     msg.CommentID = comment.CommentID;

@@ -12,7 +12,6 @@ using NntpApp.nntp;
 using NntpApp.nntp.bookmark;
 using NntpApp.nntp.thumbnail;
 using NntpApp.search;
-using NntpApp.thumbnail;
 using NntpApp.util;
 
 namespace ZalraDor.search
@@ -29,7 +28,7 @@ namespace ZalraDor.search
 
 		private Label labelQuery;
 		private Button buttonSearch;
-		private NntpApp.thumbnail.ThumbnailControl thumbPanel;
+		private NntpApp.forms.ThumbnailControl thumbPanel;
 		private NntpApp.controls.LinkListControl linkListControl1;
 		private Label labelPages;
 		private ImageButtonBar imageButtonBar1;
@@ -64,7 +63,7 @@ namespace ZalraDor.search
 		private void fillCombobox()
 		{
 			List<Bookmark> bmlist = new List<Bookmark>();
-			bmlist.AddRange(BookmarkList.Instance.GetList(BookmarkType.SEARCH_IMAGE));
+			bmlist.AddRange(BookmarkList.Instance.GetList(BookmarkType.SearchImage));
 			comboboxSearchText.Items.Clear();
 			comboboxSearchText.Items.AddRange(bmlist.ToArray());
 		}
@@ -91,7 +90,7 @@ namespace ZalraDor.search
 			this.components = new Container();
 			this.labelQuery = new Label();
 			this.buttonSearch = new Button();
-			this.thumbPanel = new NntpApp.thumbnail.ThumbnailControl();
+			this.thumbPanel = new NntpApp.forms.ThumbnailControl();
 			this.linkListControl1 = new NntpApp.controls.LinkListControl();
 			this.labelPages = new Label();
 			this.imageButtonBar1 = new ImageButtonBar();
@@ -360,7 +359,7 @@ namespace ZalraDor.search
 			Bookmark bookmark = new Bookmark();
 			bookmark.Name = query;
 			bookmark.Link = LinkFactory.Instance.NewSearchImageLink(query).ToString();
-			bookmark.TargetType = BookmarkType.SEARCH_IMAGE;
+			bookmark.TargetType = BookmarkType.SearchImage;
 			return bookmark;
 		}
 

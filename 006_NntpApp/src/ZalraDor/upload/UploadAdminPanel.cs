@@ -79,13 +79,13 @@ namespace ZalraDor.upload {
 
 		void AddTableColumns() {
 			UploadTableUtil.AddColumnIcon(table);
-			table.AddDateColumn(UploadTableUtil.COLUMN_date, resources["Dateiname.Text"], delegate(Upload upload) { return NntpUtil.FormatDate(upload.Created); }, 80);
-			table.AddColumn(UploadTableUtil.COLUMN_author, resources["User.Text"], 100).AddText(delegate(Upload upload) { return upload.Author; });
-			table.AddNewsgroupColumn(UploadTableUtil.COLUMN_newsgroup, resources["Newsgroup.Text"], delegate(Upload upload) { return NntpUtil.FormatNewsgroup(upload.Newsgroup); }, 100);
-			table.AddColumn(UploadTableUtil.COLUMN_category, resources["Categroy.Text"], 100).AddText(delegate(Upload upload) { return upload.Category; });
+			table.AddDateColumn(UploadProp.CREATED, resources["Dateiname.Text"], delegate(Upload upload) { return NntpUtil.FormatDate(upload.Created); }, 80);
+			table.AddColumn(UploadProp.AUTHOR, resources["User.Text"], 100).AddText(delegate(Upload upload) { return upload.Author; });
+			table.AddNewsgroupColumn(UploadProp.NEWSGROUP, resources["Newsgroup.Text"], delegate(Upload upload) { return NntpUtil.FormatNewsgroup(upload.Newsgroup); }, 100);
+			table.AddColumn(UploadProp.CATEGORY, resources["Categroy.Text"], 100).AddText(delegate(Upload upload) { return upload.Category; });
 			UploadTableUtil.AddColumnInfo(table);
 			UploadTableUtil.AddColumnTitle(table, 400);
-			table.AddColumn(UploadTableUtil.COLUMN_state, resources["Status.Text"], 200).AddText(delegate(Upload upload) { return upload.StateLocalized; });
+			table.AddColumn(UploadProp.STATE, resources["Status.Text"], 200).AddText(delegate(Upload upload) { return upload.StateLocalized; });
 			table.AddColumn(UploadTableUtil.COLUMN_links, resources["Links.Header"], 300).AddText(delegate(Upload upload) { return formatLinks(upload); });
 
 			table.AddLayerElement(new UploadLayerElement());

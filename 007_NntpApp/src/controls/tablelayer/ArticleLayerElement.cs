@@ -137,7 +137,7 @@ namespace NntpApp.controls.tablelayer
             {
                 // A negative progress, a paused task or a globally paused app shows the waiting
                 // icon instead of a progress bar.
-                return (task.Progress < 0 || task.Paused || AppEvents.IsPaused ? State.WaitingIcon : State.ProcessBar);
+                return (task.Progress < 0 || task.Paused || AppEvents.IsPaused ? State.WaitingBar : State.ProgressBar);
             }
 
             // Uploads skip the account check, so they can still show download state without an

@@ -20,7 +20,11 @@ namespace NntpApp.controls.tablelayer
 			{
 				LayerTimers.Timer = new Timer();
 				// Slower tick on Mac; both rates drive the waiting bar animation.
+#if WXWIDGETS
 				LayerTimers.Timer.Interval = (double)(PlatformSpecific.Instance.IsMac ? 400 : 200);
+#else
+				LayerTimers.Timer.Interval = PlatformSpecific.Instance.IsMac ? 400 : 200;
+#endif
 			}
 			LayerTimers.Timer.Tick += tickHandler;
 			LayerTimers.clients++;

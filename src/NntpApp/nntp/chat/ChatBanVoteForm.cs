@@ -126,8 +126,8 @@ namespace NntpApp.nntp.chat
 		protected override void OnClosed(EventArgs e)
 		{
 			timer.Stop();
+			timer.Dispose();
 			base.OnClosed(e);
-			Dispose();
 		}
 		#endregion
 

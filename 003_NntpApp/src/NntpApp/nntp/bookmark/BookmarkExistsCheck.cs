@@ -36,7 +36,7 @@ namespace NntpApp.nntp.bookmark {
 				Thread.Sleep( new TimeSpan( 0, 10, 0 ) );
 
 				var bookmarks = new List<Bookmark>();
-				bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.THREAD ) );
+				bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.Garnefen ) );
 				bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.NZB ) );
 
 				// A duplicate ID keeps only the last bookmark seen for it, while the ID list still

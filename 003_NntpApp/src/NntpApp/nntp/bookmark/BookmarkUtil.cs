@@ -2,14 +2,14 @@ namespace NntpApp.nntp.bookmark {
 	public static class BookmarkUtil {
 
 		/// <summary>
-		/// THREAD and NEWSGROUP bookmarks fall back to generic icons when their object is not
+		/// Garnefen and Newsgroup bookmarks fall back to generic icons when their object is not
 		/// loaded.
 		/// </summary>
 		public static XImage GetIcon( Bookmark bookmark ) {
 			var type = bookmark.TargetType;
 
 			switch( type ) {
-				case BookmarkType.THREAD:
+				case BookmarkType.Garnefen:
 					if( bookmark.Garnefen != null )
 						return util.NntpUtil.GetThreadIcon( bookmark.Garnefen, false, false );
 					else
@@ -20,7 +20,7 @@ namespace NntpApp.nntp.bookmark {
 				case BookmarkType.YOUTUBE:
 				case BookmarkType.VEVO:
 					return XImage.WEB;
-				case BookmarkType.NEWSGROUP:
+				case BookmarkType.Newsgroup:
 					if( bookmark.Newsgroup != null ) {
 						return util.NntpUtil.GetNewsgroupIcon( bookmark.Newsgroup );
 					} else {

@@ -276,7 +276,7 @@ public class ChatMessageControl : UserControl {
       if (msg == null)
          return;
 
-      if (msg.MessageType != ChatMessage.MessageTypeEnum.NORMAL)
+      if (msg.MessageType != ChatMessage.MessageTypeEnum.Message)
          return;
       if (msg.Image != XImage.None)
          return;
@@ -301,7 +301,7 @@ public class ChatMessageControl : UserControl {
       if (msg == null)
          return;
 
-      if (msg.MessageType != ChatMessage.MessageTypeEnum.NORMAL)
+      if (msg.MessageType != ChatMessage.MessageTypeEnum.Message)
          return;
       if (msg.Image != XImage.None)
          return;
@@ -478,7 +478,7 @@ public class ChatMessageControl : UserControl {
          message.Date = DateTime.Now;
       }
 
-      if (message.MessageType == ChatMessage.MessageTypeEnum.ENTERED) {
+      if (message.MessageType == ChatMessage.MessageTypeEnum.UserEnter) {
 
          // Check if we should display the message (depending on settings in chat)
          if (!ShowJoinLeaveMessage(message))
@@ -487,7 +487,7 @@ public class ChatMessageControl : UserControl {
          AddText(messageEls, res.GetString("CHAT_HAS_ENTERED"), Color.Green );
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.LEFT) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.UserLeave) {
 
          // Check if we should display the message (depending on settings in chat)
          if (!ShowJoinLeaveMessage(message))
@@ -496,7 +496,7 @@ public class ChatMessageControl : UserControl {
          AddText( messageEls, res.GetString("CHAT_HAS_LEFT"), Color.DarkBlue );
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.KICKED) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.BannedUser) {
 
          // Don't display kicks when the nickname is undefined
          if (ChatUtil.IsAnonymous(message.User))
@@ -506,7 +506,7 @@ public class ChatMessageControl : UserControl {
          AddText( messageEls, kickText, Color.DarkRed );
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.CHANGE_NICK) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.Welcome) {
 
          // An empty string is neither null nor a nickname, so the username cell is blank yet still
          // clickable.
@@ -515,7 +515,7 @@ public class ChatMessageControl : UserControl {
          AddLinkedText(messageEls, message.Message, Color.DarkBlue, message);
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.BOTH_CHANGE_NICK_MESSAGES) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.NickChanged) {
 
          string changeText = res.GetString("CHANGE_NICK_MESSAGES");
          // AddNickname replaces '$' with the nickname, so the resource placeholder $1 is turned
@@ -524,9 +524,9 @@ public class ChatMessageControl : UserControl {
          AddNickname(messageEls, changeText, Color.DarkRed, message.Message);
 
       }
-      else if ( ( message.MessageType == ChatMessage.MessageTypeEnum.NORMAL
-                  || (message.MessageType == ChatMessage.MessageTypeEnum.PRIVATE && ShowPrivateMessages)
-                  || (message.MessageType == ChatMessage.MessageTypeEnum.CHAT_MOD && ShowChatModMessages))
+      else if ( ( message.MessageType == ChatMessage.MessageTypeEnum.Message
+                  || (message.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage && ShowPrivateMessages)
+                  || (message.MessageType == ChatMessage.MessageTypeEnum.ChatModMessage && ShowChatModMessages))
               ) {
 
          if (message.Image != XImage.None) {
@@ -536,7 +536,7 @@ public class ChatMessageControl : UserControl {
 
          AddLinkedText(messageEls, message.Message, Color.Black, message);
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.PICTURE) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.Filetransfer) {
 
             // The message text is read as a number of days from now, defaulting to 0 when it does
             // not parse.
@@ -551,7 +551,7 @@ public class ChatMessageControl : UserControl {
             AddNickname( messageEls, sb.ToString(), Color.DarkRed, message.User );
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.COMMENT) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.Comment) {
 
          // Don't display flashy comments?
          if (!AppConfig.Instance.GetChatComments() && !AlwaysShowComments)
@@ -590,7 +590,7 @@ public class ChatMessageControl : UserControl {
          }
 
       }
-      else if (message.MessageType == ChatMessage.MessageTypeEnum.COMMENT_RENAME_GARNEFEN) {
+      else if (message.MessageType == ChatMessage.MessageTypeEnum.RenameGarnefen) {
 
          // Don't display flashy rename messages?
          if (!AppConfig.Instance.GetChatShowRenameGarnefen() && !AlwaysShowRenameGarnefen)

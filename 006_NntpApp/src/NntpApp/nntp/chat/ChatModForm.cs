@@ -370,10 +370,10 @@ namespace NntpApp.nntp.chat {
 		//---------------------------------------------------------------------------
 		private void ChatMessageReceivedChatMessage(ChatMessage chatMessage, bool updateTables) {
 			// Only notices, joins and quits matter here; every other message type is ignored.
-			if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.UserAdminNotice) {
+			if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.ChatModMessage) {
 				ChatUserAdminNoticeReceived(chatMessage);
 
-			} else if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.Join) {
+			} else if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.UserEnter) {
 				if (chatMessage.UserIsAdmin) {
 					AdminUsersJoined(chatMessage.User);
 				}
@@ -382,7 +382,7 @@ namespace NntpApp.nntp.chat {
 				// current until then.
 				if (updateTables) { InitAdminUsers(); }
 
-			} else if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.Quit) {
+			} else if (chatMessage.MessageType == ChatMessage.MessageTypeEnum.UserLeave) {
 				// Only nicknames already in the admin list are handled, so a quit from an ordinary
 				// user leaves the list and the table alone.
 				if (IsAdminUser(chatMessage.User)) {

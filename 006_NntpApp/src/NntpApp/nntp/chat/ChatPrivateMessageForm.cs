@@ -276,7 +276,7 @@ namespace NntpApp.nntp.chat
          if (ChatUtilWindows.SendPrivateMessage(s, user, this))
          {
             ChatMessage msg = new ChatMessage();
-            msg.MessageType = ChatMessage.MessageTypeEnum.PrivateMessage2;
+            msg.MessageType = ChatMessage.MessageTypeEnum.PrivateMessage;
             msg.Message = s;
             msg.User = ChatUtil.GetNickname();
             if (AppConfig.Instance.GetUseChatColors())
@@ -314,7 +314,7 @@ namespace NntpApp.nntp.chat
                   lastMessageTime = DateTime.Now;
                   // Incoming private messages are stamped with local receive time and shown with a
                   // time, matching how Send stamps outgoing ones.
-                  if (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage2)
+                  if (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage)
                   {
                      msg.ShowTime = true;
                      msg.Date = DateTime.Now;
@@ -344,7 +344,7 @@ namespace NntpApp.nntp.chat
          // ignored.
          return
             (
-               (val.MessageType == ChatMessage.MessageTypeEnum.ChatClosePrivate)
+               (val.MessageType == ChatMessage.MessageTypeEnum.Notify)
                && (val.User != null)
                && (val.User == user)
             );
@@ -356,9 +356,9 @@ namespace NntpApp.nntp.chat
          // shown.
          if ((msg.User != null) && (msg.User == user))
          {
-            return (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage2) ||
-                   (msg.MessageType == ChatMessage.MessageTypeEnum.ChatEnter) ||
-                   (msg.MessageType == ChatMessage.MessageTypeEnum.ChatLeave);
+            return (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage) ||
+                   (msg.MessageType == ChatMessage.MessageTypeEnum.UserEnter) ||
+                   (msg.MessageType == ChatMessage.MessageTypeEnum.UserLeave);
          }
          else
          {

@@ -158,7 +158,7 @@ namespace NntpApp.nntp.chat {
             con_error_count = 0;
 
             // init list
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserListAll) {
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserList) {
                 lock (this) {
                     // A full user list replaces the set instead of merging into it.
                     list = new Set<ChatUser>(msg.UserList);
@@ -166,7 +166,7 @@ namespace NntpApp.nntp.chat {
             }
 
             // user joins
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserJoined) {
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserEnter) {
                 lock (this) {
                     // Joins and leaves build a ChatUser from name and admin flag, so matching
                     // depends on ChatUser's equality.
@@ -175,7 +175,7 @@ namespace NntpApp.nntp.chat {
             }
 
             // user leaves
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserLeft) {
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.UserLeave) {
                 lock (this) {
                     list.Remove(new ChatUser(msg.User, msg.UserIsAdmin));
                 }
@@ -183,7 +183,7 @@ namespace NntpApp.nntp.chat {
 
             if (msg.MessageType == ChatMessage.MessageTypeEnum.Message
                 ||
-                msg.MessageType == ChatMessage.MessageTypeEnum.ItemNudge
+                msg.MessageType == ChatMessage.MessageTypeEnum.Comment
                 ||
                 msg.MessageType == ChatMessage.MessageTypeEnum.RenameGarnefen)
             {
@@ -191,7 +191,7 @@ namespace NntpApp.nntp.chat {
             }
 
             //ignoring
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.IgnoreUser
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.NickChanged
                 &&
                 ChatIgnoreUser.Instance.IsIgnored(msg.User)) {
                 ChatIgnoreUser.Instance.IgnoreUser(msg.Message);
@@ -205,7 +205,7 @@ namespace NntpApp.nntp.chat {
             }
 
             // private message request
-            if (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessageRequest) {
+            if (msg.MessageType == ChatMessage.MessageTypeEnum.PrivateMessage) {
                 OpenPrivateChat(msg.User, msg, false);
             }
             

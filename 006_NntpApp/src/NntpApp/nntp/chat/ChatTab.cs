@@ -416,7 +416,7 @@ namespace NntpApp.nntp.chat
             if (this.IsDisposed)
                 return false;
 
-            if (message.MessageType == ChatMessage.MessageTypeEnum.SendMessage)
+            if (message.MessageType == ChatMessage.MessageTypeEnum.Message)
             {
                 AddKnownUsername(message.User);
                 // An all-caps message of 20 or more capitals is shown in lowercase. The
@@ -433,11 +433,11 @@ namespace NntpApp.nntp.chat
             {
                 InitUsers(message.UserList);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.UserJoined)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.UserEnter)
             {
                 ChatUser user = new ChatUser(message.User, message.UserIsAdmin);
                 AddUser(user);
-                // A join whose name was recorded by an EmoteSigned message is shown only as a
+                // A join whose name was recorded by a NickChanged message is shown only as a
                 // table entry, and the mark is cleared so later joins are announced again.
                 if (this.unsubscribed.Contains(message.User))
                     this.unsubscribed.Remove(message.User);
@@ -449,11 +449,11 @@ namespace NntpApp.nntp.chat
                         this.chatContent.AddMessage(message);
                 }
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.UserQuit)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.UserLeave)
             {
                 ChatUser user = new ChatUser(message.User, message.UserIsAdmin);
                 RemoveUser(user);
-                // Mirrors the join case: one quit per EmoteSigned sender is suppressed, then the
+                // Mirrors the join case: one quit per NickChanged sender is suppressed, then the
                 // mark is removed.
                 if (this.xEditUsers.Contains(message.User))
                     this.xEditUsers.Remove(message.User);
@@ -463,41 +463,41 @@ namespace NntpApp.nntp.chat
                         this.chatContent.AddMessage(message);
                 }
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.BanNotification)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.Comment)
             {
-                // BanNotification makes the commented user known but is always shown, even for
+                // Comment makes the commented user known but is always shown, even for
                 // ignored users.
                 AddKnownUsername(message.CommentUser);
                 chatContent.AddMessage(message);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.ServerNotification)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.Welcome)
             {
                 chatContent.AddMessage(message);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.FileTransfer)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.Filetransfer)
             {
-                // A FileTransfer message only opens a receiver window; nothing is added to the
+                // A Filetransfer message only opens a receiver window; nothing is added to the
                 // chat view.
                 new ChatFileReceiverGUI();
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.EmoteAction)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.BannedUser)
             {
                 chatContent.AddMessage(message);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.EmoteNotice)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.ChatModMessage)
             {
                 chatContent.AddMessage(message);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.EmoteSigned)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.NickChanged)
             {
-                // EmoteSigned records the sender in xEditUsers and the message text in
-                // unsubscribed. The next UserQuit for that sender and the next UserJoined for that
+                // NickChanged records the sender in xEditUsers and the message text in
+                // unsubscribed. The next UserLeave for that sender and the next UserEnter for that
                 // name are then consumed silently, once each, instead of being shown.
                 xEditUsers.Add(message.User);
                 unsubscribed.Add(message.Message);
                 chatContent.AddMessage(message);
             }
-            else if (message.MessageType == ChatMessage.MessageTypeEnum.EmoteUnsigned)
+            else if (message.MessageType == ChatMessage.MessageTypeEnum.RenameGarnefen)
             {
                 AddKnownUsername(message.User);
                 if (! ChatIgnoreUser.Instance.IsIgnored(message.User))

@@ -151,8 +151,8 @@ namespace NntpApp.nntp.chat
 				//Public messages
 				foreach (ChatMessage m in messages)
 				{
-					if (m.MessageType == ChatMessage.MessageTypeEnum.PublicMessage ||
-						m.MessageType == ChatMessage.MessageTypeEnum.Introduction)
+					if (m.MessageType == ChatMessage.MessageTypeEnum.Message ||
+						m.MessageType == ChatMessage.MessageTypeEnum.Comment)
 					{
 						if (m.DateReceived >= msFrom && m.DateReceived <= msTo)
 						{
@@ -167,7 +167,7 @@ namespace NntpApp.nntp.chat
 				foreach (ChatMessage m in messages)
 				{
 					bool show=false;
-					if (m.MessageType == ChatMessage.MessageTypeEnum.PublicMessage)
+					if (m.MessageType == ChatMessage.MessageTypeEnum.Message)
 					{
 						show=isUserInDiscussion(m.User);
 					}
@@ -175,7 +175,7 @@ namespace NntpApp.nntp.chat
 					{
 						show=isUserInDiscussion(m.User);
 					}
-					else if (m.MessageType == ChatMessage.MessageTypeEnum.Introduction)
+					else if (m.MessageType == ChatMessage.MessageTypeEnum.Comment)
 					{
 						show=isUserInDiscussion(m.CommentUser);
 					}
@@ -595,7 +595,7 @@ namespace NntpApp.nntp.chat
 		{
 			bool showMessage=false;
 			string user=msg.User;
-			if (msg.MessageType == ChatMessage.MessageTypeEnum.Introduction)
+			if (msg.MessageType == ChatMessage.MessageTypeEnum.Comment)
 			{
 				user=msg.CommentUser;
 			}
@@ -685,7 +685,7 @@ namespace NntpApp.nntp.chat
 
 		void processMessage(ChatMessage msg, bool sound)
 		{
-			if (msg.MessageType == ChatMessage.MessageTypeEnum.PublicMessage)
+			if (msg.MessageType == ChatMessage.MessageTypeEnum.Message)
 			{
 				addMessage(msg, sound);
 				if (isUserInDiscussion(msg.User))
@@ -693,7 +693,7 @@ namespace NntpApp.nntp.chat
 					addContentMessage(msg);
 				}
 			}
-			else if (msg.MessageType == ChatMessage.MessageTypeEnum.Introduction)
+			else if (msg.MessageType == ChatMessage.MessageTypeEnum.Comment)
 			{
 				addMessage(msg, sound);
 				if (isUserInDiscussion(msg.CommentUser))
@@ -701,7 +701,7 @@ namespace NntpApp.nntp.chat
 					addContentMessage(msg);
 				}
 			}
-			else if (msg.MessageType == ChatMessage.MessageTypeEnum.Logout)
+			else if (msg.MessageType == ChatMessage.MessageTypeEnum.UserLeave)
 			{
 				if (isUserInDiscussion(msg.User))
 				{
@@ -713,15 +713,15 @@ namespace NntpApp.nntp.chat
 					}
 				}
 			}
-			else if (msg.MessageType == ChatMessage.MessageTypeEnum.UserClient)
+			else if (msg.MessageType == ChatMessage.MessageTypeEnum.NickChanged)
 			{
-				// For UserClient messages the Message text is also checked as a nickname.
+				// For NickChanged messages the Message text is also checked as a nickname.
 				if (isUserInDiscussion(msg.User) || isUserInDiscussion(msg.Message))
 				{
 					addContentMessage(msg);
 				}
 			}
-			else if (msg.MessageType == ChatMessage.MessageTypeEnum.Pong)
+			else if (msg.MessageType == ChatMessage.MessageTypeEnum.BannedUser)
 			{
 				if (isUserInDiscussion(msg.User))
 				{

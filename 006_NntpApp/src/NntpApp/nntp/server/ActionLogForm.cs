@@ -734,7 +734,7 @@ namespace NntpApp.nntp.server {
 
 			col = table1.AddColumn("Argument", "", 300);
 			col.AddImage(
-			delegate(object value) {
+			delegate(ActionLog value) {
 				ActionLog a = (ActionLog) value;
 				if (a.Action == "Add URL Rating") {
 					string arg = a.Param2;

@@ -107,8 +107,8 @@ namespace NntpApp.nntp.server
 		private void UpdateBookmarks()
 		{
 			List<Bookmark> bookmarks = new List<Bookmark>();
-			bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.ZalraDorSearchThreads ) );
-			bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.ZalraDorSearchFiles ) );
+			bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.SearchThread ) );
+			bookmarks.AddRange( BookmarkList.Instance.GetList( BookmarkType.SearchFile ) );
 			switchSearch.Items.Clear();
 			switchSearch.Items.AddRange(bookmarks.ToArray() );
 		}
@@ -1099,7 +1099,7 @@ namespace NntpApp.nntp.server
 					Bookmark b = new Bookmark();
 					b.Name = switchSearch.Text;
 					b.Link = ZalraDorLink.NewSearchFileLink( switchSearch.Text, category ).ToString();
-					b.TargetType = BookmarkType.ZalraDorSearchFiles;
+					b.TargetType = BookmarkType.SearchFile;
 					return b;
 				}
 				else if ( target == SearchTarget.Garnefens )
@@ -1107,7 +1107,7 @@ namespace NntpApp.nntp.server
 					Bookmark b = new Bookmark();
 					b.Name = switchSearch.Text;
 					b.Link = ZalraDorLink.NewSearchThreadLink( switchSearch.Text, category ).ToString();
-					b.TargetType = BookmarkType.ZalraDorSearchThreads;
+					b.TargetType = BookmarkType.SearchThread;
 					return b;
 				}
 			}

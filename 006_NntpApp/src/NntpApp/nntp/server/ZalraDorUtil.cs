@@ -49,7 +49,7 @@ namespace NntpApp.nntp.server
 				// The MessageID must parse to a nonzero number, or no tab is opened.
 				long id = StringUtil.ToLong(thread.MessageID, 0);
 				if (id == 0) return;
-				GarnefenTab tab = null;
+				GarnefenTabBase tab = null;
 
 				try {
 					bool isnew;

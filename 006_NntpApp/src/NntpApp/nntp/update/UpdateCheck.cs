@@ -122,7 +122,7 @@ namespace NntpApp.nntp.update
         {
             // The busy cursor is skipped for automatic checks so a background check does not
             // disturb the user.
-            if (mode != UpdateCheckMode.AutoCheck)
+            if (mode != UpdateCheckMode.Silent)
 	        {
         		// busy cursor
         		WinUtil.SetBusy(true);
@@ -144,7 +144,7 @@ namespace NntpApp.nntp.update
             }
             finally
             {
-                if (mode != UpdateCheckMode.AutoCheck)
+                if (mode != UpdateCheckMode.Silent)
                 {
                     WinUtil.SetBusy(false);
                 }

@@ -18,6 +18,10 @@ namespace NntpApp.nntp.upload
 
 		private static readonly XResource _resource = new XResource();
 
+		// Keys of the info column (see AddColumnInfo) and of the links column.
+		public const string COLUMN_info = "";
+		public const string COLUMN_links = "links";
+
 		#endregion
 
 		#region AddColumnInfo

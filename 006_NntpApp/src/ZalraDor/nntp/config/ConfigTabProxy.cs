@@ -75,7 +75,7 @@ namespace ZalraDor.nntp.config
 			m_UsrPwdTextBox.Text = m_ProxyConfig.ProxyPassword;
 
 			// translate combobox
-			m_TypeComboBox.Items.Add( new ComboBoxTypeItem(ProxyType.None, rr.GetString("None") ) );
+			m_TypeComboBox.Items.Add( new ComboBoxTypeItem(ProxyType.NoProxy, rr.GetString("None") ) );
 			m_TypeComboBox.Items.Add( new ComboBoxTypeItem(ProxyType.Socks4, rr.GetString("Socks4") ) );
 			m_TypeComboBox.Items.Add( new ComboBoxTypeItem(ProxyType.Socks5, rr.GetString("Socks5") ) );
 			m_TypeComboBox.Items.Add( new ComboBoxTypeItem(ProxyType.Socks5Auth, rr.GetString("Socks5Auth") ) );
@@ -334,7 +334,7 @@ namespace ZalraDor.nntp.config
 		private void UpdateEnableDisable()
 		{
 			ProxyType nType = GetComboBoxType();
-			if ( nType == ProxyType.None )
+			if ( nType == ProxyType.NoProxy )
 			{
 				m_ServerTextBox.Enabled = false;
 				m_PortTextBox.Enabled = false;
