@@ -515,7 +515,7 @@ namespace NntpApp.web {
 			return WebCache.Instance.Get(key, delegate() {
 				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Search)) {
 					FilesResult fr = new FilesResult();
-					fr.Files = rpc.GetGroupFiles(newsgroup, offset, count, ref fr.TotalCountOfFiles);
+					fr.Files = rpc.GetGroupFiles(newsgroup, offset, count, out fr.TotalCountOfFiles);
 					return fr;
 				}
 			});

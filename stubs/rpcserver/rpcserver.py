@@ -256,7 +256,8 @@ class Nntp:
             pass
 
 
-PART_RE = re.compile(r"[\(\[](\d+)/(\d+)[\)\]]\s*$")
+# The part counter of a subject, with the byte count yEnc posters may put after it.
+PART_RE = re.compile(r"[\(\[](\d+)/(\d+)[\)\]](\s+\d+)?\s*$")
 QUOTED_RE = re.compile(r'"([^"]+)"')
 COUNTER_RE = re.compile(r"[\(\[]\s*\d+\s*/\s*\d+\s*[\)\]]")
 YENC_RE = re.compile(r"\byEnc\b", re.I)
@@ -271,7 +272,8 @@ def file_name_of(subject):
 def thread_title_of(subject):
     """The title that the files of one post share: the subject without the file name, part and
     file counters and reply prefixes."""
-    t = QUOTED_RE.sub("", subject)
+    m = PART_RE.search(subject)
+    t = QUOTED_RE.sub("", subject[:m.start()] if m else subject)
     t = COUNTER_RE.sub("", t)
     t = YENC_RE.sub("", t)
     while RE_RE.match(t):
@@ -569,6 +571,8 @@ class State:
         self.uploads = {}
         self.wishlist = {}
         self.websites = []
+        self.captchas = {}
+        self.comment_bans = set()
 
     def new_id(self):
         with self.lock:
@@ -744,7 +748,21 @@ class Service:
     def GetCaptcha(self, w, req):
         key = req.next()
         code = "%06d" % random.randint(0, 999999)
-        w.i(0); w.s("%x" % zlib.crc32((str(key) + code).encode())); w.y(noise_png(code))
+        challenge = "%x" % zlib.crc32((str(key) + code).encode())
+        with self.st.lock:
+            self.st.captchas[challenge] = code
+        log("captcha %s: %s" % (challenge, code))
+        w.i(0); w.s(challenge); w.y(noise_png(code))
+
+    def CreateTestAccount(self, w, req):
+        email, challenge, response = req.next(), req.next(), req.next()
+        with self.st.lock:
+            code = self.st.captchas.pop(challenge, None)
+        w.i(0)
+        if code is None or code != (response or "").strip():
+            w.s("error-captcha")
+        else:
+            w.s("error-no-trial: this service offers no trial accounts")
 
     def GetPublicKey(self, w, req):
         raise RpcError(ERR_NOT_ALLOWED, "this service has no key")
@@ -930,6 +948,8 @@ class Service:
         t = self.thread(tid)
         if t is None:
             raise RpcError(ERR_GENERAL, "no thread %d" % tid)
+        if author in self.st.comment_bans:
+            raise RpcError(ERR_NOT_ALLOWED, "%s may not write comments" % author)
         if to_chat:
             self.st.broadcast(room, chat_msg(MSG_COMMENT, author, text, room, color=color, thread=t.id,
                                              title=t.title, cuser=author, crating=rating, ctext=text, cid=cid))
@@ -943,6 +963,32 @@ class Service:
         self.st.action(req.login, "comment", tid, 0, t.group, author, text or "", str(rating),
                        undo=lambda: t.comments.remove(c) if c in t.comments else None)
         w.i(0); w.l(c["id"])
+
+    def find_comment(self, cid):
+        for t in self.ix.threads.values():
+            for c in t.comments:
+                if c["id"] == cid:
+                    return t, c
+        raise RpcError(ERR_GENERAL, "no comment %d" % cid)
+
+    def DeleteComment(self, w, req):
+        self.need_admin(req)
+        t, c = self.find_comment(req.next())
+        with self.st.lock:
+            t.comments.remove(c)
+        self.st.action(req.login, "delete_comment", t.id, 0, t.group, c["author"], c["text"] or "",
+                       undo=lambda: t.comments.append(c))
+        w.i(0)
+
+    def BanCommentAuthor(self, w, req):
+        self.need_admin(req)
+        t, c = self.find_comment(req.next())
+        author = c["author"]
+        with self.st.lock:
+            self.st.comment_bans.add(author)
+        self.st.action(req.login, "ban_comment_author", t.id, 0, t.group, author,
+                       undo=lambda: self.st.comment_bans.discard(author))
+        w.i(0)
 
     # --- chat -------------------------------------------------------------------------------
     def users_of(self, room):

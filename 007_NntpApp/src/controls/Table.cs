@@ -1980,6 +1980,14 @@ namespace NntpApp.controls
 			this.Refresh();
 		}
 
+		/// <summary>
+		/// Names the table for screen readers, read out when it is reached with the Tab key.
+		/// </summary>
+		public void SetTabLabel(string label)
+		{
+			AccessibleName = label;
+		}
+
 		public void Localize(XResource resources)
 		{
             this.Localize(resources, "col_");

@@ -40,6 +40,7 @@ namespace NntpApp.nntp
 		private SaveFileDialog saveNzb;
 		private OpenFileDialog openNZBFile;
 		private CommentHistoryTab commentHistoryTab;
+		private chat.ChatTab chatTab;
 		private DownloadHistoryPanel filesTab;
 		private IImageViewer imageViewer;
 		private AutoDownloadTab downloadWizardTab;
@@ -824,6 +825,62 @@ namespace NntpApp.nntp
 			                 "tab_commenthistory", resources, 
 			                 resources.GetString("tab_commenthistory"), true);
 			t.Image = Images.Comments;
+		}
+
+		public void OpenChatTab()
+		{
+			if (chatTab == null || chatTab.IsDisposed) {
+				chatTab = new chat.ChatTab();
+			}
+			SelectTabOrCreate(chatTab, "tab_chat", resources, resources["NewsgroupChat"], true).Image = Images.QuestionAnswer;
+		}
+
+		public void OpenWatchConfig()
+		{
+			OpenWatchConfig(null);
+		}
+
+		/// <summary>
+		/// Shows the one watch config window; a given watch is posted to it as a new entry.
+		/// </summary>
+		public void OpenWatchConfig(watch.Watch newWatch)
+		{
+			watch.WatchCfgForm form = watch.WatchCfgForm.Instance;
+			if (form != null) {
+				WinUtil.BringToFront(form);
+			} else {
+				form = new watch.WatchCfgForm();
+				// The form may dispose itself during construction.
+				if (!form.IsDisposed) {
+					form.Show();
+				}
+			}
+			if (newWatch != null) {
+				form.BeginInvoke(new Action<watch.Watch>(form.NewWatch), newWatch);
+			}
+		}
+
+		/// <summary>
+		/// An open results tab keeps its results and is only selected, without flashing.
+		/// </summary>
+		public void OpenWatchResults(List<watch.WatchResult> results, bool onlyNew, bool flash)
+		{
+			if (watch.WatchResultsForm.Instance == null || watch.WatchResultsForm.Instance.IsDisposed) {
+				new watch.WatchResultsForm(results, onlyNew);
+			}
+			watch.WatchResultsForm form = watch.WatchResultsForm.Instance;
+			if (form.IsDisposed) {
+				return;
+			}
+			XTabControl.Tab tab = WinUtil.MainWindow.GetTabControl().FindTab(form);
+			if (tab != null) {
+				SelectTab(tab);
+				return;
+			}
+			AddTabAndSelect(form, "tab_watchresults", resources, resources["WatchResults"], true).Image = Images.Notification;
+			if (flash) {
+				WinUtil.FlashWindow(WinUtil.MainWindow.GetForm(), false);
+			}
 		}
 
 		public void OpenAutoDownloadTab()

@@ -48,10 +48,10 @@ namespace NntpApp.update
             buttonClose.Text = resources.Cancel;
 
             string versionText = updateInfo.Version;
-            // Only beta and release-candidate builds get a suffix, e.g. "2.1" as RC becomes "2.1
-            // (" + the RC type name + ")".
+            // Only beta and internal builds get a suffix, e.g. "2.1" as Internal becomes "2.1
+            // (" + the Internal type name + ")".
             if (updateInfo.ReleaseType == ReleaseType.Beta ||
-                updateInfo.ReleaseType == ReleaseType.RC)
+                updateInfo.ReleaseType == ReleaseType.Internal)
             {
                 versionText += " (" +
                     DownloadUpdateForm.GetReleaseTypeName(updateInfo.ReleaseType) +

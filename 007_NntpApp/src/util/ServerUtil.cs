@@ -33,16 +33,16 @@ namespace NntpApp.util {
 			}
 
 			// Passes false for allowThumbnails, whatever the group's flags.
-			OpenGarnefen(WinUtil.MainWindow.GetControl(), garnefen, view, startDownload, false);
+			ZalraDorUtil.OpenGarnefen(WinUtil.MainWindow.GetControl(), garnefen, view, startDownload, false);
 		}
 
 		public static void OpenGarnefen(Control panel, Garnefen thread, GarnefenView view) {
 			// Thumbnails are allowed only for the FILES view.
-			OpenGarnefen(panel, thread, view, false, view == GarnefenView.FILES);
+			ZalraDorUtil.OpenGarnefen(panel, thread, view, false, view == GarnefenView.FILES);
 		}
 
 		public static void OpenGarnefen(Control panel, Garnefen thread, bool startDownload, bool allowThumbnails) {
-			OpenGarnefen(panel, thread, GarnefenView.FILES, startDownload, allowThumbnails);
+			ZalraDorUtil.OpenGarnefen(panel, thread, GarnefenView.FILES, startDownload, allowThumbnails);
 		}
 
 		private static bool ContainsThumbnails(Garnefen thread) {

@@ -78,9 +78,15 @@ namespace NntpApp.task {
 			foreach (Task t in canceled) TaskManager.Instance.FireTaskFinished(t);
 		}
 
+		/// <summary>
+		/// True when no download runs and none waits to run (paused and canceled ones aside), so
+		/// the downloads are done.
+		/// </summary>
 		public bool NoTasksRunning() {
 			lock (this) {
-				return running.Count == 0;
+				if (running.Count > 0) return false;
+				foreach (Task t in queue) if (!t.Paused && !t.Canceled) return false;
+				return true;
 			}
 		}
 

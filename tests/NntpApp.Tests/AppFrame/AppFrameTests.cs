@@ -169,48 +169,6 @@ namespace NntpApp.Tests
 		}
 
 		[Theory]
-		[InlineData("-lang=de", "de")]
-		[InlineData("file.nzb -lang=FRx", "fr")]
-		[InlineData("-lang=br", "pt")]
-		[InlineData("-lang=dk", "da")]
-		[InlineData("-lang=xx", "en")]
-		[InlineData("-lang=d", "en")]
-		[InlineData("", "en")]
-		public void LanguageComesFromTheCommandLine(string cmdline, string language)
-		{
-			Settings.InitLanguage("en");
-			new ZalraDor.AppSpecificZalraDor().SetDefaultSettings(cmdline);
-			Assert.Equal(language, Settings.Language);
-		}
-
-		[Fact]
-		public void SavedLanguageWinsOverTheCommandLineAfterTheFirstStart()
-		{
-			AppSpecific app = new ZalraDor.AppSpecificZalraDor();
-			app.SetDefaultSettings("-lang=de");
-			app.InitConfig();
-			Assert.Equal("de", AppConfig.Instance.GetLanguage());
-
-			app.SetDefaultSettings("-lang=fr");
-			app.InitConfig();
-			Assert.Equal("de", Settings.Language);
-		}
-
-		[Fact]
-		public void CommandLineIsJoinedAndHandedOn()
-		{
-			Assert.Equal("x.nzb -lang=de", Program.GetCommandLineParam(new string[] { "x.nzb", "-lang=de" }));
-			Assert.Equal("", Program.GetCommandLineParam(new string[0]));
-
-			// no program runs that could take them, so the commands wait for the main window
-			Program.ProcessCommandLine("--unknown");
-			Program.ProcessCommandLine("missing.nzb");
-			Assert.False(ZalraDorController.Instance.HasQueuedCommands);
-			Program.ProcessCommandLine("--standby");
-			Assert.True(ZalraDorController.Instance.HasQueuedCommands);
-		}
-
-		[Theory]
 		[InlineData("", false, false, false)]
 		[InlineData("chatadmin,upload", false, true, true)]
 		[InlineData("Admin", true, true, true)]

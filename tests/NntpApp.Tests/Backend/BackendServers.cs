@@ -29,7 +29,7 @@ namespace NntpApp.Tests
 		}
 
 		public static string Group {
-			get { return Environment.GetEnvironmentVariable("NNTP_GROUP") ?? "alt.binaries.test"; }
+			get { return Environment.GetEnvironmentVariable("NNTP_GROUP") ?? "alt.binaries.test.zalrador"; }
 		}
 
 		/// <summary>
@@ -67,6 +67,9 @@ namespace NntpApp.Tests
 			using (StreamReader reader = new StreamReader(stream, Encoding.ASCII))
 			using (StreamWriter writer = new StreamWriter(stream, Encoding.ASCII)) {
 				writer.NewLine = "\r\n";
+				Expect(reader, "20");
+				writer.WriteLine("MODE READER");
+				writer.Flush();
 				Expect(reader, "20");
 				writer.WriteLine("POST");
 				writer.Flush();

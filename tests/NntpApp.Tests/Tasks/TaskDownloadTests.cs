@@ -174,12 +174,15 @@ namespace NntpApp.Tests
 					Thread.Sleep(1500);
 					Assert.Equal(DateTime.MinValue, task.DateStarted);
 					Assert.Contains(task, TaskManager.Instance.GetVisibleTasks());
+					// A waiting download keeps "downloads finished" (shutdown after downloads) off.
+					Assert.False(TaskDownloadScheduler.Instance.NoTasksRunning());
 
 					// The task's own pause holds it when the downloads resume.
 					task.Paused = true;
 					AppEvents.SetPauseDownloads(false);
 					Thread.Sleep(1500);
 					Assert.Equal(DateTime.MinValue, task.DateStarted);
+					Assert.True(TaskDownloadScheduler.Instance.NoTasksRunning());
 
 					task.Canceled = true;
 					Assert.NotNull(WaitFinished(task, 10));

@@ -1,3 +1,4 @@
+using NntpApp.nntp;
 using Xunit;
 
 namespace NntpApp.Tests
@@ -8,6 +9,7 @@ namespace NntpApp.Tests
 		public void LoginPageRefusesWrongPasswordAndAcceptsRightOne()
 		{
 			int port = WebTestApp.StartWebServer();
+			AppConfig.Instance.SetLogin("webuser", "secret");
 
 			string refused = WebTestApp.Request(port, "POST", "/login?r=/transferlist", "username=webuser&password=wrong");
 			Assert.StartsWith("HTTP/1.1 200", refused);

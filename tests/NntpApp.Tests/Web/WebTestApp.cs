@@ -49,7 +49,7 @@ namespace NntpApp.Tests
 
 		/// <summary>
 		/// Turns the web interface on at a free port through the settings, as the settings page
-		/// does, with the account "webuser"/"secret"; returns the port.
+		/// does; returns the port.
 		/// </summary>
 		public static int StartWebServer()
 		{
@@ -59,7 +59,6 @@ namespace NntpApp.Tests
 				if (webPort == 0)
 				{
 					int port = FreePort();
-					AppConfig.Instance.SetLogin("webuser", "secret");
 					AppConfig.Instance.SetWebserverPort(port);
 					AppConfig.Instance.SetWebserverNetwork(false);
 					AppConfig.Instance.SetWebserverEnabled(true);

@@ -67,11 +67,11 @@ namespace NntpApp.forms
         private void InitImages()
         {
             SetVolumeImage();
-            InitImageButton(buttonPlay, Images.ControlPlayWhite, Images.ControlPlayActive, null);
-            InitImageButton(buttonPause, Images.ControlPauseWhite, Images.ControlPauseActive, null);
-            InitImageButton(buttonStop, Images.ControlStopWhite, Images.ControlStopActive, null);
-            InitImageButton(buttonPrevious, Images.ControlPreviousWhite, Images.ControlPreviousActive, Images.ControlPrevious);
-            InitImageButton(buttonNext, Images.ControlNextWhite, Images.ControlNextActive, Images.ControlNext);
+            InitImageButton(buttonPlay, Images.ControlPlayNormal, Images.ControlPlayActive, null);
+            InitImageButton(buttonPause, Images.ControlPauseNormal, Images.ControlPauseActive, null);
+            InitImageButton(buttonStop, Images.ControlStopNormal, Images.ControlStopActive, null);
+            InitImageButton(buttonPrevious, Images.ControlPreviousNormal, Images.ControlPreviousActive, Images.ControlPrevious);
+            InitImageButton(buttonNext, Images.ControlNextNormal, Images.ControlNextActive, Images.ControlNext);
             // These stay disabled until an update reports a neighbouring track.
             buttonPrevious.IsEnabled = false;
             buttonNext.IsEnabled = false;

@@ -553,7 +553,7 @@ namespace NntpApp.forms {
 			Newsgroup n = getTableSelection();
 
 			if (n!=null) {
-				AppCommandsWindows.Instance.CopyClipboardGroupLink(n.Name);
+				ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.CopyClipboardGroupLink(n.Name);
 			}
 		}
 		#endregion
@@ -587,7 +587,7 @@ namespace NntpApp.forms {
 		#region event handling
 
 		private void onClickMenuAddLocalFile(object sender, EventArgs a) {
-			AppCommandsWindows.Instance.ManageGroupCategories(selectedCategory);
+			ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.ManageGroupCategories(selectedCategory);
 		}
 
 		private void onResizeWebbrowser(object sender, EventArgs e) {
@@ -603,7 +603,7 @@ namespace NntpApp.forms {
 		}
 
 		private void selectCustomCategory(NewsgroupList.Category c) {
-			categorySelector.SelectCategory(null);
+			categorySelector.SelectedCategory = null;
 			exit_onSelectCategory(c);
 		}
 
@@ -689,7 +689,9 @@ namespace NntpApp.forms {
 		#region resizing categories
 
 		private void UpdateCategories() {
+#if WXWIDGETS
 			categorySelector.CustomizedLayout();
+#endif
 
 			bool categoriesEnabled
 				= NewsgroupList.Subscribed.CategoriesFiltered.Count > 0;
@@ -735,7 +737,7 @@ namespace NntpApp.forms {
 		#region button side
 
 		private void onClickBtnEditCategories(object sender, EventArgs e) {
-			AppCommandsWindows.Instance.ManageGroupCategories(selectedCategory);
+			ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.ManageGroupCategories(selectedCategory);
 		}
 		#endregion
 

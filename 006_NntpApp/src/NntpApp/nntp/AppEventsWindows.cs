@@ -160,7 +160,7 @@ namespace NntpApp.nntp {
             BookmarkExistsCheck.Instance.Run();
         }
         private static void DownloadFolderWatcher() {
-            util.DownloadFolderWatcher.Instance.Init(AppConfig.Instance.GetDownloadFolder());
+            util.DownloadFolderWatcher.Instance.Init();
         }
         private static void AutoDownloadWorker() {
             AutoDownloadManager.Instance.Init();

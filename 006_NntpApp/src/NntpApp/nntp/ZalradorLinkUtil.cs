@@ -143,15 +143,15 @@ namespace NntpApp.nntp
                 }
                 else if (link.IsSearchFile)
                 {
-                    AppCommandsWindows.Instance.OpenSearchTab().SetSearchFile(link.SearchText, link.SearchCategory);
+                    ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchFile(link.SearchText, link.SearchCategory);
                 }
                 else if (link.IsSearchThread)
                 {
-                    AppCommandsWindows.Instance.OpenSearchTab().SetSearchThread(link.SearchText, link.SearchCategory);
+                    ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchThread(link.SearchText, link.SearchCategory);
                 }
                 else if (link.IsSearchImage)
                 {
-                    AppCommandsWindows.Instance.OpenSearchTab().SetSearchImage(link.SearchText);
+                    ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchImage(link.SearchText);
                 }
                 else if (link.IsView)
                 {
@@ -186,29 +186,29 @@ namespace NntpApp.nntp
             if (link.View == "search")
                 AppCommandsWindows.Instance.OpenSearchTab();
             else if (link.View == "newsgroups")
-                AppCommandsWindows.Instance.OpenGroupListTab();
+                ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.OpenGroupListTab();
             else if (link.View == "downloads")
                 AppCommandsWindows.Instance.OpenQueueTab();
             else if (link.View == "history")
                 AppCommandsWindows.Instance.OpenDownloadHistoryTab();
             else if (link.View == "settings")
-                AppCommandsWindows.Instance.ShowSettings();
+                AppCommandsWindows.Instance.ShowConfigForm();
             else if (link.View == "chat")
                 AppCommandsWindows.Instance.OpenChatTab();
             else if (link.View == "settings/account")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.Server);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.Server);
             else if (link.View == "settings/general")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.Window);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.Window);
             else if (link.View == "settings/diagnostics")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.DataUsage);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.DataUsage);
             else if (link.View == "settings/download")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.Download);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.Download);
             else if (link.View == "settings/newsgroups")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.Group);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.Group);
             else if (link.View == "activity")
-                AppCommandsWindows.Instance.ShowSettings(ConfigTarget.Log);
+                AppCommandsWindows.Instance.ShowConfigForm(ConfigTarget.Log);
             else if (link.View == "categories")
-                AppCommandsWindows.Instance.ManageGroupCategories(null);
+                ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.ManageGroupCategories(null);
             else if (link.View == "autodownload")
                 AppCommandsWindows.Instance.OpenAutoDownloadTab();
             else if (link.View == "watch_results")
@@ -220,13 +220,13 @@ namespace NntpApp.nntp
             else if (link.View == "bookmarks")
                 AppCommandsWindows.Instance.OpenBookmarkManager();
             else if (link.View == "categories")
-                AppCommandsWindows.Instance.ManageGroupCategories(null);
+                ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.ManageGroupCategories(null);
             else if (link.View == "search_empty_files")
-                AppCommandsWindows.Instance.OpenSearchTab().SetSearchFile("", "");
+                ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchFile("", "");
             else if (link.View == "search_empty_articles")
-                AppCommandsWindows.Instance.OpenSearchTab().SetSearchThread("", "");
+                ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchThread("", "");
             else if (link.View == "search_empty_images")
-                AppCommandsWindows.Instance.OpenSearchTab().SetSearchImage("");
+                ((NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab()).SetSearchImage("");
             else if (link.View == "error_diagnosis")
                 AppCommandsWindows.Instance.OpenErrorDiagnosis();
             else if (link.View == "newupload")
@@ -235,7 +235,7 @@ namespace NntpApp.nntp
                 var url = link.ViewParams.Get("url", "");
                 // Runs on a new thread and then blocks on the main thread, so the click that led
                 // here returns before the new-upload window opens.
-                util.ThreadUtil.StartThread("newupload", () => util.ThreadUtilWindows.RunInMainThreadWait(ZalraDor.forms.ZalraDorForm.Instance, () => AppCommandsWindows.Instance.OpenNewUpload(title, url)));
+                util.ThreadUtil.StartThread("newupload", () => util.ThreadUtilWindows.RunInMainThreadWait(ZalraDor.forms.ZalraDorForm.Instance, () => ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.OpenNewUpload(title, url)));
             }
             else if (link.View == "upload")
             {
@@ -317,7 +317,7 @@ namespace NntpApp.nntp
 
         private static void OpenUploadTab()
         {
-            AppCommandsWindows.Instance.OpenUploadTab();
+            ZalraDor.nntp.AppCommandsWindowsZalraDor.Instance.OpenUploadTab();
         }
     }
 }

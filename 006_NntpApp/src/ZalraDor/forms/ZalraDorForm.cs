@@ -319,6 +319,12 @@ namespace ZalraDor.forms
       return false;
     }
 
+    public bool IsChatTabSelected()
+    {
+      XTabControl.Tab selectedTab = this.tabControl.SelectedTab;
+      return selectedTab != null && selectedTab.Content is NntpApp.nntp.chat.ChatTab;
+    }
+
     public void CloseTab(System.Windows.Forms.Control tab)
     {
       foreach (XTabControl.Tab t in this.tabControl.Tabs)

@@ -95,7 +95,7 @@ namespace ZalraDor.upload
                                 int bitrate;
                                 // The last argument reuses WIDTH_NEWSGROUP; the returned bitrate
                                 // is not used here.
-                                uploadsCopy = UploadRPC.GetUploadList(rpc, Account.Data.Account.Username, 0, 0, WIDTH_NEWSGROUP, out bitrate);
+                                uploadsCopy = UploadRPC.GetUploadList(rpc, AppConfig.Instance.GetLogin(), 0, 0, WIDTH_NEWSGROUP, out bitrate);
                             }
                         }
                         else

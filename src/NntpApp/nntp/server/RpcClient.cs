@@ -689,13 +689,7 @@ namespace NntpApp.nntp.server
 			return o;
 		}
 
-		public List<Article> GetGroupFiles(Newsgroup newsgroup, int start, int count, out int totalCount)
-		{
-			totalCount = 0;
-			return GetGroupFiles(newsgroup.Name, start, count, ref totalCount);
-		}
-
-		public List<Article> GetGroupFiles(string newsgroup, int start, int count, ref int totalCount)
+		public List<Article> GetGroupFiles(string newsgroup, int start, int count, out int totalCount)
 		{
 			Begin("GetGroupFiles");
 			str.SendString(newsgroup);

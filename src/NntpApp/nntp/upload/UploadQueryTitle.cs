@@ -20,8 +20,16 @@ namespace NntpApp.nntp.upload
 		private static readonly Regex TitleTag = new Regex(@"<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
 		private volatile bool canceled;
+		private string link;
+		private TitleDlg done;
 
 		public UploadQueryTitle(string link, TitleDlg done)
+		{
+			this.link = link;
+			this.done = done;
+		}
+
+		public void Start()
 		{
 			ThreadUtil.StartThread("UploadQueryTitle", delegate {
 				string title = null;

@@ -115,7 +115,7 @@ namespace NntpApp.nntp.server
 					});
 
 					if (startDownload) {
-						AutoDownloadManagerWindows.AddThread(thread, FailedStartAction.ShowBigfileDialogAndRetryOnOk);
+						AutoDownloadManagerWindows.AddThread(thread, FailedStartAction.LoadAllFiles);
 					}
 				} catch (Exception ex) {
 					ZalraDorUtil.Error(panel, ex);
