@@ -252,6 +252,7 @@ namespace NntpApp.nntp
 		{
 			bufPos = 0;
 			bufLen = stream.Read(buffer, 0, buffer.Length);
+			if (bufLen > 0) SpeedLimitController.Instance.Limit(bufLen);
 			return bufLen > 0;
 		}
 
