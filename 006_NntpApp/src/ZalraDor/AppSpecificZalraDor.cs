@@ -198,7 +198,7 @@ namespace ZalraDor
 
         public override NntpApp.forms.NewsgroupTabBase CreateNewsgroupTab()
         {
-            return new forms.NewsgroupTab();
+            return new NntpApp.forms.NewsgroupTab();
         }
 
         public override LinkFactory CreateLinkFactory()

@@ -33,5 +33,13 @@ namespace NntpApp.util
 				return value;
 			return default(V);
 		}
+
+		public V Get(K key, V defaultValue)
+		{
+			V value;
+			if (key != null && TryGetValue(key, out value))
+				return value;
+			return defaultValue;
+		}
 	}
 }

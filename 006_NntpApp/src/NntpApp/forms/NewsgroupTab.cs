@@ -7,7 +7,7 @@ using NntpApp.bookmark;
 
 namespace NntpApp.forms
 {
-	public class NewsgroupTab : UserControl, BookmarkTab, XTabControl.TabSelectedListener
+	public class NewsgroupTab : NewsgroupTabBase
 	{
 		private Newsgroup newsgroup;
 		private System.ComponentModel.IContainer components = null;
@@ -26,19 +26,19 @@ namespace NntpApp.forms
 		/// <summary>
 		/// Forwards tab activation so the content panel can move focus into its table.
 		/// </summary>
-		void XTabControl.TabSelectedListener.TabSelected()
+		public override void TabSelected()
 		{
 			groupCountPanel.TabSelected();
 		}
 		
-		Bookmark BookmarkTab.GetBookmark()
+		public override Bookmark GetBookmark()
 		{
 			return groupCountPanel.GetBookmark();
 		}
 		
-		public void Open( Newsgroup group )
+		public override void Open( Newsgroup group )
 		{
-			this.newsgroup = group;
+			this.newsgroup = this.group = group;
 			// A null group clears the title but is still passed on to the content panel.
 			this.label1.Text = group == null ? "" : group.Name;
 			

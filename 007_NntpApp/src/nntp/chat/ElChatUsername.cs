@@ -1,7 +1,6 @@
 using System.Drawing;
 using NntpApp.util;
 using NntpApp.util.layout;
-using NntpApp.nntp.gui.help;
 
 namespace NntpApp.nntp.chat {
     /// <summary>
