@@ -4,7 +4,8 @@
 # (default 11119, as scripts/newsserver.sh starts it), so start that first.
 # The program finds the service through its server mappings: the lines "searchserver=127.0.0.1:11190"
 # (and chatserver, editserver, uploadserver, pixserver, updateserver) in servermappings.txt of its
-# configuration folder; the tests set them from RPC_PORT.
+# configuration folder; the tests set them from RPC_PORT. With NNTPAPP_CFGPATH set (the program's
+# configuration folder) this script writes that file there.
 # Accounts (login:password[:admin]) come from RPC_ACCOUNTS, separated by spaces.
 #   scripts/rpcserver.sh          start (waits until it answers), prints its pid file
 #   scripts/rpcserver.sh stop     stops the one started here
@@ -24,6 +25,12 @@ set -- --host 127.0.0.1 --port "$port" --nntp "127.0.0.1:${NNTP_PORT:-11119}"
 for a in ${RPC_ACCOUNTS:-tester:secret admin:adminpw:admin}; do
 	set -- "$@" --account "$a"
 done
+if [ -n "${NNTPAPP_CFGPATH:-}" ]; then
+	mkdir -p "$NNTPAPP_CFGPATH"
+	for key in searchserver chatserver editserver uploadserver pixserver updateserver; do
+		printf '%s=127.0.0.1:%s\r\n' "$key" "$port"
+	done >"$NNTPAPP_CFGPATH/servermappings.txt"
+fi
 nohup python3 "$here/stubs/rpcserver/rpcserver.py" "$@" >"$logfile" 2>&1 &
 echo $! >"$pidfile"
 

@@ -8,7 +8,8 @@ threads, files, search, NFO files and thumbnails from that index; it keeps comme
 chat lines, file transfers, watch lists, uploads, releases and an action log in memory.
 Sign-in is a plain stand-in: the accounts are the login:password pairs given with --account.
 Whatever the account status says of payment, subscription, trial or expiry answers unpaid,
-and no key is made.
+no trial account is granted, no release passes without the release password given to it, and
+no key is made.
 
 Wire format (both ways): typed values, each a one-byte tag and its data in network byte order:
 'B' bool (1 byte), 'I' int32, 'L' int64, 'D' double, 'S' string (int32 length, -1 = null,
@@ -51,7 +52,7 @@ ERR_UNKNOWN_CALL = 4
 # Chat message types (ChatMessage.MessageTypeEnum of the program).
 MSG_MESSAGE, MSG_USER_ENTER, MSG_USER_LEAVE, MSG_USER_LIST, MSG_PING = 1, 2, 3, 4, 5
 MSG_PRIVATE, MSG_BANNED, MSG_BAN_VOTE, MSG_COMMENT, MSG_FILETRANSFER = 7, 8, 9, 10, 11
-MSG_RENAME, MSG_NOTIFY = 15, 16
+MSG_NICK_CHANGED, MSG_RENAME, MSG_NOTIFY = 14, 15, 16
 MSG_WELCOME = 12
 
 # File transfer codes (ChatFileSender / ChatFileReceiver of the program).
@@ -803,6 +804,17 @@ class Service:
             page = threads[offset:offset + count]
         w.i(0); w.i(n); w_threads(w, page)
 
+    def GetGroupList(self, w, req):
+        self.ix.refresh()
+        groups = sorted(self.ix.group_ids.items())
+        w.i(0); w.i(len(groups))
+        for name, gid in groups:
+            files = self.ix.live_files({name})
+            w.s(name); w.l(gid); w.i(len(files)); w.i(len(self.ix.live_threads({name})))
+            w.i(sum(len(f.parts) for f in files)); w.b(bool(self.ix.images({name}))); w.b(True)
+            w.l(max([f.date for f in files] or [0]))
+            w.s("group"); w.i(0)
+
     def GetGroupOverview(self, w, req):
         group = req.next()
         self.ix.refresh()
@@ -1021,7 +1033,7 @@ class Service:
         finally:
             with self.st.lock:
                 self.st.chat.remove(client)
-            self.st.broadcast(room, chat_msg(MSG_USER_LEAVE, nickname, "", room, admin))
+            self.st.broadcast(room, chat_msg(MSG_USER_LEAVE, client.nickname, "", room, admin))
 
     def banned(self, nickname, login):
         ban = self.st.bans.get(nickname) or (self.st.bans.get("login:" + login) if login else None)
@@ -1091,6 +1103,10 @@ class Service:
                 token = "%08x" % random.getrandbits(32)
                 self.st.nick_token[token] = nickname
                 log("nickname %s registered to %s; token to free it: %s" % (nickname, req.login, token))
+            renamed = [c for c in self.st.chat if c.login == req.login and c.nickname != nickname]
+        for c in renamed:
+            old, c.nickname = c.nickname, nickname
+            self.st.broadcast(c.room, chat_msg(MSG_NICK_CHANGED, old, nickname, c.room))
         w.i(0)
 
     def ChatUnregister(self, w, req):

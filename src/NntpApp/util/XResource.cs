@@ -31,6 +31,13 @@ namespace NntpApp.util {
 		}
 
 		/// <summary>
+		/// A text whose key is a number (written as text, e.g. 40 is the key "40").
+		/// </summary>
+		public string this[int key] {
+			get { return GetString(key.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+		}
+
+		/// <summary>
 		/// The text with {0}, {1}, ... replaced by the arguments.
 		/// </summary>
 		public string this[string key, params object[] args] {
@@ -108,6 +115,13 @@ namespace NntpApp.util {
 		#endregion
 
 		#region common texts
+		/// <summary>
+		/// The title of the program's message boxes: the partner's program name.
+		/// </summary>
+		public static string MSGBOX_TITLE_ZalraDor {
+			get { return new XResource().AppName; }
+		}
+
 		public string Title {
 			get { return GetString("Title"); }
 		}

@@ -19,6 +19,7 @@ namespace NntpApp.Tests
 		public static readonly string Host = "127.0.0.1";
 
 		private static bool started = false;
+		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
 		public static int RpcPort {
 			get { return int.Parse(Environment.GetEnvironmentVariable("RPC_PORT") ?? "11190"); }
@@ -33,20 +34,25 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// Starts the program's parts, maps every server of the service to the stand-in (as the
-		/// server mappings of the settings do) and signs in with its account tester/secret.
+		/// Loads the settings from a fresh folder, maps every server of the service to the
+		/// stand-in (as the server mappings of the settings do, the program's own
+		/// GetRpcServerForType reading them) and signs in with its account tester/secret.
 		/// </summary>
 		public static void Init()
 		{
-			WebTestApp.Init();
 			lock (typeof(BackendServers)) {
 				if (!started) {
-					AppSpecific.Instance.InitNntpCore();
+					Environment.SetEnvironmentVariable(Program.CfgPathVariable,
+						Path.Combine(Path.GetTempPath(), "nntpapp-backend-" + Guid.NewGuid().ToString("N")));
+					Directory.CreateDirectory(Program.CfgPath);
+					AppConfig.Instance.Init();
+					ZalraDorSettings.Initialize();
+					AppEvents.GetRpcServerForType = UrlMapping.GetRpcServerForType;
+					foreach (string key in new List<string>(UrlMapping.Instance.ServerDefaults.Keys)) {
+						UrlMapping.Instance.OverrideServerAddress(key, Host + ":" + RpcPort);
+					}
 					started = true;
 				}
-			}
-			foreach (string key in new List<string>(UrlMapping.Instance.ServerDefaults.Keys)) {
-				UrlMapping.Instance.OverrideServerAddress(key, Host + ":" + RpcPort);
 			}
 			SignIn("tester", "secret");
 		}
@@ -64,8 +70,8 @@ namespace NntpApp.Tests
 			string messageID = "<" + Guid.NewGuid().ToString("N") + "@backend.test>";
 			using (TcpClient tcp = new TcpClient(Host, NntpPort))
 			using (NetworkStream stream = tcp.GetStream())
-			using (StreamReader reader = new StreamReader(stream, Encoding.ASCII))
-			using (StreamWriter writer = new StreamWriter(stream, Encoding.ASCII)) {
+			using (StreamReader reader = new StreamReader(stream, Latin1))
+			using (StreamWriter writer = new StreamWriter(stream, Latin1)) {
 				writer.NewLine = "\r\n";
 				Expect(reader, "20");
 				writer.WriteLine("MODE READER");
@@ -87,6 +93,29 @@ namespace NntpApp.Tests
 				writer.Flush();
 			}
 			return messageID;
+		}
+
+		/// <summary>
+		/// Posts a file as one yEnc part (no CRC).
+		/// </summary>
+		public static string PostYenc(string subject, string name, byte[] data)
+		{
+			StringBuilder body = new StringBuilder("=ybegin line=128 size=" + data.Length + " name=" + name + "\r\n");
+			int column = 0;
+			foreach (byte b in data) {
+				int c = (b + 42) % 256;
+				if (c == 0 || c == 10 || c == 13 || c == '=' || c == '.') {
+					body.Append('=');
+					c = (c + 64) % 256;
+				}
+				body.Append((char)c);
+				if (++column == 128) {
+					body.Append("\r\n");
+					column = 0;
+				}
+			}
+			body.Append("\r\n=yend size=" + data.Length);
+			return Post(subject, body.ToString());
 		}
 
 		private static void Expect(StreamReader reader, string code)

@@ -213,7 +213,7 @@ namespace NntpApp.nntp {
                 // The dialog is queued to the UI thread without waiting, because the error can be
                 // raised on a background worker that must not block.
                 ThreadUtilWindows.RunInMainThreadNoWait(delegate {
-                    MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, e.Message, new XResource[] {XResource.MSGBOX_TITLE_ZalraDor}, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ZalraDor.forms.ZalraDorForm.Instance, e.Message, XResource.MSGBOX_TITLE_ZalraDor, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 });
             }
         }

@@ -60,6 +60,20 @@ namespace ZalraDor.upload {
 			InitOtherControls();
 		}
 
+		/// <summary>
+		/// Adds a submenu that sets the selected uploads to one of the states.
+		/// </summary>
+		void InitStateMenu() {
+			ToolStripMenuItem stateMenu = new ToolStripMenuItem(resources["SetState"]);
+			foreach (String st in new String[]{ Upload.STATE_WAITING, Upload.STATE_UPLOADING,
+				Upload.STATE_RETRY_ERROR, Upload.STATE_ERROR, Upload.STATE_DELETED,
+				Upload.STATE_CANCELED, Upload.STATE_DONE }) {
+				String state = st;
+				stateMenu.DropDownItems.Add(state, null, delegate { ChangeState(state, ""); });
+			}
+			menu.Items.Insert(1, stateMenu);
+		}
+
 		void InitOtherControls() {
 			foreach (String st in new String[]{ null,
 				Upload.STATE_WAITING, Upload.STATE_UPLOADING,

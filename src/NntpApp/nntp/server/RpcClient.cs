@@ -29,7 +29,7 @@ namespace NntpApp.nntp.server
 		public enum ServerType
 		{
 			Default, DEFAULT, ACTIVE, Active, ADD_QUEUE_CLIENT_READ, Admin, AutoDl, BackendForum,
-			CURRENT, Chat, ChatRead, Cockpit, CommentServer, DB, Download, DownloadBackground,
+			CURRENT, Chat, ChatRead, Cockpit, CommentServer, DB, Download, DownloadBackground, Edit,
 			FILE, FOREGROUND, FileListServer, FileTracking, Forms, Freezone, GarnefenServer,
 			GetThreadFiles, Group, Group0, GroupIndexer, Http, IDLE, Information, LIGHTWEIGHT,
 			LoaderAutodl, Local, MainServer, MetaService, Monitoring, NServer, Newsgroup_Info, Nntp,
@@ -174,7 +174,7 @@ namespace NntpApp.nntp.server
 
 		public static RpcClient Edit()
 		{
-			return new RpcClient(ServerType.Default);
+			return new RpcClient(ServerType.Edit);
 		}
 
 		public static RpcClient Search()
@@ -227,7 +227,7 @@ namespace NntpApp.nntp.server
 			str.SendBool(!sendLogin);
 			if (sendLogin) {
 				str.SendString(AppConfig.Instance.GetLogin());
-				str.SendString(PlatformSpecific.Instance.GetPassword());
+				str.SendString(AppConfig.Instance.GetPassword());
 			}
 		}
 
@@ -674,6 +674,35 @@ namespace NntpApp.nntp.server
 				names.Add(g.Name);
 			}
 			return GetGroupThreadsVirtual(names, position, offset, count, sortDate);
+		}
+
+		/// <summary>
+		/// Every group the service indexes, each handed over as it arrives with the number of
+		/// groups.
+		/// </summary>
+		public void GetGroupList(NntpProtocol.GroupReceiver receiver)
+		{
+			Begin("GetGroupList");
+			NoReceiveTimeout();
+			CheckError();
+			int count = str.GetInt();
+			for (int i = 0; i < count; i++) {
+				ServerGroup g = new ServerGroup();
+				g.Name = str.GetString();
+				g.ID = str.GetLong();
+				g.NumFiles = str.GetInt();
+				g.NumThreads = str.GetInt();
+				g.NumArticles = str.GetInt();
+				g.Thumbnails = str.GetBool();
+				g.Search = str.GetBool();
+				g.LastUpdated = FromMillis(str.GetLong());
+				g.NewsgroupType = str.GetString();
+				g.PresetCategoryIDs = new int[str.GetInt()];
+				for (int j = 0; j < g.PresetCategoryIDs.Length; j++) {
+					g.PresetCategoryIDs[j] = str.GetInt();
+				}
+				receiver(g.ToNewsgroup(), count);
+			}
 		}
 
 		public GroupOverview GetGroupOverview(string newsgroup)
