@@ -1,20 +1,40 @@
 #!/bin/sh
-# Builds the program and its tests, and runs the tests under mono (README: "Build and test").
+# Builds the program and its tests, and runs the tests under mono (README: "Build and test"):
+# each test class in a process of its own (Mono's Windows Forms does not outlive many main
+# windows in one process), all under one Xvfb display where xvfb-run is at hand.
 # Prints a closing line "N passed, N failed"; exits non-zero when the build or a test fails.
 cd "$(dirname "$0")/.." || exit 1
+if [ -z "$NNTPAPP_IN_XVFB" ] && command -v xvfb-run >/dev/null; then
+	NNTPAPP_IN_XVFB=1 exec xvfb-run -a -s "-screen 0 1280x900x24" sh "$0" "$@"
+fi
 dotnet build tests/NntpApp.Tests/NntpApp.Tests.csproj -nologo -v q || exit 1
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-run=""
-[ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && run="xvfb-run -a"
 export MONO_IOMAP=all
-$run mono "$runner" tests/NntpApp.Tests/bin/Debug/net48/NntpApp.Tests.dll -noshadow -parallel none > build/test.log 2>&1
-rc=$?
-cat build/test.log
-line=$(grep -E "Total: [0-9]+" build/test.log | tail -1)
-total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
-failed=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
-errors=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
-skipped=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
-[ -n "$total" ] || { echo "0 passed, 1 failed"; exit 1; }
-echo "$((total - failed - errors - skipped)) passed, $((failed + errors)) failed"
-[ "$rc" -eq 0 ] && [ "$failed" -eq 0 ] && [ "$errors" -eq 0 ] && [ "$total" -gt 0 ]
+dll=tests/NntpApp.Tests/bin/Debug/net48/NntpApp.Tests.dll
+# the test classes: those of the built test files that hold a [Fact] or a [Theory]
+skip=$(sed -n 's/.*Compile Remove="\([^"]*\)".*/\1/p' tests/NntpApp.Tests/NotYetBuilt.props)
+classes=$(cd tests/NntpApp.Tests && find . -name '*.cs' -not -path './obj/*' -not -path './bin/*' | sed 's|^\./||' | while read f; do
+	echo "$skip" | grep -qxF "$f" && continue
+	grep -qE '\[(Fact|Theory)' "$f" && sed -n 's/^\s*\(public\|internal\)\( sealed\| static\)\? class \([A-Za-z0-9_]*\).*/\3/p' "$f"
+done | sort -u)
+: > build/test.log
+total=0; failed=0; rc=0
+for c in $classes; do
+	timeout 600 mono "$runner" $dll -noshadow -parallel none -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
+	r=$?
+	cat build/test.class.log >> build/test.log
+	line=$(grep -E "Total: [0-9]+" build/test.class.log | tail -1)
+	if [ -z "$line" ]; then
+		echo "$c: no result (exit $r)" >> build/test.log; failed=$((failed + 1)); rc=1; continue
+	fi
+	t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+	f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+	e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+	s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+	total=$((total + t - s)); failed=$((failed + f + e))
+	[ "$r" -eq 0 ] && [ "$f" -eq 0 ] && [ "$e" -eq 0 ] || rc=1
+done
+rm -f build/test.class.log
+grep -E "\[FAIL\]|no result" build/test.log
+echo "$((total - failed)) passed, $failed failed"
+[ "$rc" -eq 0 ] && [ "$total" -gt 0 ]

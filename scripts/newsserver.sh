@@ -25,6 +25,8 @@ setconf bindaddress 127.0.0.1
 setconf port "$PORT"
 setconf server 127.0.0.1
 setconf artcutoff 0
+# Readers are served whatever the machine's load (a build beside it must not turn them away).
+setconf nnrpdloadlimit 0
 
 # Finish the package's setup if it stopped for want of a domain.
 if ! dpkg-query -W -f='${Status}' inn2 2>/dev/null | grep -q "install ok installed"; then

@@ -31,25 +31,9 @@ namespace NntpApp {
 		}
 
 		/// <summary>
-		/// Reads partner.cfg beside the program: the partner ID on the first line, the partner
-		/// type (one character) on the second and a language on the third.
+		/// Sets up the partner the program is shipped by; the base has none of its own.
 		/// </summary>
 		public virtual void InitPartner() {
-			try {
-				string file = Path.Combine(Application.StartupPath, "partner.cfg");
-				if (File.Exists(file)) {
-					string[] lines = File.ReadAllLines(file);
-					if (lines.Length >= 2) {
-						Settings.PartnerID = lines[0].Trim();
-						if (lines[1].Length == 1)
-							Settings.PartnerType = lines[1][0];
-					}
-					if (lines.Length >= 3)
-						Settings.InitLanguage(lines[2].Trim());
-				}
-			} catch (Exception e) {
-				AppLog.Log(e);
-			}
 		}
 
 		/// <summary>
@@ -123,6 +107,7 @@ namespace NntpApp {
 		}
 
 		public virtual void SetImages() {
+			Images.InitLookup();
 			TableBase.CheckBoxOnImage = Images.CheckboxOn;
 		}
 		#endregion

@@ -124,7 +124,11 @@ namespace NntpApp {
 			AppLog.Log("Program.DoExit");
 			exitEvent.Set();
 			if (PlatformSpecific.Instance.IsGUI)
-				PlatformSpecific.Instance.ExecuteInMainThreadNoWait(Application.Exit);
+				PlatformSpecific.Instance.ExecuteInMainThreadNoWait(delegate {
+					// Asked for from outside (the web control, an update's setup): nobody is asked.
+					WinUtil.MainWindow.CloseConfirmation = false;
+					Application.Exit();
+				});
 		}
 
 		public static void Application_ThreadException(object sender, ThreadExceptionEventArgs e) {

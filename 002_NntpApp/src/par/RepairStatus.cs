@@ -16,6 +16,6 @@ namespace NntpApp.par {
 		TooManyNeeded = NeedMorePars,
 		TooManyDamaged = NeedMorePars,
 		NothingDamaged = NoRepairNeeded,
-		NothingNeeded = NoRepairNeeded
+		NothingNeeded = CanRepair
 	}
 }

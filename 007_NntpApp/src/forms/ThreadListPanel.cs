@@ -902,7 +902,7 @@ namespace NntpApp.forms
 			if (thread != null)
 			{
 				// Start a background download task
-				new TaskDownload(groupName, thread.MessageID, thread.Title, complete, true);
+				new TaskDownload(groupName, thread.MessageID, thread.Title, complete, true).Run();
 			}
 		}
 

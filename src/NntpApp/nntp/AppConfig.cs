@@ -276,12 +276,12 @@ namespace NntpApp.nntp {
 
 		#region download
 		/// <summary>
-		/// The download folder; a folder "Downloads" in the user's documents when none is set.
+		/// The download folder; a folder "Downloads" in the configuration folder when none is set.
 		/// </summary>
 		public string GetDownloadFolder() {
 			string folder = GetString(KeyDownloadFolder);
 			if (StringUtil.IsEmpty(folder))
-				folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Downloads");
+				folder = Path.Combine(Program.CfgPath, "Downloads");
 			return folder;
 		}
 

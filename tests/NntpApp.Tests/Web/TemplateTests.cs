@@ -27,8 +27,14 @@ namespace NntpApp.Tests
 			Template template = TemplateParser.ParseString(
 				"[Main]\n<ul>{items}</ul>{missing}!\n[/]\n[Item]\n<li>{name}</li>[/]", "Vista");
 
-			string html = Print(template, "Main", ctx => ctx.Set("items",
-				new TemplateIterator<string>(new[] { "a", "<b>" }, template.Get("Item"), name => ctx.Set("name", name))));
+			TemplateElementList items = new TemplateElementList();
+			foreach (string name in new[] { "a", "<b>" })
+			{
+				TemplateWrapper item = new TemplateWrapper(template.Get("Item"));
+				item.Set("name", name);
+				items.Add(item);
+			}
+			string html = Print(template, "Main", ctx => ctx.Set("items", items));
 
 			Assert.Equal("\n<ul>\n<li>a</li>\n<li>&lt;b&gt;</li></ul>!\n", html);
 		}

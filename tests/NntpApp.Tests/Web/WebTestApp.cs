@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using NntpApp;
 using NntpApp.nntp;
+using NntpApp.nntp.server;
 using NntpApp.util;
 
 namespace NntpApp.Tests
@@ -13,7 +15,7 @@ namespace NntpApp.Tests
 	/// <summary>
 	/// Starts the parts of the program the web tests need, in the program's own order (platform,
 	/// partner, config folder, config, resources), once per test run, with the config in a fresh
-	/// folder; and sends raw HTTP requests to 127.0.0.1.
+	/// folder and the partner API at a free port; and sends raw HTTP requests to 127.0.0.1.
 	/// </summary>
 	static class WebTestApp
 	{
@@ -30,6 +32,9 @@ namespace NntpApp.Tests
 				AppSpecific.Instance = new ZalraDor.AppSpecificZalraDor();
 				AppSpecific.Instance.SetDefaultSettings("");
 				AppSpecific.Instance.InitPartner();
+				// The partner API listens at the partner's port; a free one keeps test runs on one
+				// machine apart.
+				typeof(Partner).GetField("apiPort", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Partner.Instance, FreePort());
 				// The shipped resources: beside the program, or else in the source tree above it.
 				string dir = Program.AppPath;
 				while (dir != null && !Directory.Exists(Path.Combine(dir, "resources")))
@@ -80,10 +85,10 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// Sends one request (a form body when given) and returns the whole response as text;
-		/// retries the connection for up to 10 s while the server starts.
+		/// Sends one request (a form body and a cookie when given) and returns the whole response
+		/// as text; retries the connection for up to 10 s while the server starts.
 		/// </summary>
-		public static string Request(int port, string method, string path, string formBody)
+		public static string Request(int port, string method, string path, string formBody, string cookie = null)
 		{
 			DateTime until = DateTime.Now.AddSeconds(10);
 			while (true)
@@ -97,6 +102,7 @@ namespace NntpApp.Tests
 						NetworkStream stream = client.GetStream();
 						byte[] body = Encoding.ASCII.GetBytes(formBody ?? "");
 						string head = method + " " + path + " HTTP/1.1\r\nHost: 127.0.0.1\r\nConnection: close\r\n" +
+							(cookie == null ? "" : "Cookie: " + cookie + "\r\n") +
 							(formBody == null ? "" : "Content-Type: application/x-www-form-urlencoded\r\nContent-Length: " + body.Length + "\r\n") + "\r\n";
 						byte[] h = Encoding.ASCII.GetBytes(head);
 						stream.Write(h, 0, h.Length);

@@ -233,7 +233,7 @@ namespace NntpApp.forms
                 WinUtil.FixButtons(g, new Button[] { this.buttonCancel });
             }
 
-            ThreadUtil.StartThread("DownloadGroups", new ThreadStart(DownloadGroupsInThread));
+            thread = ThreadUtil.StartThread("DownloadGroups", new ThreadStart(DownloadGroupsInThread));
         }
 
         void DownloadFinished()

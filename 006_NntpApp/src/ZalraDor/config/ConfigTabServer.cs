@@ -38,8 +38,8 @@ namespace ZalraDor.config
 			this.components = null;
 			InitializeComponent();
 			labAppName.Text = r.TranslateAppName(r["ConfigTabServer"+".Title.AccountLabel"], false);
-			labPassword.Text = r["ConfigTabServer.Title.Login"];
-			labLogin.Text = r["ConfigTabServer.Title.Password"];
+			labLogin.Text = r["ConfigTabServer.Title.Login"];
+			labPassword.Text = r["ConfigTabServer.Title.Password"];
 
 			// The designer texts of these labels are the resource keys they translate from.
 			WinUtil.Translate(r, new Control[] { this.labAccount, this.labLang, this.labSearchServ } );

@@ -83,7 +83,7 @@ namespace ZalraDor.nntp
 
 		private void OpenSupportPage1()
 		{
-			GetBrowserPanel().OpenSupportURL();
+			OpenPage(Settings.UrlSupport);
 		}
 
 		public override void OpenUpgradePage()
@@ -98,12 +98,25 @@ namespace ZalraDor.nntp
 
 		private void OpenFAQ1()
 		{
-			GetBrowserPanel().Open(Settings.UrlFaq);
+			OpenPage(Settings.UrlFaq);
 		}
 
 		private void OpenManual1()
 		{
-			GetBrowserPanel().Open(Settings.UrlManual);
+			OpenPage(Settings.UrlManual);
+		}
+
+		/// <summary>
+		/// Opens a help page in the newsgroups tab's browser; a platform without an embedded
+		/// browser (PlatformSpecific.SupportWebbrowser) has none there, so the system browser opens it.
+		/// </summary>
+		private void OpenPage(string url)
+		{
+			ZalraDorInternetPanel browserPanel = GetBrowserPanel();
+			if (browserPanel == null)
+				WinUtil.OpenURL(url);
+			else
+				browserPanel.Open(url);
 		}
 
 		private void OpenMemberArea1()

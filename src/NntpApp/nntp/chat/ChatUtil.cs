@@ -107,7 +107,8 @@ namespace NntpApp.nntp.chat
 
 		#region Messages
 		/// <summary>
-		/// The message with line breaks made spaces, trimmed and cut to MaxMessageLength.
+		/// The message with each line break and tab made a space, trimmed and cut to
+		/// MaxMessageLength.
 		/// </summary>
 		public static string NormalizeMessage(string message)
 		{
@@ -115,7 +116,7 @@ namespace NntpApp.nntp.chat
 				return "";
 			}
 			StringBuilder sb = new StringBuilder(message.Length);
-			foreach (char c in message) {
+			foreach (char c in message.Replace("\r\n", "\n")) {
 				sb.Append(c == '\r' || c == '\n' || c == '\t' ? ' ' : c);
 			}
 			string s = sb.ToString().Trim();

@@ -11,8 +11,6 @@ namespace NntpApp.nntp.chat
 	public class Smiley
 	{
 		#region Fields
-		public static readonly Smiley Instance = new Smiley();
-
 		private static readonly string[,] Codes = {
 			{ ":-)", "smiley_smile.png" },
 			{ ":)", "smiley_smile.png" },
@@ -27,6 +25,9 @@ namespace NntpApp.nntp.chat
 			{ ":-O", "smiley_surprised.png" },
 			{ "8-)", "smiley_cool.png" }
 		};
+
+		// After Codes: static fields are set in the order written, and the constructor reads Codes.
+		public static readonly Smiley Instance = new Smiley();
 
 		private List<string> codes = new List<string>();
 		private Map<string, ImageObject> imageByFile = new Map<string, ImageObject>();

@@ -120,6 +120,8 @@ namespace NntpApp.nntp.codec
 					{
 						downloadPath = path;
 						tmpPath = AddIncompleteExtension ? path + IncompleteExtension : path;
+						// The folder of the file (a newsgroup's or thread's folder) may not be made yet.
+						FileUtil.CreateFolder(FileNameUtil.GetFolder(path));
 						output = new FileStream(tmpPath, FileMode.Create, FileAccess.Write);
 					}
 					long count = format == Format.YEnc ? decodeYEnc(lines, output) : decodeUU(lines, output, i == parts);

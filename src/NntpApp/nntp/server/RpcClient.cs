@@ -757,11 +757,6 @@ namespace NntpApp.nntp.server
 			return files;
 		}
 
-		public List<Article> GetThreadFiles(Garnefen thread, out Garnefen loaded)
-		{
-			return GetThreadFiles(thread.GarnefenID, out loaded);
-		}
-
 		public List<Article> GetArticles(long[] fileIDs)
 		{
 			Begin("GetArticles");

@@ -14,5 +14,14 @@ namespace NntpApp.nntp.server
 		#endregion
 
 		public ServerArticle() {}
+
+		/// <summary>
+		/// "u" and the index's file id (as the web interface links and looks up files), or the
+		/// message ID when the file has no id.
+		/// </summary>
+		public override string ID
+		{
+			get { return FileID > 0 ? "u" + FileID : base.ID; }
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using NntpApp.nntp.audio;
 using NntpApp.util;
 using NntpApp.util.httpd;
 using NntpApp.web;

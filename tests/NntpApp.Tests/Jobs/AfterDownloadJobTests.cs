@@ -1,0 +1,90 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using NntpApp.nntp;
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	/// <summary>
+	/// Job 7, after the download: opening a damaged file's PAR2 set (as the download history
+	/// does) shows the repair screen, whose repair button mends the file with par2; opening the
+	/// first piece of a split file shows the join screen, whose OK joins the pieces; an NFO file
+	/// opens in the NFO viewer.
+	/// </summary>
+	public class AfterDownloadJobTests
+	{
+		[Fact]
+		public void ParSetIsRepairedSplitFileJoinedNfoShown()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			byte[] data = new byte[40000];
+			new Random(5).NextBytes(data);
+			File.WriteAllBytes(Path.Combine(folder, "movie.bin"), data);
+			Process p = Process.Start(new ProcessStartInfo("par2", "create -q -r10 movie.par2 movie.bin") {
+				UseShellExecute = false, WorkingDirectory = folder, RedirectStandardOutput = true });
+			p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			using (FileStream fs = new FileStream(Path.Combine(folder, "movie.bin"), FileMode.Open)) {
+				fs.Position = 500;
+				fs.Write(new byte[100], 0, 100);
+			}
+			File.WriteAllBytes(Path.Combine(folder, "split.dat.001"), new byte[] { 1, 2, 3 });
+			File.WriteAllBytes(Path.Combine(folder, "split.dat.002"), new byte[] { 4, 5 });
+			File.WriteAllText(Path.Combine(folder, "release.nfo"), "release notes");
+
+			Exception error = null;
+			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
+				try {
+					Assert.True(AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "movie.par2"), false, null, null));
+					Button repair = null;
+					Assert.True(WaitFor(() => (repair = Field<Button>(FindForm<NntpApp.par.Par2RepairForm>(), "buttonRepair")) != null && repair.Enabled), "repair offered");
+					repair.PerformClick();
+					Assert.True(WaitFor(() => data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
+						&& Convert.ToBase64String(data) == Convert.ToBase64String(File.ReadAllBytes(Path.Combine(folder, "movie.bin")))), "repaired");
+					FindForm<NntpApp.par.Par2RepairForm>().Close();
+
+					AppCommandsWindows.Instance.OpenArchive(Path.Combine(folder, "split.dat.001"));
+					Form join = FindForm<NntpApp.nntp.rar.JoinFilesForm>();
+					Assert.NotNull(join);
+					Field<Button>(join, "buttonOK").PerformClick();
+					Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "split.dat")) && new FileInfo(Path.Combine(folder, "split.dat")).Length == 5), "joined");
+					Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, File.ReadAllBytes(Path.Combine(folder, "split.dat")));
+
+					Assert.Contains("NfoViewer", JobsWindow.Open(delegate {
+						AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "release.nfo"), false, null, null); }));
+				} catch (Exception e) {
+					error = e;
+				}
+			});
+			Directory.Delete(folder, true);
+			if (error != null) throw error;
+		}
+
+		private static T Field<T>(object o, string name) where T : class
+		{
+			return o == null ? null : (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		private static T FindForm<T>() where T : Form
+		{
+			foreach (Form f in Application.OpenForms)
+				if (f is T) return (T)f;
+			return null;
+		}
+
+		private static bool WaitFor(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddSeconds(30);
+			while (!done() && DateTime.Now < end) {
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			return done();
+		}
+	}
+}
