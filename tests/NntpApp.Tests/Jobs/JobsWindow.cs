@@ -63,6 +63,21 @@ namespace NntpApp.Tests
 					try { step.Run(Main); } catch (Exception e) { step.Error = e; } finally { step.Done.Set(); t.Start(); }
 				};
 				t.Start();
+				// a message box that nothing closes within 20 s (an error of a step) is closed, so the step ends
+				Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
+				Timer guard = new Timer();
+				guard.Interval = 1000;
+				guard.Tick += delegate {
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) {
+						if (!seen.ContainsKey(f))
+							seen[f] = DateTime.Now;
+						else if (DateTime.Now - seen[f] > TimeSpan.FromSeconds(20)) {
+							AppLog.Log("JobsWindow: a message box was left open: " + f.Text);
+							f.Close();
+						}
+					}
+				};
+				guard.Start();
 				Application.Run(Main);
 			}
 		}

@@ -26,7 +26,7 @@ namespace NntpApp.Tests
 					string link = bookmark.Link;
 					Assert.Equal("zalrador:?n=" + BackendServers.Group, link);
 
-					OnNextForm(delegate(Form f) { Field<TextBox>(f, "textBoxName").Text = "test group"; Field<Button>(f, "buttonOK").PerformClick(); });
+					OnNextForm<NntpApp.bookmark.BookmarkAddForm>(delegate(Form f) { Field<TextBox>(f, "textBoxName").Text = "test group"; Field<Button>(f, "buttonOK").PerformClick(); });
 					AppCommandsWindows.Instance.AddBookmark(main, bookmark);
 					Assert.Contains(bookmark, BookmarkList.Instance.GetList());
 					Assert.Equal("test group", bookmark.Name);
@@ -35,7 +35,7 @@ namespace NntpApp.Tests
 
 					AppCommandsWindows.Instance.CloseCurrentTab();
 					Assert.Null(AppCommandsWindows.Instance.GetCurrentBookmark());
-					OnNextForm(delegate(Form f) { Field<TextBox>(f, "textBoxLink").Text = link; Field<Button>(f, "buttonOK").PerformClick(); });
+					OnNextForm<NntpApp.forms.OpenLinkForm>(delegate(Form f) { Field<TextBox>(f, "textBoxLink").Text = link; Field<Button>(f, "buttonOK").PerformClick(); });
 					AppCommandsWindows.Instance.OpenLink();
 					Assert.Equal(link, AppCommandsWindows.Instance.GetCurrentBookmark().Link);
 				} catch (Exception e) {
@@ -45,16 +45,16 @@ namespace NntpApp.Tests
 			if (error != null) throw error;
 		}
 
-		/// <summary>Acts on the next screen that opens (a modal dialog) from within its message loop.</summary>
-		private static void OnNextForm(Action<Form> act)
+		/// <summary>Acts on the next screen of type T that shows (a modal dialog) from within its message loop.</summary>
+		private static void OnNextForm<T>(Action<Form> act) where T : Form
 		{
-			int before = Application.OpenForms.Count;
 			Timer t = new Timer();
 			t.Interval = 100;
 			t.Tick += delegate {
-				if (Application.OpenForms.Count <= before) return;
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (form == null) return;
 				t.Stop();
-				act(Application.OpenForms[Application.OpenForms.Count - 1]);
+				act(form);
 			};
 			t.Start();
 		}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using NntpApp.nntp;
+using NntpApp.util;
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	/// <summary>Job 1: the start shows the window with its tabs, the tray icon, and runs the command line.</summary>
+	public class StartJobTests
+	{
+		[Fact]
+		public void WindowShowsItsTabsTrayIconAndTheNzbOfTheCommandLine()
+		{
+			string nzb = Path.Combine(Path.GetTempPath(), "jobsframe-start.nzb");
+			File.WriteAllText(nzb, "<?xml version=\"1.0\"?>\n<nzb xmlns=\"http://www.newzbin.com/DTD/2003/nzb\"><file poster=\"a@b\" date=\"1\" subject=\"start.bin (1/1)\">"
+				+ "<groups><group>" + BackendServers.Group + "</group></groups><segments><segment bytes=\"10\" number=\"1\">start@test</segment></segments></file></nzb>\n");
+			bool tabs = false, tray = false, restored = false, queued = false;
+			NntpApp.task.TaskManager.TaskCreatedListHandler created = list => queued |= list.Any(t => t.QueueText != null && t.QueueText.Contains("start.bin"));
+			NntpApp.task.TaskManager.Instance.TaskCreatedList += created;
+			NntpApp.task.TaskManager.Instance.TaskCreated += t => created(new System.Collections.Generic.List<NntpApp.task.Task> { t });
+			JobsWindow.Run(new string[] { nzb }, main => {
+				tabs = main.tabControl.Tabs.Any(t => t.Name == "TabNewsgroups");
+				PlatformSpecificNntpApp.Instance.SetMinimizedToTray(true);
+				tray = main.trayIcon.Visible && !main.Visible;
+				PlatformSpecificNntpApp.Instance.SetMinimizedToTray(false);
+				restored = !main.trayIcon.Visible && main.Visible;
+			});
+			Assert.True(tabs, "tabs");
+			Assert.True(tray, "tray");
+			Assert.True(restored, "restored");
+			Assert.True(queued, "queued");
+		}
+	}
+}
