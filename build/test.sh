@@ -20,8 +20,10 @@ done | sort -u)
 : > build/test.log
 total=0; failed=0; rc=0
 for c in $classes; do
-	timeout 600 mono "$runner" $dll -noshadow -parallel none -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
+	timeout 300 mono "$runner" $dll -noshadow -parallel none -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
 	r=$?
+	# a process that reported its results but hung in Mono's Windows Forms at exit counts by its results
+	[ "$r" -eq 124 ] && grep -q "=== TEST EXECUTION SUMMARY ===" build/test.class.log && { echo "$c: hung at exit after its results" >> build/test.log; r=0; }
 	cat build/test.class.log >> build/test.log
 	line=$(grep -E "Total: [0-9]+" build/test.class.log | tail -1)
 	if [ -z "$line" ]; then
