@@ -124,11 +124,29 @@ namespace NntpApp {
 			AppLog.Log("Program.DoExit");
 			exitEvent.Set();
 			if (PlatformSpecific.Instance.IsGUI)
-				PlatformSpecific.Instance.ExecuteInMainThreadNoWait(delegate {
-					// Asked for from outside (the web control, an update's setup): nobody is asked.
-					WinUtil.MainWindow.CloseConfirmation = false;
-					Application.Exit();
-				});
+				PlatformSpecific.Instance.ExecuteInMainThreadNoWait(ExitWindows);
+		}
+
+		private static void ExitWindows() {
+			// Asked for from outside (the web control, an update's setup): nobody is asked.
+			WinUtil.MainWindow.CloseConfirmation = false;
+			// Under Mono a quit asked within a modal screen's loop (the account wizard's) is lost for
+			// the window's loop: the screen is closed first, and the exit asked once its loop has ended.
+			Form modal = System.Linq.Enumerable.LastOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), f => f.Modal);
+			if (modal == null) {
+				Application.Exit();
+				return;
+			}
+			modal.Close();
+			System.Windows.Forms.Timer wait = new System.Windows.Forms.Timer();
+			wait.Interval = 100;
+			wait.Tick += delegate {
+				if (!modal.Modal) {
+					wait.Stop();
+					ExitWindows();
+				}
+			};
+			wait.Start();
 		}
 
 		public static void Application_ThreadException(object sender, ThreadExceptionEventArgs e) {

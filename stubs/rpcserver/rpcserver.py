@@ -19,6 +19,13 @@ B anonymous, [S login, S password when not anonymous], the arguments, E. The ans
 
 Usage: rpcserver.py --port PORT [--nntp HOST:PORT] [--nntp-user U --nntp-pass P]
                     [--account LOGIN:PASSWORD[:admin]]... [--release-password PW]
+                    [--upload-website NAME|LINK|CATEGORY|LANGUAGE]...
+
+Upload websites: the file hosts whose links uploads are accepted from (GetUploadWebsites), one
+--upload-website each (CATEGORY and LANGUAGE may be empty: every language). Without any, the
+plain default list DEFAULT_UPLOAD_WEBSITES below: hoster.example and files.example, category
+"files", every language. Websites users suggest go to the wish list (AddUploadWishlist), which
+administrators read and clear (QueryUploadWishlist, DeleteUploadWishlist).
 """
 
 import argparse
@@ -70,6 +77,9 @@ CATEGORY_EXT = {"ALL": None, "MOVIE": VIDEO_EXT, "MUSIC": AUDIO_EXT, "EROTIC": I
                 "GAME": ARCHIVE_EXT + (".iso",), "APP": ARCHIVE_EXT + (".exe", ".iso"),
                 "BOOK": (".pdf", ".epub", ".txt", ".nfo")}
 THREAD_IMAGE, THREAD_AUDIO, THREAD_VIDEO, THREAD_COMPRESSED, THREAD_PAR = 1, 2, 3, 4, 1024
+
+# The upload websites accepted when no --upload-website is given (NAME|LINK|CATEGORY|LANGUAGE).
+DEFAULT_UPLOAD_WEBSITES = ["Example hoster|http://hoster.example/|files|", "Example files|http://files.example/|files|"]
 
 LOG = []
 LOG_COND = threading.Condition()
@@ -571,7 +581,8 @@ class State:
         self.actions = []
         self.uploads = {}
         self.wishlist = {}
-        self.websites = []
+        self.websites = [dict(zip(("name", "link", "category", "language"), (w.split("|") + ["", "", ""])[:4]))
+                         for w in args.upload_website or DEFAULT_UPLOAD_WEBSITES]
         self.captchas = {}
         self.comment_bans = set()
 
@@ -798,10 +809,8 @@ class Service:
         else:
             threads.sort(key=lambda t: (t.rating(), t.last, t.id))
         n = len(threads)
-        if position == "end":
-            page = threads[max(0, n - offset - count):max(0, n - offset)]
-        else:
-            page = threads[offset:offset + count]
+        # every position the program sends counts the offset from the newest thread
+        page = threads[max(0, n - offset - count):max(0, n - offset)]
         w.i(0); w.i(n); w_threads(w, page)
 
     def GetGroupList(self, w, req):
@@ -1710,6 +1719,7 @@ def main():
     p.add_argument("--nntp-pass", default=os.environ.get("NNTP_PASS"))
     p.add_argument("--account", action="append")
     p.add_argument("--release-password", default=os.environ.get("RPC_RELEASE_PASSWORD"))
+    p.add_argument("--upload-website", action="append")
     args = p.parse_args()
     index = Index(args.nntp, args.nntp_user, args.nntp_pass)
     SERVICE = Service(State(args, index))

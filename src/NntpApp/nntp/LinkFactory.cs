@@ -113,6 +113,10 @@ namespace NntpApp.nntp
 			}
 			link = link.Trim();
 			string prefix = URLScheme + ":?";
+			// "zalrador://?", as the command line and chat hand links on, counts as the prefix
+			if (link.StartsWith(URLScheme + "://?", StringComparison.OrdinalIgnoreCase)) {
+				link = prefix + link.Substring(URLScheme.Length + 4);
+			}
 			if (!link.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) {
 				return null;
 			}

@@ -58,6 +58,16 @@ namespace NntpApp.nntp {
 		/// The posts of a thread in the group, as a new list (empty when none are stored).
 		/// </summary>
 		public List<Article> GetThreadArticles(string groupName, Garnefen thread) {
+			if (thread != null && thread.Articles == null && thread.GarnefenID > 0) {
+				// the index lists threads without their posts: these are loaded when first asked for
+				try {
+					Garnefen loaded;
+					using (NntpApp.nntp.server.RpcClient client = new NntpApp.nntp.server.RpcClient(NntpApp.nntp.server.RpcClient.ServerType.Group))
+						thread.Articles = client.GetThreadFiles(thread.GarnefenID, out loaded, ArticleStatus.Instance);
+				} catch (Exception e) {
+					AppLog.Log("SpoolFile " + groupName, e);
+				}
+			}
 			if (thread == null || thread.Articles == null) return new List<Article>();
 			return new List<Article>(thread.Articles);
 		}

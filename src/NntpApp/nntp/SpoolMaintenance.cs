@@ -60,6 +60,8 @@ namespace NntpApp.nntp {
 					while (true) {
 						RpcClient.GroupThreadsResult page = client.GetGroupThreads(group, "end", offset, PageSize, true);
 						SpoolFile.Instance.AddThreads(group, page.Threads);
+						// the thread lists of the group show the threads loaded now
+						AppEvents.FireThreadUpdated(null);
 						AppEvents.FireHeaderDownloadChanged();
 						offset += page.Threads.Count;
 						bool stop;

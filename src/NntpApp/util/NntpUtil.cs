@@ -160,7 +160,7 @@ namespace NntpApp.util
 		#region Tests
 		public static bool IsMaybeTextMessage(Article article)
 		{
-			return article.Size < 10000 && !IsMaybeImageMessage(article) && !article.IsMultipart();
+			return article.Size < 10000 && !IsMaybeImageMessage(article) && (!article.IsMultipart() || article.CountParts() <= 1);
 		}
 
 		public static bool IsMaybeImageMessage(Article article)

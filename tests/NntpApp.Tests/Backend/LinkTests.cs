@@ -39,6 +39,14 @@ namespace NntpApp.Tests
 			Assert.Equal("holiday & sun \"ä\"", link.SearchQuery.SearchText);
 		}
 
+		[Fact]
+		public void LinkWithSlashesOpensItsGroup()
+		{
+			Link link = LinkFactory.Instance.ParseLink("zalrador://?n=alt.test");
+			Assert.True(link.IsNewsgroup);
+			Assert.Equal("alt.test", link.Newsgroup);
+		}
+
 		[Theory]
 		[InlineData("http://example.org/?t=abc")]
 		[InlineData("zalrador:?x=1")]

@@ -82,9 +82,9 @@ namespace NntpApp.Tests
 			NntpApp.forms.NewsgroupTab tab = null;
 			Assert.True(WaitFor(() => (tab = Find<NntpApp.forms.NewsgroupTab>(main)) != null));
 			NntpApp.forms.GroupContentSwitchPanel content = Find<NntpApp.forms.GroupContentSwitchPanel>(tab);
-			// the group opens on the view last chosen or the one the service suggests (its images),
-			// then the user picks the threads
-			Assert.True(WaitFor(() => (bool)Field(content, "initThumbs") || (bool)Field(content, "initThreads")));
+			// the group opens on the view last chosen (its images, threads or articles) or the one the
+			// service suggests (its images), then the user picks the threads
+			Assert.True(WaitFor(() => (bool)Field(content, "initThumbs") || (bool)Field(content, "initThreads") || (bool)Field(content, "initArticles")));
 			((TabControl)Field(content, "tabControl")).SelectedTab = (TabPage)Field(content, "tabThreads");
 			NntpApp.controls.TableGarnefen threads = Find<NntpApp.controls.TableGarnefen>((Control)Field(content, "tabThreads"));
 			Garnefen thread = null;

@@ -33,4 +33,19 @@ namespace NntpApp.Tests
 			Assert.True(queued, "queued");
 		}
 	}
+
+	/// <summary>Job 1: a link of the program's scheme on the command line opens its group (a class of its own: the program's first start).</summary>
+	public class StartLinkJobTests
+	{
+		[Fact]
+		public void LinkOfTheCommandLineOpensItsGroup()
+		{
+			NntpApp.forms.NewsgroupTab tab = null;
+			JobsWindow.Run(new string[] { Settings.PROTOCOL_SCHEME + "://?n=" + BackendServers.Group }, main => {
+				GroupsJob.WaitFor(() => (tab = GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main)) != null);
+			});
+			Assert.NotNull(tab);
+			Assert.Equal(BackendServers.Group, tab.GetNewsgroup().Name);
+		}
+	}
 }

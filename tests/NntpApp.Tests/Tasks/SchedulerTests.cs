@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using NntpApp.nntp;
 using NntpApp.nntp.scheduler;
 using Xunit;
 
@@ -7,7 +9,7 @@ namespace NntpApp.Tests
 {
 	/// <summary>
 	/// Scheduler times: typed as "HH:MM" (or "HHMM"), kept as HHMM numbers; anything else is
-	/// no time (-1).
+	/// no time (-1). The timer fires a saved action in its minute only.
 	/// </summary>
 	public class SchedulerTests
 	{
@@ -38,6 +40,37 @@ namespace NntpApp.Tests
 			}
 			SchedulerUtil.Sort(actions);
 			Assert.Equal(new[] { 5, 1200, 2300 }, actions.ConvertAll(a => a.Time).ToArray());
+		}
+
+		/// <summary>
+		/// In the running program, the scheduler timer's minute check (what its thread runs at
+		/// each new minute; private, so reached by reflection) runs a saved standby action, which
+		/// opens the countdown (closed at once, so nothing shuts down), at the action's minute and
+		/// not a minute before. The minute is twelve hours off, so the live timer never meets it.
+		/// </summary>
+		[Fact]
+		public void ActionRunsAtItsMinuteAndNotBefore()
+		{
+			List<string> before = null, due = null;
+			JobsWindow.Run(new string[0], main => {
+				DateTime at = DateTime.Now.AddHours(12);
+				SchedulerAction action = new SchedulerAction();
+				action.Time = at.Hour * 100 + at.Minute;
+				action.Action = SchedulerAction.ACTION_STANDBY;
+				AppConfig.Instance.SetSchedulerEnabled(true);
+				AppConfig.Instance.SetSchedulerActions(new List<SchedulerAction> { action });
+				MethodInfo check = typeof(SchedulerTimer).GetMethod("CheckActions", BindingFlags.NonPublic | BindingFlags.Instance);
+				try {
+					DateTime early = at.AddMinutes(-1);
+					before = JobsWindow.Open(() => check.Invoke(SchedulerTimer.Instance, new object[] { early.Hour * 100 + early.Minute }));
+					due = JobsWindow.Open(() => check.Invoke(SchedulerTimer.Instance, new object[] { action.Time }));
+				} finally {
+					AppConfig.Instance.SetSchedulerEnabled(false);
+					AppConfig.Instance.SetSchedulerActions(new List<SchedulerAction>());
+				}
+			});
+			Assert.Empty(before);
+			Assert.Equal(new[] { "ShutdownCountDownForm" }, due);
 		}
 	}
 }

@@ -146,11 +146,13 @@ namespace NntpApp.nntp
         /// </summary>
         public static ZalraDorLink ParseLink(string link)
         {
-            // Returns null for empty input, a missing "zalrador:?" prefix, or no recognised
+            // Returns null for empty input, a missing "zalrador:?" prefix ("zalrador://?", as the
+            // command line and chat hand links on, counts as it), or no recognised
             // target. Parameters are checked in a fixed order: f, t, qt, n, v, then user plus
             // password. The first match wins.
             if (StringUtil.IsEmpty(link)) return null;
             link = link.Trim();
+            if (link.StartsWith("zalrador://?")) link = "zalrador:?" + link.Substring("zalrador://?".Length);
             if (!link.StartsWith("zalrador:?")) return null;
 
             link = link.Substring("zalrador:?".Length);

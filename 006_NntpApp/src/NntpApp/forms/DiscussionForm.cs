@@ -21,7 +21,7 @@ namespace NntpApp.forms
 		private System.ComponentModel.IContainer components = null;
 
 		static XResource res = new XResource("DiscussionForm");
-		static ImageObject imageReply = new ImageObject("Reply");
+		static ImageObject imageReply = new ImageObject("reply.png");
 
 		private enum MsgTextType
 		{

@@ -124,6 +124,8 @@ namespace NntpApp.forms
 		{
 			if (!Close2)
 			{
+				// Mono ignores Close on a form that a modal screen (the account wizard) has disabled.
+				Enabled = true;
 				Close();
 			}
 		}

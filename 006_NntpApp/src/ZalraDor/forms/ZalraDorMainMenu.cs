@@ -91,6 +91,10 @@ public class ZalraDorMainMenu: ApplicationMainMenu {
                 AddMenuItem("menu.admin.showReleaseManageForm", "Bearbeitungsformular für die Pakete", Images.Text, delegate { new ReleaseManageForm().Show(); });
                 AddMenuItem("menu.admin.showAdminAccountForm", "Bearbeitungsformular für die Web-Nutzer", Images.Text, delegate { new AdminAccountForm().Show(); });
             }
+            // The wish list of upload websites, for upload admins (nothing else opens it).
+            if (Program.IsFreezoneAdmin) {
+                AddMenuItem("menu.admin.uploadWebsiteAdmin", Images.Text, delegate { new ZalraDor.upload.UploadWebsiteAdminForm().Show(); });
+            }
             // This is shown to either admin role, but only when developer features are on.
             if (NntpApp.nntp.Settings.DeveloperFeaturesEnabled) {
                 AddMenuItem("menu.admin.AdminServerMappings", "Server ping Übersicht", Images.Text, delegate { new AdminServerMappings().Show(); });

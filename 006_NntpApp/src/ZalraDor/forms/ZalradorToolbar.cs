@@ -38,23 +38,23 @@ public class ZalradorToolbar : UserControl {
         // The style is set before the items are added, so it can serve as the default for each
         // one.
         toolbar.DefaultStyle = XToolbarStyle.ImageLeft;
-        toolbar.AddItem("tool.newsgroups", text, text["text"], Images.ToolbarNewsgroups, delegate { AppCommandsWindowsZalraDor.Instance.OpenGroupListTab(); });
-        toolbar.AddItem("tool.search", text, text["text"], Images.ToolbarSearch, delegate { AppCommandsWindows.Instance.OpenSearchTab(); });
-        toolbar.AddItem("tool.upload", text, text["text"], Images.ToolbarTransferlist, delegate { AppCommandsWindows.Instance.OpenQueueTab(); });
-        toolbar.AddItem("tool.bettermemail", text, text["text"], Images.ToolbarWizard, delegate { AppCommandsWindows.Instance.OpenAutoDownloadTab(); });
-        // The pause button is the only item with its own label key. It is kept in a field so pause
-        // events can check or uncheck it.
+        toolbar.AddItem("tool.newsgroups", text, text["tool.newsgroups"], Images.ToolbarNewsgroups, delegate { AppCommandsWindowsZalraDor.Instance.OpenGroupListTab(); });
+        toolbar.AddItem("tool.search", text, text["tool.search"], Images.ToolbarSearch, delegate { AppCommandsWindows.Instance.OpenSearchTab(); });
+        toolbar.AddItem("tool.upload", text, text["tool.upload"], Images.ToolbarTransferlist, delegate { AppCommandsWindows.Instance.OpenQueueTab(); });
+        toolbar.AddItem("tool.bettermemail", text, text["tool.bettermemail"], Images.ToolbarWizard, delegate { AppCommandsWindows.Instance.OpenAutoDownloadTab(); });
+        // Each label's key is its item's name; the pause button's is "tool.pause.on". It is kept in
+        // a field so pause events can check or uncheck it.
         flatrateButton = toolbar.AddItem(
             "tool.pause", text, text["tool.pause.on"],
             Images.ToolbarPause,
             delegate { AppCommandsWindowsZalraDor.Instance.TogglePaused(); }
         );
-        toolbar.AddItem("tool.downloads", text, text["text"], Images.ToolbarFiles, delegate { AppCommandsWindows.Instance.OpenDownloadHistoryTab(); });
-        toolbar.AddItem("tool.configuration", text, text["text"], Images.ToolbarSettings, delegate { AppCommandsWindows.Instance.ShowConfigForm(); });
+        toolbar.AddItem("tool.downloads", text, text["tool.downloads"], Images.ToolbarFiles, delegate { AppCommandsWindows.Instance.OpenDownloadHistoryTab(); });
+        toolbar.AddItem("tool.configuration", text, text["tool.configuration"], Images.ToolbarSettings, delegate { AppCommandsWindows.Instance.ShowConfigForm(); });
         // Kept in a field so UpdateTrialState can show it only for trial accounts.
-        trialButton = toolbar.AddItem("tool.buyFull", text, text["text"], Images.ToolbarOrder, delegate { AppCommandsWindowsZalraDor.Instance.OpenBuy(); });
-        toolbar.AddItem("tool.memberArea", text, text["text"], Images.ToolbarMemberArea, delegate { AppCommandsWindowsZalraDor.Instance.OpenMemberArea(); });
-        toolbar.AddItem("tool.help", text, text["text"], Images.ToolbarHelp, delegate { AppCommandsWindowsZalraDor.Instance.OpenSupportPage(); });
+        trialButton = toolbar.AddItem("tool.buyFull", text, text["tool.buyFull"], Images.ToolbarOrder, delegate { AppCommandsWindowsZalraDor.Instance.OpenBuy(); });
+        toolbar.AddItem("tool.memberArea", text, text["tool.memberArea"], Images.ToolbarMemberArea, delegate { AppCommandsWindowsZalraDor.Instance.OpenMemberArea(); });
+        toolbar.AddItem("tool.help", text, text["tool.help"], Images.ToolbarHelp, delegate { AppCommandsWindowsZalraDor.Instance.OpenSupportPage(); });
 
         this.toolbar.BackgroundImage = Images.Background2;
         this.toolbar.MarginBottom = 7;

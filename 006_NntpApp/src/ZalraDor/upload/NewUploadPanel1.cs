@@ -80,7 +80,7 @@ namespace ZalraDor.upload
 			{
 				// Several links are shown joined and made read-only, because
 				// linksTextBox_TextChanged would reduce any edit to a single link.
-				linksTextBox.Text = ListUtil.Join(links, "one_or_more_files");
+				linksTextBox.Text = ListUtil.Join(links, "; ");
 				linksTextBox.ReadOnly = true;
 			}
 

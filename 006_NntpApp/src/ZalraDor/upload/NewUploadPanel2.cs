@@ -45,8 +45,8 @@ public NewUploadPanel2()
 
   categories.SelectionChanged += categories_SelectionChanged;
 
-  lblCat.Text = resources["main.Searchgroup"];
-  lblSearch.Text = resources["main.Selectgrcat"];
+  lblCat.Text = resources["main.Selectgrcat"];
+  lblSearch.Text = resources["main.Searchgroup"];
 
   categories.SetTabLabel(resources["main.dlgChooseNewsgroupCategory.Categories"]);
   groups.SetTabLabel(resources["main.dlgChooseNewsgroupCategory.Newsgroups"]);

@@ -291,6 +291,10 @@ namespace ZalraDor.upload {
 		/// left to right with gaps of 4, 16 and 4 between the controls.
 		/// </summary>
 		void OnSizeChanged(Object sender, LayoutEventArgs e) {
+			// The first layout runs in InitializeComponent, before the tab holds the panel; a
+			// window made there (by CreateGraphics) stays apart from the tab under Mono, unseen.
+			if (!IsHandleCreated)
+				return;
 			using (Graphics g = CreateGraphics()) {
 				WinUtil.FixLayout(g,
 					labelStatus, 4, comboBoxStatus, 16, labelSearch, 4, searchTextBox

@@ -92,9 +92,9 @@ namespace ZalraDor.upload
          */
         private void InitToolbar()
         {
-            tlbi_edit = tlb_link.AddItem("edit", RES, "edit_tooltip", Images.Edit, delegate(object sender, EventArgs e) { ShowUploadWishlist(); });
-            tlbi_open = tlb_link.AddItem("open", RES, "open_tooltip", Images.HelpEarth, delegate(object sender, EventArgs e) { StartWebsites(); });
-            tlbi_delete = tlb_link.AddItem("delete", RES, "delete_tooltip", Images.Delete, delegate(object sender, EventArgs e) { DeleteUploadWishlist(); });
+            tlbi_edit = tlb_link.AddItem("edit", RES, RES["edit_tooltip"], Images.Edit, delegate(object sender, EventArgs e) { ShowUploadWishlist(); });
+            tlbi_open = tlb_link.AddItem("open", RES, RES["open_tooltip"], Images.HelpEarth, delegate(object sender, EventArgs e) { StartWebsites(); });
+            tlbi_delete = tlb_link.AddItem("delete", RES, RES["delete_tooltip"], Images.Delete, delegate(object sender, EventArgs e) { DeleteUploadWishlist(); });
 
             // init toolbar
             GraphicsUtil.InitDefaultToolbar(tlb_link);

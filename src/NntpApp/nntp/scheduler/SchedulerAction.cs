@@ -14,9 +14,12 @@ namespace NntpApp.nntp.scheduler {
 		public const string ACTION_STANDBY = "standby";
 		public const string ACTION_HIBERNATE = "hibernate";
 
-		/// <summary>All actions, in the order the edit form lists them.</summary>
+		/// <summary>
+		/// The actions that AppCommands.RunSchedulerAction carries out, in the order the edit form
+		/// lists them (reboot is only the older commands' action).
+		/// </summary>
 		public static readonly string[] Actions = new string[] {
-			ACTION_LOGOFF, ACTION_SHUTDOWN, ACTION_REBOOT, ACTION_STANDBY, ACTION_HIBERNATE
+			ACTION_LOGOFF, ACTION_SHUTDOWN, ACTION_STANDBY, ACTION_HIBERNATE
 		};
 		#endregion
 

@@ -67,7 +67,10 @@ namespace NntpApp.nntp.upload
 		/// The localized name of the category.
 		/// </summary>
 		public string Category {
-			get { return resources.Get("Category." + CategoryID, CategoryID.ToString()); }
+			get {
+				NntpApp.nntp.server.PresetGroupCategory category = NntpApp.nntp.server.PresetGroupCategory.GetByID(CategoryID);
+				return category != null ? category.Name : resources.Get("Category." + CategoryID, CategoryID.ToString());
+			}
 		}
 
 		public string StateLocalized {

@@ -43,12 +43,13 @@ namespace NntpApp.nntp.upload
 		}
 
 		/// <summary>
-		/// Whether the link is on the host of one of the websites (or a subdomain of it).
+		/// Whether the link is on the host of one of the websites (or a subdomain of it); false
+		/// while no list of websites is loaded.
 		/// </summary>
 		public static bool DoesLinkMatchWebsites(string link, List<UploadWebsite> websites)
 		{
 			Uri uri;
-			if (!Uri.TryCreate(link == null ? "" : link.Trim(), UriKind.Absolute, out uri)) {
+			if (websites == null || !Uri.TryCreate(link == null ? "" : link.Trim(), UriKind.Absolute, out uri)) {
 				return false;
 			}
 			string host = uri.Host.ToLowerInvariant();

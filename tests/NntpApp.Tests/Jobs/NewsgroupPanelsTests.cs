@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NntpApp.nntp;
+using NntpApp.nntp.server;
+using NntpApp.nntp.thumbnail;
+using Xunit;
+
+namespace NntpApp.Tests
+{
+	/// <summary>
+	/// Job 4, newsgroups: a group's and a thread's thumbnails, the preview of a thread, the
+	/// discussion of its text articles, writing a message and renaming a thread, each from the
+	/// panel or command that the user's input reaches.
+	/// </summary>
+	public class NewsgroupPanelsTests
+	{
+		/// <summary>Posts two images as one thread titled title.</summary>
+		private static void PostImages(string title)
+		{
+			foreach (string name in new string[] { "a.png", "b.png" }) {
+				byte[] png;
+				using (Bitmap bitmap = new Bitmap(40, 30))
+				using (MemoryStream stream = new MemoryStream()) {
+					bitmap.Save(stream, ImageFormat.Png);
+					png = stream.ToArray();
+				}
+				BackendServers.PostYenc(title + " - \"" + name + "\" yEnc (1/1)", name, png);
+			}
+		}
+
+		private static ZalraDor.garnefen.GarnefenTab OpenThreadTab(ZalraDor.forms.ZalraDorForm main, Garnefen thread)
+		{
+			AppCommandsWindows.Instance.GarnefenList_OnDoubleClick(main, thread, "subject");
+			ZalraDor.garnefen.GarnefenTab tab = null;
+			Assert.True(GroupsJob.WaitFor(() => (tab = GroupsJob.Find<ZalraDor.garnefen.GarnefenTab>(main)) != null));
+			return tab;
+		}
+
+		private static List<Thumbnail> Shown(Control panel)
+		{
+			return GroupsJob.Find<NntpApp.forms.ThumbnailControl>(panel).Thumbnails;
+		}
+
+		private static T WaitForForm<T>() where T : Form
+		{
+			T form = null;
+			Assert.True(GroupsJob.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault()) != null), typeof(T).Name + " did not open");
+			return form;
+		}
+
+		[Fact]
+		public void GroupAndThreadShowThumbnailsOfPostedImages()
+		{
+			string title = "thumbs job " + Guid.NewGuid().ToString("N");
+			PostImages(title);
+			GroupsJob.Run(main => {
+				Garnefen thread = GroupsJob.OpenGroupThread(main, title);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
+				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabThumbs");
+				Control group = (Control)GroupsJob.Field(content, "thumbnailPanel");
+				Assert.True(GroupsJob.WaitFor(() => Shown(group).Count(t => t.Title == title) == 2), "group thumbnails: " + Shown(group).Count);
+
+				ZalraDor.garnefen.GarnefenTab tab = OpenThreadTab(main, thread);
+				tab.SelectView(GarnefenView.FilesThumbs);
+				NntpApp.garnefen.ThumbnailsForThreadPanel panel = GroupsJob.Find<NntpApp.garnefen.ThumbnailsForThreadPanel>(tab);
+				Assert.True(GroupsJob.WaitFor(() => Shown(panel).Count == 2), "thread thumbnails: " + Shown(panel).Count);
+				Assert.All(Shown(panel), t => Assert.Equal(40, t.OrigWidth));
+			});
+		}
+
+		[Fact]
+		public void PreviewOfImageThreadStartsSlideshow()
+		{
+			string title = "preview job " + Guid.NewGuid().ToString("N");
+			PostImages(title);
+			GroupsJob.Run(main => {
+				Garnefen thread = GroupsJob.OpenGroupThread(main, title);
+				// the command of the preview buttons, once they have checked the account (which the
+				// stand-in's unpaid accounts do not pass)
+				AppCommandsWindows.Instance.DoGarnefenPreview(thread.GarnefenID, thread.Newsgroup);
+				NntpApp.forms.ImageViewer viewer = WaitForForm<NntpApp.forms.ImageViewer>();
+				Assert.Equal(2, ((System.Collections.ICollection)GroupsJob.Field(viewer.ImageList, "entries")).Count);
+				viewer.Close();
+			});
+		}
+
+		/// <summary>The group's articles tab (its threads and their posts), as the user picks it.</summary>
+		private static NntpApp.forms.ThreadListPanel OpenArticlesTab(ZalraDor.forms.ZalraDorForm main)
+		{
+			NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
+			((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+			return GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+		}
+
+		[Fact]
+		public void DiscussionShowsTheThreadsTextMessages()
+		{
+			string title = "discussion job " + Guid.NewGuid().ToString("N");
+			string answer = "answer " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "question");
+			BackendServers.Post("Re: " + title, answer);
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, title);
+				NntpApp.forms.ThreadListPanel articles = OpenArticlesTab(main);
+				NntpApp.controls.Table<Garnefen> threads = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
+				// a binaries group opens on its files only; the user unticks that to see text threads
+				Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == BackendServers.Group));
+				((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
+				Garnefen thread = null;
+				Assert.True(GroupsJob.WaitFor(() => (thread = threads.Items.Find(t => t.Title == title)) != null), "threads shown: " + threads.Items.Count);
+				threads.SetSelection(new List<Garnefen> { thread });
+				((MenuItem)GroupsJob.Field(articles, "miViewDiscussion")).PerformClick();
+				NntpApp.forms.DiscussionForm form = WaitForForm<NntpApp.forms.DiscussionForm>();
+				Assert.Equal(title, form.Text);
+				Assert.True(GroupsJob.WaitFor(() => GroupsJob.Find<NntpApp.util.layout.LayoutControl>(form).GetAllText().Contains(answer)));
+				form.Close();
+			});
+		}
+
+		[Fact]
+		public void WrittenMessageReachesTheNewsServer()
+		{
+			string subject = "written job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(subject + " seed", "text");
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, subject + " seed");
+				NntpApp.forms.ThreadListPanel articles = OpenArticlesTab(main);
+				((NntpApp.controls.XToolbarItem)GroupsJob.Field(articles, "bPost")).OnClick();
+				NntpApp.forms.WriteMessageForm form = WaitForForm<NntpApp.forms.WriteMessageForm>();
+				((TextBox)GroupsJob.Field(form, "_nameTextBox")).Text = "tester";
+				((TextBox)GroupsJob.Field(form, "_subjectTextBox")).Text = subject;
+				((TextBox)GroupsJob.Field(form, "_messageTextBox")).Text = "written in the program";
+				List<string> opened = JobsWindow.Open(() => ((Button)GroupsJob.Field(form, "_okButton")).PerformClick());
+				Assert.True(form.IsDisposed, "the form stays open: " + string.Join(", ", opened));
+				Assert.True(GroupsJob.WaitFor(() => {
+					using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Local))
+						return rpc.GetGroupThreads(BackendServers.Group, "end", 0, 20, true).Threads.Exists(t => t.Title == subject);
+				}));
+			});
+		}
+
+		[Fact]
+		public void ThreadRenamedByAnAccountWithTheRight()
+		{
+			string title = "rename job " + Guid.NewGuid().ToString("N");
+			string renamed = "renamed " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			GroupsJob.Run(main => {
+				Garnefen thread = GroupsJob.OpenGroupThread(main, title);
+				AppConfig.Instance.Set(AppConfig.KeyAccountMode, "rename");
+				Program.SetAdminPermissions(AppConfig.Instance.GetMode());
+				try {
+					NntpApp.forms.ThreadContextControl menu = GroupsJob.Find<NntpApp.forms.ThreadContextControl>(GroupsJob.Find<NntpApp.forms.NewsgroupThreadPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main)));
+					NntpApp.controls.TableGarnefen threads = GroupsJob.Find<NntpApp.controls.TableGarnefen>(GroupsJob.Find<NntpApp.forms.NewsgroupThreadPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main)));
+					threads.SetSelection(new List<Garnefen> { thread });
+					menu.ctxMenu.Show(threads, new Point(5, 5));
+					((ToolStripMenuItem)GroupsJob.Field(menu, "pmRenameThread")).PerformClick();
+					menu.ctxMenu.Close();
+					NntpApp.garnefen.RenameThreadForm form = WaitForForm<NntpApp.garnefen.RenameThreadForm>();
+					((TextBox)GroupsJob.Field(form, "textBoxName")).Text = renamed;
+					((Button)GroupsJob.Field(form, "buttonOK")).PerformClick();
+				} finally {
+					AppConfig.Instance.Set(AppConfig.KeyAccountMode, null);
+					Program.SetAdminPermissions(AppConfig.Instance.GetMode());
+				}
+				Assert.True(GroupsJob.WaitFor(() => {
+					using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Local))
+						return rpc.GetGroupThreads(BackendServers.Group, "end", 0, 50, true).Threads.Exists(t => t.GarnefenID == thread.GarnefenID && t.Title == renamed);
+				}));
+			});
+		}
+	}
+}
