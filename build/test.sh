@@ -20,12 +20,17 @@ done | sort -u)
 : > build/test.log
 total=0; failed=0; rc=0
 for c in $classes; do
-	timeout 300 mono "$runner" $dll -noshadow -parallel none -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
+	timeout 300 mono "$runner" $dll -noshadow -parallel none -verbose -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
 	r=$?
 	# a process that reported its results but hung in Mono's Windows Forms at exit counts by its results
 	[ "$r" -eq 124 ] && grep -q "=== TEST EXECUTION SUMMARY ===" build/test.class.log && { echo "$c: hung at exit after its results" >> build/test.log; r=0; }
 	cat build/test.class.log >> build/test.log
 	line=$(grep -E "Total: [0-9]+" build/test.class.log | tail -1)
+	# one that hung after its last test, before its summary, counts by its tests' lines
+	if [ "$r" -eq 124 ] && [ -z "$line" ] && grep -q "^  Finished:" build/test.class.log; then
+		echo "$c: hung at exit after its tests" >> build/test.log; r=0
+		line="Total: $(grep -c '\[FINISHED\]' build/test.class.log), Errors: 0, Failed: $(grep -c '\[FAIL\]' build/test.class.log), Skipped: 0"
+	fi
 	if [ -z "$line" ]; then
 		echo "$c: no result (exit $r)" >> build/test.log; failed=$((failed + 1)); rc=1; continue
 	fi

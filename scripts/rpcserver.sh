@@ -22,7 +22,7 @@ if [ "$1" = stop ]; then
 fi
 
 set -- --host 127.0.0.1 --port "$port" --nntp "127.0.0.1:${NNTP_PORT:-11119}"
-for a in ${RPC_ACCOUNTS:-tester:secret admin:adminpw:admin}; do
+for a in ${RPC_ACCOUNTS:-tester:secret usertester:secret admin:adminpw:admin}; do
 	set -- "$@" --account "$a"
 done
 if [ -n "${NNTPAPP_CFGPATH:-}" ]; then

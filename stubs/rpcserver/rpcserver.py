@@ -1116,6 +1116,10 @@ class Service:
         for c in renamed:
             old, c.nickname = c.nickname, nickname
             self.st.broadcast(c.room, chat_msg(MSG_NICK_CHANGED, old, nickname, c.room))
+            # the room's user lists follow: the old name leaves, the new one enters
+            admin = nickname in self.st.chat_admins or self.st.is_admin(c.login)
+            self.st.broadcast(c.room, chat_msg(MSG_USER_LEAVE, old, "", c.room, admin))
+            self.st.broadcast(c.room, chat_msg(MSG_USER_ENTER, nickname, "", c.room, admin))
         w.i(0)
 
     def ChatUnregister(self, w, req):

@@ -122,9 +122,9 @@ namespace NntpApp.controls
 				Type[] types = assembly.GetTypes();
 				foreach (Type type in types)
 				{
-					// Only Form subclasses with a public parameterless constructor are collected,
-					// because Activator.CreateInstance below calls that constructor.
-					if (type.IsSubclassOf(typeof(Form)) && type.GetConstructor(Type.EmptyTypes) != null)
+					// Only non-abstract Form subclasses with a public parameterless constructor are
+					// collected, because Activator.CreateInstance below calls that constructor.
+					if (type.IsSubclassOf(typeof(Form)) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
 					{
 						// SortedDictionary.Add throws on a duplicate key, so two forms with the
 						// same short name in different namespaces or assemblies would abort

@@ -453,8 +453,8 @@ namespace NntpApp.nntp
 			if (result == DialogResult.OK)
 			{
 				// remember dir
-				if (StringUtil.IsNotEmpty(f.InitialDirectory)) {
-					AppConfig.Instance.Set("NzbFolder", f.InitialDirectory);
+				if (StringUtil.IsNotEmpty(f.FileName)) {
+					AppConfig.Instance.Set("NzbFolder", Path.GetDirectoryName(f.FileName));
 				}
 
 				// Each selected file is imported in turn. If the dialog is cancelled, nothing is

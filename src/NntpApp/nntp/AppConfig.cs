@@ -292,13 +292,22 @@ namespace NntpApp.nntp {
 
 		/// <summary>
 		/// The folder for files of a newsgroup: in a subfolder named after the group when that is
-		/// switched on.
+		/// switched on. A category of the group with a folder of its own (the additional folder
+		/// settings) gives the folder and the subfolder switches instead.
 		/// </summary>
 		public string GetDownloadFolder(string newsgroup) {
-			string folder = GetDownloadFolder();
-			if (GetDownloadFolderNewsgroup() && StringUtil.IsNotEmpty(newsgroup))
+			string category = GetFolderCategory(newsgroup);
+			string folder = category != null ? GetDownloadFolderType(category) : GetDownloadFolder();
+			if ((category != null ? GetDownloadFolderNewsgroupType(category) : GetDownloadFolderNewsgroup()) && StringUtil.IsNotEmpty(newsgroup))
 				folder = Path.Combine(folder, FileNameUtil.FixDownloadFilename(newsgroup));
 			return folder;
+		}
+
+		/// <summary>The user category of the group that has a download folder of its own, else null.</summary>
+		private string GetFolderCategory(string newsgroup) {
+			NewsgroupList.Category category = NewsgroupList.Subscribed.CategoriesFiltered.Find(
+				c => c.Newsgroups.Contains(newsgroup) && StringUtil.IsNotEmpty(GetDownloadFolderType(c.Name)));
+			return category == null ? null : category.Name;
 		}
 
 		/// <summary>
@@ -307,7 +316,8 @@ namespace NntpApp.nntp {
 		/// </summary>
 		public string GetDownloadFolder(Article article, string newsgroup, string threadTitle) {
 			string folder = GetDownloadFolder(newsgroup);
-			if (GetDownloadFolderGarnefen() && StringUtil.IsNotEmpty(threadTitle))
+			string category = GetFolderCategory(newsgroup);
+			if ((category != null ? GetDownloadFolderGarnefenType(category) : GetDownloadFolderGarnefen()) && StringUtil.IsNotEmpty(threadTitle))
 				folder = Path.Combine(folder, FileNameUtil.FixDownloadFilename(threadTitle));
 			return folder;
 		}

@@ -63,9 +63,10 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// Posts a text article to the test group; returns its message id.
+		/// Posts a text article to the test group; returns its message id. A poster given is its
+		/// sender and uploader (the X-Uploader header).
 		/// </summary>
-		public static string Post(string subject, string body)
+		public static string Post(string subject, string body, string poster = null)
 		{
 			string messageID = "<" + Guid.NewGuid().ToString("N") + "@backend.test>";
 			using (TcpClient tcp = new TcpClient(Host, NntpPort))
@@ -80,7 +81,9 @@ namespace NntpApp.Tests
 				writer.WriteLine("POST");
 				writer.Flush();
 				Expect(reader, "340");
-				writer.WriteLine("From: tester <tester@backend.test>");
+				writer.WriteLine("From: " + (poster ?? "tester <tester@backend.test>"));
+				if (poster != null)
+					writer.WriteLine("X-Uploader: " + poster);
 				writer.WriteLine("Newsgroups: " + Group);
 				writer.WriteLine("Subject: " + subject);
 				writer.WriteLine("Message-ID: " + messageID);

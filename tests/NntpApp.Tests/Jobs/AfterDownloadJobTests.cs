@@ -65,6 +65,54 @@ namespace NntpApp.Tests
 			if (error != null) throw error;
 		}
 
+		/// <summary>
+		/// An encrypted RAR archive opened as the download history does asks for its password,
+		/// and with it the unrar screen lists the archive's file. (Unpacking is not tried: no RAR
+		/// packer is packaged, and the test's own encrypted archive only serves for listing.)
+		/// </summary>
+		[Fact]
+		public void EncryptedRarAsksItsPasswordAndIsListed()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string archive = Path.Combine(folder, "secret.rar");
+			File.WriteAllBytes(archive, (byte[])typeof(UnrarTests).GetMethod("MakeEncryptedRar", BindingFlags.NonPublic | BindingFlags.Static)
+				.Invoke(null, new object[] { "secret.txt", System.Text.Encoding.ASCII.GetBytes("hello rar world\n"), "right" }));
+			Exception error = null;
+			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
+				try {
+					int asked = 0;
+					System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+					answer.Interval = 100;
+					answer.Tick += delegate {
+						NntpApp.nntp.rar.UnRarPasswordForm ask = FindForm<NntpApp.nntp.rar.UnRarPasswordForm>();
+						if (ask != null && ask.Visible) {
+							asked++;
+							Field<TextBox>(ask, "password").Text = "right";
+							Field<Button>(ask, "ok").PerformClick();
+						}
+					};
+					answer.Start();
+					try {
+						AppCommandsWindows.Instance.OpenArchive(archive);
+						NntpApp.nntp.rar.UnRarForm list = FindForm<NntpApp.nntp.rar.UnRarForm>();
+						Assert.NotNull(list);
+						NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem> table = Field<NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem>>(list, "tableRar");
+						Assert.True(WaitFor(() => table.Items.Count == 1 && !(bool)typeof(NntpApp.nntp.rar.UnRarForm).GetField("running", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list)), "listed");
+						Assert.Equal("secret.txt", table.Items[0].Name);
+						Assert.True(asked >= 1);
+						list.Close();
+					} finally {
+						answer.Stop();
+					}
+				} catch (Exception e) {
+					error = e;
+				}
+			});
+			Directory.Delete(folder, true);
+			if (error != null) throw error;
+		}
+
 		private static T Field<T>(object o, string name) where T : class
 		{
 			return o == null ? null : (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);

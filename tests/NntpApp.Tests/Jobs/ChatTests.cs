@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -26,10 +27,12 @@ namespace NntpApp.Tests
 			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
 				try {
 					string me = "bob" + Guid.NewGuid().ToString("N").Substring(0, 8);
+					// as the chat settings tab renames: the settings and the service
 					ChatUtil.SetNickname(me);
+					ChatUtil.SetServerNickname(me);
 					JobsWindow.Open(delegate { ZalradorLinkUtil.OpenLink(main, "zalrador:?v=chat", false); });
 					Assert.True(main.IsChatTabSelected());
-					ChatMessageControl view = Find<ChatMessageControl>(main);
+					ChatMessageControl view = Find<ChatMessageControl>(Find<ChatTab>(main));
 					Assert.True(WaitFor(() => ChatServerConnection.Instance.IsConnected
 						&& Array.Exists(ChatServerConnection.Instance.GetUserList(), u => u.Nickname == me)));
 
@@ -69,6 +72,130 @@ namespace NntpApp.Tests
 				}
 			});
 			if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+		}
+
+		[Fact]
+		public void BanRequestStartsAVoteWhoseYesBansTheUser()
+		{
+			JobsWindow.Run("admin", new string[0], main => {
+				ChatMessageControl view = OpenChat(main);
+				string victim = "eve" + Guid.NewGuid().ToString("N").Substring(0, 8);
+				// the chat view's context menu on the user's name: "request a ban"
+				SetField(view, "mouseOverNickname", victim);
+				((MenuItem)GetField(view, "miBanRequest")).PerformClick();
+				ChatBanRequestForm request = FindForm<ChatBanRequestForm>();
+				((Button)GetField(request, "request")).PerformClick();
+
+				// the service asks the room to vote; a yes bans the user, and the room is told
+				ChatBanVoteForm vote = null;
+				Assert.True(WaitFor(() => (vote = FindForm<ChatBanVoteForm>()) != null));
+				Assert.Equal(victim, ((Label)GetField(vote, "labelUsername")).Text);
+				((Button)GetField(vote, "buttonYes")).PerformClick();
+				Assert.True(WaitFor(() => Shown(view).Exists(m => m.MessageType == ChatMessage.MessageTypeEnum.BannedUser && m.User == victim)));
+			});
+		}
+
+		[Fact]
+		public void SmileysAreRefusedToTheUnpaidAccountAndShownAsPictures()
+		{
+			JobsWindow.Run("tester", new string[0], main => {
+				ChatMessageControl view = OpenChat(main);
+				ChatTab tab = Find<ChatTab>(main);
+				List<string> opened = JobsWindow.Open(() => typeof(ChatTab).GetMethod("linkLabelSmiley_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, new object[] { null, null }));
+				Assert.Equal(new[] { "InfoFeatureNotAvailable" }, opened);
+
+				string text = "smile " + Guid.NewGuid().ToString("N") + " :-)";
+				using (RpcClient rpc = RpcClient.Chat())
+					Assert.Null(rpc.ChatSendMessage(text, false));
+				ChatMessage shown = null;
+				Assert.True(WaitFor(() => (shown = Shown(view).Find(m => m.Message == text)) != null));
+				object elements = GetField(view, "messageToElements");
+				System.Collections.IEnumerable els = (System.Collections.IEnumerable)elements.GetType().GetProperty("Item").GetValue(elements, new object[] { shown });
+				Assert.Contains(els.Cast<object>(), e => e.GetType().Name == "ElImage");
+			});
+		}
+
+		[Fact]
+		public void CommentHistoryShowsCommentsWrittenToTheChat()
+		{
+			string title = "comment history " + Guid.NewGuid().ToString("N");
+			string text = "seen " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			JobsWindow.Run("tester", new string[0], main => {
+				NntpApp.util.XResource r = NntpApp.controls.ApplicationMainMenu.resources;
+				ToolStripMenuItem item = main.mainMenu.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+					.First(m => m.Name == r["menu.tools.manageReadComments"]);
+				item.PerformClick();
+				NntpApp.chat.CommentHistoryTab tab = null;
+				Assert.True(WaitFor(() => (tab = Find<NntpApp.chat.CommentHistoryTab>(main)) != null));
+				ChatMessageControl view = Find<ChatMessageControl>(tab);
+
+				Garnefen thread = null;
+				Assert.True(WaitFor(() => {
+					using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Local))
+						thread = rpc.GetGroupThreads(BackendServers.Group, "end", 0, 20, true).Threads.Find(t => t.Title == title);
+					return thread != null;
+				}));
+				Comment comment = new Comment();
+				comment.ThreadID = thread.GarnefenID;
+				comment.Text = text;
+				comment.Rating = 80;
+				using (RpcClient rpc = RpcClient.Edit())
+					rpc.CreateComment(comment, true);
+				Assert.True(WaitFor(() => Shown(view).Exists(m => m.MessageType == ChatMessage.MessageTypeEnum.Comment && m.CommentText == text)));
+			});
+		}
+
+		[Fact]
+		public void VirtualDiscussionFollowsTheMessagesOfAUser()
+		{
+			JobsWindow.Run("tester", new string[0], main => {
+				ChatMessageControl view = OpenChat(main);
+				string text = "topic " + Guid.NewGuid().ToString("N");
+				using (RpcClient rpc = RpcClient.Chat())
+					Assert.Null(rpc.ChatSendMessage(text, false));
+				ChatMessage shown = null;
+				Assert.True(WaitFor(() => (shown = Shown(view).Find(m => m.Message == text)) != null));
+
+				// the chat view's context menu on the message: "follow discussion"
+				SetField(view, "mouseOverMessage", shown);
+				view.miDiscussion.PerformClick();
+				ChatVirtualDiscussionForm discussion = FindForm<ChatVirtualDiscussionForm>();
+				Assert.NotNull(discussion);
+				try {
+					ChatMessageControl follow = Find<ChatMessageControl>(discussion);
+					Assert.True(WaitFor(() => Shown(follow).Exists(m => m.Message == text)));
+					// a later message of the user comes in live
+					string later = "more " + Guid.NewGuid().ToString("N");
+					using (RpcClient rpc = RpcClient.Chat())
+						Assert.Null(rpc.ChatSendMessage(later, false));
+					Assert.True(WaitFor(() => Shown(follow).Exists(m => m.Message == later)));
+				} finally {
+					discussion.Close();
+				}
+			});
+		}
+
+		/// <summary>Opens the chat tab by its link and waits for the chat connection; returns the tab's view.</summary>
+		private static ChatMessageControl OpenChat(ZalraDor.forms.ZalraDorForm main)
+		{
+			if (ChatUtil.IsAnonymous(ChatUtil.GetNickname()))
+				ChatUtil.SetNickname("bob" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			JobsWindow.Open(delegate { ZalradorLinkUtil.OpenLink(main, "zalrador:?v=chat", false); });
+			Assert.True(main.IsChatTabSelected());
+			Assert.True(WaitFor(() => ChatServerConnection.Instance.IsConnected
+				&& Array.Exists(ChatServerConnection.Instance.GetUserList(), u => u.Nickname == ChatUtil.GetNickname())));
+			return Find<ChatMessageControl>(Find<ChatTab>(main));
+		}
+
+		private static object GetField(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		private static void SetField(object o, string name, object value)
+		{
+			o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 		}
 
 		private static List<ChatMessage> Shown(ChatMessageControl view)

@@ -15,6 +15,7 @@ namespace NntpApp.Tests
 		{
 			Dictionary<string, List<string>> opened = new Dictionary<string, List<string>>();
 			int dialogs = 0;
+			List<string> names = null;
 			Settings.DeveloperFeaturesEnabled = true;
 			try {
 				JobsWindow.Run(new string[0], main => {
@@ -25,6 +26,7 @@ namespace NntpApp.Tests
 					}
 					ToolStripMenuItem debug = main.mainMenu.menuDebug;
 					dialogs = debug.DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == "Dialogs").DropDownItems.Count;
+					names = debug.DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == "Dialogs").DropDownItems.OfType<ToolStripMenuItem>().Select(m => m.Text).ToList();
 					foreach (string text in new[] { "Show DownloadUpdateForm", "Test Modal", "Show AccountDisabledForm", "Show AccountNotFoundForm" }) {
 						ToolStripMenuItem item = debug.DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == text);
 						opened[text] = JobsWindow.Open(() => item.PerformClick());
@@ -34,6 +36,8 @@ namespace NntpApp.Tests
 				Settings.DeveloperFeaturesEnabled = false;
 			}
 			Assert.True(dialogs > 50);
+			// each dialog item makes its form: none is of an abstract form class
+			Assert.DoesNotContain(names, n => typeof(NntpApp.util.MainWindow).Assembly.GetTypes().Any(t => t.Name == n && t.IsAbstract && t.IsSubclassOf(typeof(Form))));
 			Assert.Contains("DownloadUpdateForm", opened["Show DownloadUpdateForm"]);
 			Assert.Equal(new[] { "ShutdownStartForm" }, opened["Test Modal"]);
 			Assert.Equal(new[] { "InfoAccountDisabledForm" }, opened["Show AccountDisabledForm"]);

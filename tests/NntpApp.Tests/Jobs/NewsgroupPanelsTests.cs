@@ -15,7 +15,8 @@ namespace NntpApp.Tests
 	/// <summary>
 	/// Job 4, newsgroups: a group's and a thread's thumbnails, the preview of a thread, the
 	/// discussion of its text articles, writing a message and renaming a thread, each from the
-	/// panel or command that the user's input reaches.
+	/// panel or command that the user's input reaches; and (job 8) the preview's slideshow and
+	/// video player, and a playlist handed to the player.
 	/// </summary>
 	public class NewsgroupPanelsTests
 	{
@@ -85,8 +86,65 @@ namespace NntpApp.Tests
 				AppCommandsWindows.Instance.DoGarnefenPreview(thread.GarnefenID, thread.Newsgroup);
 				NntpApp.forms.ImageViewer viewer = WaitForForm<NntpApp.forms.ImageViewer>();
 				Assert.Equal(2, ((System.Collections.ICollection)GroupsJob.Field(viewer.ImageList, "entries")).Count);
+				// the slideshow goes on to the second picture
+				AppConfig.Instance.SetSlideshowWaitTime(500);
+				Assert.True(GroupsJob.WaitFor(() => (int)GroupsJob.Field(viewer, "currentIdx") == 2));
 				viewer.Close();
 			});
+		}
+
+		[Fact]
+		public void PreviewOfVideoThreadStartsVlc()
+		{
+			string title = "video job " + Guid.NewGuid().ToString("N");
+			BackendServers.PostYenc(title + " - \"clip.avi\" yEnc (1/1)", "clip.avi", new byte[30000]);
+			StartLog log = new StartLog();
+			AppLog.Writers.Add(log);
+			try {
+				GroupsJob.Run(main => {
+					Garnefen thread = GroupsJob.OpenGroupThread(main, title);
+					AppCommandsWindows.Instance.DoGarnefenPreview(thread.GarnefenID, thread.Newsgroup);
+					Assert.True(GroupsJob.WaitFor(() => log.Started != null), "the video player was not started");
+				});
+			} finally {
+				AppLog.Writers.Remove(log);
+			}
+			// the system's vlc, handed the posted video (vlc itself refuses to run as root here)
+			Assert.Contains("vlc;", log.Started);
+		}
+
+		[Fact]
+		public void PlaylistOfPostsIsHandedToVlc()
+		{
+			// the step of the playlist command after its account check (which the stand-in's unpaid
+			// accounts do not pass: an audio thread's preview ends at the account page)
+			Article post = new Article();
+			post.Subject = "\"one.mp3\" yEnc (1/1)";
+			post.MessageID = "<" + Guid.NewGuid().ToString("N") + "@test>";
+			post.Newsgroup = BackendServers.Group;
+			StartLog log = new StartLog();
+			AppLog.Writers.Add(log);
+			try {
+				JobsWindow.Run("tester", new string[0], main => {
+					string playlist = NntpApp.nntp.audio.ArticleDragAndDrop.CreatePlaylist(new List<Article> { post }, BackendServers.Group, "thread", "<t@test>", null);
+					AppCommandsWindows.Instance.OpenPlaylist(playlist);
+					Assert.True(GroupsJob.WaitFor(() => log.Started != null), "the player was not started");
+					Assert.Contains("vlc; args= \"" + playlist + "\"", log.Started);
+				});
+			} finally {
+				AppLog.Writers.Remove(log);
+			}
+		}
+
+		private class StartLog : AppLogWriter
+		{
+			public volatile string Started;
+
+			public override void Write(string line)
+			{
+				if (line.Contains("starting process: "))
+					Started = line;
+			}
 		}
 
 		/// <summary>The group's articles tab (its threads and their posts), as the user picks it.</summary>

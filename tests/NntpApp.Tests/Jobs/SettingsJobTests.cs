@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 using System.Reflection;
 using NntpApp.config;
 using NntpApp.nntp;
@@ -38,6 +40,121 @@ namespace NntpApp.Tests
 			Assert.Equal(BackendServers.Host, nntpServer);
 			Assert.Equal(new[] { "SchedulerForm" }, scheduler);
 			Assert.Equal(new[] { "WatchCfgForm" }, watch);
+		}
+
+		/// <summary>A watch added in the watch settings is stored with the service and listed.</summary>
+		[Fact]
+		public void WatchAddedInTheWatchSettingsIsStored()
+		{
+			string word = "w" + Guid.NewGuid().ToString("N").Substring(0, 10);
+			List<NntpApp.nntp.watch.Watch> stored = null, listed = null;
+			JobsWindow.Run("tester", new string[0], main => {
+				NntpApp.nntp.AppCommandsWindows.Instance.OpenWatchConfig();
+				NntpApp.nntp.watch.WatchCfgForm form = NntpApp.nntp.watch.WatchCfgForm.Instance;
+				OnForm<NntpApp.nntp.watch.WatchEditForm>(f => {
+					((TextBox)Field(f, "ed_query")).Text = word;
+					((Button)Field(f, "bOK")).PerformClick();
+				});
+				form.NewWatch(null);
+				listed = new List<NntpApp.nntp.watch.Watch>(((NntpApp.controls.Table<NntpApp.nntp.watch.Watch>)Field(form, "table")).Items);
+				form.Close();
+				using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient())
+					stored = rpc.WatchList();
+				NntpApp.nntp.watch.Watch mine = stored.Find(w => w.QueryStr == word);
+				if (mine != null)
+					using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient())
+						rpc.WatchDelete(mine.WatchID);
+			});
+			Assert.Contains(listed, w => w.QueryStr == word && w.WatchID > 0);
+			Assert.Contains(stored, w => w.QueryStr == word);
+		}
+
+		/// <summary>An action added in the scheduler and confirmed is saved, the scheduler switched on.</summary>
+		[Fact]
+		public void ActionAddedInTheSchedulerIsSaved()
+		{
+			List<NntpApp.nntp.scheduler.SchedulerAction> saved = null;
+			bool enabled = false;
+			JobsWindow.Run(new string[0], main => {
+				NntpApp.nntp.AppCommandsWindows.Instance.OpenScheduler();
+				NntpApp.nntp.scheduler.SchedulerForm form = Application.OpenForms.OfType<NntpApp.nntp.scheduler.SchedulerForm>().First();
+				OnForm<NntpApp.nntp.scheduler.SchedulerEditForm>(f => {
+					((TextBox)Field(f, "tim")).Text = "23:58";
+					((ComboBox)Field(f, "act")).SelectedIndex = Array.IndexOf(NntpApp.nntp.scheduler.SchedulerAction.Actions, NntpApp.nntp.scheduler.SchedulerAction.ACTION_STANDBY);
+					((Button)Field(f, "bOK")).PerformClick();
+				});
+				((Button)Field(form, "m_btnAdd")).PerformClick();
+				((CheckBox)Field(form, "m_chkEnable")).Checked = true;
+				((Button)Field(form, "m_btnOk")).PerformClick();
+				saved = AppConfig.Instance.GetSchedulerActions();
+				enabled = AppConfig.Instance.GetSchedulerEnabled();
+				AppConfig.Instance.SetSchedulerEnabled(false);
+				AppConfig.Instance.SetSchedulerActions(new List<NntpApp.nntp.scheduler.SchedulerAction>());
+			});
+			Assert.True(enabled);
+			Assert.Contains(saved, a => a.Time == NntpApp.nntp.scheduler.SchedulerUtil.ParseTime("23:58")
+				&& a.Action == NntpApp.nntp.scheduler.SchedulerAction.ACTION_STANDBY && a.Enabled);
+		}
+
+		/// <summary>
+		/// A folder given to a newsgroup category in the download page's additional folders is
+		/// where that category's groups download to.
+		/// </summary>
+		[Fact]
+		public void FolderOfACategoryTakesItsGroupsDownloads()
+		{
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "catfolder-" + Guid.NewGuid().ToString("N"));
+			string used = null, other = null;
+			JobsWindow.Run(new string[0], main => {
+				AppConfig.Instance.SetLogin("", "");
+				AppConfig.Instance.Set(NewsServerList.KeyNntpServer, BackendServers.Host);
+				NewsgroupList.Category category = new NewsgroupList.Category("folders job");
+				NewsgroupList.Subscribed.AddCategory(category);
+				NewsgroupList.Subscribed.AddGroupToCategory(category, BackendServers.Group);
+				try {
+					ConfigForm form = AppSpecific.Instance.CreateConfigForm();
+					form.Show();
+					MethodInfo switchTo = typeof(ConfigForm).GetMethod("SwitchTo", BindingFlags.NonPublic | BindingFlags.Instance);
+					foreach (ConfigTarget target in Enum.GetValues(typeof(ConfigTarget)))
+						switchTo.Invoke(form, new object[] { target });
+					ZalraDor.config.ConfigTabDownload tab = GroupsJob.Find<ZalraDor.config.ConfigTabDownload>(form);
+					OnForm<NntpApp.nntp.config.AdditionalFolderConfigForm>(f => {
+						f.GetType().GetMethod("tableTypeConfig_SelectionChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+							.Invoke(f, new object[] { new List<NewsgroupList.Category> { category } });
+						((CheckBox)Field(f, "checkBoxFolder")).Checked = true;
+						((TextBox)Field(f, "textBoxPath")).Text = folder;
+						((Button)Field(f, "buttonOK")).PerformClick();
+					});
+					tab.GetType().GetMethod("linkLabel_additionalFolder_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, new object[] { null, null });
+					Assert.True(form.Save());
+					form.Close();
+					used = AppConfig.Instance.GetDownloadFolder(BackendServers.Group);
+					other = AppConfig.Instance.GetDownloadFolder("alt.other.group");
+				} finally {
+					NewsgroupList.Subscribed.RemoveCategory(category);
+				}
+			});
+			Assert.Equal(folder, used);
+			Assert.NotEqual(folder, other);
+		}
+
+		/// <summary>Acts on the next screen of type T that shows (a modal dialog) from within its message loop.</summary>
+		private static void OnForm<T>(Action<T> act) where T : Form
+		{
+			Timer t = new Timer();
+			t.Interval = 100;
+			t.Tick += delegate {
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (form == null) return;
+				t.Stop();
+				act(form);
+			};
+			t.Start();
+		}
+
+		private static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 	}
 }

@@ -23,16 +23,18 @@ namespace NntpApp.Tests
 		}
 
 		[Theory]
-		[InlineData("/res/1/web.css", "HTTP/1.1 200")]
-		[InlineData("/res/1/web.exe", "HTTP/1.1 404")]
-		[InlineData("/res/9/web.css", "HTTP/1.1 404")]
-		[InlineData("/redirect/ftp://example.invalid/", "HTTP/1.1 404")]
-		[InlineData("/redirect/http://example.invalid/a?b=c", "HTTP/1.1 302")]
-		public void ResourcesAndRedirectsAnswerByPath(string path, string statusLine)
+		[InlineData("/res/1/web.css", "HTTP/1.1 200", "\r\n\r\nbody { font-family")]
+		[InlineData("/res/1/web.exe", "HTTP/1.1 404", "")]
+		[InlineData("/res/9/web.css", "HTTP/1.1 404", "")]
+		[InlineData("/redirect/ftp://example.invalid/", "HTTP/1.1 404", "")]
+		[InlineData("/redirect/http://example.invalid/a?b=c", "HTTP/1.1 302", "\r\nLocation: http://example.invalid/a?b=c\r\n")]
+		public void ResourcesAndRedirectsAnswerByPath(string path, string statusLine, string content)
 		{
 			int port = WebTestApp.StartWebServer();
 
-			Assert.StartsWith(statusLine, WebTestApp.Request(port, "GET", path, null));
+			string reply = WebTestApp.Request(port, "GET", path, null);
+			Assert.StartsWith(statusLine, reply);
+			Assert.Contains(content, reply);
 		}
 	}
 }

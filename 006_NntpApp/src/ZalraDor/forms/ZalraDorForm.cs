@@ -643,6 +643,9 @@ namespace ZalraDor.forms
           UpdateCheck.Instance.Run(UpdateCheckMode.Silent);
         }
 
+        // Check Watched Groups
+        NntpApp.nntp.watch.WatchCheckThread.Instance.Init();
+
         SetWindowTitle();
 
         // The queue flag is read before RunCommands, so it reflects whether commands were pending

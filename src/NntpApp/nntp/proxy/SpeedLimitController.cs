@@ -6,7 +6,8 @@ namespace NntpApp.nntp.proxy {
 	/// Holds the download speed to the limit set in the configuration ("SpeedLimitValue" in KB/s
 	/// when "SpeedLimitUnit" is 0, in MB/s when it is 1). The NNTP connections report each block
 	/// they read to Limit, which sleeps as long as the bytes read in the current second exceed the
-	/// limit. The count is shared by all connections.
+	/// limit. The count is shared by all connections. The tray's low speed item
+	/// ("download.lowbandwidth") turns the limit on as well.
 	/// </summary>
 	public class SpeedLimitController {
 		public static readonly SpeedLimitController Instance = new SpeedLimitController();
@@ -18,7 +19,7 @@ namespace NntpApp.nntp.proxy {
 		}
 
 		public bool IsEnabled() {
-			return AppConfig.Instance.GetSpeedLimitEnabled() && GetBytesPerSecond() > 0;
+			return (AppConfig.Instance.GetSpeedLimitEnabled() || AppConfig.Instance.GetBool("download.lowbandwidth", false)) && GetBytesPerSecond() > 0;
 		}
 
 		/// <summary>The limit in bytes per second; 0 or less for none.</summary>

@@ -37,7 +37,15 @@ namespace NntpApp.nntp.server
 		private long lastBytes = -1;
 		private DateTime lastTime;
 
-		private ServerStatus() {}
+		/// <summary>Tells the listeners (the status bar) each second to show a new snapshot.</summary>
+		private readonly System.Threading.Timer ticker;
+
+		private ServerStatus()
+		{
+			ticker = new System.Threading.Timer(delegate {
+				try { AppEvents.FireStatisticsUpdated(); } catch (Exception e) { AppLog.Log("ServerStatus", e); }
+			}, null, 1000, 1000);
+		}
 
 		public Statistics GetStatistics()
 		{
