@@ -94,9 +94,15 @@ namespace NntpApp.nntp
 			return true;
 		}
 
+		/// <summary>
+		/// The standard port and the one of the settings, where that differs (the download page
+		/// offers it as the override; with the standard port alone it would save that).
+		/// </summary>
 		public int[] GetAvailablePorts(bool ssl)
 		{
-			return ssl ? new int[] { AppConfig.Instance.GetInt(KeyNntpSSLPort, 563) } : new int[] { AppConfig.Instance.GetNntpPort() };
+			int standard = ssl ? 563 : 119;
+			int port = ssl ? AppConfig.Instance.GetInt(KeyNntpSSLPort, 563) : AppConfig.Instance.GetNntpPort();
+			return port == standard ? new int[] { standard } : new int[] { standard, port };
 		}
 
 		public long GetDownloadedBytes(int serverID)

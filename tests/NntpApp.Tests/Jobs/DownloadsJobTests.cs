@@ -338,9 +338,7 @@ namespace NntpApp.Tests
 					((ComboBox)Field(page, "comboBox_speedlimitunit")).SelectedIndex = 0;
 					Assert.True(form.Save(), "saved");
 					form.Close();
-					// the page sets the provider's port (119), the news server here listens on its own
-					AppConfig.Instance.SetNntpPort(BackendServers.NntpPort);
-					NewsServerList.Instance.ForceReload();
+					Assert.Equal(BackendServers.NntpPort, AppConfig.Instance.GetNntpPort());
 					Assert.True(NntpApp.nntp.proxy.SpeedLimitController.Instance.IsEnabled(), "limited");
 
 					string nzb = Path.Combine(folder, "limited.nzb");
