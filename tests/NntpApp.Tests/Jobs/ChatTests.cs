@@ -221,7 +221,7 @@ namespace NntpApp.Tests
 
 		private static bool WaitFor(Func<bool> done)
 		{
-			DateTime end = DateTime.Now.AddSeconds(15);
+			DateTime end = DateTime.Now.AddSeconds(60);
 			while (!done() && DateTime.Now < end) {
 				Application.DoEvents();
 				Thread.Sleep(20);

@@ -103,8 +103,21 @@ namespace NntpApp.Tests
 			try {
 				GroupsJob.Run(main => {
 					Garnefen thread = GroupsJob.OpenGroupThread(main, title);
-					AppCommandsWindows.Instance.DoGarnefenPreview(thread.GarnefenID, thread.Newsgroup);
-					Assert.True(GroupsJob.WaitFor(() => log.Started != null), "the video player was not started");
+					// with no vlc on the machine the program offers to install it in a modal screen,
+					// which is closed after a while so that the test fails instead of waiting for ever
+					bool offered = false;
+					using (Timer close = new Timer { Interval = 5000 }) {
+						close.Tick += (s, e) => {
+							foreach (Form f in Application.OpenForms.OfType<NntpApp.audio.InfoVLCForm>().ToList()) {
+								offered = true;
+								f.Close();
+							}
+						};
+						close.Start();
+						AppCommandsWindows.Instance.DoGarnefenPreview(thread.GarnefenID, thread.Newsgroup);
+						Assert.True(GroupsJob.WaitFor(() => log.Started != null || offered), "the video player was not started");
+					}
+					Assert.False(offered, "vlc is not installed: the program offered to install it");
 				});
 			} finally {
 				AppLog.Writers.Remove(log);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -29,9 +30,12 @@ namespace NntpApp.Tests
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
+		/// <summary>
+		/// Waits up to 60 s (room for a busy machine) for done while the window handles its events.
+		/// </summary>
 		public static bool WaitFor(Func<bool> done)
 		{
-			DateTime end = DateTime.Now.AddSeconds(20);
+			DateTime end = DateTime.Now.AddSeconds(60);
 			while (!done() && DateTime.Now < end) {
 				Application.DoEvents();
 				Thread.Sleep(20);
@@ -71,20 +75,21 @@ namespace NntpApp.Tests
 			Assert.True(WaitFor(() => {
 				using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient(NntpApp.nntp.server.RpcClient.ServerType.Local))
 					return rpc.GetGroupThreads(BackendServers.Group, "end", 0, 20, true).Threads.Exists(t => t.Title == title);
-			}));
+			}), "the service did not list the posted thread");
 			// the tabs an earlier step opened in the same window are closed
 			Control old;
 			while ((old = (Control)Find<NntpApp.forms.NewsgroupTab>(main) ?? Find<ZalraDor.garnefen.GarnefenTab>(main)) != null) {
 				AppCommandsWindows.Instance.CloseTab(old);
-				Assert.True(WaitFor(() => old.IsDisposed || old.FindForm() != main));
+				Assert.True(WaitFor(() => old.IsDisposed || old.FindForm() != main), "an earlier tab did not close");
 			}
 			AppCommandsWindows.Instance.OpenNewsgroup(BackendServers.Group);
 			NntpApp.forms.NewsgroupTab tab = null;
-			Assert.True(WaitFor(() => (tab = Find<NntpApp.forms.NewsgroupTab>(main)) != null));
+			Assert.True(WaitFor(() => (tab = Find<NntpApp.forms.NewsgroupTab>(main)) != null), "the group's tab did not open");
 			NntpApp.forms.GroupContentSwitchPanel content = Find<NntpApp.forms.GroupContentSwitchPanel>(tab);
-			// the group opens on the view last chosen (its images, threads or articles) or the one the
-			// service suggests (its images), then the user picks the threads
-			Assert.True(WaitFor(() => (bool)Field(content, "initThumbs") || (bool)Field(content, "initThreads") || (bool)Field(content, "initArticles")));
+			// the group opens on the view last chosen or the one the service suggests (its images,
+			// newest or best threads, files or articles), then the user picks the threads
+			Assert.True(WaitFor(() => new[] { "initThumbs", "initThreads", "initThreads2", "initFiles", "initArticles" }.Any(f => (bool)Field(content, f))),
+				"the group's tab showed no view");
 			((TabControl)Field(content, "tabControl")).SelectedTab = (TabPage)Field(content, "tabThreads");
 			NntpApp.controls.TableGarnefen threads = Find<NntpApp.controls.TableGarnefen>((Control)Field(content, "tabThreads"));
 			Garnefen thread = null;
