@@ -5,8 +5,11 @@
 # The program finds the service through its server mappings: the lines "searchserver=127.0.0.1:11190"
 # (and chatserver, editserver, uploadserver, pixserver, updateserver) in servermappings.txt of its
 # configuration folder; the tests set them from RPC_PORT. With NNTPAPP_CFGPATH set (the program's
-# configuration folder) this script writes that file there.
-# Accounts (login:password[:admin]) come from RPC_ACCOUNTS, separated by spaces.
+# configuration folder) this script writes that file there, with the news server's line
+# "newsserver=127.0.0.1:$NNTP_PORT" (the program's default for its settings NntpServer and NntpPort).
+# Accounts (login:password[:admin]) come from RPC_ACCOUNTS, separated by spaces; the defaults hold
+# usertester and the admin useradmin, which the account wizard signs in (it puts "user" before a name).
+# The release manager's password comes from RPC_RELEASE_PASSWORD (default releasepw).
 #   scripts/rpcserver.sh          start (waits until it answers), prints its pid file
 #   scripts/rpcserver.sh stop     stops the one started here
 set -e
@@ -21,8 +24,8 @@ if [ "$1" = stop ]; then
 	exit 0
 fi
 
-set -- --host 127.0.0.1 --port "$port" --nntp "127.0.0.1:${NNTP_PORT:-11119}"
-for a in ${RPC_ACCOUNTS:-tester:secret usertester:secret admin:adminpw:admin}; do
+set -- --host 127.0.0.1 --port "$port" --nntp "127.0.0.1:${NNTP_PORT:-11119}" --release-password "${RPC_RELEASE_PASSWORD:-releasepw}"
+for a in ${RPC_ACCOUNTS:-tester:secret usertester:secret admin:adminpw:admin useradmin:adminpw:admin}; do
 	set -- "$@" --account "$a"
 done
 if [ -n "${NNTPAPP_CFGPATH:-}" ]; then
@@ -30,6 +33,7 @@ if [ -n "${NNTPAPP_CFGPATH:-}" ]; then
 	for key in searchserver chatserver editserver uploadserver pixserver updateserver; do
 		printf '%s=127.0.0.1:%s\r\n' "$key" "$port"
 	done >"$NNTPAPP_CFGPATH/servermappings.txt"
+	printf 'newsserver=127.0.0.1:%s\r\n' "${NNTP_PORT:-11119}" >>"$NNTPAPP_CFGPATH/servermappings.txt"
 fi
 nohup python3 "$here/stubs/rpcserver/rpcserver.py" "$@" >"$logfile" 2>&1 &
 echo $! >"$pidfile"

@@ -31,9 +31,11 @@ namespace NntpApp {
 		}
 
 		/// <summary>
-		/// Sets up the partner the program is shipped by; the base has none of its own.
+		/// Sets up the partner the program is shipped by: the partner file partner.cfg beside the
+		/// program (partner ID, type, language) gives Settings.PartnerID and PartnerType.
 		/// </summary>
 		public virtual void InitPartner() {
+			AppEventsWindows.InitSetupConfig(null);
 		}
 
 		/// <summary>

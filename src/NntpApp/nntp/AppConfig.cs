@@ -369,7 +369,7 @@ namespace NntpApp.nntp {
 		#region connection
 		public int GetNntpConnections() { return GetInt("NntpConnections", 5); }
 		public void SetNntpConnections(int value) { Set("NntpConnections", value); }
-		public int GetNntpPort() { return GetInt("NntpPort", 119); }
+		public int GetNntpPort() { string name; int port; NewsServerList.GetMappedServer(out name, out port); return GetInt("NntpPort", port); }
 		public void SetNntpPort(int value) { Set("NntpPort", value); }
 		public bool GetEnableSSL() { return GetBool("EnableSSL", false); }
 		public void SetEnableSSL(bool value) { SetBool("EnableSSL", value); }

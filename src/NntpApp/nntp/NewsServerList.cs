@@ -34,7 +34,10 @@ namespace NntpApp.nntp
 			AppConfig cfg = AppConfig.Instance;
 			NewsServer server = new NewsServer();
 			server.ID = 1;
-			server.Name = cfg.GetString(KeyNntpServer, "localhost");
+			string mappedName;
+			int mappedPort;
+			GetMappedServer(out mappedName, out mappedPort);
+			server.Name = cfg.GetString(KeyNntpServer, mappedName);
 			bool ssl = cfg.GetEnableSSL();
 			int port = ssl ? cfg.GetInt(KeyNntpSSLPort, 563) : cfg.GetNntpPort();
 			server.Addresses.Add(new NewsServerAddress(server.Name, port, ssl));
@@ -44,6 +47,17 @@ namespace NntpApp.nntp
 			List<NewsServer> l = new List<NewsServer>();
 			l.Add(server);
 			return l;
+		}
+
+		/// <summary>
+		/// The news server of the server mappings (the line "newsserver=host:port" of
+		/// servermappings.txt, which scripts/rpcserver.sh writes), else localhost:119: the defaults
+		/// of the settings NntpServer and NntpPort.
+		/// </summary>
+		public static void GetMappedServer(out string name, out int port)
+		{
+			UrlMapping.SplitAddress(UrlMapping.Instance == null ? null : UrlMapping.Instance.GetMappedUrl("newsserver"), 119, out name, out port);
+			if (name == null) name = "localhost";
 		}
 
 		public List<NewsServer> GetListNoWait()

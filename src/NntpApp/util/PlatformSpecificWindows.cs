@@ -6,8 +6,8 @@ using NntpApp.nntp.audio;
 
 namespace NntpApp.util {
 	/// <summary>
-	/// The platform class of the Windows Forms program. Without user32 (Mono on Linux) the calls
-	/// into Windows go to DummyWinUtilImplementation.
+	/// The platform class of the Windows Forms program. On Windows the calls into Windows go to
+	/// WindowsWinUtilImplementation; without user32 (Mono on Linux) to DummyWinUtilImplementation.
 	/// </summary>
 	public class PlatformSpecificWindows : PlatformSpecificNntpApp {
 		public PlatformSpecificWindows() : base() {
@@ -15,6 +15,8 @@ namespace NntpApp.util {
 		}
 
 		protected override IWinUtilImplementation CreateWinUtilImplementation() {
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				return new WindowsWinUtilImplementation();
 			return new DummyWinUtilImplementation();
 		}
 

@@ -116,15 +116,20 @@ namespace NntpApp.util
 			string address = Instance.GetMappedUrl(serverType.ToString().ToLowerInvariant() + "server");
 			if (address == null)
 				address = Instance.GetMappedUrl("searchserver");
+			SplitAddress(address, DefaultPort, out server, out port);
+		}
 
+		/// <summary>
+		/// The host and port of an address "host[:port]"; defaultPort where it has no port.
+		/// </summary>
+		public static void SplitAddress(string address, int defaultPort, out string server, out int port)
+		{
 			server = address;
-			port = DefaultPort;
-
 			int colon = address == null ? -1 : address.LastIndexOf(':');
 			if (colon > 0 && int.TryParse(address.Substring(colon + 1), out port))
 				server = address.Substring(0, colon);
 			else
-				port = DefaultPort;
+				port = defaultPort;
 		}
 	}
 }

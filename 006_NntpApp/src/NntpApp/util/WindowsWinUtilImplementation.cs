@@ -241,5 +241,8 @@ namespace NntpApp.util
 			// quoted for spaces.
 			OpenUrl(WindowHandler, @"explorer", "", @"/select,""" + path + @"""");
 		}
+
+		// The file information that 007's interface asks for; nothing in the program reads it.
+		public FileInformation GetFileInfo(string path) { return new FileInformation(); }
 	}
 }

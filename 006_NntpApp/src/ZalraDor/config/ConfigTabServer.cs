@@ -127,8 +127,8 @@ namespace ZalraDor.config
 				if ( StringUtil.IsEmpty(login) ) {
 					throw new NntpApp.nntp.config.ConfigException(r["ConfigTabServer.Warning.LoginEmpty"],tbLogin);
 				}
-				// The login must start with "d6", in any case.
-				if ( !login.ToLower().StartsWith("d6") ) {
+				// The login must start with "user", in any case, as the account wizard makes it.
+				if ( !login.ToLower().StartsWith("user") ) {
 					throw new ConfigException(r["ConfigTabServer.Warning.LoginD"],tbLogin);
 				}
 				if ( StringUtil.IsEmpty(pswd) ) {
@@ -419,7 +419,7 @@ namespace ZalraDor.config
 			// labLogin
 			// 
 			this.labLogin.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.labLogin.Location = new System.Drawing.Point(36, 133);
+			this.labLogin.Location = new System.Drawing.Point(36, 101);
 			this.labLogin.Name = "labLogin";
 			this.labLogin.Size = new System.Drawing.Size(108, 23);
 			this.labLogin.TabIndex = 11;
@@ -429,7 +429,7 @@ namespace ZalraDor.config
 			// labPassword
 			// 
 			this.labPassword.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.labPassword.Location = new System.Drawing.Point(32, 101);
+			this.labPassword.Location = new System.Drawing.Point(32, 133);
 			this.labPassword.Name = "labPassword";
 			this.labPassword.Size = new System.Drawing.Size(112, 23);
 			this.labPassword.TabIndex = 10;
