@@ -53,6 +53,34 @@ namespace NntpApp.Tests
 			Assert.Equal("de", Settings.Language);
 		}
 
+		/// <summary>
+		/// The start reads the partner file partner.cfg beside the program: a Newsport partner (type
+		/// "t") keeps its settings in a folder of its own name.
+		/// </summary>
+		[Fact]
+		public void StartReadsThePartnerFileBesideTheProgram()
+		{
+			string app = Path.Combine(cfg, "app"), home = Path.Combine(cfg, "home");
+			Directory.CreateDirectory(app);
+			string bin = Path.GetDirectoryName(typeof(AppFrameStartTests).Assembly.Location);
+			System.Diagnostics.Process.Start("cp", "-r \"" + bin + "/.\" \"" + app + "\"").WaitForExit();
+			File.WriteAllText(Path.Combine(app, "partner.cfg"), "123456\nt\n");
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(app, "NntpApp.exe") + "\"");
+			start.UseShellExecute = false;
+			start.EnvironmentVariables.Remove(Program.CfgPathVariable);
+			start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+			using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(start)) {
+				try {
+					DateTime end = DateTime.Now.AddSeconds(90);
+					while (!Directory.Exists(Path.Combine(home, "Newsport")) && !program.HasExited && DateTime.Now < end)
+						System.Threading.Thread.Sleep(200);
+					Assert.True(Directory.Exists(Path.Combine(home, "Newsport")));
+				} finally {
+					if (!program.HasExited) program.Kill();
+				}
+			}
+		}
+
 		[Fact]
 		public void CommandLineIsJoinedAndHandedOn()
 		{

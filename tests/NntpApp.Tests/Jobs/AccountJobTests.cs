@@ -34,6 +34,44 @@ namespace NntpApp.Tests
 			Assert.Equal(new[] { "ZalraDorTrialAccountForm" }, trial);
 		}
 
+		/// <summary>
+		/// The account wizard signs in the stand-in's accounts that the README names (it puts
+		/// "user" before the name); then the settings page takes that login and saves, its labels
+		/// beside their boxes.
+		/// </summary>
+		[Theory]
+		[InlineData("tester", "secret", "usertester")]
+		[InlineData("admin", "adminpw", "useradmin")]
+		public void WizardSignsInTheReadmeAccountAndTheSettingsSaveIt(string name, string password, string login)
+		{
+			System.Collections.Generic.List<string> check = null, errors = null;
+			string signedIn = null;
+			bool saved = false;
+			int[] labels = null;
+			JobsWindow.Run(new string[0], main => {
+				AccountWizardForm wizard = new AccountWizardForm();
+				wizard.Show();
+				wizard.Controls["tbAccountName"].Text = name;
+				wizard.Controls["tbPassword"].Text = password;
+				check = JobsWindow.Open(() => ((Button)wizard.Controls["btOK"]).PerformClick());
+				signedIn = AppConfig.Instance.GetLogin();
+				wizard.Close();
+				errors = JobsWindow.Open(() => {
+					NntpApp.config.ConfigForm form = AppSpecific.Instance.CreateConfigForm();
+					form.Show();
+					Control tab = GroupsJob.Find<ZalraDor.config.ConfigTabServer>(form);
+					Func<string, int> top = field => ((Control)GroupsJob.Field(tab, field)).Top;
+					labels = new[] { top("labLogin") - top("tbLogin"), top("labPassword") - top("tbPassword") };
+					saved = form.Save();
+					form.Close();
+				});
+			});
+			Assert.Empty(check);
+			Assert.Equal(login, signedIn);
+			Assert.True(saved, string.Join(",", errors));
+			Assert.Equal(new[] { 0, 0 }, labels);
+		}
+
 		[Fact]
 		public void AccountStatusCheckShowsTheUnpaidAccountInTheStatusBar()
 		{

@@ -32,6 +32,15 @@ namespace NntpApp.Tests
 			Assert.True(restored, "restored");
 			Assert.True(queued, "queued");
 		}
+
+		/// <summary>The start sends the system calls (web pages, files) to Windows on Windows, elsewhere to the dummy.</summary>
+		[Fact]
+		public void StartChoosesTheSystemCallsOfThePlatform()
+		{
+			Type used = null;
+			JobsWindow.Run(new string[0], main => used = WinUtil.Implementation.GetType());
+			Assert.Equal(Environment.OSVersion.Platform == PlatformID.Win32NT ? typeof(WindowsWinUtilImplementation) : typeof(DummyWinUtilImplementation), used);
+		}
 	}
 
 	/// <summary>Job 1: a link of the program's scheme on the command line opens its group (a class of its own: the program's first start).</summary>

@@ -28,5 +28,24 @@ namespace NntpApp.Tests
 			Assert.Equal(new[] { "UpdateStatisticsForm" }, stats);
 			Assert.Equal(new[] { "ReleaseManageForm" }, releases);
 		}
+
+		/// <summary>The release manager connects with the release password that the README names (scripts/rpcserver.sh's default).</summary>
+		[Fact]
+		public void ReleaseManagerConnectsWithTheReadmePassword()
+		{
+			List<string> shown = null;
+			bool listed = false;
+			JobsWindow.Run("admin", new string[0], main => {
+				NntpApp.admin.ReleaseManageForm form = new NntpApp.admin.ReleaseManageForm();
+				form.Show();
+				((System.Windows.Forms.TextBox)GroupsJob.Field(form, "textBoxPassword")).Text = Environment.GetEnvironmentVariable("RPC_RELEASE_PASSWORD") ?? "releasepw";
+				shown = JobsWindow.Open(() => ((System.Windows.Forms.Button)GroupsJob.Field(form, "buttonConnect")).PerformClick());
+				// the version list has loaded
+				listed = ((System.Windows.Forms.Button)GroupsJob.Field(form, "buttonUpdate")).Enabled;
+				form.Close();
+			});
+			Assert.Empty(shown);
+			Assert.True(listed);
+		}
 	}
 }

@@ -67,6 +67,28 @@ namespace NntpApp.Tests
 			Assert.StartsWith("Path:", client.GetArticleHeader(group, "<zalrador-text-2@zalrador.test>", false));
 		}
 
+		/// <summary>
+		/// With no news server in the settings, the line "newsserver=127.0.0.1:port" that
+		/// scripts/rpcserver.sh writes into the server mappings leads there, and the download
+		/// page offers its port.
+		/// </summary>
+		[Fact]
+		public void NewsServerOfTheServerMappingsServesWithoutSettings()
+		{
+			int port = int.Parse(Environment.GetEnvironmentVariable("NNTP_PORT") ?? "11119");
+			Environment.SetEnvironmentVariable(Program.CfgPathVariable, folder);
+			try {
+				File.WriteAllText(Path.Combine(folder, "servermappings.txt"), "newsserver=127.0.0.1:" + port + "\r\n");
+				AppConfig.Instance.Init();
+				ZalraDorSettings.Initialize();
+				NewsServerList.Instance.ForceReload();
+				Assert.True(new NntpClient(NntpClient.Priority.UI).SelectGroup(group)[0] >= 7);
+				Assert.Contains(port, NewsServerList.Instance.GetAvailablePorts(false));
+			} finally {
+				Environment.SetEnvironmentVariable(Program.CfgPathVariable, null);
+			}
+		}
+
 		[Fact]
 		public void MultipartYEncFileIsJoinedAndChecked()
 		{
