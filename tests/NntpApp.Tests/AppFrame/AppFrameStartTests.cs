@@ -72,7 +72,7 @@ namespace NntpApp.Tests
 			using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(start)) {
 				try {
 					DateTime end = DateTime.Now.AddSeconds(90);
-					while (!Directory.Exists(Path.Combine(home, "Newsport")) && !program.HasExited && DateTime.Now < end)
+					while (!Directory.Exists(Path.Combine(home, "Newsport")) && !Directory.Exists(Path.Combine(home, "ZalraDor")) && !program.HasExited && DateTime.Now < end)
 						System.Threading.Thread.Sleep(200);
 					Assert.True(Directory.Exists(Path.Combine(home, "Newsport")));
 				} finally {
