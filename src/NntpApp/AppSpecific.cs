@@ -32,7 +32,9 @@ namespace NntpApp {
 
 		/// <summary>
 		/// Sets up the partner the program is shipped by: the partner file partner.cfg beside the
-		/// program (partner ID, type, language) gives Settings.PartnerID and PartnerType.
+		/// program (partner ID, type, language) gives Settings.PartnerID and PartnerType, read as
+		/// the first commit's start does (AppEventsWindows.InitSetupConfig, which also marks the
+		/// program started).
 		/// </summary>
 		public virtual void InitPartner() {
 			AppEventsWindows.InitSetupConfig(null);

@@ -11,10 +11,7 @@ namespace NntpApp.util
 	{
 		public enum FO_Func : uint
 		{
-			FO_MOVE = 1,
-			FO_COPY = 2,
-			FO_DELETE = 3,
-			FO_RENAME = 4
+			FO_DELETE = 3
 		}
 
 		/// <summary>
@@ -53,7 +50,7 @@ namespace NntpApp.util
 		[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
 		private static extern int SHFileOperation(ref SHFILEOPSTRUCT lpFileOp);
 
-		public FO_Func wFunc = FO_Func.FO_COPY;
+		public FO_Func wFunc;
 		public FILEOP_FLAGS fFlags = new FILEOP_FLAGS();
 		public string pFrom;
 
