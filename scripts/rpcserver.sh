@@ -25,7 +25,7 @@ if [ "$1" = stop ]; then
 fi
 
 set -- --host 127.0.0.1 --port "$port" --nntp "127.0.0.1:${NNTP_PORT:-11119}" --release-password "${RPC_RELEASE_PASSWORD:-releasepw}"
-for a in ${RPC_ACCOUNTS:-tester:secret usertester:secret admin:adminpw:admin useradmin:adminpw:admin}; do
+for a in ${RPC_ACCOUNTS:-usertester:secret useradmin:adminpw:admin}; do
 	set -- "$@" --account "$a"
 done
 if [ -n "${NNTPAPP_CFGPATH:-}" ]; then
