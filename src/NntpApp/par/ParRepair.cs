@@ -46,6 +46,9 @@ namespace NntpApp.par {
 		private readonly List<string> extraFiles = new List<string>();
 		private Process process;
 		private volatile bool stopped;
+		// kept from report to report: the repair screen keeps the list while its count is the same
+		private readonly Map<string, FileDescription> byName = new Map<string, FileDescription>();
+		private readonly List<FileDescription> list = new List<FileDescription>();
 
 		public readonly RepairProgress Progress = new RepairProgress();
 		public event StatusChangedDlg StatusChanged;
@@ -58,7 +61,7 @@ namespace NntpApp.par {
 		#region Methods
 		/// <summary>Checks the set with the files beside the par file.</summary>
 		public void InitialScan() {
-			Verify();
+			ScanNewFiles(new List<string>(Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(parFile)))), false);
 		}
 
 		/// <summary>Checks the set again, e.g. after files changed on disk.</summary>
@@ -156,8 +159,6 @@ namespace NntpApp.par {
 		/// <summary>Reads the state of every file and of the set from par2's output.</summary>
 		private void Report(string output, RepairStatus? forced) {
 			string folder = Path.GetDirectoryName(Path.GetFullPath(parFile));
-			Map<string, FileDescription> byName = new Map<string, FileDescription>();
-			List<FileDescription> list = new List<FileDescription>();
 			foreach (Match m in targetRegex.Matches(output)) {
 				string name = m.Groups[1].Value;
 				FileDescription d = byName[name];

@@ -83,5 +83,38 @@ namespace NntpApp.Tests
 			Assert.Equal(RepairStatus.NeedMorePars, state);
 			Assert.True(neededBytes > 0);
 		}
+
+		/// <summary>A file written as .incomplete beside the set is scanned for its blocks (issue 17.1).</summary>
+		[Fact]
+		public void IncompleteFileBesideTheSetIsScanned()
+		{
+			CreatePar2(10);
+			Damage(5000, 300);
+			File.Move(Path.Combine(folder, "data.bin"), Path.Combine(folder, "data.bin.incomplete"));
+			Par2Repair repair = new Par2Repair(Path.Combine(folder, "data.par2"));
+			RepairStatus state = RepairStatus.NeedMoreInfo;
+			repair.StatusChanged += delegate(RepairStatus status, long needed, List<FileDescription> descs, long found) { state = status; };
+			repair.InitialScan();
+			Assert.Equal(RepairStatus.CanRepair, state);
+			repair.Repair();
+			Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "data.bin")));
+		}
+
+		/// <summary>The list first reported follows the files' states, as the repair screen keeps it (issue 17.2).</summary>
+		[Fact]
+		public void FirstReportedListFollowsTheRepair()
+		{
+			CreatePar2(10);
+			Damage(5000, 300);
+			Par2Repair repair = new Par2Repair(Path.Combine(folder, "data.par2"));
+			List<FileDescription> first = null;
+			repair.StatusChanged += delegate(RepairStatus status, long needed, List<FileDescription> descs, long found) {
+				if (first == null) first = descs;
+			};
+			repair.InitialScan();
+			Assert.Equal(FileStatus.Incomplete, Assert.Single(first).Status);
+			repair.Repair();
+			Assert.Equal(FileStatus.Complete, Assert.Single(first).Status);
+		}
 	}
 }
