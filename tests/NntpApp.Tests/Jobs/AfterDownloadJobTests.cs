@@ -66,12 +66,12 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// An encrypted RAR archive opened as the download history does asks for its password,
-		/// and with it the unrar screen lists the archive's file. (Unpacking is not tried: no RAR
-		/// packer is packaged, and the test's own encrypted archive only serves for listing.)
+		/// An encrypted RAR archive opened as the download history does asks for its password; a
+		/// wrong one fails and is not kept, so opening it again asks again (issue 17.3). (The test's
+		/// own encrypted archive is refused by unar whatever the password, so any password is wrong.)
 		/// </summary>
 		[Fact]
-		public void EncryptedRarAsksItsPasswordAndIsListed()
+		public void EncryptedRarAsksAgainAfterAWrongPassword()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
@@ -85,23 +85,22 @@ namespace NntpApp.Tests
 					System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
 					answer.Interval = 100;
 					answer.Tick += delegate {
-						NntpApp.nntp.rar.UnRarPasswordForm ask = FindForm<NntpApp.nntp.rar.UnRarPasswordForm>();
-						if (ask != null && ask.Visible) {
-							asked++;
-							Field<TextBox>(ask, "password").Text = "right";
-							Field<Button>(ask, "ok").PerformClick();
+						foreach (Form f in new System.Collections.Generic.List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms))) {
+							if (f is NntpApp.nntp.rar.UnRarPasswordForm && f.Visible) {
+								asked++;
+								Field<TextBox>(f, "password").Text = "wrong";
+								Field<Button>(f, "ok").PerformClick();
+							} else if (f.GetType().Name == "MessageBoxForm") {
+								f.Close();
+							}
 						}
 					};
 					answer.Start();
 					try {
-						AppCommandsWindows.Instance.OpenArchive(archive);
-						NntpApp.nntp.rar.UnRarForm list = FindForm<NntpApp.nntp.rar.UnRarForm>();
-						Assert.NotNull(list);
-						NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem> table = Field<NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem>>(list, "tableRar");
-						Assert.True(WaitFor(() => table.Items.Count == 1 && !(bool)typeof(NntpApp.nntp.rar.UnRarForm).GetField("running", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list)), "listed");
-						Assert.Equal("secret.txt", table.Items[0].Name);
-						Assert.True(asked >= 1);
-						list.Close();
+						for (int i = 1; i <= 2; i++) {
+							AppCommandsWindows.Instance.OpenArchive(archive);
+							Assert.True(WaitFor(() => asked == i && FindForm<NntpApp.nntp.rar.UnRarForm>() == null), "asked " + i);
+						}
 					} finally {
 						answer.Stop();
 					}

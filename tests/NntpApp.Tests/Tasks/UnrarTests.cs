@@ -10,9 +10,9 @@ namespace NntpApp.Tests
 {
 	/// <summary>
 	/// Opening and unpacking an encrypted RAR archive through the system's lsar/unar: without a
-	/// password it is refused, with a wrong one the unpacking fails as a password error. The
-	/// archive (RAR 2.9 format, one stored file, AES-128 with the SHA-1 key derivation) is made
-	/// here, as no RAR packer is packaged.
+	/// password it is refused, with a wrong one the opening fails as a password error and the next
+	/// opening asks again. The archive (RAR 2.9 format, one stored file, AES-128 with the SHA-1 key
+	/// derivation) is made here, as no RAR packer is packaged.
 	/// </summary>
 	public class UnrarTests : IDisposable
 	{
@@ -38,15 +38,14 @@ namespace NntpApp.Tests
 			Unrar.UnrarException e1 = Assert.Throws<Unrar.UnrarException>(() => refused.Open(archive, Unrar.OpenMode.Extract));
 			Assert.Equal(UnRarErrorCode.Encrypted, e1.ErrorCode);
 
+			// a wrong password is not taken: the opening fails and the next one asks again (issue 17.3)
 			Unrar unrar = new Unrar();
-			unrar.PasswordRequired += delegate(object sender, PasswordRequiredEventArgs e) { e.Password = "wrong"; };
-			unrar.Open(archive, Unrar.OpenMode.Extract);
-			Assert.True(unrar.ReadHeader());
-			Assert.Equal("secret.txt", unrar.CurrentFile.FileName);
-			Assert.Equal(16, unrar.CurrentFile.UnpackedSize);
-			Unrar.UnrarException e2 = Assert.Throws<Unrar.UnrarException>(() => unrar.Extract(Path.Combine(folder, "out.txt")));
+			int asked = 0;
+			unrar.PasswordRequired += delegate(object sender, PasswordRequiredEventArgs e) { asked++; e.Password = "wrong"; };
+			Unrar.UnrarException e2 = Assert.Throws<Unrar.UnrarException>(() => unrar.Open(archive, Unrar.OpenMode.Extract));
 			Assert.Equal(UnRarErrorCode.Encrypted, e2.ErrorCode);
-			unrar.Close();
+			Assert.Throws<Unrar.UnrarException>(() => unrar.Open(archive, Unrar.OpenMode.Extract));
+			Assert.Equal(2, asked);
 		}
 
 		#region RAR 2.9 writer

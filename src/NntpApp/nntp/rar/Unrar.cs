@@ -64,6 +64,13 @@ namespace NntpApp.nntp.rar {
 				if (h == null || !args.ContinueOperation) {
 					throw new UnrarException(UnRarErrorCode.Encrypted, "Password required: " + file);
 				}
+				// RAR checks a password only by the data: the smallest encrypted entry is tested with it
+				RARFileInfo test = null;
+				foreach (RARFileInfo e in entries) if (e.IsEncrypted && (test == null || e.UnpackedSize < test.UnpackedSize)) test = e;
+				string errors;
+				if (Run(ListProgram, "-t -p " + Quote(args.Password) + " -i -- " + Quote(file) + " " + test.Index, new MemoryStream(), out errors) != 0) {
+					throw new UnrarException(UnRarErrorCode.Encrypted, "Wrong password: " + file);
+				}
 				password = args.Password;
 			}
 		}
