@@ -15,10 +15,10 @@ namespace NntpApp.util
 		private static readonly char[] Separators = new char[] { '/', '\\' };
 
 		/// <summary>
-		/// RAR archives and their volumes: ".rar", ".r00"-".r99", ".s00"-".s99".
+		/// RAR archives and their volumes: ".rar", ".r00"-".r99", ".s00"-".s99"; split files ".001"-".999".
 		/// </summary>
-		private static readonly Regex ArchiveFile = new Regex(@"\.(rar|r\d\d|s\d\d)$", RegexOptions.IgnoreCase);
-		private static readonly Regex ArchiveSubject = new Regex(@"\.(rar|r\d\d|s\d\d)\b", RegexOptions.IgnoreCase);
+		private static readonly Regex ArchiveFile = new Regex(@"\.(rar|r\d\d|s\d\d|\d\d\d)$", RegexOptions.IgnoreCase);
+		private static readonly Regex ArchiveSubject = new Regex(@"\.(rar|r\d\d|s\d\d|\d\d\d)\b", RegexOptions.IgnoreCase);
 
 		private static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".jpe", ".gif", ".png", ".bmp", ".tif", ".tiff" };
 

@@ -48,7 +48,8 @@ namespace NntpApp.Tests
 						&& Convert.ToBase64String(data) == Convert.ToBase64String(File.ReadAllBytes(Path.Combine(folder, "movie.bin")))), "repaired");
 					FindForm<NntpApp.par.Par2RepairForm>().Close();
 
-					AppCommandsWindows.Instance.OpenArchive(Path.Combine(folder, "split.dat.001"));
+					// opened as a double click in the Files list does (issue 17.4)
+					AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "split.dat.001"), false, null, null);
 					Form join = FindForm<NntpApp.nntp.rar.JoinFilesForm>();
 					Assert.NotNull(join);
 					Field<Button>(join, "buttonOK").PerformClick();

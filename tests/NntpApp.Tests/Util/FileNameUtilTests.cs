@@ -34,6 +34,7 @@ namespace NntpApp.Tests
 		[InlineData("x.zip", false)]
 		[InlineData("x.rar.txt", false)]
 		[InlineData("x.r1", false)]
+		[InlineData("x.001", true)]
 		public void ArchiveFilesAreRarVolumes(string name, bool expected)
 		{
 			Assert.Equal(expected, FileNameUtil.IsArchiveFile(name));
