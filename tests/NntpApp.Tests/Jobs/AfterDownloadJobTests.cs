@@ -77,7 +77,7 @@ namespace NntpApp.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			string archive = Path.Combine(folder, "secret.rar");
-			File.WriteAllBytes(archive, (byte[])typeof(UnrarTests).GetMethod("MakeEncryptedRar", BindingFlags.NonPublic | BindingFlags.Static)
+			File.WriteAllBytes(archive, (byte[])typeof(UnrarTests).GetMethod("MakeRar", BindingFlags.NonPublic | BindingFlags.Static)
 				.Invoke(null, new object[] { "secret.txt", System.Text.Encoding.ASCII.GetBytes("hello rar world\n"), "right" }));
 			Exception error = null;
 			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {

@@ -69,6 +69,23 @@ namespace NntpApp.Tests
 			}
 		}
 
+		/// <summary>A video stored in a RAR archive streams the video's bytes (issue 17.5).</summary>
+		[Fact]
+		public void VideoStreamServesTheFileStoredInARar()
+		{
+			byte[] video = Encoding.ASCII.GetBytes("RIFF....AVI LIST video bytes");
+			File.WriteAllBytes(Path.Combine(folder, "movie.rar"), (byte[])typeof(UnrarTests).GetMethod("MakeRar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+				.Invoke(null, new object[] { "movie.avi", video, null }));
+			using (VideoPlaylist playlist = new VideoPlaylist(Path.Combine(folder, "movie.rar")))
+			{
+				VideoStream.Instance.SetItems(playlist.GetItems());
+				Assert.True(VideoServer.Instance.Start());
+
+				string head;
+				Assert.Equal(video, Get(VideoServer.Instance.GetURL(), null, out head));
+			}
+		}
+
 		/// <summary>
 		/// One GET with an optional Range header; the body, and the status line and header.
 		/// </summary>

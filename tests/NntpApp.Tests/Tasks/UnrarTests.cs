@@ -23,7 +23,7 @@ namespace NntpApp.Tests
 		{
 			Directory.CreateDirectory(folder);
 			archive = Path.Combine(folder, "secret.rar");
-			File.WriteAllBytes(archive, MakeEncryptedRar("secret.txt", Encoding.ASCII.GetBytes("hello rar world\n"), "right"));
+			File.WriteAllBytes(archive, MakeRar("secret.txt", Encoding.ASCII.GetBytes("hello rar world\n"), "right"));
 		}
 
 		public void Dispose()
@@ -49,19 +49,22 @@ namespace NntpApp.Tests
 		}
 
 		#region RAR 2.9 writer
-		private static byte[] MakeEncryptedRar(string name, byte[] data, string password)
+		/// <summary>One stored file; encrypted unless password is null.</summary>
+		private static byte[] MakeRar(string name, byte[] data, string password)
 		{
 			byte[] salt = { 1, 2, 3, 4, 5, 6, 7, 8 };
-			byte[] key, iv;
-			DeriveKey(password, salt, out key, out iv);
-			byte[] padded = new byte[(data.Length + 15) / 16 * 16];
-			Array.Copy(data, padded, data.Length);
-			byte[] packed;
-			using (Aes aes = Aes.Create()) {
-				aes.Mode = CipherMode.CBC;
-				aes.Padding = PaddingMode.None;
-				using (ICryptoTransform enc = aes.CreateEncryptor(key, iv))
-					packed = enc.TransformFinalBlock(padded, 0, padded.Length);
+			byte[] packed = data;
+			if (password != null) {
+				byte[] key, iv;
+				DeriveKey(password, salt, out key, out iv);
+				byte[] padded = new byte[(data.Length + 15) / 16 * 16];
+				Array.Copy(data, padded, data.Length);
+				using (Aes aes = Aes.Create()) {
+					aes.Mode = CipherMode.CBC;
+					aes.Padding = PaddingMode.None;
+					using (ICryptoTransform enc = aes.CreateEncryptor(key, iv))
+						packed = enc.TransformFinalBlock(padded, 0, padded.Length);
+				}
 			}
 			MemoryStream ms = new MemoryStream();
 			BinaryWriter w = new BinaryWriter(ms);
@@ -80,8 +83,9 @@ namespace NntpApp.Tests
 			f.Write((ushort)nameBytes.Length);
 			f.Write(0x20u);
 			f.Write(nameBytes);
-			f.Write(salt);
-			WriteHeader(w, 0x74, 0x8000 | 0x0400 | 0x0004, fh.ToArray());
+			if (password != null)
+				f.Write(salt);
+			WriteHeader(w, 0x74, password != null ? 0x8000 | 0x0400 | 0x0004 : 0x8000, fh.ToArray());
 			w.Write(packed);
 			WriteHeader(w, 0x7B, 0x4000, new byte[0]);
 			return ms.ToArray();

@@ -152,8 +152,9 @@ namespace NntpApp.nntp.rar {
 				info.IsDirectory = JsonNumber(entry, "XADIsDirectory") != 0;
 				info.IsEncrypted = JsonNumber(entry, "XADIsEncrypted") != 0;
 				info.IsStored = JsonString(entry, "XADCompressionName") == "None";
-				info.DataOffset = JsonNumber(entry, "XADDataOffset");
-				info.DataLength = JsonNumber(entry, "XADDataLength");
+				// a RAR entry's data: the first part of its XADSolidObject
+				info.DataOffset = JsonNumber(entry, "Offset");
+				info.DataLength = JsonNumber(entry, "InputLength");
 				info.Index = (int)JsonNumber(entry, "XADIndex");
 				list.Add(info);
 			}
