@@ -257,14 +257,13 @@ public class DownloadFolderWatcher
       	// are actually upper/lowercased
             try {
       	string folder = FixLowerUppercaseFolder(FileNameUtil.GetFolder(path));
-      	// If no listed file matches, the corrected folder is returned rather than the file path.
+      	// A file no longer listed (renamed or deleted at once) keeps the path it was reported with.
       	foreach(string actual in Directory.GetFiles(folder)) {
       		if (String.Compare(actual, path, true) == 0) {
-      			folder = actual;
-      			break;
+      			return actual;
       		}
       	}
-      	return folder;
+      	return path;
             } catch (Exception e) {
                   AppLog.Log(e);
                   return path;

@@ -48,6 +48,8 @@ namespace NntpApp.Tests
 					Assert.True(WaitFor(() => Directory.GetFiles(folder, "testfile.bin", SearchOption.AllDirectories).Length == 1));
 					string file = Directory.GetFiles(folder, "testfile.bin", SearchOption.AllDirectories)[0];
 					Assert.True(WaitFor(() => DownloadHistory.Instance.GetAllFiles(true).Contains(file)));
+					// no row for the download folder itself (issue 17.6)
+					Assert.DoesNotContain(DownloadHistory.Instance.GetAllFiles(false), f => Directory.Exists(f));
 					byte[] expected = new byte[3000];
 					for (int i = 0; i < expected.Length; i++) expected[i] = (byte)((i * 7 + i / 256) % 256);
 					Assert.Equal(expected, File.ReadAllBytes(file));
