@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using NntpApp.nntp;
+using NntpApp.util;
 
 namespace NntpApp.task {
 	/// <summary>
@@ -69,24 +70,28 @@ namespace NntpApp.task {
 			return list;
 		}
 
+		// The listeners (transfer list, article tables) are called one at a time on the main
+		// window's thread, not on the download threads at once.
 		internal void FireTaskCreated(Task task) {
 			TaskCreatedHandler h = TaskCreated;
-			if (h != null) h(task);
+			if (h != null) PlatformSpecific.Instance.ExecuteInMainThreadNoWait(delegate { h(task); });
 		}
 
 		internal void FireTaskCreatedList(List<Task> list) {
 			TaskCreatedListHandler h = TaskCreatedList;
-			if (h != null) h(list);
+			if (h != null) PlatformSpecific.Instance.ExecuteInMainThreadNoWait(delegate { h(list); });
 		}
 
 		internal void FireTaskFinished(Task task) {
 			TaskFinishedHandler h = TaskFinished;
 			if (h == null) return;
-			try {
-				h(task);
-			} catch (Exception ex) {
-				AppLog.Log("TaskManager.TaskFinished", ex);
-			}
+			PlatformSpecific.Instance.ExecuteInMainThreadNoWait(delegate {
+				try {
+					h(task);
+				} catch (Exception ex) {
+					AppLog.Log("TaskManager.TaskFinished", ex);
+				}
+			});
 		}
 
 		private void WorkerLoop() {

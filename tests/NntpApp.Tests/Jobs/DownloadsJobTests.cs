@@ -34,6 +34,10 @@ namespace NntpApp.Tests
 					string nzb = Path.Combine(Path.GetTempPath(), "dljob-" + Guid.NewGuid().ToString("N") + ".nzb");
 					new NewzbinFileCreate().Export(new List<NewzbinFile.NFile> { PostedFile() }, nzb);
 
+					// the task events come one at a time on the window's thread (issue 17.7)
+					Thread ui = Thread.CurrentThread;
+					List<Thread> finishedOn = new List<Thread>();
+					TaskManager.Instance.TaskFinished += delegate(Task t) { lock (finishedOn) finishedOn.Add(Thread.CurrentThread); };
 					AppEvents.TogglePauseDownloads();
 					try {
 						JobsWindow.Open(delegate { AppCommandsWindows.Instance.ImportNewzbinFile(nzb); });
@@ -48,6 +52,8 @@ namespace NntpApp.Tests
 					Assert.True(WaitFor(() => Directory.GetFiles(folder, "testfile.bin", SearchOption.AllDirectories).Length == 1));
 					string file = Directory.GetFiles(folder, "testfile.bin", SearchOption.AllDirectories)[0];
 					Assert.True(WaitFor(() => DownloadHistory.Instance.GetAllFiles(true).Contains(file)));
+					Assert.True(WaitFor(() => finishedOn.Count > 0));
+					Assert.All(finishedOn, t => Assert.Same(ui, t));
 					// no row for the download folder itself (issue 17.6)
 					Assert.DoesNotContain(DownloadHistory.Instance.GetAllFiles(false), f => Directory.Exists(f));
 					byte[] expected = new byte[3000];
