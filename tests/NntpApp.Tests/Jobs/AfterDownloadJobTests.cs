@@ -10,10 +10,10 @@ using Xunit;
 namespace NntpApp.Tests
 {
 	/// <summary>
-	/// Job 7, after the download: opening a damaged file's PAR2 set (as the download history
-	/// does) shows the repair screen, whose repair button mends the file with par2; opening the
-	/// first piece of a split file shows the join screen, whose OK joins the pieces; an NFO file
-	/// opens in the NFO viewer.
+	/// Job 7, after the download: opening the PAR2 set of a file with a missing part (as the
+	/// download history does) shows the repair screen, whose repair button mends the file with
+	/// par2; opening the first piece of a split file shows the join screen, whose OK joins the
+	/// pieces; an NFO file opens in the NFO viewer.
 	/// </summary>
 	public class AfterDownloadJobTests
 	{
@@ -33,6 +33,8 @@ namespace NntpApp.Tests
 				fs.Position = 500;
 				fs.Write(new byte[100], 0, 100);
 			}
+			// written as a download with a missing part is (issue 17.1)
+			File.Move(Path.Combine(folder, "movie.bin"), Path.Combine(folder, "movie.bin.incomplete"));
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.001"), new byte[] { 1, 2, 3 });
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.002"), new byte[] { 4, 5 });
 			File.WriteAllText(Path.Combine(folder, "release.nfo"), "release notes");
@@ -44,8 +46,11 @@ namespace NntpApp.Tests
 					Button repair = null;
 					Assert.True(WaitFor(() => (repair = Field<Button>(FindForm<NntpApp.par.Par2RepairForm>(), "buttonRepair")) != null && repair.Enabled), "repair offered");
 					repair.PerformClick();
-					Assert.True(WaitFor(() => data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
+					Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "movie.bin")) && data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
 						&& Convert.ToBase64String(data) == Convert.ToBase64String(File.ReadAllBytes(Path.Combine(folder, "movie.bin")))), "repaired");
+					// the file's row follows the repair (issue 17.2)
+					NntpApp.controls.TableFileDescription rows = Field<NntpApp.controls.TableFileDescription>(FindForm<NntpApp.par.Par2RepairForm>(), "table");
+					Assert.True(WaitFor(() => rows.Items.Count == 1 && rows.Items[0].Status == NntpApp.par.FileStatus.Complete), "row complete");
 					FindForm<NntpApp.par.Par2RepairForm>().Close();
 
 					// opened as a double click in the Files list does (issue 17.4)
