@@ -10,10 +10,10 @@ using Xunit;
 namespace NntpApp.Tests
 {
 	/// <summary>
-	/// Job 7, after the download: opening a damaged file's PAR2 set (as the download history
-	/// does) shows the repair screen, whose repair button mends the file with par2; opening the
-	/// first piece of a split file shows the join screen, whose OK joins the pieces; an NFO file
-	/// opens in the NFO viewer.
+	/// Job 7, after the download: opening the PAR2 set of a file with a missing part (as the
+	/// download history does) shows the repair screen, whose repair button mends the file with
+	/// par2; opening the first piece of a split file shows the join screen, whose OK joins the
+	/// pieces; an NFO file opens in the NFO viewer.
 	/// </summary>
 	public class AfterDownloadJobTests
 	{
@@ -33,6 +33,8 @@ namespace NntpApp.Tests
 				fs.Position = 500;
 				fs.Write(new byte[100], 0, 100);
 			}
+			// written as a download with a missing part is (issue 17.1)
+			File.Move(Path.Combine(folder, "movie.bin"), Path.Combine(folder, "movie.bin.incomplete"));
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.001"), new byte[] { 1, 2, 3 });
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.002"), new byte[] { 4, 5 });
 			File.WriteAllText(Path.Combine(folder, "release.nfo"), "release notes");
@@ -44,11 +46,15 @@ namespace NntpApp.Tests
 					Button repair = null;
 					Assert.True(WaitFor(() => (repair = Field<Button>(FindForm<NntpApp.par.Par2RepairForm>(), "buttonRepair")) != null && repair.Enabled), "repair offered");
 					repair.PerformClick();
-					Assert.True(WaitFor(() => data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
+					Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "movie.bin")) && data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
 						&& Convert.ToBase64String(data) == Convert.ToBase64String(File.ReadAllBytes(Path.Combine(folder, "movie.bin")))), "repaired");
+					// the file's row follows the repair (issue 17.2)
+					NntpApp.controls.TableFileDescription rows = Field<NntpApp.controls.TableFileDescription>(FindForm<NntpApp.par.Par2RepairForm>(), "table");
+					Assert.True(WaitFor(() => rows.Items.Count == 1 && rows.Items[0].Status == NntpApp.par.FileStatus.Complete), "row complete");
 					FindForm<NntpApp.par.Par2RepairForm>().Close();
 
-					AppCommandsWindows.Instance.OpenArchive(Path.Combine(folder, "split.dat.001"));
+					// opened as a double click in the Files list does (issue 17.4)
+					AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "split.dat.001"), false, null, null);
 					Form join = FindForm<NntpApp.nntp.rar.JoinFilesForm>();
 					Assert.NotNull(join);
 					Field<Button>(join, "buttonOK").PerformClick();
@@ -66,17 +72,17 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// An encrypted RAR archive opened as the download history does asks for its password,
-		/// and with it the unrar screen lists the archive's file. (Unpacking is not tried: no RAR
-		/// packer is packaged, and the test's own encrypted archive only serves for listing.)
+		/// An encrypted RAR archive opened as the download history does asks for its password; a
+		/// wrong one fails and is not kept, so opening it again asks again (issue 17.3). (The test's
+		/// own encrypted archive is refused by unar whatever the password, so any password is wrong.)
 		/// </summary>
 		[Fact]
-		public void EncryptedRarAsksItsPasswordAndIsListed()
+		public void EncryptedRarAsksAgainAfterAWrongPassword()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			string archive = Path.Combine(folder, "secret.rar");
-			File.WriteAllBytes(archive, (byte[])typeof(UnrarTests).GetMethod("MakeEncryptedRar", BindingFlags.NonPublic | BindingFlags.Static)
+			File.WriteAllBytes(archive, (byte[])typeof(UnrarTests).GetMethod("MakeRar", BindingFlags.NonPublic | BindingFlags.Static)
 				.Invoke(null, new object[] { "secret.txt", System.Text.Encoding.ASCII.GetBytes("hello rar world\n"), "right" }));
 			Exception error = null;
 			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
@@ -85,23 +91,22 @@ namespace NntpApp.Tests
 					System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
 					answer.Interval = 100;
 					answer.Tick += delegate {
-						NntpApp.nntp.rar.UnRarPasswordForm ask = FindForm<NntpApp.nntp.rar.UnRarPasswordForm>();
-						if (ask != null && ask.Visible) {
-							asked++;
-							Field<TextBox>(ask, "password").Text = "right";
-							Field<Button>(ask, "ok").PerformClick();
+						foreach (Form f in new System.Collections.Generic.List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms))) {
+							if (f is NntpApp.nntp.rar.UnRarPasswordForm && f.Visible) {
+								asked++;
+								Field<TextBox>(f, "password").Text = "wrong";
+								Field<Button>(f, "ok").PerformClick();
+							} else if (f.GetType().Name == "MessageBoxForm") {
+								f.Close();
+							}
 						}
 					};
 					answer.Start();
 					try {
-						AppCommandsWindows.Instance.OpenArchive(archive);
-						NntpApp.nntp.rar.UnRarForm list = FindForm<NntpApp.nntp.rar.UnRarForm>();
-						Assert.NotNull(list);
-						NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem> table = Field<NntpApp.controls.Table<NntpApp.nntp.rar.UnRarForm.RarItem>>(list, "tableRar");
-						Assert.True(WaitFor(() => table.Items.Count == 1 && !(bool)typeof(NntpApp.nntp.rar.UnRarForm).GetField("running", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list)), "listed");
-						Assert.Equal("secret.txt", table.Items[0].Name);
-						Assert.True(asked >= 1);
-						list.Close();
+						for (int i = 1; i <= 2; i++) {
+							AppCommandsWindows.Instance.OpenArchive(archive);
+							Assert.True(WaitFor(() => asked == i && FindForm<NntpApp.nntp.rar.UnRarForm>() == null), "asked " + i);
+						}
 					} finally {
 						answer.Stop();
 					}

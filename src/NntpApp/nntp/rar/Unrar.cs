@@ -64,6 +64,13 @@ namespace NntpApp.nntp.rar {
 				if (h == null || !args.ContinueOperation) {
 					throw new UnrarException(UnRarErrorCode.Encrypted, "Password required: " + file);
 				}
+				// RAR checks a password only by the data: the smallest encrypted entry is tested with it
+				RARFileInfo test = null;
+				foreach (RARFileInfo e in entries) if (e.IsEncrypted && (test == null || e.UnpackedSize < test.UnpackedSize)) test = e;
+				string errors;
+				if (Run(ListProgram, "-t -p " + Quote(args.Password) + " -i -- " + Quote(file) + " " + test.Index, new MemoryStream(), out errors) != 0) {
+					throw new UnrarException(UnRarErrorCode.Encrypted, "Wrong password: " + file);
+				}
 				password = args.Password;
 			}
 		}
@@ -145,8 +152,9 @@ namespace NntpApp.nntp.rar {
 				info.IsDirectory = JsonNumber(entry, "XADIsDirectory") != 0;
 				info.IsEncrypted = JsonNumber(entry, "XADIsEncrypted") != 0;
 				info.IsStored = JsonString(entry, "XADCompressionName") == "None";
-				info.DataOffset = JsonNumber(entry, "XADDataOffset");
-				info.DataLength = JsonNumber(entry, "XADDataLength");
+				// a RAR entry's data: the first part of its XADSolidObject
+				info.DataOffset = JsonNumber(entry, "Offset");
+				info.DataLength = JsonNumber(entry, "InputLength");
 				info.Index = (int)JsonNumber(entry, "XADIndex");
 				list.Add(info);
 			}
