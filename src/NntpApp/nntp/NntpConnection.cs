@@ -85,6 +85,24 @@ namespace NntpApp.nntp
 			if (s.Code != 281 && s.Code != 250) throw new NntpException(s.Code, "login refused: " + s.Text);
 		}
 
+		/// <summary>
+		/// Connects tcp to host:port as Open does, through the proxy of the settings when one is
+		/// set; for the service client (RpcClient), whose server waits for the client to speak.
+		/// </summary>
+		internal static void Connect(TcpClient tcp, string host, int port)
+		{
+			ProxyConfig proxy = AppConfig.Instance.ProxyConfig;
+			if (proxy == null || proxy.ProxyType == ProxyType.NoProxy || StringUtil.IsEmpty(proxy.ProxyServer))
+			{
+				tcp.Connect(host, port);
+				return;
+			}
+			tcp.Connect(proxy.ProxyServer, proxy.ProxyPort);
+			NntpConnection connection = new NntpConnection(null);
+			connection.stream = tcp.GetStream();
+			connection.connectProxy(proxy, host, port);
+		}
+
 		private void connectProxy(ProxyConfig proxy, string host, int port)
 		{
 			switch (proxy.ProxyType)

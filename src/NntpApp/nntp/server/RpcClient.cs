@@ -14,7 +14,8 @@ namespace NntpApp.nntp.server
 	/// The client of the provider's services (group index, search, thumbnails, comments, chat,
 	/// accounts, uploads, watch lists, updates, administration). One instance holds one TCP
 	/// connection to the server the settings name for its server type (AppEvents.
-	/// GetRpcServerForType: the server mappings). A call is its name, whether it is anonymous, the
+	/// GetRpcServerForType: the server mappings), through the proxy of the settings as the news
+	/// connection. A call is its name, whether it is anonymous, the
 	/// account login and password when it is not, its arguments and an end mark, all as typed
 	/// values of <see cref="RpcStream"/>; the answer is a status (0, or an error code and its
 	/// text) and the results.
@@ -159,7 +160,7 @@ namespace NntpApp.nntp.server
 				tcp = new TcpClient();
 				tcp.NoDelay = true;
 				tcp.SendTimeout = config.SendTimeoutSeconds * 1000;
-				tcp.Connect(host, port);
+				NntpConnection.Connect(tcp, host, port);
 			} catch (Exception e) {
 				CloseSocket();
 				throw new RpcConnectException("cannot connect to the service at " + address + ": " + e.Message, e);
