@@ -1358,6 +1358,8 @@ class Service:
     def GetAccount(self, w, req):
         self.need_admin(req)
         login = req.next()
+        # the admin accounts form asks for "next-" and the login: the account of that login
+        login = login[5:] if login.lower().startswith("next-") else login
         w.i(0)
         if login not in self.st.accounts:
             w.b(False)
@@ -1365,7 +1367,7 @@ class Service:
         a = self.st.accounts[login]
         w.b(True); w.s(login); w.b(True); w.b(a["rename"]); w.b(True)
         w.b(bool(self.banned(login, login))); w.s("admin" if a["admin"] else "user")
-        w.b(True); w.b(False); w.l(0); w.l(0); w.l(0); w.b(a["upload"]); w.i(0)
+        w.b(True); w.b(True); w.b(False); w.l(0); w.l(0); w.l(0); w.b(a["upload"]); w.i(0)
 
     def SetAccountAllowRename(self, w, req):
         self.need_admin(req)

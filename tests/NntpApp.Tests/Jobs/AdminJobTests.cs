@@ -61,6 +61,41 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void AdminAccountsFormFindsTheAccountAndClearsItsRestrictions()
+		{
+			Dictionary<string, string> found = null, after = null;
+			JobsWindow.Run("admin", new string[0], main => {
+				NntpApp.nntp.server.RpcClient rpc = NntpApp.nntp.server.RpcClient.Edit();
+				// tester: banned in chat, renaming restricted
+				rpc.ChatBanUser("tester", 1, "test", false, true);
+				rpc.SetAccountAllowRename("tester", false);
+				NntpApp.nntp.server.AdminAccountForm form = new NntpApp.nntp.server.AdminAccountForm();
+				form.Show();
+				try {
+					NntpApp.controls.TableKeyValue table = (NntpApp.controls.TableKeyValue)GroupsJob.Field(form, "table");
+					((TextBox)GroupsJob.Field(form, "tbLogin")).Text = "tester";
+					((Button)GroupsJob.Field(form, "btSearch")).PerformClick();
+					found = table.Items.ToDictionary(kv => kv.Key, kv => kv.Value);
+					foreach (string name in new[] { "btChatBan", "btRename", "btUpload" }) {
+						Button button = (Button)GroupsJob.Field(form, name);
+						Assert.True(button.Enabled, name);
+						button.PerformClick();
+						Assert.False(button.Enabled, name);
+					}
+					((Button)GroupsJob.Field(form, "btSearch")).PerformClick();
+					after = table.Items.ToDictionary(kv => kv.Key, kv => kv.Value);
+				} finally {
+					rpc.SetAccountUploadEnabled("tester", true);
+					rpc.Close();
+					form.Close();
+				}
+			});
+			Assert.Equal("tester", found["login"]);
+			Assert.Equal(new[] { "true", "false", "true" }, new[] { found["chat_banned"], found["allow_rename_garnefens"], found["upload_enabled"] });
+			Assert.Equal(new[] { "false", "true", "false" }, new[] { after["chat_banned"], after["allow_rename_garnefens"], after["upload_enabled"] });
+		}
+
+		[Fact]
 		public void MemberLogShowsTheEntriesOfTheService()
 		{
 			JobsWindow.Run("admin", new string[0], main => {

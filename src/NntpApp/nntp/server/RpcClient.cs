@@ -1302,6 +1302,7 @@ namespace NntpApp.nntp.server
 			a.ChatBanned = str.GetBool();
 			a.Role = str.GetString();
 			a.TrialExpired = str.GetBool();
+			a.FoundRadius = str.GetBool();
 			a.Flatrate = str.GetBool();
 			a.BytesDownloaded = str.GetLong();
 			a.BytesRemaining = str.GetLong();
