@@ -19,13 +19,18 @@ B anonymous, [S login, S password when not anonymous], the arguments, E. The ans
 
 Usage: rpcserver.py --port PORT [--nntp HOST:PORT] [--nntp-user U --nntp-pass P]
                     [--account LOGIN:PASSWORD[:admin]]... [--release-password PW]
-                    [--upload-website NAME|LINK|CATEGORY|LANGUAGE]...
+                    [--upload-website NAME|LINK|CATEGORY|LANGUAGE]... [--group-category GROUP|ID[,ID]...]...
 
 Upload websites: the file hosts whose links uploads are accepted from (GetUploadWebsites), one
 --upload-website each (CATEGORY and LANGUAGE may be empty: every language). Without any, the
 plain default list DEFAULT_UPLOAD_WEBSITES below: hoster.example and files.example, category
 "files", every language. Websites users suggest go to the wish list (AddUploadWishlist), which
 administrators read and clear (QueryUploadWishlist, DeleteUploadWishlist).
+
+Group categories: the provider's preset categories (PresetGroupCategory IDs of the program: 15
+video, 14 music, 16 software, ...) the group list gives a group, one --group-category each; an
+upload is filed under a group of its category. Without any, DEFAULT_GROUP_CATEGORIES below: the
+test group ($NNTP_GROUP, default alt.binaries.test.zalrador) in category 15, video.
 """
 
 import argparse
@@ -80,6 +85,8 @@ THREAD_IMAGE, THREAD_AUDIO, THREAD_VIDEO, THREAD_COMPRESSED, THREAD_PAR = 1, 2, 
 
 # The upload websites accepted when no --upload-website is given (NAME|LINK|CATEGORY|LANGUAGE).
 DEFAULT_UPLOAD_WEBSITES = ["Example hoster|http://hoster.example/|files|", "Example files|http://files.example/|files|"]
+# The preset categories of groups when no --group-category is given (GROUP|ID[,ID]).
+DEFAULT_GROUP_CATEGORIES = [os.environ.get("NNTP_GROUP", "alt.binaries.test.zalrador") + "|15"]
 
 LOG = []
 LOG_COND = threading.Condition()
@@ -583,6 +590,8 @@ class State:
         self.wishlist = {}
         self.websites = [dict(zip(("name", "link", "category", "language"), (w.split("|") + ["", "", ""])[:4]))
                          for w in args.upload_website or DEFAULT_UPLOAD_WEBSITES]
+        self.group_categories = {g: [int(c) for c in ids.split(",") if c] for g, _, ids in
+                                 (x.partition("|") for x in args.group_category or DEFAULT_GROUP_CATEGORIES)}
         self.captchas = {}
         self.comment_bans = set()
 
@@ -822,7 +831,10 @@ class Service:
             w.s(name); w.l(gid); w.i(len(files)); w.i(len(self.ix.live_threads({name})))
             w.i(sum(len(f.parts) for f in files)); w.b(bool(self.ix.images({name}))); w.b(True)
             w.l(max([f.date for f in files] or [0]))
-            w.s("group"); w.i(0)
+            categories = self.st.group_categories.get(name, [])
+            w.s("group"); w.i(len(categories))
+            for c in categories:
+                w.i(c)
 
     def GetGroupOverview(self, w, req):
         group = req.next()
@@ -1726,6 +1738,7 @@ def main():
     p.add_argument("--account", action="append")
     p.add_argument("--release-password", default=os.environ.get("RPC_RELEASE_PASSWORD"))
     p.add_argument("--upload-website", action="append")
+    p.add_argument("--group-category", action="append")
     args = p.parse_args()
     index = Index(args.nntp, args.nntp_user, args.nntp_pass)
     SERVICE = Service(State(args, index))

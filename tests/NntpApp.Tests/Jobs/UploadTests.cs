@@ -93,6 +93,29 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void WizardListsTheGroupsOfTheChosenCategory()
+		{
+			// the group list as the service gives it: the test group in the video category
+			GroupsJob.Run(delegate(ZalraDor.forms.ZalraDorForm main) {
+				SetMode("upload");
+				ZalraDor.upload.NewUploadForm wizard = new ZalraDor.upload.NewUploadForm(null, "upload " + Guid.NewGuid().ToString("N"), "http://hoster.example/files/1/x.rar", false);
+				wizard.Show();
+				try {
+					Button next = Field<Button>(wizard, "nextButton");
+					Assert.True(WaitFor(() => next.Enabled));
+					next.PerformClick();
+					Control panel2 = Field<Control>(wizard, "currentPanel");
+					NntpApp.controls.TableNewsgroupFilter categories = Field<NntpApp.controls.TableNewsgroupFilter>(panel2, "categories");
+					categories.SetSelectedIndex(categories.Items.FindIndex(f => ((NewsgroupFilterCategory)f).Category == NntpApp.nntp.server.PresetGroupCategory.BinaryVideo));
+					Call(panel2, "categories_SelectionChanged", categories.GetSelectedItems());
+					Assert.Contains(Field<NntpApp.controls.TableNewsgroup>(panel2, "groups").Items, g => g.Name == BackendServers.Group);
+				} finally {
+					wizard.Close();
+				}
+			});
+		}
+
+		[Fact]
 		public void EditLinksGivesTheUploadItsLinks()
 		{
 			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
