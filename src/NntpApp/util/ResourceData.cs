@@ -40,18 +40,20 @@ namespace NntpApp.util {
 
 		/// <summary>
 		/// The file's bytes, from the subfolder nameSpace first when given; null when there is no
-		/// such file, but a blank image for a missing image file.
+		/// such file or the name leads out of the folder, but a blank image for a missing image file.
 		/// </summary>
 		public byte[] GetData(string name, string nameSpace) {
 			if (StringUtil.IsEmpty(name))
 				return null;
 			try {
 				if (StringUtil.IsNotEmpty(nameSpace)) {
-					string themed = Path.Combine(Path.Combine(folder, nameSpace), name);
-					if (File.Exists(themed))
+					string themed = PathOf(nameSpace, name);
+					if (themed != null && File.Exists(themed))
 						return File.ReadAllBytes(themed);
 				}
-				string file = Path.Combine(folder, name);
+				string file = PathOf("", name);
+				if (file == null)
+					return null;
 				if (File.Exists(file))
 					return File.ReadAllBytes(file);
 			} catch (Exception ex) {
@@ -64,6 +66,14 @@ namespace NntpApp.util {
 		#endregion
 
 		#region private methods
+		/// <summary>
+		/// The full path of name in the subfolder; null when it is not inside the folder.
+		/// </summary>
+		private string PathOf(string subFolder, string name) {
+			string file = Path.GetFullPath(Path.Combine(Path.Combine(folder, subFolder), name));
+			return file.StartsWith(Path.GetFullPath(folder) + Path.DirectorySeparatorChar) ? file : null;
+		}
+
 		private static bool IsImageName(string name) {
 			string ext = Path.GetExtension(name).ToLower();
 			return ext == ".png" || ext == ".gif" || ext == ".jpg" || ext == ".jpeg" || ext == ".bmp";

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using NntpApp.nntp;
 using Xunit;
 
@@ -20,6 +22,22 @@ namespace NntpApp.Tests
 			Assert.StartsWith("HTTP/1.1 301", accepted);
 			Assert.Contains("Location: /transferlist\r\n", accepted);
 			Assert.Contains("Set-Cookie: zalrador=", accepted);
+		}
+
+		[Fact]
+		public void ResourcesServeOnlyFilesOfTheResourcesFolder()
+		{
+			int port = WebTestApp.StartWebServer();
+			// a file beside the resources folder, asked for by a relative and by its full path
+			string name = "outside" + Guid.NewGuid().ToString("N") + ".css";
+			string file = Path.Combine(Program.AppPath, name);
+			File.WriteAllText(file, "body { color: red }");
+			try {
+				Assert.StartsWith("HTTP/1.1 404", WebTestApp.Request(port, "GET", "/res/1/../../" + name, null));
+				Assert.StartsWith("HTTP/1.1 404", WebTestApp.Request(port, "GET", "/res/1/" + file, null));
+			} finally {
+				File.Delete(file);
+			}
 		}
 
 		[Theory]
