@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace NntpApp.nntp
 {
@@ -35,11 +36,24 @@ namespace NntpApp.nntp
 		}
 
 		/// <summary>
-		/// Makes the message a reply to the message with the given message ID.
+		/// Makes the message a reply to the message with the given message ID: its References are
+		/// the parent's own References (from its header on the news server), then the parent's ID
+		/// (RFC 5536 3.2.10).
 		/// </summary>
 		public void SetReference(string messageID)
 		{
-			reference = messageID.StartsWith("<") ? messageID : "<" + messageID + ">";
+			string parent = messageID.StartsWith("<") ? messageID : "<" + messageID + ">";
+			reference = parent;
+			try
+			{
+				string header = new NntpClient(NntpClient.Priority.UI).GetArticleHeader(null, parent, false);
+				Match m = Regex.Match(header, @"^References:(.*(?:\r\n[ \t].*)*)", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+				if (m.Success) reference = Regex.Replace(m.Groups[1].Value, @"\s+", " ").Trim() + " " + parent;
+			}
+			catch (Exception e)
+			{
+				AppLog.Log("MessageBuilder: References of " + parent, e);
+			}
 		}
 
 		public void SetContent(string[] lines)

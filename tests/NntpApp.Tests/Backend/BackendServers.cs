@@ -64,9 +64,9 @@ namespace NntpApp.Tests
 
 		/// <summary>
 		/// Posts a text article to the test group; returns its message id. A poster given is its
-		/// sender and uploader (the X-Uploader header).
+		/// sender and uploader (the X-Uploader header); references given make it a reply.
 		/// </summary>
-		public static string Post(string subject, string body, string poster = null)
+		public static string Post(string subject, string body, string poster = null, string references = null)
 		{
 			string messageID = "<" + Guid.NewGuid().ToString("N") + "@backend.test>";
 			using (TcpClient tcp = new TcpClient(Host, NntpPort))
@@ -87,6 +87,8 @@ namespace NntpApp.Tests
 				writer.WriteLine("Newsgroups: " + Group);
 				writer.WriteLine("Subject: " + subject);
 				writer.WriteLine("Message-ID: " + messageID);
+				if (references != null)
+					writer.WriteLine("References: " + references);
 				writer.WriteLine();
 				writer.WriteLine(body);
 				writer.WriteLine(".");

@@ -203,6 +203,30 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void ReplyKeepsTheReferencesOfItsParent()
+		{
+			string title = "reply job " + Guid.NewGuid().ToString("N");
+			string first = BackendServers.Post(title, "question");
+			string parent = BackendServers.Post("Re: " + title, "answer", null, first);
+			string[] reply = null;
+			GroupsJob.Run(main => {
+				// the reply form as the article list's "reply" opens it: group, subject, the parent's ID
+				NntpApp.forms.WriteMessageForm form = new NntpApp.forms.WriteMessageForm(BackendServers.Group, "Re: " + title + " again", parent);
+				form.Show();
+				((TextBox)GroupsJob.Field(form, "_nameTextBox")).Text = "tester";
+				((TextBox)GroupsJob.Field(form, "_messageTextBox")).Text = "a reply";
+				JobsWindow.Open(() => ((Button)GroupsJob.Field(form, "_okButton")).PerformClick());
+				Assert.True(form.IsDisposed);
+				NntpClient nntp = new NntpClient(NntpClient.Priority.UI);
+				Assert.True(GroupsJob.WaitFor(() => {
+					long last = nntp.SelectGroup(BackendServers.Group)[2];
+					return (reply = nntp.GetOverview(BackendServers.Group, last - 10, last).Find(o => o[1] == "Re: " + title + " again")) != null;
+				}));
+			});
+			Assert.Equal(first + " " + parent, reply[5]);
+		}
+
+		[Fact]
 		public void ThreadRenamedByAnAccountWithTheRight()
 		{
 			string title = "rename job " + Guid.NewGuid().ToString("N");
