@@ -11,11 +11,13 @@ namespace NntpApp.Tests
 		[Fact]
 		public void SectionsKeysAndConstants()
 		{
-			string file = Path.Combine(Path.GetTempPath(), "strings" + Guid.NewGuid().ToString("N") + ".txt");
+			// a strings file of the program's resources folder, named as the program names it
+			string name = "strings" + Guid.NewGuid().ToString("N") + ".txt";
+			string file = Path.Combine(Path.Combine(Program.AppPath, "resources"), name);
 			File.WriteAllText(file, "# utf-8\nAPP = Zeitung f\u00FCr alle\n[Main]\ntitle == APP\nurl = a=b\n# comment\n\n"
 				+ "[Other]\nx=1\n[Main]\nmore=yes\n", new UTF8Encoding(true));
 			try {
-				Map<string, Map<string, string>> res = XResourceFile.Load(file);
+				Map<string, Map<string, string>> res = XResourceFile.Load(name);
 				Assert.Equal("Zeitung f\u00FCr alle", res[""]["APP"]);
 				Assert.Equal("Zeitung f\u00FCr alle", res["Main"]["title"]);
 				Assert.Equal("a=b", res["Main"]["url"]);
