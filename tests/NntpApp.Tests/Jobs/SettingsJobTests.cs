@@ -97,6 +97,34 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
+		/// Typing a time in the scheduler's editor adds the colon after the hour and keeps it; deleting
+		/// back past the minutes takes it away again.
+		/// </summary>
+		[Fact]
+		public void TimeTypedInTheSchedulerEditorGetsItsColon()
+		{
+			List<string> texts = new List<string>();
+			JobsWindow.Run(new string[0], main => {
+				NntpApp.nntp.AppCommandsWindows.Instance.OpenScheduler();
+				NntpApp.nntp.scheduler.SchedulerForm form = Application.OpenForms.OfType<NntpApp.nntp.scheduler.SchedulerForm>().First();
+				OnForm<NntpApp.nntp.scheduler.SchedulerEditForm>(f => {
+					TextBox tim = (TextBox)Field(f, "tim");
+					foreach (char typed in "1230") {
+						tim.Text += typed;
+						texts.Add(tim.Text);
+					}
+					tim.Text = "12:3";
+					tim.Text = "12:";
+					texts.Add(tim.Text);
+					((Button)Field(f, "bCan")).PerformClick();
+				});
+				((Button)Field(form, "m_btnAdd")).PerformClick();
+				form.Close();
+			});
+			Assert.Equal(new[] { "1", "12:", "12:3", "12:30", "12" }, texts);
+		}
+
+		/// <summary>
 		/// A folder given to a newsgroup category in the download page's additional folders is
 		/// where that category's groups download to.
 		/// </summary>

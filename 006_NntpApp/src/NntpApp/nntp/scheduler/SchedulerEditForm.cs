@@ -236,7 +236,7 @@ namespace NntpApp.nntp.scheduler {
 				this.tim.Select(tim.Length, 0);
 			}
 			
-			if (tim.EndsWith(":")) {
+			if (tim.EndsWith(":") && lastTime.Length > tim.Length) {
 				tim = tim.Substring(0, tim.Length - 1);
 				this.tim.Text = tim;
 				this.tim.Select(tim.Length, 0);
