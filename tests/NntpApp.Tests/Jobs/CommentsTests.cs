@@ -47,5 +47,59 @@ namespace NntpApp.Tests
 					Assert.DoesNotContain(rpc.GetComments(thread.GarnefenID), c => c.Text == "mine");
 			});
 		}
+
+		/// <summary>
+		/// A click into the comment box of an account that may not write shows the refusal once
+		/// (Mono focuses a clicked box twice: the text box's own handling and the control's, the
+		/// second after the refusal is closed); the user can leave the box, and a click back into
+		/// it is a new attempt that is refused again.
+		/// </summary>
+		[Fact]
+		public void RefusalShowsOnceForEachClickIntoTheCommentBox()
+		{
+			string title = "refusal job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			int first = 0, shown = 0;
+			bool left = false;
+			GroupsJob.Run(main => {
+				Garnefen thread = GroupsJob.OpenGroupThread(main, title);
+				AppCommandsWindows.Instance.GarnefenList_OnDoubleClick(main, thread, "subject");
+				ZalraDor.garnefen.GarnefenTab tab = null;
+				Assert.True(GroupsJob.WaitFor(() => (tab = GroupsJob.Find<ZalraDor.garnefen.GarnefenTab>(main)) != null));
+				tab.SelectView(GarnefenView.Comments);
+				ZalraDor.garnefen.ThreadCommentControl view = GroupsJob.Find<ZalraDor.garnefen.ThreadCommentControl>(tab);
+				Timer closer = new Timer();
+				closer.Interval = 300;
+				closer.Tick += delegate {
+					foreach (Form f in new List<Form>(System.Linq.Enumerable.OfType<ZalraDor.forms.InfoFeatureNotAvailable>(Application.OpenForms))) {
+						shown++;
+						f.Close();
+					}
+				};
+				closer.Start();
+				try {
+					// a click as the window system hands it to the box, button down and up; the
+					// refusals it opens show and are closed before it returns
+					Control box = (Control)GroupsJob.Field(view, "commentText");
+					System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+					Action click = () => {
+						foreach (int msg in new[] { 0x0201, 0x0202 })
+							wndProc.Invoke(box, new object[] { Message.Create(box.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((5 << 16) | 5)) });
+						Application.DoEvents();
+					};
+					click();
+					first = shown;
+					// the user goes on to the list of comments
+					((Control)GroupsJob.Field(view, "messageComment")).Focus();
+					left = !box.Focused;
+					click();
+				} finally {
+					closer.Stop();
+				}
+			});
+			Assert.Equal(1, first);
+			Assert.True(left);
+			Assert.Equal(2, shown);
+		}
 	}
 }

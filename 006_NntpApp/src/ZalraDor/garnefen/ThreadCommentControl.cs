@@ -924,7 +924,8 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
   /// Returns true when the server allows comments. Otherwise it clears the input fields and reports
   /// the disabled feature once. Clearing the fields fires their change handlers, which call back
   /// into this method. The flag makes those nested calls return false at once instead of repeating
-  /// the report. The finally block resets the flag, so the next separate user action reports again.
+  /// the report. The finally block resets the flag after the current message, so the next separate
+  /// user action reports again.
   /// </summary>
   private bool isCommentAllowed(){
     if(ServerPermission.CreateCommentAllowed){
@@ -947,9 +948,10 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
       AppSpecific.Instance.OnDisabledFeatureRequested(DisabledFeature.CommentWritingDisabled);
       return false;
     } finally {
-      // The reset runs after the clearing, so only the nested calls during this one pass are
-      // suppressed.
-      comments_disabled_printed = false;
+      // The reset runs once the current message is handled, so only the nested calls of this one
+      // user action are suppressed: Mono focuses a clicked text box twice (its own handling, then
+      // the control's), and the second Enter comes after the dialog is closed.
+      BeginInvoke(new MethodInvoker(delegate { comments_disabled_printed = false; }));
     }
   }
   }
