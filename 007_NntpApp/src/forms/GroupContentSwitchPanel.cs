@@ -151,6 +151,10 @@ namespace NntpApp.forms {
 								SwitchToThreads2();
 								InitThreads2();
 							}
+							// A group without the view's tab is switched to Articles, whose panel is opened.
+							if (tabControl.SelectedTab == tabArticles) {
+								InitFiles();
+							}
 						}
 					});
 			} catch (Exception e) {
@@ -269,6 +273,9 @@ namespace NntpApp.forms {
 				// keeps the current pages and their order otherwise. Add order here fixes the tab
 				// order on screen.
 				if (hasNew != wasNew || isCategory != wasCategory || hasThumbs != wasThumbs || hasDFiles != wasFiles || wasArticles != hasArticles) {
+					// Mono's tab control keeps its selected index through Clear, and a later page
+					// selected there throws once fewer pages are added; the first is selected first.
+					this.tabControl.SelectedIndex = 0;
 					this.tabControl.TabPages.Clear();
 					if (hasNew) {
 						tabControl.TabPages.Add(tabThreads);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -122,6 +123,69 @@ namespace NntpApp.Tests
 				Assert.Contains(body, GroupsJob.Find<TextBoxBase>(source).Text);
 				source.Close();
 			});
+		}
+
+		/// <summary>
+		/// In the Newsgroups tab, the user goes from the test group on its Articles tab (its last)
+		/// to a group with only the Articles tab (an empty group), then to the test group as a group
+		/// list counts it that was downloaded before its posts (only the Articles tab, the user's
+		/// last view Latest): the tab control throws nowhere, and the Articles tab lists the
+		/// group's threads.
+		/// </summary>
+		[Fact]
+		public void GroupListGoesFromAGroupsLastTabToGroupsWithOnlyArticles()
+		{
+			string title = "tabs job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			int lastTab = 0, tabsOfEmptyGroup = 0, tabsOfUncounted = 0, listed = 0;
+			List<string> errors = new List<string>();
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, title);
+				((ZalraDor.nntp.AppCommandsWindowsZalraDor)AppCommandsWindows.Instance).OpenGroupListTab();
+				NntpApp.forms.GroupListPanel list = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(list);
+				TabControl tabs = (TabControl)GroupsJob.Field(content, "tabControl");
+				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+				MethodInfo show = list.GetType().GetMethod("showGroupInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+				Newsgroup group = NewsgroupList.AllGroups.Find(BackendServers.Group);
+				int threads = group.NumGarneFens, files = group.NumFiles;
+				bool thumbs = group.Thumbnails;
+				try {
+					JobsWindow.Open(() => {
+						show.Invoke(list, new object[] { group });
+						Assert.True(GroupsJob.WaitFor(() => tabs.SelectedTab != null && (bool)GroupsJob.Field(content, "init" + tabs.SelectedTab.Name.Substring(3))));
+						tabs.SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+						lastTab = tabs.SelectedIndex;
+						show.Invoke(list, new object[] { new Newsgroup("local.test") });
+						Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == "local.test"));
+						tabs.Refresh();
+						tabsOfEmptyGroup = tabs.TabCount;
+						group.NumGarneFens = group.NumFiles = 0;
+						group.Thumbnails = false;
+						AppConfig.Instance.Set(group.Name + ":view", NntpApp.forms.GroupContentSwitchPanel.ViewGarnefensNewest);
+						show.Invoke(list, new object[] { group });
+						if (GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == group.Name)) {
+							// its threads are small text and files: the user unticks "only files"
+							((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
+							GroupsJob.WaitFor(() => ((NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table")).Items.Count > 0);
+						}
+						tabs.Refresh();
+						tabsOfUncounted = tabs.TabCount;
+						listed = ((NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table")).Items.Count;
+					});
+				} catch (AggregateException e) {
+					errors.AddRange(e.InnerExceptions.Select(x => x.Message));
+				} finally {
+					group.NumGarneFens = threads;
+					group.NumFiles = files;
+					group.Thumbnails = thumbs;
+				}
+			});
+			Assert.Empty(errors);
+			Assert.True(lastTab >= 3, "Articles is tab " + lastTab);
+			Assert.Equal(1, tabsOfEmptyGroup);
+			Assert.Equal(1, tabsOfUncounted);
+			Assert.True(listed > 0);
 		}
 	}
 }
