@@ -95,6 +95,36 @@ namespace NntpApp.Tests
 			});
 		}
 
+		/// <summary>
+		/// An administrator bans a user from the chat view's context menu for the days typed into
+		/// the ban form: those days reach the service, and the user is banned.
+		/// </summary>
+		[Fact]
+		public void BanForTypedDaysBansTheUser()
+		{
+			string victim = "mallory" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			List<ActionLog> log = null;
+			JobsWindow.Run("admin", new string[0], main => {
+				ChatMessageControl view = OpenChat(main);
+				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+				t.Interval = 100;
+				t.Tick += delegate {
+					ChatBanForm form = FindForm<ChatBanForm>();
+					if (form == null || !form.Visible) return;
+					t.Stop();
+					((NumericUpDown)GetField(form, "daysNud")).Text = "3";
+					((TextBox)GetField(form, "comment")).Text = "typed days";
+					((Button)GetField(form, "ok")).PerformClick();
+				};
+				t.Start();
+				SetField(view, "mouseOverNickname", victim);
+				((MenuItem)GetField(view, "miDisconnect")).PerformClick();
+				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Chat))
+					log = rpc.GetLogEntries();
+			});
+			Assert.Contains(log, a => a.Action == "ban_chat_user" && a.Param1 == victim && a.Param2 == "3");
+		}
+
 		[Fact]
 		public void SmileysAreRefusedToTheUnpaidAccountAndShownAsPictures()
 		{

@@ -196,9 +196,9 @@ namespace NntpApp.nntp.server
 		private void ok_Clicked(System.Object sender, System.EventArgs e)
 		{
 			DialogResult = DialogResult.OK;
-			// The up-down allows 0 to 200 whole days; the decimal is parsed back through its
-			// string, so 0 is the fallback if parsing fails.
-			this.Days    = StringUtil.ToInt(daysNud.Value.ToString(), 0);
+			// The up-down allows 0 to 200 whole days; its text is read, as Mono's up-down keeps
+			// Value until typed text is validated, so 0 is the fallback if parsing fails.
+			this.Days    = StringUtil.ToInt(daysNud.Text, 0);
 			this.Comment = comment.Text;
 			Close();
 		}
