@@ -187,5 +187,36 @@ namespace NntpApp.Tests
 			Assert.Equal(1, tabsOfUncounted);
 			Assert.True(listed > 0);
 		}
+
+		/// <summary>
+		/// Commands that showed their raw key are named in words: the article menu's Download, the
+		/// category dialog's menu, the playlist info's links, the unpack destination dialog and the
+		/// message of Find files.
+		/// </summary>
+		[Fact]
+		public void CommandsOfTheScreensAreNamedInWords()
+		{
+			Dictionary<string, string> texts = new Dictionary<string, string>();
+			JobsWindow.Run(new string[0], main => {
+				ZalraDor.forms.ArticleContextMenu menu = new ZalraDor.forms.ArticleContextMenu(new ArticleCommandsVirtual(new List<Article>()));
+				menu.GetType().GetMethod("ctxMenu_Opening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { null, new System.ComponentModel.CancelEventArgs() });
+				texts["mnOpenNotebook"] = ((ToolStripItem)GroupsJob.Field(menu, "mnDownload")).Text;
+				using (NntpApp.forms.GroupCategoriesForm form = new NntpApp.forms.GroupCategoriesForm(null))
+					foreach (string name in new[] { "miSelectAllNewsgroups", "miOpenNewsgroup" })
+						texts[name] = ((ToolStripItem)GroupsJob.Field(form, name)).Text;
+				using (ZalraDor.audio.InfoPlaylistForm form = new ZalraDor.audio.InfoPlaylistForm())
+					foreach (string name in new[] { "linkWinAmp", "linkVLC" })
+						texts[name] = ((Control)GroupsJob.Field(form, name)).Text;
+				using (NntpApp.nntp.rar.UnRarExtractForm form = new NntpApp.nntp.rar.UnRarExtractForm("files.rar", 1))
+					foreach (string name in new[] { "destLabel", "browseButton", "deleteRarCheckBox", "ok" })
+						texts[name] = ((Control)GroupsJob.Field(form, name)).Text;
+				// the message that Find files shows when it finds nothing
+				texts["no_additional_info"] = Resources.Instance.GetString("no_additional_info");
+			});
+			Assert.Equal("&Download", texts["mnOpenNotebook"]);
+			Assert.Equal("Download the VLC media player", texts["linkVLC"]);
+			foreach (KeyValuePair<string, string> text in texts)
+				Assert.True(text.Value.Length > 0 && !text.Value.Contains(text.Key), text.Key + " shows " + text.Value);
+		}
 	}
 }

@@ -34,7 +34,7 @@ namespace ZalraDor.audio
 
             WinUtil.Translate(resources, new Control[]
                 {
-                    doNotShowAgain,
+                    doNotShowAgain, linkWinAmp, linkVLC,
                 });
 
             bntOK.Text = resources.OK;
