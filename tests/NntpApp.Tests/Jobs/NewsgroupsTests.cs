@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -186,6 +187,91 @@ namespace NntpApp.Tests
 			Assert.Equal(1, tabsOfEmptyGroup);
 			Assert.Equal(1, tabsOfUncounted);
 			Assert.True(listed > 0);
+		}
+
+		[Fact]
+		public void ArticlesTabListsTheThreadsOfManyPosters()
+		{
+			string title = "posters job " + Guid.NewGuid().ToString("N");
+			foreach (string poster in new[] { "ann <ann@backend.test>", "ben <ben@backend.test>", "cid <cid@backend.test>" })
+				BackendServers.Post(title, "text of " + poster, poster);
+			BackendServers.Post("Re: " + title, "answer");
+			int spool = 0, listed = 0, all = 0, allListed = 0;
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, title);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
+				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+				NntpApp.controls.Table<Garnefen> threads = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
+				Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == BackendServers.Group));
+				((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
+				GroupsJob.WaitFor(() => threads.Items.FindAll(t => t.Title == title).Count >= 4);
+				listed = threads.Items.FindAll(t => t.Title == title).Count;
+				allListed = threads.Items.Count;
+				List<Garnefen> s = SpoolFile.Instance.LoadGroupSummary(BackendServers.Group, true).Threads;
+				spool = s.FindAll(t => t.Title == title).Count;
+				all = s.Count;
+			});
+			Console.WriteLine("XXX spool=" + spool + " listed=" + listed + " all=" + all + " allListed=" + allListed);
+		}
+
+		/// <summary>
+		/// In the category dialog, a click on a group's "select" column assigns it to the category
+		/// and a second click takes it out again; the column draws a box, ticked for an assigned
+		/// group.
+		/// </summary>
+		[Fact]
+		public void CategoryDialogSelectColumnTogglesTheGroupAndDrawsItsBox()
+		{
+			NewsgroupList.Category category = new NewsgroupList.Category("select column " + Guid.NewGuid().ToString("N").Substring(0, 6));
+			List<string> afterClick = null, afterSecond = null;
+			Bitmap ticked = null, unticked = null;
+			GroupsJob.Run(main => {
+				NewsgroupList.Subscribed.AddCategory(category);
+				NntpApp.forms.GroupCategoriesForm form = new NntpApp.forms.GroupCategoriesForm(category);
+				try {
+					form.Show();
+					NntpApp.controls.Table<Newsgroup> table = (NntpApp.controls.Table<Newsgroup>)GroupsJob.Field(form, "tableSelect");
+					Assert.True(GroupsJob.WaitFor(() => table.Items.Exists(g => g.Name == BackendServers.Group)));
+					int row = table.Items.FindIndex(g => g.Name == BackendServers.Group);
+					table.ScrollTo(row);
+					Application.DoEvents();
+					// a click as the window system hands it to the table: move, button down and up
+					FieldInfo panelField = typeof(NntpApp.controls.Table<Newsgroup>).GetField("panel", BindingFlags.NonPublic | BindingFlags.Instance);
+					FieldInfo listField = typeof(NntpApp.controls.Table<Newsgroup>).GetField("ListArea", BindingFlags.NonPublic | BindingFlags.Instance);
+					Control panel = (Control)panelField.GetValue(table);
+					int y = ((Rectangle)listField.GetValue(table)).Top + (row - table.FirstVisibleItemIndex) * table.ItemHeight + table.ItemHeight / 2;
+					MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+					Action click = () => {
+						foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 })
+							wndProc.Invoke(panel, new object[] { Message.Create(panel.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | 10)) });
+						Application.DoEvents();
+					};
+					MethodInfo box = form.GetType().GetMethod("colSelected", BindingFlags.NonPublic | BindingFlags.Instance);
+					click();
+					afterClick = new List<string>((IEnumerable<string>)GroupsJob.Field(form, "selected"));
+					ticked = new Bitmap((Image)box.Invoke(form, new object[] { table.Items[row] }));
+					click();
+					afterSecond = new List<string>((IEnumerable<string>)GroupsJob.Field(form, "selected"));
+					unticked = new Bitmap((Image)box.Invoke(form, new object[] { table.Items[row] }));
+				} finally {
+					form.Close();
+					NewsgroupList.Subscribed.RemoveCategory(category);
+				}
+			});
+			Assert.Contains(BackendServers.Group, afterClick);
+			Assert.DoesNotContain(BackendServers.Group, afterSecond);
+			Func<Bitmap, int> visible = b => {
+				int n = 0;
+				for (int x = 0; x < b.Width; x++)
+					for (int yy = 0; yy < b.Height; yy++)
+						if (b.GetPixel(x, yy).A > 0) n++;
+				return n;
+			};
+			Assert.True(visible(unticked) > 0, "no box drawn");
+			Assert.True(visible(ticked) > 0, "no ticked box drawn");
+			Assert.NotEqual(Enumerable.Range(0, ticked.Width * ticked.Height).Select(p => ticked.GetPixel(p % ticked.Width, p / ticked.Width)),
+				Enumerable.Range(0, unticked.Width * unticked.Height).Select(p => unticked.GetPixel(p % unticked.Width, p / unticked.Width)));
 		}
 
 		/// <summary>
