@@ -91,7 +91,20 @@ namespace NntpApp.controls
 
 		public int GetPreferredWidth()
 		{
+#if WXWIDGETS
 			return 0;
+#else
+			// the custom layout's width: its items side by side (as OnLayout places them) and the margins
+			int width = MarginLeft + MarginRight;
+			foreach (Control control in Controls)
+			{
+				if (control.Visible)
+				{
+					width += control.GetPreferredSize(System.Drawing.Size.Empty).Width + ItemSpacing;
+				}
+			}
+			return width;
+#endif
 		}
 
 		public void SetDefaultStyle(XToolbarStyle TheDefaultStyle)

@@ -1164,6 +1164,8 @@ namespace NntpApp.forms
 				}
 				toolbar.Width = toolbar.GetPreferredWidth();
 			}
+			// the row and the toolbar have moved since the last resize: which of them show is decided anew
+			ThreadList_Layout(this, EventArgs.Empty);
 		}
 
 		private void resetSearchButton_ButtonClicked(object sender, EventArgs e)

@@ -189,30 +189,49 @@ namespace NntpApp.Tests
 			Assert.True(listed > 0);
 		}
 
+		/// <summary>
+		/// At the main window's default size the Newsgroups tab gives the group list room for rows,
+		/// and a group's Articles tab shows its toolbar and, beside it, the filter check boxes, so
+		/// the user can untick "only files" to list a text thread of a binaries group.
+		/// </summary>
 		[Fact]
-		public void ArticlesTabListsTheThreadsOfManyPosters()
+		public void DefaultWindowShowsTheGroupListAndTheArticleFilters()
 		{
-			string title = "posters job " + Guid.NewGuid().ToString("N");
-			foreach (string poster in new[] { "ann <ann@backend.test>", "ben <ben@backend.test>", "cid <cid@backend.test>" })
-				BackendServers.Post(title, "text of " + poster, poster);
-			BackendServers.Post("Re: " + title, "answer");
-			int spool = 0, listed = 0, all = 0, allListed = 0;
+			string title = "layout job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			Size client = Size.Empty;
+			int listHeight = 0, rowsHeight = 0, toolbarWidth = 0, itemsRight = 0, filterLeft = 0, listed = 0;
+			bool filterShown = false;
 			GroupsJob.Run(main => {
+				client = main.ClientSize;
+				NntpApp.forms.GroupListPanel groups = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
+				NntpApp.controls.Table<Newsgroup> list = (NntpApp.controls.Table<Newsgroup>)GroupsJob.Field(groups, "tableList");
+				listHeight = list.Height;
+				rowsHeight = list.HeaderHeight + 2 * list.ItemHeight;
+
 				GroupsJob.OpenGroupThread(main, title);
 				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
 				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
 				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
-				NntpApp.controls.Table<Garnefen> threads = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
 				Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == BackendServers.Group));
-				((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
-				GroupsJob.WaitFor(() => threads.Items.FindAll(t => t.Title == title).Count >= 4);
-				listed = threads.Items.FindAll(t => t.Title == title).Count;
-				allListed = threads.Items.Count;
-				List<Garnefen> s = SpoolFile.Instance.LoadGroupSummary(BackendServers.Group, true).Threads;
-				spool = s.FindAll(t => t.Title == title).Count;
-				all = s.Count;
+				Control toolbar = (Control)GroupsJob.Field(articles, "toolbar");
+				CheckBox onlyFiles = (CheckBox)GroupsJob.Field(articles, "chkOnlyFiles");
+				toolbarWidth = toolbar.Width;
+				itemsRight = toolbar.Controls.Cast<Control>().Max(c => c.Right);
+				filterLeft = onlyFiles.Left;
+				filterShown = onlyFiles.Visible;
+				if (filterShown) {
+					onlyFiles.Checked = false;
+					NntpApp.controls.Table<Garnefen> threads = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
+					GroupsJob.WaitFor(() => threads.Items.Exists(t => t.Title == title));
+					listed = threads.Items.Count(t => t.Title == title);
+				}
 			});
-			Console.WriteLine("XXX spool=" + spool + " listed=" + listed + " all=" + all + " allListed=" + allListed);
+			Assert.Equal(new Size(1016, 773), client);
+			Assert.True(listHeight >= rowsHeight, "group list " + listHeight + " high");
+			Assert.True(toolbarWidth >= itemsRight, "toolbar " + toolbarWidth + " wide, its items to " + itemsRight);
+			Assert.True(filterShown && filterLeft > toolbarWidth, "only files at " + filterLeft + ", shown " + filterShown);
+			Assert.Equal(1, listed);
 		}
 
 		/// <summary>

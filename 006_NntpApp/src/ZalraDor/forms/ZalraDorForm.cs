@@ -726,6 +726,12 @@ namespace ZalraDor.forms
         }
 
         frmDisclaimer1.Visible = disclaimerVisible; 
+#if !WXWIDGETS
+        // Stacked as the wx layout does: the disclaimer right above the status bar, the content
+        // down to the disclaimer (the designer's anchors leave a gap and lay it over the status bar).
+        frmDisclaimer1.SetBounds(frmDisclaimer1.Left, statusbarInfo.Top - height, frmDisclaimer1.Width, height);
+        contentPanel.Height = frmDisclaimer1.Top - contentPanel.Top;
+#endif
       }
       catch (Exception e)
       {
