@@ -96,8 +96,8 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// An administrator bans a user from the chat view's context menu for the days typed into
-		/// the ban form: those days reach the service, and the user is banned.
+		/// An administrator bans a user for the days typed into the ban form (the command of the
+		/// chat view's and the action log's "ban user"): those days reach the service.
 		/// </summary>
 		[Fact]
 		public void BanForTypedDaysBansTheUser()
@@ -105,7 +105,6 @@ namespace NntpApp.Tests
 			string victim = "mallory" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			List<ActionLog> log = null;
 			JobsWindow.Run("admin", new string[0], main => {
-				ChatMessageControl view = OpenChat(main);
 				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
 				t.Interval = 100;
 				t.Tick += delegate {
@@ -117,8 +116,7 @@ namespace NntpApp.Tests
 					((Button)GetField(form, "ok")).PerformClick();
 				};
 				t.Start();
-				SetField(view, "mouseOverNickname", victim);
-				((MenuItem)GetField(view, "miDisconnect")).PerformClick();
+				ChatUtilWindows.BanUser(victim);
 				using (RpcClient rpc = new RpcClient(RpcClient.ServerType.Chat))
 					log = rpc.GetLogEntries();
 			});
