@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -127,6 +128,205 @@ namespace NntpApp.Tests
 				Assert.Contains(body, GroupsJob.Find<TextBoxBase>(source).Text);
 				source.Close();
 			});
+		}
+
+		/// <summary>
+		/// In the Newsgroups tab, the user goes from the test group on its Articles tab (its last)
+		/// to a group with only the Articles tab (an empty group), then to the test group as a group
+		/// list counts it that was downloaded before its posts (only the Articles tab, the user's
+		/// last view Latest): the tab control throws nowhere, and the Articles tab lists the
+		/// group's threads.
+		/// </summary>
+		[Fact]
+		public void GroupListGoesFromAGroupsLastTabToGroupsWithOnlyArticles()
+		{
+			string title = "tabs job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			int lastTab = 0, tabsOfEmptyGroup = 0, tabsOfUncounted = 0, listed = 0;
+			List<string> errors = new List<string>();
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, title);
+				((ZalraDor.nntp.AppCommandsWindowsZalraDor)AppCommandsWindows.Instance).OpenGroupListTab();
+				NntpApp.forms.GroupListPanel list = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(list);
+				TabControl tabs = (TabControl)GroupsJob.Field(content, "tabControl");
+				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+				MethodInfo show = list.GetType().GetMethod("showGroupInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+				Newsgroup group = NewsgroupList.AllGroups.Find(BackendServers.Group);
+				int threads = group.NumGarneFens, files = group.NumFiles;
+				bool thumbs = group.Thumbnails;
+				try {
+					JobsWindow.Open(() => {
+						show.Invoke(list, new object[] { group });
+						Assert.True(GroupsJob.WaitFor(() => tabs.SelectedTab != null && (bool)GroupsJob.Field(content, "init" + tabs.SelectedTab.Name.Substring(3))));
+						tabs.SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+						lastTab = tabs.SelectedIndex;
+						show.Invoke(list, new object[] { new Newsgroup("local.test") });
+						Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == "local.test"));
+						tabs.Refresh();
+						tabsOfEmptyGroup = tabs.TabCount;
+						group.NumGarneFens = group.NumFiles = 0;
+						group.Thumbnails = false;
+						AppConfig.Instance.Set(group.Name + ":view", NntpApp.forms.GroupContentSwitchPanel.ViewGarnefensNewest);
+						show.Invoke(list, new object[] { group });
+						if (GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == group.Name)) {
+							// its threads are small text and files: the user unticks "only files"
+							((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
+							GroupsJob.WaitFor(() => ((NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table")).Items.Count > 0);
+						}
+						tabs.Refresh();
+						tabsOfUncounted = tabs.TabCount;
+						listed = ((NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table")).Items.Count;
+					});
+				} catch (AggregateException e) {
+					errors.AddRange(e.InnerExceptions.Select(x => x.Message));
+				} finally {
+					group.NumGarneFens = threads;
+					group.NumFiles = files;
+					group.Thumbnails = thumbs;
+				}
+			});
+			Assert.Empty(errors);
+			Assert.True(lastTab >= 3, "Articles is tab " + lastTab);
+			Assert.Equal(1, tabsOfEmptyGroup);
+			Assert.Equal(1, tabsOfUncounted);
+			Assert.True(listed > 0);
+		}
+
+		/// <summary>
+		/// At the main window's default size the Newsgroups tab gives the group list room for rows,
+		/// and a group's Articles tab shows its toolbar and, beside it, the filter check boxes, so
+		/// the user can untick "only files" to list a text thread of a binaries group.
+		/// </summary>
+		[Fact]
+		public void DefaultWindowShowsTheGroupListAndTheArticleFilters()
+		{
+			string title = "layout job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			Size client = Size.Empty;
+			int listHeight = 0, rowsHeight = 0, toolbarWidth = 0, itemsRight = 0, filterLeft = 0, listed = 0;
+			bool filterShown = false;
+			GroupsJob.Run(main => {
+				client = main.ClientSize;
+				NntpApp.forms.GroupListPanel groups = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
+				NntpApp.controls.Table<Newsgroup> list = (NntpApp.controls.Table<Newsgroup>)GroupsJob.Field(groups, "tableList");
+				listHeight = list.Height;
+				rowsHeight = list.HeaderHeight + 2 * list.ItemHeight;
+
+				GroupsJob.OpenGroupThread(main, title);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
+				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+				Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == BackendServers.Group));
+				Control toolbar = (Control)GroupsJob.Field(articles, "toolbar");
+				CheckBox onlyFiles = (CheckBox)GroupsJob.Field(articles, "chkOnlyFiles");
+				toolbarWidth = toolbar.Width;
+				itemsRight = toolbar.Controls.Cast<Control>().Max(c => c.Right);
+				filterLeft = onlyFiles.Left;
+				filterShown = onlyFiles.Visible;
+				if (filterShown) {
+					// the group's threads are small text and files: unticked, they are listed
+					onlyFiles.Checked = false;
+					NntpApp.controls.Table<Garnefen> threads = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
+					GroupsJob.WaitFor(() => threads.Items.Count > 0);
+					listed = threads.Items.Count;
+				}
+			});
+			Assert.Equal(new Size(1016, 773), client);
+			Assert.True(listHeight >= rowsHeight, "group list " + listHeight + " high");
+			Assert.True(toolbarWidth >= itemsRight, "toolbar " + toolbarWidth + " wide, its items to " + itemsRight);
+			Assert.True(filterShown && filterLeft > toolbarWidth, "only files at " + filterLeft + ", shown " + filterShown);
+			Assert.True(listed > 0);
+		}
+
+		/// <summary>
+		/// In the category dialog, a click on a group's "select" column assigns it to the category
+		/// and a second click takes it out again; the column draws a box, ticked for an assigned
+		/// group.
+		/// </summary>
+		[Fact]
+		public void CategoryDialogSelectColumnTogglesTheGroupAndDrawsItsBox()
+		{
+			NewsgroupList.Category category = new NewsgroupList.Category("select column " + Guid.NewGuid().ToString("N").Substring(0, 6));
+			List<string> afterClick = null, afterSecond = null;
+			Bitmap ticked = null, unticked = null;
+			GroupsJob.Run(main => {
+				NewsgroupList.Subscribed.AddCategory(category);
+				NntpApp.forms.GroupCategoriesForm form = new NntpApp.forms.GroupCategoriesForm(category);
+				try {
+					form.Show();
+					NntpApp.controls.Table<Newsgroup> table = (NntpApp.controls.Table<Newsgroup>)GroupsJob.Field(form, "tableSelect");
+					Assert.True(GroupsJob.WaitFor(() => table.Items.Exists(g => g.Name == BackendServers.Group)));
+					int row = table.Items.FindIndex(g => g.Name == BackendServers.Group);
+					table.ScrollTo(row);
+					Application.DoEvents();
+					// a click as the window system hands it to the table: move, button down and up
+					FieldInfo panelField = typeof(NntpApp.controls.Table<Newsgroup>).GetField("panel", BindingFlags.NonPublic | BindingFlags.Instance);
+					FieldInfo listField = typeof(NntpApp.controls.Table<Newsgroup>).GetField("ListArea", BindingFlags.NonPublic | BindingFlags.Instance);
+					Control panel = (Control)panelField.GetValue(table);
+					int y = ((Rectangle)listField.GetValue(table)).Top + (row - table.FirstVisibleItemIndex) * table.ItemHeight + table.ItemHeight / 2;
+					MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+					Action click = () => {
+						foreach (int msg in new[] { 0x0200, 0x0201, 0x0202 })
+							wndProc.Invoke(panel, new object[] { Message.Create(panel.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)((y << 16) | 10)) });
+						Application.DoEvents();
+					};
+					MethodInfo box = form.GetType().GetMethod("colSelected", BindingFlags.NonPublic | BindingFlags.Instance);
+					click();
+					afterClick = new List<string>((IEnumerable<string>)GroupsJob.Field(form, "selected"));
+					ticked = new Bitmap((Image)box.Invoke(form, new object[] { table.Items[row] }));
+					click();
+					afterSecond = new List<string>((IEnumerable<string>)GroupsJob.Field(form, "selected"));
+					unticked = new Bitmap((Image)box.Invoke(form, new object[] { table.Items[row] }));
+				} finally {
+					form.Close();
+					NewsgroupList.Subscribed.RemoveCategory(category);
+				}
+			});
+			Assert.Contains(BackendServers.Group, afterClick);
+			Assert.DoesNotContain(BackendServers.Group, afterSecond);
+			Func<Bitmap, int> visible = b => {
+				int n = 0;
+				for (int x = 0; x < b.Width; x++)
+					for (int yy = 0; yy < b.Height; yy++)
+						if (b.GetPixel(x, yy).A > 0) n++;
+				return n;
+			};
+			Assert.True(visible(unticked) > 0, "no box drawn");
+			Assert.True(visible(ticked) > 0, "no ticked box drawn");
+			Assert.NotEqual(Enumerable.Range(0, ticked.Width * ticked.Height).Select(p => ticked.GetPixel(p % ticked.Width, p / ticked.Width)),
+				Enumerable.Range(0, unticked.Width * unticked.Height).Select(p => unticked.GetPixel(p % unticked.Width, p / unticked.Width)));
+		}
+
+		/// <summary>
+		/// Commands that showed their raw key are named in words: the article menu's Download, the
+		/// category dialog's menu, the playlist info's links, the unpack destination dialog and the
+		/// message of Find files.
+		/// </summary>
+		[Fact]
+		public void CommandsOfTheScreensAreNamedInWords()
+		{
+			Dictionary<string, string> texts = new Dictionary<string, string>();
+			JobsWindow.Run(new string[0], main => {
+				ZalraDor.forms.ArticleContextMenu menu = new ZalraDor.forms.ArticleContextMenu(new ArticleCommandsVirtual(new List<Article>()));
+				menu.GetType().GetMethod("ctxMenu_Opening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { null, new System.ComponentModel.CancelEventArgs() });
+				texts["mnOpenNotebook"] = ((ToolStripItem)GroupsJob.Field(menu, "mnDownload")).Text;
+				using (NntpApp.forms.GroupCategoriesForm form = new NntpApp.forms.GroupCategoriesForm(null))
+					foreach (string name in new[] { "miSelectAllNewsgroups", "miOpenNewsgroup" })
+						texts[name] = ((ToolStripItem)GroupsJob.Field(form, name)).Text;
+				using (ZalraDor.audio.InfoPlaylistForm form = new ZalraDor.audio.InfoPlaylistForm())
+					foreach (string name in new[] { "linkWinAmp", "linkVLC" })
+						texts[name] = ((Control)GroupsJob.Field(form, name)).Text;
+				using (NntpApp.nntp.rar.UnRarExtractForm form = new NntpApp.nntp.rar.UnRarExtractForm("files.rar", 1))
+					foreach (string name in new[] { "destLabel", "browseButton", "deleteRarCheckBox", "ok" })
+						texts[name] = ((Control)GroupsJob.Field(form, name)).Text;
+				// the message that Find files shows when it finds nothing
+				texts["no_additional_info"] = Resources.Instance.GetString("no_additional_info");
+			});
+			Assert.Equal("&Download", texts["mnOpenNotebook"]);
+			Assert.Equal("Download the VLC media player", texts["linkVLC"]);
+			foreach (KeyValuePair<string, string> text in texts)
+				Assert.True(text.Value.Length > 0 && !text.Value.Contains(text.Key), text.Key + " shows " + text.Value);
 		}
 	}
 }
