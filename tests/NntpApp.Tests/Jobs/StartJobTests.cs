@@ -26,6 +26,8 @@ namespace NntpApp.Tests
 				tray = main.trayIcon.Visible && !main.Visible;
 				PlatformSpecificNntpApp.Instance.SetMinimizedToTray(false);
 				restored = !main.trayIcon.Visible && main.Visible;
+				// the task events reach their listeners on the window's thread
+				GroupsJob.WaitFor(() => queued);
 			});
 			Assert.True(tabs, "tabs");
 			Assert.True(tray, "tray");
