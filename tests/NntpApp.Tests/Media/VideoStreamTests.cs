@@ -69,13 +69,28 @@ namespace NntpApp.Tests
 			}
 		}
 
-		/// <summary>A video stored in a RAR archive streams the video's bytes (issue 17.5).</summary>
-		[Fact]
-		public void VideoStreamServesTheFileStoredInARar()
+		/// <summary>
+		/// A video stored in a RAR archive streams the video's bytes (issue 17.5), and only them when
+		/// a note is stored before it (issue 22.4).
+		/// </summary>
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void VideoStreamServesTheFileStoredInARar(bool withNote)
 		{
+			System.Reflection.MethodInfo makeRar = typeof(UnrarTests).GetMethod("MakeRar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 			byte[] video = Encoding.ASCII.GetBytes("RIFF....AVI LIST video bytes");
-			File.WriteAllBytes(Path.Combine(folder, "movie.rar"), (byte[])typeof(UnrarTests).GetMethod("MakeRar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-				.Invoke(null, new object[] { "movie.avi", video, null }));
+			byte[] rar = (byte[])makeRar.Invoke(null, new object[] { "movie.avi", video, null });
+			if (withNote) {
+				// the note's archive up to its end header (7 bytes), then the video's entry (after the
+				// marker and main header, 20 bytes) and end header
+				byte[] note = (byte[])makeRar.Invoke(null, new object[] { "note.txt", Encoding.ASCII.GetBytes("read me first\n"), null });
+				MemoryStream both = new MemoryStream();
+				both.Write(note, 0, note.Length - 7);
+				both.Write(rar, 20, rar.Length - 20);
+				rar = both.ToArray();
+			}
+			File.WriteAllBytes(Path.Combine(folder, "movie.rar"), rar);
 			using (VideoPlaylist playlist = new VideoPlaylist(Path.Combine(folder, "movie.rar")))
 			{
 				VideoStream.Instance.SetItems(playlist.GetItems());

@@ -48,6 +48,22 @@ namespace NntpApp.Tests
 			Assert.Equal(2, asked);
 		}
 
+		/// <summary>
+		/// An archive whose headers are encrypted (rar -hp) asks for its password as well, and a wrong
+		/// one is refused and not kept: the next opening asks again (issue 22.3).
+		/// </summary>
+		[Fact]
+		public void HeaderEncryptedArchiveAsksForItsPassword()
+		{
+			File.WriteAllBytes(archive, EncryptHeaders(File.ReadAllBytes(archive), "right"));
+			Unrar unrar = new Unrar();
+			int asked = 0;
+			unrar.PasswordRequired += delegate(object sender, PasswordRequiredEventArgs e) { asked++; e.Password = "wrong"; };
+			Assert.Equal(UnRarErrorCode.Encrypted, Assert.Throws<Unrar.UnrarException>(() => unrar.Open(archive, Unrar.OpenMode.Extract)).ErrorCode);
+			Assert.Throws<Unrar.UnrarException>(() => unrar.Open(archive, Unrar.OpenMode.Extract));
+			Assert.Equal(2, asked);
+		}
+
 		#region RAR 2.9 writer
 		/// <summary>One stored file; encrypted unless password is null.</summary>
 		private static byte[] MakeRar(string name, byte[] data, string password)
@@ -57,14 +73,7 @@ namespace NntpApp.Tests
 			if (password != null) {
 				byte[] key, iv;
 				DeriveKey(password, salt, out key, out iv);
-				byte[] padded = new byte[(data.Length + 15) / 16 * 16];
-				Array.Copy(data, padded, data.Length);
-				using (Aes aes = Aes.Create()) {
-					aes.Mode = CipherMode.CBC;
-					aes.Padding = PaddingMode.None;
-					using (ICryptoTransform enc = aes.CreateEncryptor(key, iv))
-						packed = enc.TransformFinalBlock(padded, 0, padded.Length);
-				}
+				packed = Encrypt(data, 0, data.Length, key, iv);
 			}
 			MemoryStream ms = new MemoryStream();
 			BinaryWriter w = new BinaryWriter(ms);
@@ -89,6 +98,42 @@ namespace NntpApp.Tests
 			w.Write(packed);
 			WriteHeader(w, 0x7B, 0x4000, new byte[0]);
 			return ms.ToArray();
+		}
+
+		/// <summary>
+		/// The archive as "rar -hp" writes it: its main header flags the headers encrypted, and each
+		/// header after it is a salt and then the header, zero-padded to 16 bytes, in AES-128-CBC.
+		/// </summary>
+		private static byte[] EncryptHeaders(byte[] rar, string password)
+		{
+			byte[] salt = { 8, 7, 6, 5, 4, 3, 2, 1 };
+			byte[] key, iv;
+			DeriveKey(password, salt, out key, out iv);
+			MemoryStream ms = new MemoryStream();
+			BinaryWriter w = new BinaryWriter(ms);
+			w.Write(rar, 0, 7);
+			WriteHeader(w, 0x73, 0x0080, new byte[6]);
+			for (int pos = 20; pos < rar.Length; ) {
+				int size = BitConverter.ToUInt16(rar, pos + 5);
+				int data = (BitConverter.ToUInt16(rar, pos + 3) & 0x8000) != 0 ? BitConverter.ToInt32(rar, pos + 7) : 0;
+				w.Write(salt);
+				w.Write(Encrypt(rar, pos, size, key, iv));
+				w.Write(rar, pos + size, data);
+				pos += size + data;
+			}
+			return ms.ToArray();
+		}
+
+		private static byte[] Encrypt(byte[] data, int offset, int length, byte[] key, byte[] iv)
+		{
+			byte[] padded = new byte[(length + 15) / 16 * 16];
+			Array.Copy(data, offset, padded, 0, length);
+			using (Aes aes = Aes.Create()) {
+				aes.Mode = CipherMode.CBC;
+				aes.Padding = PaddingMode.None;
+				using (ICryptoTransform enc = aes.CreateEncryptor(key, iv))
+					return enc.TransformFinalBlock(padded, 0, padded.Length);
+			}
 		}
 
 		private static void WriteHeader(BinaryWriter w, byte type, int flags, byte[] rest)

@@ -29,6 +29,22 @@ namespace NntpApp.Tests
 			}
 		}
 
+		/// <summary>The keys these screens look up have an English text (issue 22.5).</summary>
+		[Theory]
+		[InlineData("Transferlist Tab", "status_error")]
+		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnParFiles.Text")]
+		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnParFiles.TextMulti")]
+		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnOpenNotebook.TextMulti")]
+		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnAdminDelete.Text")]
+		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnAdminDelete.TextMulti")]
+		[InlineData("Resources", "no_additional_title")]
+		[InlineData("Rar002000.201", "Title")]
+		[InlineData("UnRarProgressForm", "Title")]
+		public void ScreenKeysHaveEnglishTexts(string section, string key)
+		{
+			Assert.NotNull(new XResource(section).GetStringNull(key));
+		}
+
 		[Fact]
 		public void MissingFileGivesNoSections()
 		{

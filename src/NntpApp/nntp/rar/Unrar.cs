@@ -50,12 +50,20 @@ namespace NntpApp.nntp.rar {
 		#endregion
 
 		#region Methods
-		/// <summary>Lists the archive; asks for the password first when entries are encrypted.</summary>
+		/// <summary>Lists the archive; asks for the password first when entries or headers are encrypted.</summary>
 		public void Open(string file, OpenMode mode) {
 			archive = file;
 			current = -1;
-			entries = ReadListing();
-			bool encrypted = false;
+			// an archive whose headers are encrypted (rar -hp) lists nothing without its password
+			bool headersEncrypted = false;
+			try {
+				entries = ReadListing();
+			} catch (UnrarException e) {
+				if (e.ErrorCode != UnRarErrorCode.Encrypted) throw;
+				entries = new List<RARFileInfo>();
+				headersEncrypted = true;
+			}
+			bool encrypted = headersEncrypted;
 			foreach (RARFileInfo e in entries) encrypted |= e.IsEncrypted;
 			if (encrypted && password == null) {
 				PasswordRequiredEventArgs args = new PasswordRequiredEventArgs();
@@ -64,11 +72,22 @@ namespace NntpApp.nntp.rar {
 				if (h == null || !args.ContinueOperation) {
 					throw new UnrarException(UnRarErrorCode.Encrypted, "Password required: " + file);
 				}
+				if (headersEncrypted) {
+					// listed with the password given: one it cannot list with is wrong
+					password = args.Password;
+					try {
+						entries = ReadListing();
+					} catch (UnrarException) {
+						throw new UnrarException(UnRarErrorCode.Encrypted, "Wrong password: " + file);
+					} finally {
+						password = null;
+					}
+				}
 				// RAR checks a password only by the data: the smallest encrypted entry is tested with it
 				RARFileInfo test = null;
 				foreach (RARFileInfo e in entries) if (e.IsEncrypted && (test == null || e.UnpackedSize < test.UnpackedSize)) test = e;
 				string errors;
-				if (Run(ListProgram, "-t -p " + Quote(args.Password) + " -i -- " + Quote(file) + " " + test.Index, new MemoryStream(), out errors) != 0) {
+				if (test != null && Run(ListProgram, "-t -p " + Quote(args.Password) + " -i -- " + Quote(file) + " " + test.Index, new MemoryStream(), out errors) != 0) {
 					throw new UnrarException(UnRarErrorCode.Encrypted, "Wrong password: " + file);
 				}
 				password = args.Password;
@@ -142,7 +161,8 @@ namespace NntpApp.nntp.rar {
 			int exit = Run(ListProgram, args.ToString(), ms, out errors);
 			string json = Encoding.UTF8.GetString(ms.ToArray());
 			if (exit != 0 || json.IndexOf("lsarContents", StringComparison.Ordinal) < 0) {
-				throw new UnrarException(UnRarErrorCode.IOError, "Cannot read archive " + archive + ": " + errors.Trim());
+				UnRarErrorCode code = errors.Contains("requires a password") ? UnRarErrorCode.Encrypted : UnRarErrorCode.IOError;
+				throw new UnrarException(code, "Cannot read archive " + archive + ": " + errors.Trim());
 			}
 			List<RARFileInfo> list = new List<RARFileInfo>();
 			foreach (string entry in SplitEntries(json)) {

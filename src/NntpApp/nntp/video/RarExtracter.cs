@@ -9,11 +9,11 @@ namespace NntpApp.nntp.video {
 	/// be played straight from the archive while it is still downloading.
 	/// </summary>
 	public static class RarExtracter {
-		/// <summary>One block per stored, unencrypted file: where its data lies in the archive.</summary>
+		/// <summary>One block per stored, unencrypted file the player can play: where its data lies in the archive.</summary>
 		public static List<FileBlock> ExtractBlocks(string file) {
 			List<FileBlock> blocks = new List<FileBlock>();
 			foreach (RARFileInfo e in List(file)) {
-				if (e.IsDirectory || !e.IsStored || e.IsEncrypted || e.DataLength <= 0) continue;
+				if (e.IsDirectory || !e.IsStored || e.IsEncrypted || e.DataLength <= 0 || !Player.CanPlayFile(e.FileName)) continue;
 				FileBlock b = new FileBlock();
 				b.Filename = e.FileName;
 				b.Offset = e.DataOffset;

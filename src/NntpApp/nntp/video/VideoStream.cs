@@ -8,7 +8,7 @@ namespace NntpApp.nntp.video
 {
 	/// <summary>
 	/// Serves the open playlist to the player as one stream: the video data of each volume
-	/// (FileBlock.ExtractBlocks: the stored files of a RAR volume, or a whole plain file) one after
+	/// (FileBlock.ExtractBlocks: the stored playable files of a RAR volume, or a whole plain file) one after
 	/// the other. When every volume is on disk, the length is known and byte ranges are answered
 	/// (206, Content-Range), so the player can seek; else the stream is sent from the start and
 	/// waits at a volume that is still downloading until it is there. OpenItem makes the running
