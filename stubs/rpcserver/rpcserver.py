@@ -77,7 +77,8 @@ IMAGE_EXT = (".jpg", ".jpeg", ".png", ".gif", ".bmp")
 AUDIO_EXT = (".mp3", ".flac", ".ogg", ".wav", ".m4a", ".wma")
 VIDEO_EXT = (".avi", ".mkv", ".mp4", ".mpg", ".mpeg", ".wmv")
 ARCHIVE_EXT = (".rar", ".zip", ".7z")
-# Server categories (ServerCategory codes) as the file types they hold; ALL holds every file.
+# Server categories (ServerCategory codes) as the file types they hold; ALL (the empty code) and a
+# code not listed (a watch's "other") hold every file.
 CATEGORY_EXT = {"ALL": None, "MOVIE": VIDEO_EXT, "MUSIC": AUDIO_EXT, "EROTIC": IMAGE_EXT,
                 "GAME": ARCHIVE_EXT + (".iso",), "APP": ARCHIVE_EXT + (".exe", ".iso"),
                 "BOOK": (".pdf", ".epub", ".txt", ".nfo")}

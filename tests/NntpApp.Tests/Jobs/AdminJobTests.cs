@@ -96,6 +96,34 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void ActionLogRenameItemsRestrictAndClearTheUser()
+		{
+			bool? denied = null, allowed = null;
+			JobsWindow.Run("admin", new string[0], main => {
+				string nickname = "renamer" + Guid.NewGuid().ToString("N").Substring(0, 8);
+				NntpApp.nntp.server.RpcClient rpc = NntpApp.nntp.server.RpcClient.Edit();
+				rpc.ChatBanUser(nickname, 0, "", false, true);
+				NntpApp.nntp.server.ActionLogForm form = new NntpApp.nntp.server.ActionLogForm();
+				form.Show();
+				try {
+					// the admin selects the entry of the ban and picks "Do not allow to rename", then "Allow to rename"
+					NntpApp.controls.TableActionLog table = (NntpApp.controls.TableActionLog)GroupsJob.Field(form, "table1");
+					NntpApp.nntp.server.ActionLog entry = null;
+					Assert.True(GroupsJob.WaitFor(() => (entry = table.Items.Find(a => a.Param1 == nickname)) != null));
+					table.SetSelection(new List<NntpApp.nntp.server.ActionLog> { entry });
+					((MenuItem)GroupsJob.Field(form, "menuItem4")).PerformClick();
+					denied = rpc.GetAccount("admin").AllowRenameGarnefens;
+					((MenuItem)GroupsJob.Field(form, "menuItem3")).PerformClick();
+					allowed = rpc.GetAccount("admin").AllowRenameGarnefens;
+				} finally {
+					rpc.Close();
+					form.Close();
+				}
+			});
+			Assert.Equal(new bool?[] { false, true }, new[] { denied, allowed });
+		}
+
+		[Fact]
 		public void MemberLogShowsTheEntriesOfTheService()
 		{
 			JobsWindow.Run("admin", new string[0], main => {

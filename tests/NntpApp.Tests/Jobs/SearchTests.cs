@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using NntpApp.nntp;
 using Xunit;
@@ -30,6 +31,42 @@ namespace NntpApp.Tests
 
 				tab.SetSearchThread("nothing" + word, null);
 				Assert.True(GroupsJob.WaitFor(() => noResults.Visible));
+			});
+		}
+
+		[Fact]
+		public void WatchFromAnAllSearchIsSavedAndFindsItsThread()
+		{
+			string word = "watch" + Guid.NewGuid().ToString("N").Substring(0, 12);
+			string title = "watch job " + word;
+			BackendServers.Post(title, "text");
+			Exception saving = null;
+			GroupsJob.Run(main => {
+				NntpApp.forms.SearchForm tab = (NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab();
+				NntpApp.nntp.server.ZalraDorSearchForm panel = GroupsJob.Find<NntpApp.nntp.server.ZalraDorSearchForm>(tab);
+				NntpApp.controls.TableGarnefen found = (NntpApp.controls.TableGarnefen)GroupsJob.Field(panel, "garnefenList");
+				tab.SetSearchThread(word, null);
+				Assert.True(GroupsJob.WaitFor(() => found.Items.Exists(t => t.Title == title)));
+				// the watch button opens the watch editor on the search over "All"; the user clicks OK
+				Timer ok = new Timer();
+				ok.Interval = 200;
+				ok.Tick += delegate {
+					NntpApp.nntp.watch.WatchEditForm form = Application.OpenForms.OfType<NntpApp.nntp.watch.WatchEditForm>().FirstOrDefault();
+					if (form == null) return;
+					ok.Stop();
+					try { ((Button)GroupsJob.Field(form, "bOK")).PerformClick(); } catch (Exception e) { saving = e; form.Close(); }
+				};
+				ok.Start();
+				panel.CreateNotification();
+				Assert.True(GroupsJob.WaitFor(() => !ok.Enabled && !Application.OpenForms.OfType<NntpApp.nntp.watch.WatchEditForm>().Any()));
+				NntpApp.nntp.watch.WatchCfgForm.Instance.Close();
+				Assert.Null(saving);
+				using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient()) {
+					NntpApp.nntp.watch.Watch watch = rpc.WatchList().Single(w => w.QueryStr == word);
+					Assert.Equal("other", watch.Category);
+					Assert.Contains(rpc.WatchResults(false, false), r => r.Watch.WatchID == watch.WatchID && r.Thread.Title == title);
+					rpc.WatchDelete(watch.WatchID);
+				}
 			});
 		}
 

@@ -1335,9 +1335,12 @@ namespace NntpApp.nntp.server
 			AdminCall("SetAccountUploadEnabled", login, enabled);
 		}
 
-		public void SetAllowRename(long userID, bool allow)
+		/// <summary>
+		/// The action log's rename items: restrict takes the user's right to rename away, false gives it back.
+		/// </summary>
+		public void SetAllowRename(long userID, bool restrict)
 		{
-			AdminCall("SetAccountAllowRename", userID.ToString(), allow);
+			AdminCall("SetAccountAllowRename", userID.ToString(), !restrict);
 		}
 
 		public List<ActionLog> GetLogEntries()

@@ -13,18 +13,20 @@ namespace NntpApp.nntp.server
 		#region Fields
 		private static readonly XResource resources = new XResource("ServerCategory");
 
-		public static readonly ServerCategory ALL = new ServerCategory("ALL");
+		// The search form stores a search over all (the empty code) on a watch as "other".
+		public static readonly ServerCategory ALL = new ServerCategory("");
 		public static readonly ServerCategory MOVIE = new ServerCategory("MOVIE");
 		public static readonly ServerCategory MUSIC = new ServerCategory("MUSIC");
 		public static readonly ServerCategory GAME = new ServerCategory("GAME");
 		public static readonly ServerCategory APP = new ServerCategory("APP");
 		public static readonly ServerCategory BOOK = new ServerCategory("BOOK");
 		public static readonly ServerCategory EROTIC = new ServerCategory("EROTIC");
+		public static readonly ServerCategory OTHER = new ServerCategory("other");
 
 		/// <summary>
 		/// The categories content belongs to.
 		/// </summary>
-		public static readonly List<ServerCategory> List = new List<ServerCategory>(new ServerCategory[] { MOVIE, MUSIC, GAME, APP, BOOK, EROTIC });
+		public static readonly List<ServerCategory> List = new List<ServerCategory>(new ServerCategory[] { MOVIE, MUSIC, GAME, APP, BOOK, EROTIC, OTHER });
 
 		/// <summary>
 		/// What a search can be limited to: all, then each category.
@@ -40,7 +42,7 @@ namespace NntpApp.nntp.server
 		}
 
 		public string Name {
-			get { return resources.Get(Code, Code); }
+			get { return resources.Get(Code == "" ? "ALL" : Code, Code); }
 		}
 
 		/// <summary>
