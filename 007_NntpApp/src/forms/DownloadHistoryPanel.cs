@@ -297,7 +297,8 @@ namespace NntpApp.forms
 
         void FileDeleted(String path)
         {
-            this.RemoveFromList(path);
+            // The join screen reports its output deleted, then downloaded: a file still there keeps its row.
+            if (!File.Exists(path)) this.RemoveFromList(path);
         }
 
         void RefreshTableInvoke()

@@ -200,8 +200,9 @@ public class DownloadFolderWatcher
       private void Created(string path) {
             try {
             if (IsIgnoredFile(path)) return;
-            // Only files are recorded; directories are skipped.
-            if (Directory.Exists(path)) return; // nothing to do
+            // Only files are recorded; directories, and files already gone again (renamed at
+            // once), are skipped: the watcher raises its events late and out of order.
+            if (!File.Exists(path)) return; // nothing to do
             
             lock(this) {
                 if (!seenFiles.Contains(path)) {
@@ -219,6 +220,8 @@ public class DownloadFolderWatcher
       private void Deleted(string path) {
             try {
             if (IsIgnoredFile(path)) return;
+            // A file written anew under the name (par2 repair) before this late event keeps its row.
+            if (File.Exists(path)) return;
             
             // This exact comparison relies on downloadFolder being the full path set by Init.
             if (path.Equals(downloadFolder)) {

@@ -170,6 +170,8 @@ namespace NntpApp.par {
 					byName[name] = d;
 					list.Add(d);
 				}
+				// the size on disk, -1 (unknown) for a file that is not there
+				d.FileLength = File.Exists(d.FilePath) ? new FileInfo(d.FilePath).Length : -1;
 				string state = m.Groups[2].Value;
 				if (state == "found") {
 					d.Status = FileStatus.Complete;

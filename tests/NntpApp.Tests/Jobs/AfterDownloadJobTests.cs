@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -63,6 +64,51 @@ namespace NntpApp.Tests
 
 					Assert.Contains("NfoViewer", JobsWindow.Open(delegate {
 						AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "release.nfo"), false, null, null); }));
+				} catch (Exception e) {
+					error = e;
+				}
+			});
+			Directory.Delete(folder, true);
+			if (error != null) throw error;
+		}
+
+		/// <summary>
+		/// The Files list holds the files in the download folder (issue 22.1): none for a download's
+		/// .incomplete file renamed at once, and the files that the repair and the join screen write.
+		/// </summary>
+		[Fact]
+		public void FilesListHoldsWhatIsInTheDownloadFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "afterdl-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Exception error = null;
+			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {
+				try {
+					AppConfig.Instance.SetDownloadFolder(folder);
+					JobsWindow.Open(delegate { AppCommandsWindows.Instance.OpenDownloadHistoryTab(); });
+					// written as downloads are, then a set with parts damaged and one .incomplete
+					string[] parts = { "a.bin", "b.bin", "c.bin", "d.bin" };
+					foreach (string name in parts.Concat(new[] { "split.dat.001", "split.dat.002" }).Concat(Enumerable.Range(0, 10).Select(i => i + ".txt"))) {
+						File.WriteAllText(Path.Combine(folder, name + ".incomplete"), name);
+						File.Move(Path.Combine(folder, name + ".incomplete"), Path.Combine(folder, name));
+					}
+					Process.Start(new ProcessStartInfo("par2", "create -qq -r100 -s4 set.par2 " + string.Join(" ", parts)) { UseShellExecute = false, WorkingDirectory = folder }).WaitForExit();
+					foreach (string name in new[] { "a.bin", "c.bin", "d.bin" }) File.WriteAllText(Path.Combine(folder, name), "x.bin");
+					File.Move(Path.Combine(folder, "b.bin"), Path.Combine(folder, "b.bin.incomplete"));
+
+					AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "set.par2"), false, null, null);
+					Button repair = null;
+					Assert.True(WaitFor(() => (repair = Field<Button>(FindForm<NntpApp.par.Par2RepairForm>(), "buttonRepair")) != null && repair.Enabled), "repair offered");
+					repair.PerformClick();
+					Assert.True(WaitFor(() => parts.All(n => File.Exists(Path.Combine(folder, n)) && File.ReadAllText(Path.Combine(folder, n)) == n)), "repaired");
+					FindForm<NntpApp.par.Par2RepairForm>().Close();
+					AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "split.dat.001"), false, null, null);
+					Field<Button>(FindForm<NntpApp.nntp.rar.JoinFilesForm>(), "buttonOK").PerformClick();
+					Assert.True(WaitFor(() => FindForm<NntpApp.nntp.rar.JoinFilesForm>() == null && File.Exists(Path.Combine(folder, "split.dat"))), "joined");
+
+					Func<string> listed = () => string.Join(" ", DownloadHistory.Instance.GetAllFiles(false).Where(f => f.StartsWith(folder)).OrderBy(f => f));
+					Func<string> onDisk = () => string.Join(" ", Directory.GetFiles(folder).OrderBy(f => f));
+					Assert.True(WaitFor(() => listed() == onDisk()), listed() + " / " + onDisk());
 				} catch (Exception e) {
 					error = e;
 				}

@@ -116,5 +116,20 @@ namespace NntpApp.Tests
 			repair.Repair();
 			Assert.Equal(FileStatus.Complete, Assert.Single(first).Status);
 		}
+
+		/// <summary>Each file carries its size, unknown (-1) while it is not there (issue 22.2).</summary>
+		[Fact]
+		public void ReportedFilesCarryTheirSize()
+		{
+			CreatePar2(10);
+			File.Move(Path.Combine(folder, "data.bin"), Path.Combine(folder, "data.bin.incomplete"));
+			Par2Repair repair = new Par2Repair(Path.Combine(folder, "data.par2"));
+			List<FileDescription> files = null;
+			repair.StatusChanged += delegate(RepairStatus status, long needed, List<FileDescription> descs, long found) { files = descs; };
+			repair.InitialScan();
+			Assert.Equal(-1, Assert.Single(files).FileLength);
+			repair.Repair();
+			Assert.Equal(data.Length, Assert.Single(files).FileLength);
+		}
 	}
 }
