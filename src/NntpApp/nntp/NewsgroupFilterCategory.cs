@@ -51,5 +51,20 @@ namespace NntpApp.nntp
 		{
 			return name ?? category.Name;
 		}
+
+		/// <summary>
+		/// The same category: tables find a category's filter made anew (the upload wizard's
+		/// choice) by equality.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			NewsgroupFilterCategory other = obj as NewsgroupFilterCategory;
+			return other != null && other.category.ID == category.ID;
+		}
+
+		public override int GetHashCode()
+		{
+			return category.ID;
+		}
 	}
 }

@@ -116,6 +116,38 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void WizardSelectsTheCategoryAndGroupOfTheEditedAndOfTheLastUpload()
+		{
+			GroupsJob.Run(delegate(ZalraDor.forms.ZalraDorForm main) {
+				SetMode("upload");
+				Upload edited = new Upload();
+				edited.CategoryID = NntpApp.nntp.server.PresetGroupCategory.BinaryVideo.ID;
+				edited.Newsgroup = BackendServers.Group;
+				// an upload edited, then a new upload, which starts from the choice kept in the first
+				foreach (Upload upload in new Upload[] { edited, null }) {
+					ZalraDor.upload.NewUploadForm wizard = new ZalraDor.upload.NewUploadForm(upload, "upload " + Guid.NewGuid().ToString("N"), "http://hoster.example/files/1/x.rar", false);
+					wizard.Show();
+					try {
+						Button next = Field<Button>(wizard, "nextButton");
+						Assert.True(WaitFor(() => next.Enabled));
+						next.PerformClick();
+						Control panel2 = Field<Control>(wizard, "currentPanel");
+						NntpApp.controls.TableNewsgroupFilter categories = Field<NntpApp.controls.TableNewsgroupFilter>(panel2, "categories");
+						NntpApp.controls.TableNewsgroup groups = Field<NntpApp.controls.TableNewsgroup>(panel2, "groups");
+						Assert.Equal(edited.CategoryID, ((NewsgroupFilterCategory)categories.GetSelectedItem())?.CategoryID);
+						Assert.Equal(BackendServers.Group, groups.GetSelectedItem()?.Name);
+						// the user keeps them: a click on the category, then on the group
+						Call(panel2, "categories_SelectionChanged", categories.GetSelectedItems());
+						groups.SetSelectedIndex(groups.Items.FindIndex(g => g.Name == BackendServers.Group));
+						Call(panel2, "groups_SelectionChanged", groups.GetSelectedItems());
+					} finally {
+						wizard.Close();
+					}
+				}
+			});
+		}
+
+		[Fact]
 		public void EditLinksGivesTheUploadItsLinks()
 		{
 			JobsWindow.Run("tester", new string[0], delegate(ZalraDor.forms.ZalraDorForm main) {

@@ -488,6 +488,10 @@ namespace NntpApp.forms {
 			lblSubgroup.Visible = true;
 
 			lastSelected = n;
+			// Mono lays out no hidden control and takes its anchors anew from its bounds each time
+			// this panel is shown: the view, hidden while the page was sized, gets the page's size here
+			fpTabSwitch.Width = ClientRectangle.Width - fpTabSwitch.Left - 3;
+			fpTabSwitch.Height = ClientRectangle.Height - fpTabSwitch.Top - 10;
 			fpTabSwitch.Visible = true;
 
 			fpTabSwitch.Open(n);
