@@ -240,6 +240,28 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
+		/// A group clicked on the Newsgroups page opens its view over the page's width and height,
+		/// as its anchors say, though the page was sized while the view was hidden.
+		/// </summary>
+		[Fact]
+		public void GroupClickedOnTheNewsgroupsPageFillsThePage()
+		{
+			Rectangle page = Rectangle.Empty, view = Rectangle.Empty;
+			GroupsJob.Run(main => {
+				((ZalraDor.nntp.AppCommandsWindowsZalraDor)AppCommandsWindows.Instance).OpenGroupListTab();
+				NntpApp.forms.GroupListPanel list = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(list);
+				list.GetType().GetMethod("onClickItem", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(list, new object[] { NewsgroupList.AllGroups.Find(BackendServers.Group), 0, "" });
+				Assert.True(GroupsJob.WaitFor(() => new[] { "initThumbs", "initThreads", "initThreads2", "initFiles", "initArticles" }.Any(f => (bool)GroupsJob.Field(content, f))));
+				page = list.ClientRectangle;
+				view = content.Bounds;
+			});
+			// the designer's margins: 3 px on the right, 10 px at the bottom
+			Assert.Equal(new Point(page.Right - 3, page.Bottom - 10), new Point(view.Right, view.Bottom));
+		}
+
+		/// <summary>
 		/// In the category dialog, a click on a group's "select" column assigns it to the category
 		/// and a second click takes it out again; the column draws a box, ticked for an assigned
 		/// group.

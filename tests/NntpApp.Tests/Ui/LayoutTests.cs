@@ -103,25 +103,5 @@ namespace NntpApp.Tests
 			Assert.Equal(new Rectangle(20, 6, 20, 10), b.Bounds);
 		}
 
-		/// <summary>
-		/// A group clicked on the Newsgroups page opens its view over the page's width and height,
-		/// as its anchors say, though the page was sized while the view was hidden.
-		/// </summary>
-		[Fact]
-		public void GroupClickedOnTheNewsgroupsPageFillsThePage()
-		{
-			Rectangle page = Rectangle.Empty, view = Rectangle.Empty;
-			JobsWindow.Run("tester", new string[0], main => {
-				((ZalraDor.nntp.AppCommandsWindowsZalraDor)NntpApp.nntp.AppCommandsWindows.Instance).OpenGroupListTab();
-				GroupListPanel list = GroupsJob.Find<GroupListPanel>(main);
-				list.GetType().GetMethod("onClickItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-					.Invoke(list, new object[] { new NntpApp.nntp.Newsgroup(BackendServers.Group), 0, "" });
-				Application.DoEvents();
-				page = list.ClientRectangle;
-				view = GroupsJob.Find<GroupContentSwitchPanel>(list).Bounds;
-			});
-			// the designer's margins: 3 px on the right, 10 px at the bottom
-			Assert.Equal(new Point(page.Right - 3, page.Bottom - 10), new Point(view.Right, view.Bottom));
-		}
 	}
 }
