@@ -679,7 +679,9 @@ namespace NntpApp.forms
 		private void ThreadList_Layout(object sender, EventArgs e)
 		{
 			// Controls are hidden when the narrowed panel would push them over the toolbar or past
-			// the left edge.
+			// the left edge. Mono moves no hidden control by its anchors: a hidden "only files" is
+			// put back beside "only new" first.
+			if (!chkOnlyFiles.Visible) chkOnlyFiles.Left = chkOnlyNew.Left - 4 - chkOnlyFiles.Width;
 			chkOnlyFiles.Visible = toolbar.Right < chkOnlyFiles.Left;
 			chkOnlyNew.Visible = toolbar.Right < chkOnlyNew.Left;
 			label1.Visible = (label1.Left > 0);

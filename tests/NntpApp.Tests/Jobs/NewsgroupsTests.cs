@@ -247,6 +247,7 @@ namespace NntpApp.Tests
 		public void GroupClickedOnTheNewsgroupsPageFillsThePage()
 		{
 			Rectangle page = Rectangle.Empty, view = Rectangle.Empty;
+			bool onlyFilesShown = false;
 			GroupsJob.Run(main => {
 				((ZalraDor.nntp.AppCommandsWindowsZalraDor)AppCommandsWindows.Instance).OpenGroupListTab();
 				NntpApp.forms.GroupListPanel list = GroupsJob.Find<NntpApp.forms.GroupListPanel>(main);
@@ -256,9 +257,18 @@ namespace NntpApp.Tests
 				Assert.True(GroupsJob.WaitFor(() => new[] { "initThumbs", "initThreads", "initThreads2", "initFiles", "initArticles" }.Any(f => (bool)GroupsJob.Field(content, f))));
 				page = list.ClientRectangle;
 				view = content.Bounds;
+				// its Articles tab in a wider window has room for "only files" beside the toolbar
+				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+				CheckBox onlyFiles = (CheckBox)GroupsJob.Field(GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content), "chkOnlyFiles");
+				Application.DoEvents();
+				Size size = main.Size;
+				main.Width = 1270;
+				onlyFilesShown = GroupsJob.WaitFor(() => onlyFiles.Visible);
+				main.Size = size;
 			});
 			// the designer's margins: 3 px on the right, 10 px at the bottom
 			Assert.Equal(new Point(page.Right - 3, page.Bottom - 10), new Point(view.Right, view.Bottom));
+			Assert.True(onlyFilesShown, "only files hidden");
 		}
 
 		/// <summary>
