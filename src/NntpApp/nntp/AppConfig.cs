@@ -69,7 +69,7 @@ namespace NntpApp.nntp {
 		}
 
 		/// <summary>
-		/// Writes the settings to the configuration folder.
+		/// Writes the settings to the configuration folder; the open screens then take them up.
 		/// </summary>
 		public void Save() {
 			try {
@@ -80,6 +80,7 @@ namespace NntpApp.nntp {
 			} catch (Exception ex) {
 				AppLog.Log("AppConfig.Save", ex);
 			}
+			AppEvents.FireConfigChanged();
 		}
 
 		private static string GetFile() {

@@ -38,19 +38,21 @@ namespace NntpApp.nntp {
 			}
 		}
 
-		/// <summary>Adds threads to the group, replacing those with the same ID.</summary>
-		internal void AddThreads(string groupName, List<Garnefen> threads) {
+		/// <summary>Adds threads to the group, replacing those with the same ID; the number of new ones.</summary>
+		internal int AddThreads(string groupName, List<Garnefen> threads) {
 			lock (groups) {
 				List<Garnefen> list;
 				if (!groups.TryGetValue(groupName, out list)) {
 					list = new List<Garnefen>();
 					groups[groupName] = list;
 				}
+				int count = list.Count;
 				foreach (Garnefen t in threads) {
 					int i = list.FindIndex(delegate(Garnefen o) { return o.GarnefenID == t.GarnefenID; });
 					if (i >= 0) list[i] = t;
 					else list.Add(t);
 				}
+				return list.Count - count;
 			}
 		}
 

@@ -8,7 +8,8 @@ namespace NntpApp.nntp {
 	/// <summary>
 	/// Loads the threads of newsgroups from the provider's index into the SpoolFile, one page
 	/// of PageSize threads at a time, newest first, on a thread per group: the first page when
-	/// a group is opened (INIT), the next page (MISSING) or all of them (FILL) when asked. The
+	/// a group is opened (INIT), those posted since it was loaded (MISSING: on while a page holds
+	/// only threads not loaded yet) or all of them (FILL) when asked. The
 	/// update of a group can be canceled; HeaderDownloadChanged tells of every change.
 	/// </summary>
 	public static class SpoolMaintenance {
@@ -56,17 +57,19 @@ namespace NntpApp.nntp {
 		private static void Run(string group, HeaderUpdateCommand cmd) {
 			try {
 				using (RpcClient client = new RpcClient(RpcClient.ServerType.Group)) {
-					int offset = cmd == HeaderUpdateCommand.INIT ? 0 : SpoolFile.Instance.CountThreads(group);
+					// the offset counts from the newest thread, so every update starts there
+					int offset = 0;
 					while (true) {
 						RpcClient.GroupThreadsResult page = client.GetGroupThreads(group, "end", offset, PageSize, true);
-						SpoolFile.Instance.AddThreads(group, page.Threads);
+						int added = SpoolFile.Instance.AddThreads(group, page.Threads);
 						// the thread lists of the group show the threads loaded now
 						AppEvents.FireThreadUpdated(null);
 						AppEvents.FireHeaderDownloadChanged();
 						offset += page.Threads.Count;
 						bool stop;
 						lock (running) stop = canceled[group];
-						if (stop || cmd != HeaderUpdateCommand.FILL || page.Threads.Count == 0 || offset >= page.NumThreads) break;
+						if (stop || cmd == HeaderUpdateCommand.INIT || (cmd == HeaderUpdateCommand.MISSING && added < page.Threads.Count)
+							|| page.Threads.Count == 0 || offset >= page.NumThreads) break;
 					}
 				}
 			} catch (Exception ex) {

@@ -131,6 +131,38 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
+		/// With the group's tab open, a thread posted then comes in with "New headers", and one
+		/// posted after it with "All headers"; the open thread lists show each.
+		/// </summary>
+		[Fact]
+		public void ThreadsPostedWhileTheGroupIsOpenComeInWithNewAndAllHeaders()
+		{
+			string title = "headers job " + Guid.NewGuid().ToString("N");
+			BackendServers.Post(title, "text");
+			GroupsJob.Run(main => {
+				GroupsJob.OpenGroupThread(main, title);
+				NntpApp.forms.GroupContentSwitchPanel content = GroupsJob.Find<NntpApp.forms.GroupContentSwitchPanel>(GroupsJob.Find<NntpApp.forms.NewsgroupTab>(main));
+				NntpApp.forms.ThreadListPanel articles = GroupsJob.Find<NntpApp.forms.ThreadListPanel>(content);
+				((TabControl)GroupsJob.Field(content, "tabControl")).SelectedTab = (TabPage)GroupsJob.Field(content, "tabArticles");
+				Assert.True(GroupsJob.WaitFor(() => (string)GroupsJob.Field(articles, "groupName") == BackendServers.Group));
+				((CheckBox)GroupsJob.Field(articles, "chkOnlyFiles")).Checked = false;
+				NntpApp.controls.Table<Garnefen> table = (NntpApp.controls.Table<Garnefen>)GroupsJob.Field(articles, "table");
+				foreach (string button in new[] { "bMoreHeaders", "bAllHeaders" }) {
+					Assert.True(GroupsJob.WaitFor(() => SpoolMaintenance.GetCurrentUpdateTask(BackendServers.Group) == HeaderUpdateCommand.IDLE));
+					string posted = button + " " + Guid.NewGuid().ToString("N");
+					BackendServers.Post(posted, "text");
+					Assert.True(GroupsJob.WaitFor(() => {
+						using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient(NntpApp.nntp.server.RpcClient.ServerType.Local))
+							return rpc.GetGroupThreads(BackendServers.Group, "end", 0, 20, true).Threads.Exists(t => t.Title == posted);
+					}));
+					NntpApp.controls.XToolbarItem item = (NntpApp.controls.XToolbarItem)GroupsJob.Field(articles, button);
+					item.Click(item, EventArgs.Empty);
+					Assert.True(GroupsJob.WaitFor(() => table.Items.Exists(t => t.Title == posted)), button + ": not in the thread list");
+				}
+			});
+		}
+
+		/// <summary>
 		/// In the Newsgroups tab, the user goes from the test group on its Articles tab (its last)
 		/// to a group with only the Articles tab (an empty group), then to the test group as a group
 		/// list counts it that was downloaded before its posts (only the Articles tab, the user's

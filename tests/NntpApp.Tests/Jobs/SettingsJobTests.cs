@@ -42,6 +42,58 @@ namespace NntpApp.Tests
 			Assert.Equal(new[] { "WatchCfgForm" }, watch);
 		}
 
+		/// <summary>
+		/// Settings opens on the page its caller names: the toolbar's Settings on the account
+		/// page, the links to the account, download, nickname and speed limit settings on theirs.
+		/// </summary>
+		[Fact]
+		public void SettingsOpenOnThePageTheirCallerNames()
+		{
+			Dictionary<string, string> pages = new Dictionary<string, string>();
+			JobsWindow.Run("tester", new string[0], main => {
+				foreach (string view in new[] { "cfg", "cfg_account", "cfg_download", "cfg_nickname", "cfg_speedlimit" }) {
+					AppCommandsWindows.Instance.OpenLink(main, "zalrador://?v=" + view, false, null);
+					ConfigForm form = null;
+					Assert.True(GroupsJob.WaitFor(() => (form = Application.OpenForms.OfType<ConfigForm>().FirstOrDefault()) != null), view + " opened no settings");
+					object page = Field(form, "currentTab");
+					pages[view] = page == null ? "none" : page.GetType().Name;
+					form.Close();
+				}
+			});
+			Assert.Equal(new[] { "ConfigTabServer", "ConfigTabServer", "ConfigTabDownload", "ConfigTabChat", "ConfigTabDownload" },
+				new[] { pages["cfg"], pages["cfg_account"], pages["cfg_download"], pages["cfg_nickname"], pages["cfg_speedlimit"] });
+		}
+
+		/// <summary>
+		/// The adult filter switched off on the Application page (the account password given) and
+		/// saved with OK gives the Search tab that is open its Pictures page.
+		/// </summary>
+		[Fact]
+		public void FilterSavedWithOkReachesTheOpenSearchTab()
+		{
+			bool before = true, after = false;
+			JobsWindow.Run("tester", new string[0], main => {
+				AppConfig.Instance.SetFilterErotic(true);
+				NntpApp.forms.SearchForm search = (NntpApp.forms.SearchForm)AppCommandsWindows.Instance.OpenSearchTab();
+				TabControl tabs = (TabControl)Field(search, "tabs");
+				TabPage pictures = (TabPage)Field(search, "tabImageSearch");
+				before = tabs.TabPages.Contains(pictures);
+				ConfigForm form = AppSpecific.Instance.CreateConfigForm();
+				form.Show();
+				NntpApp.controls.XToolbarItem item = ((NntpApp.util.Map<ConfigTabID, NntpApp.controls.XToolbarItem>)Field(form, "tabIDToToolbarItem"))[ConfigTabID.tabMisc];
+				item.Click(item, EventArgs.Empty);
+				OnForm<NntpApp.forms.FSKPasswordForm>(f => {
+					f.Controls["textBoxPassword"].Text = "secret";
+					((Button)f.Controls["buttonOK"]).PerformClick();
+				});
+				((CheckBox)Field(GroupsJob.Find<ZalraDor.config.ConfigTabApplication>(form), "chbFilterErotic")).Checked = false;
+				((Button)Field(form, "buttonOK")).PerformClick();
+				after = GroupsJob.WaitFor(() => tabs.TabPages.Contains(pictures));
+			});
+			Assert.False(before);
+			Assert.True(after, "the open Search tab has no Pictures page");
+		}
+
 		/// <summary>A watch added in the watch settings is stored with the service and listed.</summary>
 		[Fact]
 		public void WatchAddedInTheWatchSettingsIsStored()
@@ -182,7 +234,9 @@ namespace NntpApp.Tests
 
 		private static object Field(object o, string name)
 		{
-			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+			Type type = o.GetType();
+			while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null) type = type.BaseType;
+			return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 	}
 }
