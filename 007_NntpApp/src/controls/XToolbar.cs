@@ -483,6 +483,7 @@ namespace NntpApp.controls
 								ill.LinkBehavior = (Item.Style == XToolbarStyle.Link) ? System.Windows.Forms.LinkBehavior.HoverUnderline : System.Windows.Forms.LinkBehavior.NeverUnderline;
 								ill.Visible = Item.Visible;
 								ill.Enabled = Item.Enabled;
+								ill.Checked = Item.Checked;
 								switch (Item.Style)
 								{
 									case XToolbarStyle.ImageLeft:

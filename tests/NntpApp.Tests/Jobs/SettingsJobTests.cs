@@ -43,8 +43,9 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// Settings opens on the page its caller names: the toolbar's Settings on the account
-		/// page, the links to the account, download, nickname and speed limit settings on theirs.
+		/// Settings opens on the page its caller names, marked in its toolbar: the toolbar's Settings
+		/// on the account page, the links to the account, download, nickname and speed limit
+		/// settings on theirs.
 		/// </summary>
 		[Fact]
 		public void SettingsOpenOnThePageTheirCallerNames()
@@ -55,8 +56,9 @@ namespace NntpApp.Tests
 					AppCommandsWindows.Instance.OpenLink(main, "zalrador://?v=" + view, false, null);
 					ConfigForm form = null;
 					Assert.True(GroupsJob.WaitFor(() => (form = Application.OpenForms.OfType<ConfigForm>().FirstOrDefault()) != null), view + " opened no settings");
-					object page = Field(form, "currentTab");
-					pages[view] = page == null ? "none" : page.GetType().Name;
+					ConfigTab page = (ConfigTab)Field(form, "currentTab");
+					NntpApp.util.Map<ConfigTabID, NntpApp.controls.XToolbarItem> items = (NntpApp.util.Map<ConfigTabID, NntpApp.controls.XToolbarItem>)Field(form, "tabIDToToolbarItem");
+					pages[view] = page == null ? "none" : page.GetType().Name + (((ImageLinkLabel)items[page.TabID].Control).Checked ? "" : " not marked");
 					form.Close();
 				}
 			});
