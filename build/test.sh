@@ -42,6 +42,7 @@ for c in $classes; do
 	[ "$r" -eq 0 ] && [ "$f" -eq 0 ] && [ "$e" -eq 0 ] || rc=1
 done
 rm -f build/test.class.log
-grep -E "\[FAIL\]|no result" build/test.log
+# each failure with the first lines of its message
+grep -E -A3 "\[FAIL\]|no result" build/test.log | cut -c1-400
 echo "$((total - failed)) passed, $failed failed"
 [ "$rc" -eq 0 ] && [ "$total" -gt 0 ]

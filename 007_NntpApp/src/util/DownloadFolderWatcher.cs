@@ -200,11 +200,12 @@ public class DownloadFolderWatcher
       private void Created(string path) {
             try {
             if (IsIgnoredFile(path)) return;
+            lock(this) {
             // Only files are recorded; directories, and files already gone again (renamed at
-            // once), are skipped: the watcher raises its events late and out of order.
+            // once), are skipped: the watcher raises its events late, out of order and on
+            // several threads, so the file is looked at under the lock the deletion takes too.
             if (!File.Exists(path)) return; // nothing to do
             
-            lock(this) {
                 if (!seenFiles.Contains(path)) {
                     seenFiles.Add(path);
                     DownloadHistory.Instance.AddFile(FixLowerUppercase(path));
@@ -220,6 +221,7 @@ public class DownloadFolderWatcher
       private void Deleted(string path) {
             try {
             if (IsIgnoredFile(path)) return;
+            lock(this) {
             // A file written anew under the name (par2 repair) before this late event keeps its row.
             if (File.Exists(path)) return;
             
@@ -231,7 +233,6 @@ public class DownloadFolderWatcher
                   return;
             }
             
-            lock(this) {
                 seenFiles.Remove(path);
 
                 // erase all files beneath this path
