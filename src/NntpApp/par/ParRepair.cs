@@ -35,6 +35,8 @@ namespace NntpApp.par {
 		private const string Par2Program = "par2";
 
 		private static readonly Regex targetRegex = new Regex("Target: \"(.+?)\" - (found|missing|damaged\\. Found (\\d+) of (\\d+) data blocks)\\.");
+		// a set's file that holds none of its blocks (cut short or overwritten): damaged, 0 found
+		private static readonly Regex noDataRegex = new Regex("File: \"(.+?)\" - (no data found)\\.");
 		private static readonly Regex matchRegex = new Regex("File: \"(.+?)\" - is a match for \"(.+?)\"\\.");
 		private static readonly Regex foundFromRegex = new Regex("File: \"(.+?)\" - found (\\d+) of (\\d+) data blocks from \"(.+?)\"\\.");
 		private static readonly Regex blockSizeRegex = new Regex("The block size used was (\\d+) bytes\\.");
@@ -159,7 +161,13 @@ namespace NntpApp.par {
 		/// <summary>Reads the state of every file and of the set from par2's output.</summary>
 		private void Report(string output, RepairStatus? forced) {
 			string folder = Path.GetDirectoryName(Path.GetFullPath(parFile));
-			foreach (Match m in targetRegex.Matches(output)) {
+			// the set's own files are those checked before the extra files
+			int extra = output.IndexOf("Scanning extra files:");
+			List<Match> targets = new List<Match>();
+			foreach (Match m in targetRegex.Matches(output)) targets.Add(m);
+			foreach (Match m in noDataRegex.Matches(extra < 0 ? output : output.Substring(0, extra))) targets.Add(m);
+			targets.Sort((a, b) => a.Index - b.Index);
+			foreach (Match m in targets) {
 				string name = m.Groups[1].Value;
 				FileDescription d = byName[name];
 				if (d == null) {
@@ -180,8 +188,8 @@ namespace NntpApp.par {
 					d.Status = FileStatus.Missing;
 				} else {
 					d.Status = FileStatus.Incomplete;
-					d.NumFoundSlices = int.Parse(m.Groups[3].Value);
-					d.NumSlices = int.Parse(m.Groups[4].Value);
+					d.NumFoundSlices = m.Groups[3].Success ? int.Parse(m.Groups[3].Value) : 0;
+					d.NumSlices = m.Groups[4].Success ? int.Parse(m.Groups[4].Value) : 0;
 					d.AddFoundFile(d.FilePath);
 				}
 			}

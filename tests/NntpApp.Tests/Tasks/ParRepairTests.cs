@@ -28,9 +28,9 @@ namespace NntpApp.Tests
 			Directory.Delete(folder, true);
 		}
 
-		private void CreatePar2(int redundancyPercent)
+		private void CreatePar2(int redundancyPercent, string options = "")
 		{
-			Process p = Process.Start(new ProcessStartInfo("par2", "create -q -r" + redundancyPercent + " data.par2 data.bin") {
+			Process p = Process.Start(new ProcessStartInfo("par2", "create -q -r" + redundancyPercent + options + " data.par2 data.bin") {
 				UseShellExecute = false, WorkingDirectory = folder, RedirectStandardOutput = true });
 			p.StandardOutput.ReadToEnd();
 			p.WaitForExit();
@@ -64,6 +64,27 @@ namespace NntpApp.Tests
 
 			repair.Repair();
 			Assert.Equal(RepairStatus.Repaired, states[1]);
+			Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "data.bin")));
+		}
+
+		/// <summary>A file of the set that holds none of its blocks is damaged, and its repair offered.</summary>
+		[Fact]
+		public void FileWithNoneOfItsDataIsRepaired()
+		{
+			CreatePar2(100, " -b20");
+			File.WriteAllText(Path.Combine(folder, "data.bin"), "x");
+			Par2Repair repair = new Par2Repair(Path.Combine(folder, "data.par2"));
+			RepairStatus state = RepairStatus.NeedMoreInfo;
+			List<FileDescription> files = null;
+			repair.StatusChanged += delegate(RepairStatus status, long needed, List<FileDescription> descs, long found) {
+				state = status;
+				files = descs;
+			};
+			repair.InitialScan();
+			Assert.Equal(RepairStatus.CanRepair, state);
+			Assert.Equal(FileStatus.Incomplete, Assert.Single(files).Status);
+			repair.Repair();
+			Assert.Equal(FileStatus.Complete, Assert.Single(files).Status);
 			Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "data.bin")));
 		}
 
