@@ -343,7 +343,7 @@ namespace NntpApp.config {
 		}
 		//-----------------------------------------------------------------------------
 		private void SwitchTo(ConfigTarget target) {
-			// Targets not listed here leave the current page unchanged.
+			// Targets not listed here leave the current page of an open dialog unchanged.
 			if (target == ConfigTarget.ConfigAccount || target == ConfigTarget.LoginAccount) {
 				ConfigTab tab = configTabs[ConfigTabID.tabAccount];
 				// The target is set before opening so that the account page's CfgLoad and
@@ -360,6 +360,9 @@ namespace NntpApp.config {
 				OpenTab(tab);
 			} else if (target == ConfigTarget.ConfigWeb) {
 				OpenTab(configTabs[ConfigTabID.tabWeb]);
+			} else if (currentTab == null) {
+				// A new dialog opens on the account page.
+				OpenTab(configTabs[ConfigTabID.tabAccount]);
 			}
 		}
 		//-----------------------------------------------------------------------------

@@ -45,15 +45,22 @@ namespace NntpApp.Tests
 		/// <summary>
 		/// Settings opens on the page its caller names, marked in its toolbar: the toolbar's Settings
 		/// on the account page, the links to the account, download, nickname and speed limit
-		/// settings on theirs.
+		/// settings on theirs, the Files and comment tabs' targets on the download and chat pages.
+		/// A target with no page of its own opens a new dialog on the account page and leaves an
+		/// open dialog's page as it is.
 		/// </summary>
 		[Fact]
 		public void SettingsOpenOnThePageTheirCallerNames()
 		{
 			Dictionary<string, string> pages = new Dictionary<string, string>();
 			JobsWindow.Run("tester", new string[0], main => {
-				foreach (string view in new[] { "cfg", "cfg_account", "cfg_download", "cfg_nickname", "cfg_speedlimit" }) {
-					AppCommandsWindows.Instance.OpenLink(main, "zalrador://?v=" + view, false, null);
+				foreach (string view in new[] { "cfg", "cfg_account", "cfg_download", "cfg_nickname", "cfg_speedlimit", "History", "Comments", "Window", "cfg_download+Window" }) {
+					foreach (string step in view.Split('+')) {
+						if (step.StartsWith("cfg"))
+							AppCommandsWindows.Instance.OpenLink(main, "zalrador://?v=" + step, false, null);
+						else
+							AppCommandsWindows.Instance.ShowConfigForm((ConfigTarget)Enum.Parse(typeof(ConfigTarget), step));
+					}
 					ConfigForm form = null;
 					Assert.True(GroupsJob.WaitFor(() => (form = Application.OpenForms.OfType<ConfigForm>().FirstOrDefault()) != null), view + " opened no settings");
 					ConfigTab page = (ConfigTab)Field(form, "currentTab");
@@ -62,8 +69,8 @@ namespace NntpApp.Tests
 					form.Close();
 				}
 			});
-			Assert.Equal(new[] { "ConfigTabServer", "ConfigTabServer", "ConfigTabDownload", "ConfigTabChat", "ConfigTabDownload" },
-				new[] { pages["cfg"], pages["cfg_account"], pages["cfg_download"], pages["cfg_nickname"], pages["cfg_speedlimit"] });
+			Assert.Equal(new[] { "ConfigTabServer", "ConfigTabServer", "ConfigTabDownload", "ConfigTabChat", "ConfigTabDownload", "ConfigTabDownload", "ConfigTabChat", "ConfigTabServer", "ConfigTabDownload" },
+				new[] { pages["cfg"], pages["cfg_account"], pages["cfg_download"], pages["cfg_nickname"], pages["cfg_speedlimit"], pages["History"], pages["Comments"], pages["Window"], pages["cfg_download+Window"] });
 		}
 
 		/// <summary>
