@@ -99,6 +99,10 @@ namespace NntpApp.nntp.audio
 						else if(IsPaused(audio, true))				{ Continue(); return; }
 						else										ownStopThread = Stop(false);
 					}
+					else if(stopping)
+					{
+						ownStopThread = this.thread;
+					}
 
 					// Runs on the main thread only after any previous stop thread has finished, so
 					// the stop's clearing of currentAudio and of the status timer cannot overwrite
@@ -148,9 +152,9 @@ namespace NntpApp.nntp.audio
 		//call from MAIN thread
 		protected virtual Thread Stop(bool sendStatusEvents)
 		{
-			// A second stop while one is already running returns null, so callers that join the
-			// returned thread must allow for that.
-			if(stopping) return null;
+			// A second stop while one is already running returns the running stop thread, which
+			// may be null, so callers that join the returned thread must allow for that.
+			if(stopping) return this.thread;
 
 			lock(this)
 			{
@@ -176,6 +180,7 @@ namespace NntpApp.nntp.audio
 						stopping = false;
 					}
 				});
+				this.thread = thread;
 				thread.Start();
 				return thread;
 			}
