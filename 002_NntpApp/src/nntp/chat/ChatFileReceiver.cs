@@ -164,11 +164,11 @@ namespace NntpApp.nntp.chat
         AccPercent((int)((filepos*100)/info.Filesize));
        }
 
-       // The file is opened only on the first chunk, so an empty file never creates it; OpenWrite
-       // does not truncate a longer existing file.
+       // The file is opened only on the first chunk, so an empty file never creates it; a longer
+       // existing file is truncated.
        if (dstStream==null) 
        {
-        dstStream=File.OpenWrite(dstFile);
+        dstStream=new FileStream(dstFile,FileMode.Create,FileAccess.Write);
        }
 
        dstStream.Write(b,0,b.Length);
