@@ -19,8 +19,8 @@ namespace NntpApp.nntp {
 		/// never show it.
 		/// </summary>
 		public static bool IsSplashscreenDisabled() {
-			// Partner.Instance is used here before the null check on the next line.
-			if( Partner.Instance.IsCustomSplashscreen() )
+			// Partner.Instance may be absent; only a loaded partner can supply its own splash.
+			if( Partner.Instance != null && Partner.Instance.IsCustomSplashscreen() )
 				return false;
 
 			var appName = Partner.Instance == null ? null : Partner.Instance.GetAppName();
