@@ -71,9 +71,9 @@ namespace NntpApp.nntp.bookmark {
 
 					if( checkSucceed ) {
 						var bookmarksToRemove = new List<Bookmark>();
-						// Removes the bookmarks whose IDs come back in the exist set; IDs in
-						// notExist are left alone.
-						foreach( var id in exist ) {
+						// Removes the bookmarks whose IDs come back in the notExist set; IDs in
+						// exist are left alone.
+						foreach( var id in notExist ) {
 							var bookmark = idToBookmark[id];
 							if( bookmark != null )
 								bookmarksToRemove.Add( bookmark );
