@@ -107,6 +107,8 @@ namespace wxNntpApp.forms
             Control xFrame = windowOne.FindControl("catPanel");          
             Sizer xFrameSizer = new BoxSizer(Orientation.wxVERTICAL);
             xFrame.WxWidgetsControl.Sizer = xFrameSizer;
+            xFrameSizer.Add(xFrame.FindControl("newsgroupTabCategories", false).WxWidgetsControl,
+                1, SizerFlags.wxEXPAND, 0);
             // The category frame keeps its natural height; the table below takes all remaining
             // height.
             windowOneSizer.Add(xFrame.WxWidgetsControl, 0, SizerFlags.wxALIGN_TOP | SizerFlags.wxALL | SizerFlags.wxEXPAND, 0);
