@@ -138,7 +138,7 @@ namespace wxNntpApp.forms
 						col = 0;
 						row++;
 					}
-				} while (area != lastArea);
+				} while (area != Rectangle.Empty && area != lastArea);
 			}
 		}
 		
