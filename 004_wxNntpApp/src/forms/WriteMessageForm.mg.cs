@@ -27,7 +27,7 @@ namespace wxNntpApp.forms {
 			// Two columns with 5px vertical and 10px horizontal gaps. Column 1 holds the fields
 			// and is growable, so it widens with the form while the labels keep their natural
 			// width.
-			FlexGridSizer gridSizer = new FlexGridSizer(4, 2, 5, 10);
+			FlexGridSizer gridSizer = new FlexGridSizer(5, 2, 5, 10);
 			gridSizer.AddGrowableCol(1);
 			// username and email are at least 300px wide; -1 leaves the height at its default.
 			Control.Controls ["username"].WxWidgetsControl.MinSize = new System.Drawing.Size (300, -1);
