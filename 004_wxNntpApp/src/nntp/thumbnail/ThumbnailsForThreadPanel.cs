@@ -21,7 +21,6 @@ namespace wxNntpApp.nntp.thumbnail
 
 			wx.Sizer row2Sizer = new wx.BoxSizer( wx.Orientation.eHORIZONTAL );
 			row2Sizer.Add( Control.Controls[ "navigationButtons" ].WxWidgetsControl, 0, wx.SizerFlags.eRIGHT, 10 );
-			row2Sizer.Add( Control.Controls[ "thumbnailControl" ].WxWidgetsControl );
 			sizer.Add( row2Sizer, 0, wx.SizerFlags.eLEFT | wx.SizerFlags.eRIGHT | wx.SizerFlags.eTOP, 10 );
 
 			sizer.Add( Control.Controls[ "thumbnailControl" ].WxWidgetsControl, 1, wx.SizerFlags.eEXPAND | wx.SizerFlags.eALL, 10 );
