@@ -9,7 +9,7 @@ namespace wxNntpApp.nntp.upload
     /// Turns the panel into a row: the category table on the left at its minimum width, the search
     /// column filling the rest.
     /// </summary>
-    [CustomizationAttribute(typeof(BrowseUploadsPanel))]
+    [CustomizationAttribute(typeof(global::ZalraDor.upload.BrowseUploadsPanel))]
     public class BrowseUploadsPanelCustomization : IBeforeCreateControl, ILayout
     {
         public void BeforeCreateControl(Control Control)
