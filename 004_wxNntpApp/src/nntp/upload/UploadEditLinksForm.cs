@@ -18,8 +18,8 @@ namespace wxNntpApp.nntp.upload
 		{
 			(Control as Form).FormBorderStyle = FormBorderStyle.FixedDialog;
 			Control panel = Control.Controls["panel"];
-			for (int i = 0; i < panel.Controls.Count; i++)
-				Control.Controls.Add(panel.Controls[i]);
+			while (panel.Controls.Count > 0)
+				Control.Controls.Add(panel.Controls[0]);
 			Control.Controls.Remove(panel);
 			
 			Control.Controls["textBoxLinks"].RequiresMinHeight();
