@@ -6,7 +6,7 @@ using Control = System.Windows.Forms.Control;
 
 namespace wxNntpWindows.controls
 {
-    [Customization(typeof(SplitterComponent))]
+    [Customization(typeof(global::NntpApp.controls.SplitterComponent))]
     public class SplitterComponent : ICreateWxWidgetsControl
     {
         /// <summary>
