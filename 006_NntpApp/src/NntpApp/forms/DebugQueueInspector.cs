@@ -23,12 +23,12 @@ namespace NntpApp.forms {
   }
   
   public class DebugQueueInspector : Form {
-    Map<ProcessThread, ThreadStat> processThreads = new Map<ProcessThread, ThreadStat>();    
     System.Timers.Timer statisticsTimer = new System.Timers.Timer();
 
     private NntpApp.controls.Table<ThreadStat> table;
     List<ThreadStat> items = new List<ThreadStat>();
     Object syncObject = new Object();
+    Dictionary<int, ThreadStat> threadStats = new Dictionary<int, ThreadStat>();
 
     /// <summary>
     /// Runs on a thread-pool thread every 100 ms, so it never touches the table; it only swaps the
@@ -44,10 +44,11 @@ namespace NntpApp.forms {
       foreach (ProcessThread pt in previousThreadCollection) {      
       
         // Threads seen once stay in the map after they exit; entries are never removed.
-        if (!processThreads.ContainsKey(pt)) {
-          processThreads.Add(pt, new ThreadStat(pt, ThreadUtil.FindThread(pt.Id)));
+        if (!threadStats.ContainsKey(pt.Id)) {
+          threadStats.Add(pt.Id, new ThreadStat(pt, ThreadUtil.FindThread(pt.Id)));
         }                
-        ThreadStat threadStat = processThreads[pt];
+        ThreadStat threadStat = threadStats[pt.Id];
+        threadStat.pt = pt;
         // This is last minus current, so for a growing counter the delta is zero or negative; on
         // the first tick lastCPUTime is zero, giving minus the thread's whole CPU time so far.
         threadStat.usedTime = threadStat.lastCPUTime - pt.TotalProcessorTime;
@@ -59,7 +60,7 @@ namespace NntpApp.forms {
       
       
       foreach (ProcessThread pt in previousThreadCollection) {                        
-        ThreadStat threadStat = processThreads[pt];
+        ThreadStat threadStat = threadStats[pt.Id];
         newItems.Add(threadStat);
         // Share of this tick's CPU across all threads, e.g. 30 ms of a 120 ms total gives 25. If
         // no thread used CPU the total is zero and the double division yields NaN.
@@ -87,6 +88,12 @@ namespace NntpApp.forms {
       statisticsTimer.Elapsed += new  System.Timers.ElapsedEventHandler(statisticsTimerElapsed);
       statisticsTimer.Enabled = true;
       statisticsTimer.Start();
+      refreshTimer.Start();
+      this.FormClosed += delegate {
+        refreshTimer.Stop();
+        statisticsTimer.Stop();
+        statisticsTimer.Dispose();
+      };
     }  
     public void InitTable(Table<ThreadStat> table) {
       table.AddColumn("id", "ID", 200)
