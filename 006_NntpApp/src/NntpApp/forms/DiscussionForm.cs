@@ -279,7 +279,7 @@ namespace NntpApp.forms
 
             // Check for a plain host name
             const string strHttp = "http://";
-            if (a.StartsWith(strHttp) && !IsIPAdr(a.Substring(strHttp.Length)))
+            if (a.StartsWith(strHttp) && !IsIPAdr(HostPart(a.Substring(strHttp.Length))))
                 bIsLink = false;
 
             if (bIsLink)
@@ -295,6 +295,12 @@ namespace NntpApp.forms
             }
         }
 
+        private static string HostPart(string a)
+        {
+            int pos = a.IndexOfAny(new char[] { '/', ':', '?', '#' });
+            return pos == -1 ? a : a.Substring(0, pos);
+        }
+
         private static bool IsIPAdr(string a)
         {
             if (StringUtil.IsEmpty(a))
@@ -307,7 +313,7 @@ namespace NntpApp.forms
                     continue;
                 if (c >= '0' && c <= '9')
                     continue;
-                if (c == '.')
+                if (c == '.' || c == '-')
                     continue;
                 return false;
             }
