@@ -1155,7 +1155,7 @@ namespace NntpApp.forms {
 
         private void OnClickItem(Newsgroup group, int id, string name)
         {
-            AppLog.Trace("GroupCategoriesForm", "OnClickItem() "+group.Name+" col:"+name);
+            AppLog.Trace("GroupCategoriesForm", "OnClickItem() "+(group != null ? group.Name : "")+" col:"+name);
             if (name == RCName.SELECT && group != null)
             {
                 List<Newsgroup> list = new List<Newsgroup>();
