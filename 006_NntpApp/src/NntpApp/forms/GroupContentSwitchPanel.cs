@@ -142,33 +142,34 @@ namespace NntpApp.forms
 					delegate {
 						if(!IsDisposed)
 						{
-							// ViewGarnefensBest opens threadGroupTab. Anything else not matched
-							// here, including ViewGarnefensNewest, opens fileProfileTab.
-							// SelectTab may still pick another tab if the chosen one is not shown.
+							// ViewGarnefensNewest opens threadGroupTab. Anything else not matched
+							// here, including ViewGarnefensBest, opens fileProfileTab.
+							// SelectTab may still pick another tab if the chosen one is not shown,
+							// so the panel of the tab actually shown is opened.
 							if(preferred == ViewArticles && !(mNewsgroup is CategoryNewsgroup))
 							{
 								this.SelectArticlesTab();
-								this.OpenThreadGroup();
+								this.OpenSelectedTab();
 							}
 							else if(preferred == ViewImages)
 							{
 								this.SelectThumbTab();
-								this.OpenThumbnails();
+								this.OpenSelectedTab();
 							}
 							else if(preferred == ViewFiles)
 							{
 								this.SelectGarneFenTab();
-								this.OpenFiles();
+								this.OpenSelectedTab();
 							}
-							else if(preferred == ViewGarnefensBest)
+							else if(preferred == ViewGarnefensNewest)
 							{
 								this.SelectThreadsTab();
-								this.OpenThreads();
+								this.OpenSelectedTab();
 							}
 							else
 							{
 								this.SelectFilesTab();
-								this.OpenThreads2();
+								this.OpenSelectedTab();
 							}
 						}
 					}
@@ -623,6 +624,21 @@ namespace NntpApp.forms
             }
         }
 
+        private void OpenSelectedTab()
+        {
+            var selected = tabControl1.SelectedTab;
+            if (selected == articlesTab)
+                this.OpenThreadGroup();
+            else if (selected == thumbTab)
+                this.OpenThumbnails();
+            else if (selected == threadGroupTab)
+                this.OpenThreads();
+            else if (selected == fileProfileTab)
+                this.OpenThreads2();
+            else if (selected == garneFenTab)
+                this.OpenFiles();
+        }
+
         
 		void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
 		{
@@ -649,8 +665,8 @@ namespace NntpApp.forms
 			else if(selected == threadGroupTab)
 			{
 				ExecMainThread(new ThreadStart(this.OpenThreads));
-				// This saves ViewGarnefensNewest for threadGroupTab, while Open() maps that value
-				// to fileProfileTab.
+				// This saves ViewGarnefensNewest for threadGroupTab, and Open() maps that value
+				// back to threadGroupTab.
 				this.SetPreferredView(mNewsgroup, ViewGarnefensNewest);
                 this.fileSortTab2.TabSelected();
 			}
