@@ -216,6 +216,7 @@ namespace NntpApp.forms
 
 		public void OpenImage( string path, string title, int idxCurrent, int idxTotal )
 		{
+			string oldPath = m_path;
 			try
 			{
 				m_path = path;
@@ -233,8 +234,10 @@ namespace NntpApp.forms
 					}
 				}
 			}
-			catch( Exception )
+			catch( Exception x )
 			{
+				m_path = oldPath;
+				AppLog.Log( "ImageViewer.OpenImage", x );
 			}
 				
 			try
