@@ -407,8 +407,10 @@ namespace NntpApp.forms
 						WinUtil.SetBusy(false);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					if (!ShouldQuit())
+						MessageBox.Show( ex.Message );
 				}
 			}
 			
