@@ -467,8 +467,8 @@ namespace NntpApp.forms {
 		private void OnPageSelected(object par) {
 			int page = (int)par;
 			// The page number is turned into the offset argument passed to the worker, here as
-			// numThreads minus page * 250.
-			long firstdateutc = (numThreads - page * PAGE_SIZE);
+			// (page - 1) * 250, so page 1 starts at 0.
+			long firstdateutc = ((long)(page - 1) * PAGE_SIZE);
 			int numrows = PAGE_SIZE;
 			this.LoadThreads(X.x("", 666), firstdateutc, numrows, page);
 		}
