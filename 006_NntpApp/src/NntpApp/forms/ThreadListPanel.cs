@@ -395,6 +395,7 @@ namespace NntpApp.forms {
 		protected override void Dispose(bool disposing) {
 			if(disposing) {
 				AppEvents.HeaderDownloadChanged -= onUpdated;
+				AppEvents.ThreadUpdated -= new ThreadUpdatedHandler(threadUpdated);
 				if(components != null) {
 					components.Dispose();
 				}
