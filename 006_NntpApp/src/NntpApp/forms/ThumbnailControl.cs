@@ -785,7 +785,9 @@ namespace NntpApp.forms
                   // The stream is closed right after decoding. The decoded image is cached on the
                   // element until it is disposed in ClearCache or RemoveDuplicates.
                   MemoryStream stream = new MemoryStream(thumb.Content);
-                  Image image = Image.FromStream(stream);
+                  Image decoded = Image.FromStream(stream);
+                  Image image = new Bitmap(decoded);
+                  decoded.Dispose();
                   stream.Close();
                   elem.Image = image;
                   return image;
