@@ -260,7 +260,7 @@ namespace NntpApp.forms {
     }
 
     private void CmdAccount(object a, EventArgs b) {
-      setUrl(Settings.UrlSupport);
+      openAccountURL();
     }
 
     private void CmdRoundedCornerLink(object a, EventArgs b) {
