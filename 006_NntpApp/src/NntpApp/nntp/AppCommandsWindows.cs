@@ -137,8 +137,11 @@ public class AppCommandsWindows : AppCommands
   {
     ThreadUtilWindows.RunInMainThreadNoWait(delegate()
     {
-      // OpenStartpage may return null, and its result is used here without a check.
-      OpenStartpage().OpenAccountURL();
+      // OpenStartpage may return null, so its result is checked before use.
+      ZalraDorInternetPanel p = OpenStartpage();
+      if (p != null) {
+        p.OpenAccountURL();
+      }
     });
   }
 
@@ -146,7 +149,10 @@ public class AppCommandsWindows : AppCommands
   {
     ThreadUtilWindows.RunInMainThreadNoWait(delegate()
     {
-      OpenStartpage().OpenSupportURL();
+      ZalraDorInternetPanel p = OpenStartpage();
+      if (p != null) {
+        p.OpenSupportURL();
+      }
     });
   }
 
@@ -154,7 +160,10 @@ public class AppCommandsWindows : AppCommands
   {
     ThreadUtilWindows.RunInMainThreadNoWait(delegate()
     {
-      OpenStartpage().OpenUpgradeURL();
+      ZalraDorInternetPanel p = OpenStartpage();
+      if (p != null) {
+        p.OpenUpgradeURL();
+      }
     });
   }
 
