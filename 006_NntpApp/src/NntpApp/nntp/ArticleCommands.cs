@@ -1006,8 +1006,8 @@ namespace NntpApp.nntp
 					}
 					this.files.Add(NewzbinUtil.Convert(article, newsgroup));
 				}
-				// Reads thread.Title, so it needs a non-null thread.
-				AppCommandsWindows.Instance.CreateNZB(ZalraDor.Instance, this.files, FileNameUtil.FixDownloadFilename(this.thread.Title));
+				// Uses thread.Title when a thread is known, and an empty title otherwise.
+				AppCommandsWindows.Instance.CreateNZB(ZalraDor.Instance, this.files, FileNameUtil.FixDownloadFilename(this.thread != null ? this.thread.Title : ""));
 			}
 			
 			private void CreateInMainThread()
