@@ -124,7 +124,7 @@ namespace NntpApp.nntp.audio
                 // offered.
                 if (isPlaylist)
                 {
-                    data.SetData(DataFormats.FileDrop, new String[] { playlist });
+                    data.SetData(DataFormats.FileDrop, new String[] { articles.Count == 1 ? CreatePlaylist(articles, urls, null) : playlist });
                 }
                 else
                 {
