@@ -35,6 +35,7 @@ namespace NntpApp.nntp.audio
 			// The resource text marks line breaks as <br>, which the label needs as newlines.
 			lblText.Text = rs[1].Replace("<br>", "\n");
 			cbxIgnoreStart.Text = rs.XTranslate(cbxIgnoreStart.Text);
+			linkVLC.Text = rs.XTranslate(linkVLC.Text);
 			btnOK.Text = rs.OK;
 			
 			// Init colors
