@@ -269,7 +269,7 @@ namespace NntpApp.nntp.autodl
 			NntpApp.util.Map<string,long> idmap = new NntpApp.util.Map<string, long>();
 			// Download budgets in bytes: 1,500,000 before any file is kept and 500,000 after. The
 			// first file also passes as long as it is at most 3 MiB; a 2 MB first file is fetched
-			// and leaves -500,000 in the second budget, so the next par file ends the loop.
+			// and leaves -500,000 in the second budget, so later par files are skipped.
 			long sizelimite1 = 500000;
 			long sizelimite2 = 1500000;
 
@@ -281,7 +281,7 @@ namespace NntpApp.nntp.autodl
 				}
 				if((files.Count==0 ? article.Size > sizelimite2 : article.Size > sizelimite1) && (files.Count>0 || article.Size>3*1024*1024))
 				{
-					break;
+					continue;
 				}
 				sizelimite1-=article.Size;
 				sizelimite2-=article.Size;
