@@ -57,9 +57,9 @@ public static class ChatUtilWindows {
     private static void doChangenickLink(String link) {
         if (!link.StartsWith("changenick://")) return;
 
-        // Everything after the scheme prefix is passed on unchanged as the nickname.
+        // Everything after the scheme prefix is the nickname; the chat settings are opened so it can be changed.
         String nickname = link.Substring("changenick://".Length);
-        AppCommandsWindows.Instance.OpenNewsgroup(nickname);
+        ConfigForm.DoShow(ConfigTarget.Chat);
     }
 
     public static void SendFile(String dstUser) {
