@@ -638,7 +638,7 @@ namespace NntpApp.nntp.chat
 						if (s.StartsWith(a))
 						{
 							userFound=true;
-							if (addUserToList(a))
+							if (addUserToList(user))
 							{
 								showMessage=true;
 							}
