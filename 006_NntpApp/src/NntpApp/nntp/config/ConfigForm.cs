@@ -370,7 +370,7 @@ namespace NntpApp.nntp.config {
       } else if (target==ConfigTarget.ChatOptions) {
         onSelect(tChat);
       } else if (target==ConfigTarget.ApplicationOptions) {
-        onSelect(tWeb);
+        onSelect(tApplication);
       }
     }
         
