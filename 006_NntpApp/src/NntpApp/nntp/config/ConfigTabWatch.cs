@@ -250,13 +250,15 @@ namespace NntpApp.nntp.config
 			    {
 				    try 
 				    {
+			            WatchConfig cfg;
 			            using (RpcClient rpc = new RpcClient()) {
 				            // The server may return null, in which case the cache is left
 				            // untouched but the controls are still refreshed from _cfg.
-				            _cfg = rpc.WatchGetCfg();
+				            cfg = rpc.WatchGetCfg();
 			            }
-				        if(_cfg != null) 
+				        if(cfg != null) 
 				        {
+				            _cfg = cfg;
 				            AppConfig.Instance.Set("watch.mail.address", _cfg.MailAddress);
 				            AppConfig.Instance.SetBool("watch.mail.daily", _cfg.MailDaily);
 				            AppConfig.Instance.Set("watch.mail.time", _cfg.MailTime);
