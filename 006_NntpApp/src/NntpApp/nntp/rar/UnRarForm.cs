@@ -471,6 +471,7 @@ namespace NntpApp.nntp.rar
 		private void OpenFile(RarItem item)
 		{
 			if (item == null) return;
+			bool wasRunning = running;
 			
 			try
 			{
@@ -499,8 +500,9 @@ namespace NntpApp.nntp.rar
 			}
 			finally
 			{
-				// Clears the busy flag even when opening throws, so Save works again afterwards.
-				running = false;
+				// Clears the busy flag even when opening throws, so Save works again afterwards,
+				// unless a listing or extraction was already running before this call.
+				if (!wasRunning) running = false;
 			}
 		}
 
