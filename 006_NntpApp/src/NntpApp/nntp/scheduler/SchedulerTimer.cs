@@ -18,6 +18,10 @@ namespace NntpApp.nntp.scheduler {
         /// Stores the last handled time as HHMM; -1 means none has been seen since start.
         /// </summary>
         private int lastMinute = -1;
+        /// <summary>
+        /// Start of the last handled minute, used to catch up minutes that passed while actions ran.
+        /// </summary>
+        private DateTime lastTime = DateTime.MinValue;
         private bool isRunning = false;
         private bool stopRequested = false;
         private Thread thread = null;
@@ -57,11 +61,17 @@ namespace NntpApp.nntp.scheduler {
                     }
                     // The first pass only records the current minute, so actions due in the minute
                     // of startup never run.
+                    DateTime minute = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, 0);
                     if (lastMinute == -1) {
                         lastMinute = now;
+                        lastTime = minute;
                         continue;
                     }
                     lastMinute = now;
+                    for (DateTime t = lastTime.AddMinutes(1); t < minute; t = t.AddMinutes(1)) {
+                        CheckActions(t.Hour * 100 + t.Minute);
+                    }
+                    lastTime = minute;
                     CheckActions(now);
                 } catch (ThreadAbortException) {
                     // The loop continues and exits only when stopRequested is set.
