@@ -298,7 +298,7 @@ namespace NntpApp.nntp.server {
 			// 
 			this.menuItem2.Index = 1;
 			this.menuItem2.Text = "Undo All for selected items";
-			this.menuItem2.Click += new EventHandler(this.menuItem2_Click);
+			this.menuItem2.Click += new EventHandler(this.menuItemUndo_Click);
 			// 
 			// menuItem3
 			// 
@@ -327,6 +327,7 @@ namespace NntpApp.nntp.server {
 			// 
 			this.UndoAllForThisUser.Index = 5;
 			this.UndoAllForThisUser.Text = "Undo All for this User";
+			this.UndoAllForThisUser.Click += new EventHandler(this.menuItem2_Click);
 			// 
 			// menuItem6
 			// 
@@ -635,13 +636,13 @@ namespace NntpApp.nntp.server {
 			} else if (a == "Run Time") {
 				items.Sort(new ActionLog.SortCreated());
 			} else if (a == "Result") {
-				items.Sort(new ActionLog.SortParam3());
-			} else if (a == "Argument") {
-				items.Sort(new ActionLog.SortParam1());
-			} else if (a == "Info")  {
-				items.Sort(new ActionLog.SortParam2());
-			} else if (a == "Thread ID") {
 				items.Sort(new ActionLog.SortThreadID());
+			} else if (a == "Argument") {
+				items.Sort(new ActionLog.SortParam2());
+			} else if (a == "Info")  {
+				items.Sort(new ActionLog.SortParam1());
+			} else if (a == "Thread ID") {
+				items.Sort(new ActionLog.SortParam3());
 			}
 				// Sorting by "Level" flips the requested direction, so an ascending request for
 				// that column ends up reversed and a descending one keeps the comparer's order.
