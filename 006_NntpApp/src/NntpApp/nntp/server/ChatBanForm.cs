@@ -101,7 +101,7 @@ namespace NntpApp.nntp.server
 			// commentLabel
 			// 
 			this.commentLabel.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.commentLabel.Location = new System.Drawing.Point(20, 52);
+			this.commentLabel.Location = new System.Drawing.Point(20, 84);
 			this.commentLabel.Name = "commentLabel";
 			this.commentLabel.Size = new System.Drawing.Size(104, 23);
 			this.commentLabel.TabIndex = 2;
@@ -133,7 +133,7 @@ namespace NntpApp.nntp.server
 			// daysLabel
 			// 
 			this.daysLabel.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.daysLabel.Location = new System.Drawing.Point(20, 20);
+			this.daysLabel.Location = new System.Drawing.Point(20, 52);
 			this.daysLabel.Name = "daysLabel";
 			this.daysLabel.Size = new System.Drawing.Size(100, 23);
 			this.daysLabel.TabIndex = 5;
@@ -142,7 +142,7 @@ namespace NntpApp.nntp.server
 			// nicknameLabel
 			// 
 			this.nicknameLabel.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-			this.nicknameLabel.Location = new System.Drawing.Point(20, 84);
+			this.nicknameLabel.Location = new System.Drawing.Point(20, 20);
 			this.nicknameLabel.Name = "nicknameLabel";
 			this.nicknameLabel.Size = new System.Drawing.Size(104, 28);
 			this.nicknameLabel.TabIndex = 6;
