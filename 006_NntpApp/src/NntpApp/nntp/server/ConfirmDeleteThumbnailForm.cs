@@ -161,11 +161,11 @@ namespace NntpApp.nntp.server {
 		}
 
 		/// <summary>
-		/// The setting is saved whenever the box is ticked, even if the user cancels, so later
+		/// The setting is saved only when the box is ticked and the user presses Ok, so later
 		/// calls skip the dialog and return true.
 		/// </summary>
 		private void OnClosing(object sender, CancelEventArgs ea) {
-			if (m_dontAskCheckBox.Checked) {
+			if (m_dontAskCheckBox.Checked && DialogResult == System.Windows.Forms.DialogResult.Yes) {
 				AppConfig.Instance.SetBool(AppConfig.CONFIRM_DELETE_THUMBNAIL, true);
 			}
 		}
