@@ -130,7 +130,10 @@ namespace NntpApp.nntp.server {
 								// Matching uses the localized display names, not the codes, and
 								// case is ignored, so a language name is dropped wherever it
 								// stands in the text, not only at the front.
-								if (IsOtherLang(part)) continue;
+								if (IsOtherLang(part)) {
+										if (i + 1 < parts.Length && parts[i + 1] == "-") i++;
+										continue;
+								}
 								// Empty parts come from runs of spaces; skipping them collapses "a
 								// b" to "a b".
 								if (StringUtil.IsEmpty(part)) continue;
