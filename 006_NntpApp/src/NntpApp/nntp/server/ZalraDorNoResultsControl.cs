@@ -207,7 +207,7 @@ namespace NntpApp.nntp.server
     "</li> <li>for a phrase without reordering the words put \" at start and end</li></" +
     "ul>";
             this.linkLabelSearchGroup.UseCompatibleTextRendering = true;
-            this.linkLabelSearchGroup.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelNotification_LinkClicked);
+            this.linkLabelSearchGroup.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelSearchForm_LinkClicked);
             // 
             // linkLabelNotification
             // 
@@ -225,7 +225,7 @@ namespace NntpApp.nntp.server
             this.linkLabelNotification.TabStop = true;
             this.linkLabelNotification.Text = resources.GetString("linkLabelNotification.Text");
             this.linkLabelNotification.UseCompatibleTextRendering = true;
-            this.linkLabelNotification.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelSearchForm_LinkClicked);
+            this.linkLabelNotification.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelNotification_LinkClicked);
             // 
             // linkLabelSearchText
             // 
