@@ -634,8 +634,8 @@ namespace NntpApp.nntp.server
         }
 
 		/// <summary>
-		/// Only sets the Cancel flag. The old thread may still call back, but its callback captures
-		/// its own result object, not this field.
+		/// Only sets the Cancel flag. The old thread may still call back, but its callback ignores
+		/// a result object that is no longer held in this field.
 		/// </summary>
 		private void DestroySearch()
 		{
@@ -693,8 +693,12 @@ namespace NntpApp.nntp.server
 			// touches controls is marshalled through BeginInvoke.
 			thread.Start( delegate( ServerSearchThread result, bool finished )
 			{
+				if ( IsDisposed || !IsHandleCreated )
+					return;
                 BeginInvoke( new ThreadStart( delegate() 
 				{
+					if ( result != thread || IsDisposed )
+						return;
 					// Busy state and the disabled controls are restored only on the final
 					// callback. Partial callbacks leave the UI locked while results keep filling
 					// in.
