@@ -230,10 +230,11 @@ namespace NntpApp.nntp.upload
                     return;
 
                 // Setting the text raises editLink_TextChanged, which stores the link in
-                // upload.Links. The link also goes into the title as a placeholder until a real
-                // title is fetched.
+                // upload.Links. If no title is set yet, the link also goes into the title as a
+                // placeholder until a real title is fetched.
                 editLink.Text = uri;
-                upload.Title = uri;
+                if (StringUtil.IsEmpty(upload.Title))
+                    upload.Title = uri;
                 // The clipboard is cleared so the same link is not picked up again when the list
                 // is shown a second time.
                 System.Windows.Forms.Clipboard.Clear();
