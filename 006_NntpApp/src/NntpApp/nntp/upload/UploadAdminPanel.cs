@@ -48,11 +48,11 @@ namespace NntpApp.nntp.upload
             UploadTableUtil.AddColumnIcon(table);
             table.AddDateColumn("Created", resources["ColCreated"], delegate(Upload a) { return NntpUtil.FormatDate(a.Created); }, 80);
             table.AddColumn("Site", resources["ColSite"], 100).AddText(delegate (Upload a) { return a.Author; });
-            table.AddColumn("State", resources["ColState"], 100).AddTextStyle(delegate (Upload a) { return NntpUtil.FormatNewsgroup(a.Newsgroup); });
+            table.AddColumn("State", resources["ColState"], 100).AddTextStyle(delegate (Upload a) { return a.StateLocalized; });
             table.AddColumn("Category", resources["ColCategory"], 100).AddText(delegate (Upload a) { return a.Category; });
         	UploadTableUtil.AddColumnInfo(table);
         	UploadTableUtil.AddColumnTitle(table, 400);
-            table.AddColumn("File", resources["ColFile"], 200).AddText(delegate(Upload a) { return a.StateLocalized; });
+            table.AddColumn("File", resources["ColFile"], 200).AddText(delegate(Upload a) { return NntpUtil.FormatNewsgroup(a.Newsgroup); });
             table.AddColumn("Links", resources["ColLinks"], 300).AddText(FormatLinks);
             table.SetSort(sortColumn, sortAscending);
 		}
