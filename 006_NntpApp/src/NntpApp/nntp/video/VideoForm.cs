@@ -73,6 +73,9 @@ namespace NntpApp.nntp.video {
       lock (VideoServer.Instance) {
         VideoServer.Instance.Start();
         OnVideoServerChanged();
+        if (IsDisposed) {
+          return;
+        }
         changeHandler = new VideoServer.StateChangedHandler(OnVideoServerChanged);
         VideoServer.Instance.StateChanged += changeHandler;
       }
@@ -161,6 +164,10 @@ namespace NntpApp.nntp.video {
     /// </summary>
     private void OnVideoServerChanged() {
       if (IsDisposed) {
+        return;
+      }
+      if (InvokeRequired) {
+        BeginInvoke(new ThreadStart(OnVideoServerChanged));
         return;
       }
       lock (VideoServer.Instance) {
