@@ -70,7 +70,7 @@ namespace NntpApp.nntp.watch
 			else
 			{
 				// An empty category selects the first entry; a code matching no category leaves
-				// the combo without a selection, and Save then fails on the null item.
+				// the combo without a selection, and Save then keeps the stored code.
 				if ( StringUtil.IsEmpty( m_watch.Category ) )
 				{
 					ed_category.SelectedIndex = 0;
@@ -334,7 +334,10 @@ namespace NntpApp.nntp.watch
 			watch.ValidUntil = m_watch.ValidUntil;
 
 			watch.QueryStr = ed_query.Text;
-			watch.Category = ( (ServerCategory) ed_category.SelectedItem ).Code;
+			if ( ed_category.SelectedItem != null )
+			{
+				watch.Category = ( (ServerCategory) ed_category.SelectedItem ).Code;
+			}
 			watch.Enabled = ck_enabled.Checked;
 			watch.MaxResults = (int) ed_results.Value;
 			int days = (int) ed_days.Value;
