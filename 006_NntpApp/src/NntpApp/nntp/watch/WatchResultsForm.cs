@@ -215,6 +215,14 @@ namespace NntpApp.nntp.watch
 			if (watchResults == null) {
 				return;
 			}
+			// The results are for the initial mode. If the check box now shows the other mode,
+			// UpdateDisplay has already filled the table.
+			if (cbNew.Checked != newResults) {
+				return;
+			}
+
+			// Filter list by watch.
+			watchResults = FilterByWatch(watchResults, (Watch)cboWatch.SelectedItem);
 			
 			// Remove duplicates.
 			watchResults = RemoveDuplicates(watchResults);
