@@ -94,7 +94,7 @@ namespace NntpApp.par
 				{
           List<FileDescription> filterFileDescriptions = FilterFileDescriptions(fileDescriptions);
 					articles = DoSearch(GetSearchTerms());
-          articles = FilterArticleResults(articles);
+          articles = articles == null ? null : FilterArticleResults(articles);
 					// The user may close the tab while the search runs. In that case the method
 					// stops without filling it, and the finally block still clears the busy state.
 					if (tab.IsDisposed)
