@@ -581,7 +581,7 @@ namespace NntpApp.par
 					}
 					else
 					{
-						repair.Enabled = false;
+						repair.Enabled = status == RepairStatus.READY_TO_REPAIR;
 
 						repair.Text = Resources.Instance["Par2Button_Repair"];
 						showTryRarButtonInTryingState = false;
@@ -678,7 +678,8 @@ namespace NntpApp.par
 							{
 								lock(this)
 								{
-									Monitor.Wait(this);
+									if (!disposed && !reScan && !reRepair && eventList.Count == 0)
+										Monitor.Wait(this);
 								}
 							}
 						}
@@ -783,7 +784,8 @@ namespace NntpApp.par
 
 					lock(this)
 					{
-						Monitor.Wait(this);
+						if (!disposed)
+							Monitor.Wait(this);
 					}
 				}								
 			}
@@ -965,11 +967,11 @@ namespace NntpApp.par
 		private void SortList(List<FileDescription> list)
 		{
 			bool asc = sortAsc;
-			if (sortColumn == "Filename")
+			if (sortColumn == "Filename" || sortColumn == "Name")
 			{
 				list.Sort(new FileDescription.SortFilename());
 			}
-			if (sortColumn == "Filesize")
+			if (sortColumn == "Filesize" || sortColumn == "Size")
 			{
 				list.Sort(new FileDescription.SortFilesize());
 				asc = !asc;
