@@ -92,7 +92,7 @@ namespace NntpApp.task {
                     if(downloadFile==null) downloadFile=DecodeWithGui(fileName);
                     ZalraDor.Instance.Invoke(new ThreadStart(OpenImageFile));
                     return;
-                } else if(FileNameUtil.GetExtension(fileName)=="txt" && article.Size<1000*1024) {
+                } else if(FileNameUtil.GetExtension(fileName)=="nzb" && article.Size<1000*1024) {
                     if(downloadFile==null) downloadFile=DecodeWithGui(fileName);
                     ZalraDor.Instance.Invoke(new ThreadStart(OpenNewzbinFile));
                     return;
