@@ -164,7 +164,7 @@ namespace NntpApp.util
 		}
 
 		/// <summary>
-		/// The script replaces the contents of the Finder's default location with the disk image
+		/// The script replaces the contents of the application folder with the disk image
 		/// files, then quits the running app, so close confirmation is switched off afterwards.
 		/// </summary>
 		public override void InstallSetup(String setupPath)
@@ -172,13 +172,13 @@ namespace NntpApp.util
 			AppleScriptResult result = AppleScript.Run(
 				new string[]
 				{
-					"on install_up_dmg(dmg_path)",
+					"on install_up_dmg(dmg_path, app_path)",
 					"	tell application \"Finder\"",
 					"	    set currentFolder to POSIX file dmg_path as string",
 					"	    if not (exists currentFolder) then",
 					"	        display dialog \"Please use Upgrade in the Application Menu\" buttons {\"Ok\"} with icon 2",
 					"	    else",
-					"	        set wp to default location",
+					"	        set wp to POSIX file app_path as string",
 					"	        try",
 					"	            mount volume currentFolder",
 					"	            delete (files in folder wp)",
@@ -194,7 +194,7 @@ namespace NntpApp.util
 					"	    end if",
 					"	end tell",
 					"end install_up_dmg",
-					"install_up_dmg(r\"{0}\")"
+					"install_up_dmg(r\"{0}\", r\"{1}\")"
 				},
 				new string[]
 				{
