@@ -250,8 +250,12 @@ namespace ZalraDor.config
 				return false;
 			}
 
-			// On the failure paths below the method returns false without restoring the previous
-			// login. Save is reached only on success.
+			// On the failure paths below the method restores the previous login and returns
+			// false. Save is reached only on success.
+			string prevLogin = AppConfig.Instance.GetLogin();
+			if (prevLogin == null) prevLogin = "";
+			string prevPassword = PlatformSpecific.Instance.GetPassword();
+			if (prevPassword == null) prevPassword = "";
 			AppConfig.Instance.SetLogin(login, password);
 
 			AccountStatusEnum status;
@@ -274,6 +278,7 @@ namespace ZalraDor.config
 					|| status == AccountStatusEnum.PasswordIncorrect )
 				{
 					AppCommands.Instance.ShowAccountInvalidInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 
@@ -290,6 +295,7 @@ namespace ZalraDor.config
 				else if ( status == AccountStatusEnum.NotExists)
 				{
 					AppCommands.Instance.ShowAccountNotExistsInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 				else if (
@@ -297,6 +303,7 @@ namespace ZalraDor.config
 					|| status == AccountStatusEnum.TrialExpired )
 				{
 					AppCommands.Instance.ShowAccountDisabledInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 				else if ( status == AccountStatusEnum.IpInUse )
@@ -305,6 +312,7 @@ namespace ZalraDor.config
 					{
 						f.ShowDialog();
 					}
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 				else if ( status == AccountStatusEnum.OtherError )
@@ -317,12 +325,14 @@ namespace ZalraDor.config
 						new XResource("winmsg.")["AppName"] + " " +	Settings.AppVersion ,
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Information);
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 			}
 			catch (Exception exc)
 			{
 				AppLog.Log(exc);
+				AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 				return false;
 			}
 
