@@ -277,6 +277,12 @@ namespace ZalraDor.forms {
             // listeners stay unchanged, so the previous selection remains in effect.
             if (NntpUtil.ContainsMainlyEroticNewsgroups(category)) {
                 if (!FSKInfoForm.DoShow()) {
+                    if (this.selectedCategory != null) {
+                        this.table.SetSelectedItem(this.selectedCategory);
+                    } else {
+                        this.table.SetNoSelection();
+                    }
+                    this.table.Refresh();
                     return;
                 }
             }
