@@ -139,6 +139,7 @@ namespace ZalraDor.forms
 			{
 				// components
 				if (this.components != null) this.components.Dispose();
+				AppEvents.StatisticsUpdated -= new StatisticsUpdatedHandler(this.onStatisticsUpdated);
 			}
 
 			// base
