@@ -739,7 +739,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
 
   /// <summary>
   /// The comment is sent to two RPC endpoints, the Edit endpoint with false and the Chat endpoint
-  /// with true. Exceptions are logged here and not rethrown.
+  /// with true. Exceptions are logged here and rethrown to the caller.
   /// </summary>
   private void PostComment(Comment comment) {
     try {
@@ -751,6 +751,7 @@ public class ThreadCommentControl : System.Windows.Forms.UserControl {
       }
     } catch (Exception e) {
       AppLog.Log(e);
+      throw;
     }
   }
 
