@@ -373,14 +373,23 @@ namespace ZalraDor.nntp.server
 
 					if(entry.IsError)
 					{
-						// For an error entry, the message and type are added as they are, even
-						// when null, and the stack trace is split into lines.
-						m_List.Items.Add(entry.ErrMessage);
-						m_List.Items.Add(entry.ErrType);
-
-						foreach(string msg in StringUtil.SplitLines(entry.ErrStacktrace))
+						// For an error entry, the message and type are added as they are when
+						// present, and the stack trace is split into lines.
+						if(entry.ErrMessage!=null)
 						{
-							m_List.Items.Add(msg);
+							m_List.Items.Add(entry.ErrMessage);
+						}
+						if(entry.ErrType!=null)
+						{
+							m_List.Items.Add(entry.ErrType);
+						}
+
+						if(entry.ErrStacktrace!=null)
+						{
+							foreach(string msg in StringUtil.SplitLines(entry.ErrStacktrace))
+							{
+								m_List.Items.Add(msg);
+							}
 						}
 					}
 
