@@ -48,6 +48,7 @@ namespace ZalraDor.nntp.update {
 
         Table<UpdateStat>.TextStyle ProgressStyle(UpdateStat a) {
             Table<UpdateStat>.TextStyle s = new Table<UpdateStat>.TextStyle();
+            s.Text = CountText(a);
             // Rows under 2 % get no bar; their percentage still shows in the text column.
             if (a.Percent >= 2) {
                 s.Progress = a.Percent;
