@@ -228,6 +228,11 @@ namespace NntpApp.admin
 				{
 					components.Dispose();
 				}
+				if(timer != null)
+				{
+					timer.Stop();
+					timer.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
