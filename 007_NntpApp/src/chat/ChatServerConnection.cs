@@ -163,10 +163,14 @@ namespace NntpApp.chat {
                     || msg.MessageType == ChatMessage.MessageTypeEnum.Rename) {
                 ChatMessageHistory.Instance.AddMessage(msg);
             }
-            // Listeners are called on this worker thread, not on the UI thread, and the list is
-            // read without the lock.
+            // Listeners are called on this worker thread, not on the UI thread, on a copy of the
+            // list taken under the lock.
             if (msg.MessageType != ChatMessage.MessageTypeEnum.KeepAlive) {
-                foreach (RpcClient.ChatMessageReceivedDlg d in listeners)
+                RpcClient.ChatMessageReceivedDlg[] current;
+                lock (this) {
+                    current = listeners.ToArray();
+                }
+                foreach (RpcClient.ChatMessageReceivedDlg d in current)
                     d(msg);
             }
             if (msg.MessageType == ChatMessage.MessageTypeEnum.Rename) {
