@@ -23,6 +23,7 @@ namespace NntpApp.config {
 		/// notified on OK, so pages that were never opened keep their stored values.
 		/// </summary>
 		private Set<ConfigTab> loadedTabs = new Set<ConfigTab>();
+		private bool activationErrorShown = false;
 		protected Map<ConfigTabID, XToolbarItem> tabIDToToolbarItem = new Map<ConfigTabID, XToolbarItem>();
 		private PlaceholderButton buttonOK;
 		private PlaceholderButton buttonCancel;
@@ -335,9 +336,13 @@ namespace NntpApp.config {
 				try {
 					// The current page refreshes every time the dialog is activated again.
 					currentTab.CfgSelected();
+					activationErrorShown = false;
 				} catch (Exception e) {
 					AppLog.Log(e);
-					ShowError(currentTab, e);
+					if (!activationErrorShown) {
+						activationErrorShown = true;
+						ShowError(currentTab, e);
+					}
 				}
 			}
 		}
