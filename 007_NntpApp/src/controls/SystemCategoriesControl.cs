@@ -182,7 +182,7 @@ namespace NntpApp.controls
 						indexx = 0;
 						indexy++;
 					}
-				} while (textArea != lastTextArea);
+				} while (textArea != Rectangle.Empty && textArea != lastTextArea);
 			}
 		}
 
