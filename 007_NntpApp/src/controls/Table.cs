@@ -1588,6 +1588,7 @@ namespace NntpApp.controls
 				// call scrolls again with changeFocus false.
 				ScrollTo(idx);
 				ScrollTo(idx, true, false);
+				focusIndex = idx;
 			}
 			else if (idx > ScrollIndex + ItemsPerPage - 1)
 			{
