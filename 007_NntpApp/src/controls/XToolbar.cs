@@ -408,11 +408,12 @@ namespace NntpApp.controls
 				return;
 			}
 
-			if (Item.Text != null)
+			string itemText = Item.Text;
+			if (itemText != null)
 			{
 				// Doubling ampersands shows them literally instead of turning the next letter into
 				// a keyboard accelerator.
-				Item.Text = Item.Text.Replace("&", "&&"); // no accelerators
+				itemText = itemText.Replace("&", "&&"); // no accelerators
 			}
 			switch (ToolBarType)
 			{
@@ -424,21 +425,21 @@ namespace NntpApp.controls
 							case XToolbarStyle.Config:
 								// Config items become radio tools and Check items check tools; the
 								// same bitmap is used for normal and disabled images.
-								Item.WxWidegtsTool = WxWidgetsToolBar.AddRadioTool(Item.WxWidgetsID, Item.Text, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), string.Empty, string.Empty);
+								Item.WxWidegtsTool = WxWidgetsToolBar.AddRadioTool(Item.WxWidgetsID, itemText, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), string.Empty, string.Empty);
 								if (Item.Checked)
 								{
 									WxWidgetsToolBar.ToggleTool(Item.WxWidgetsID, true);
 								}
 								break;
 							case XToolbarStyle.Check:
-								Item.WxWidegtsTool = WxWidgetsToolBar.AddCheckTool(Item.WxWidgetsID, Item.Text, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), string.Empty, string.Empty);
+								Item.WxWidegtsTool = WxWidgetsToolBar.AddCheckTool(Item.WxWidgetsID, itemText, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), string.Empty, string.Empty);
 								if (Item.Checked)
 								{
 									WxWidgetsToolBar.ToggleTool(Item.WxWidgetsID, true);
 								}
 								break;
 							default:
-								Item.WxWidegtsTool = WxWidgetsToolBar.AddTool(Item.WxWidgetsID, Item.Text, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), wx.ItemKind.wxITEM_NORMAL, string.Empty, string.Empty, null);
+								Item.WxWidegtsTool = WxWidgetsToolBar.AddTool(Item.WxWidgetsID, itemText, ImageHelper.ConvertToBitmap(Item.Image), ImageHelper.ConvertToBitmap(Item.Image), wx.ItemKind.wxITEM_NORMAL, string.Empty, string.Empty, null);
 								break;
 						}
 
@@ -475,7 +476,7 @@ namespace NntpApp.controls
 								ImageLinkLabel ill = new ImageLinkLabel();
 								ill.HoverImage = Item.HoverImage;
 								ill.Image = Item.Image;
-								ill.Text = Item.Text;
+								ill.Text = itemText;
 								ill.TextAlign = Item.TextAlign;
 #if WXWIDGETS
 								ill.WXTooltipText = Item.ToolTipText;
@@ -510,7 +511,7 @@ namespace NntpApp.controls
 								break;
 							case XToolbarStyle.Link:
 								LinkLabel ll = new LinkLabel();
-								ll.Text = Item.Text;
+								ll.Text = itemText;
 #if WXWIDGETS
 								ll.WXTooltipText = Item.ToolTipText;
 #endif
