@@ -173,9 +173,9 @@ namespace NntpApp.controls.tablelayer
 					int offset = (int)(this.time % 2000L / 200L);
 					for (int x = left2; x < right; x++)
 					{
-						// One column per pixel, picking images cyclically; with x below offset the
-						// index would be negative, so left2 must stay at least 9.
-						Ctx.g.DrawImage(LayerElement<T>.ProgressWaiting[(x - offset) % 10], (float)x, (float)Ctx.y + LayerElement<T>._MarginTop);
+						// One column per pixel, picking images cyclically; the index wraps so it
+						// stays non-negative for any x.
+						Ctx.g.DrawImage(LayerElement<T>.ProgressWaiting[((x - offset) % 10 + 10) % 10], (float)x, (float)Ctx.y + LayerElement<T>._MarginTop);
 					}
 					Ctx.g.DrawImage(LayerElement<T>.ProgressLeftWaiting, (float)left, (float)Ctx.y + LayerElement<T>._MarginTop);
 					Ctx.g.DrawImage(LayerElement<T>.ProgressRight, (float)(left + LayerElement<T>._ButtonWidth - LayerElement<T>.ProgressRight.Width), (float)Ctx.y + LayerElement<T>._MarginTop);
@@ -226,8 +226,8 @@ namespace NntpApp.controls.tablelayer
 			this.EnsureCalculatedValues(Ctx.g);
 			int left = this.GetLeft(Ctx.width);
 			// Only the button box counts; Y is tested against the top margin without row offset,
-			// so Ctx.y is assumed row-relative.
-			if (Ctx.x < left || Ctx.x > left + LayerElement<T>._ButtonWidth || Ctx.y < LayerElement<T>._MarginTop || (float)Ctx.y > LayerElement<T>._MarginTop + (float)LayerElement<T>.ButtonMiddle.Height)
+			// so Y is assumed row-relative.
+			if (X < left || X > left + LayerElement<T>._ButtonWidth || Y < LayerElement<T>._MarginTop || (float)Y > LayerElement<T>._MarginTop + (float)LayerElement<T>.ButtonMiddle.Height)
 			{
 				return false;
 			}
@@ -246,7 +246,7 @@ namespace NntpApp.controls.tablelayer
 				case State.ProgressBar:
 				{
 					// On bars only the right cap is clickable, where cancel is triggered.
-					return Ctx.x > left + LayerElement<T>._ButtonWidth - LayerElement<T>.ProgressRight.Width;
+					return X > left + LayerElement<T>._ButtonWidth - LayerElement<T>.ProgressRight.Width;
 				}
 				default:
 				{
