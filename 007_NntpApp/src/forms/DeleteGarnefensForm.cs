@@ -114,19 +114,20 @@ namespace NntpApp.forms
         {
             try
             {
+                garnefens = new List<Garnefen>();
                 foreach( long fileId in fileIds ) {
                     // One client per file id; the field holds the current one so Cancel can close
                     // it from the UI thread.
                     using (client = new RpcClient(RpcClient.ServerType.ACTIVE))
                     {
                         client.Progress += new RpcClient.ProgressEventHandler(HandleProgress);
-                        garnefens = client.SearchThreadsContainingfile(fileId);
+                        garnefens.AddRange(client.SearchThreadsContainingfile(fileId));
                     }
                     // DoSearch runs off the UI thread, so the panel and label are updated through
                     // Invoke.
                     garnefenListPanel.Invoke(new System.Threading.ThreadStart(delegate
                     {
-                        garnefenListPanel.Open(garnefens);
+                        garnefenListPanel.Open(new List<Garnefen>(garnefens));
                         textBoxUploader.Text = statusMessage;
                     }));
                 }
