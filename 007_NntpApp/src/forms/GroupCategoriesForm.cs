@@ -1124,9 +1124,10 @@ void CommitChanges()
     bool fireEvent = false;
     // Every category still in the list is looked up in categoryToGroups, so the edit map must hold
     // every kept category and nothing else. Categories deleted in the dialog are absent from it.
-    foreach(NewsgroupList.Category cat in list.CategoriesFiltered) {
+    foreach(NewsgroupList.Category cat in new List<NewsgroupList.Category>(list.CategoriesFiltered)) {
         if(! categoryToGroups.ContainsKey(cat)) {
             list.RemoveCategory(cat);
+            continue;
         }
         fireEvent |= NewsgroupList.ReplaceGroupsInCategory(cat,categoryToGroups[cat],false);
     }
@@ -1167,7 +1168,7 @@ void GroupCategoriesForm_Load(object sender, EventArgs e)
 
 void tableSelect_ClickItem(Newsgroup group, int index, string column)
 {
-    AppLog.Trace("table","tableSelect_ClickItem" + group.Name +" in column " + column);
+    AppLog.Trace("table","tableSelect_ClickItem" + (group == null ? "null" : group.Name) +" in column " + column);
 
     if(column == "select" && group != null) {
         List<Newsgroup> list = new List<Newsgroup>();
@@ -1279,10 +1280,9 @@ void comboBoxFilter_SelectedIndexChanged(object sender, EventArgs e)
 
 void comboBoxIcon_SelectedIndexChanged(object sender, EventArgs e)
 {
-    // Icon changes are ignored while the assigned-category filter (index 0) is selected and when
-    // no category is active. IconID is the index in comboBoxIcon, so the order of the items added
-    // in InitIcons is what gets stored.
-    if(comboBoxFilter.SelectedIndex == 0 || currentCategory == null) {
+    // Icon changes are ignored when no category is active. IconID is the index in comboBoxIcon,
+    // so the order of the items added in InitIcons is what gets stored.
+    if(currentCategory == null) {
         return;
     }
 
