@@ -301,6 +301,19 @@ namespace NntpApp.forms {
 					}
 				}
 				tabControl.SelectedTab = tab;
+				// The tab actually shown may differ from the requested one, so its panel is opened
+				// here as well.
+				if (tabControl.SelectedTab == tabArticles) {
+					InitFiles();
+				} else if (tabControl.SelectedTab == tabThumbs) {
+					InitThumbs();
+				} else if (tabControl.SelectedTab == tabFiles) {
+					InitDFiles();
+				} else if (tabControl.SelectedTab == tabThreads) {
+					InitThreads();
+				} else if (tabControl.SelectedTab == tabThreads2) {
+					InitThreads2();
+				}
 				// With no applicable tab at all, the whole panel is hidden rather than showing an
 				// empty tab control.
 				this.Visible = tabControl.TabPages.Count > 0;
