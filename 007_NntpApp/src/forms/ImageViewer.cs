@@ -267,11 +267,12 @@ namespace NntpApp.forms
 
 		public void OpenImage(string path, string title, int idxCurrent, int idxTotal)
 		{
+			string oldPath = currentPath;
 			try
 			{
 				currentPath = path;
 				// Files that are not picture types are not loaded, but the window is still shown.
-				// Load errors are swallowed.
+				// A load error is logged and the previous path kept.
 				if (FileTypeIdentifier.IsImageType(FileTypeIdentifier.GetFileType(path)))
 				{
 					Image i = Image.FromFile(path);
@@ -291,7 +292,11 @@ namespace NntpApp.forms
 					}
 				}					
 			}
-			catch {}
+			catch (Exception x)
+			{
+				currentPath = oldPath;
+				AppLog.Log("ImageViewer.OpenImage", x);
+			}
 
 			try
 			{
@@ -952,9 +957,10 @@ namespace NntpApp.forms
 				// picture box no longer holds the file. The window closes if there was nothing
 				// after it.
 				string oldName = currentPath;
+				bool hasNext = imageList.IsNext();
 				GoNext();
 
-				if (currentPath == String.Empty || currentPath == oldName)
+				if (!hasNext)
 					Close();
 
 				imageList.RemoveFile(oldName);
