@@ -378,8 +378,9 @@ namespace NntpApp.forms
 			if (disposing)
 			{
 				// The handler is kept in a field so that it can be removed here. ThreadUpdated is
-				// subscribed in the constructor but is not removed here.
+				// subscribed in the constructor and is removed here too.
 				AppEvents.HeaderDownloadChanged -= myHeaderDownloadChanged;
+				AppEvents.ThreadUpdated -= new ThreadUpdatedHandler(AppEvents_ThreadUpdated);
 				if (components != null)
 				{
 					components.Dispose();
