@@ -57,6 +57,8 @@ namespace NntpApp.forms
 				VideoServer.Instance.Start();
 				
 				CheckStartPlayer();
+				if (this.IsDisposed)
+					return;
 				
 				myServerStateHandler = new VideoServer.StateChangedHandler(CheckStartPlayer);
 				VideoServer.Instance.StateChanged += myServerStateHandler;
