@@ -149,12 +149,9 @@ public class NfoToLayoutControl
             return -1;
 
         int link = line.IndexOf("http://", start);
-        if (link != -1)
-            return link;
-
-        link = line.IndexOf("alt.binaries.", start);
-        if (link != -1)
-            return link;
+        int group = line.IndexOf("alt.binaries.", start);
+        if (link == -1 || (group != -1 && group < link))
+            return group;
 
         return link;
     }
