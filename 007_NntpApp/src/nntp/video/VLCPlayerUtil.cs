@@ -73,6 +73,7 @@ namespace NntpApp.nntp.video{
 							process=null;
 						}
 					}
+					if(onFinished != null && !canceled) onFinished();
 				} catch {
 				}
 			}
