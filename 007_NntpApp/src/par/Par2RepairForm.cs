@@ -646,7 +646,8 @@ namespace NntpApp.par
 							// before the next wait.
 							lock (this)
 							{
-								Monitor.Wait(this);
+								if (!cancel && !quickScan && !startRepair && newFiles.Count == 0)
+									Monitor.Wait(this);
 							}
 						}
 					}
@@ -734,7 +735,8 @@ namespace NntpApp.par
 
 					lock (this)
 					{
-						Monitor.Wait(this);
+						if (!cancel)
+							Monitor.Wait(this);
 					}
 				}
 			}
