@@ -52,6 +52,9 @@ public class DownloadFolderWatcher
                 if (message == DownloadFolderMessage.DownloadFolderChanged 
                     || message == DownloadFolderMessage.DownloadFolderChangedWatchNow) 
                 {
+                    if (message == DownloadFolderMessage.DownloadFolderChangedWatchNow) {
+                        lock(this) { downloadFolder = null; }
+                    }
                     Init(AppConfig.Instance.GetDownloadFolder());
                 }
                 // Wakes the availability thread, which then polls every two seconds until the
@@ -188,6 +191,15 @@ public class DownloadFolderWatcher
             // so seenFiles and the history follow the new name.
             Deleted(e.OldFullPath);
             Created(e.FullPath);
+            try {
+                  if (Directory.Exists(e.FullPath)) {
+                        foreach (string f in Directory.GetFiles(e.FullPath, "*", SearchOption.AllDirectories)) {
+                              Created(f);
+                        }
+                  }
+            } catch (Exception ex) {
+                  AppLog.Log(ex);
+            }
       }
       
 
