@@ -89,7 +89,8 @@ public static class GraphicsUtil {
       			Control oldControl = (Control) f.GetValue(owner);
       			if (oldControl == null) {
                         AppLog.Log("ReplaceControlsInObject: found field " + f.Name + " which is NULL");
-                        // This continue skips ResumeLayout after the SuspendLayout above.
+                        // Layout is resumed before this continue so the SuspendLayout above is matched.
+                        owner.ResumeLayout(true);
                         continue;
                     }
       			Control newControl = (Control) Activator.CreateInstance(newType);
@@ -462,9 +463,9 @@ public static class GraphicsUtil {
 	// e.g. f == 0.95 makes a darker
 	// and f == 1.1 makes color brighter
 	public static Color MultiplyColor(Color a, float f) {
-		return Color.FromArgb((int) (a.R * f),
-				 		         (int) (a.G * f),
-						         (int) (a.B * f));
+		return Color.FromArgb(Math.Min(255, (int) (a.R * f)),
+				 		         Math.Min(255, (int) (a.G * f)),
+						         Math.Min(255, (int) (a.B * f)));
 	}
 }
 }
