@@ -61,8 +61,9 @@ namespace NntpApp.util {
                 p.Start();
             }
             else {
-                AppLog.Log("execute: " + path);
-                Utils.Execute(path, 0);
+                string folder = File.Exists(path) ? System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)) : path;
+                AppLog.Log("execute: " + folder);
+                Utils.Execute(folder, 0);
             }
         }
 
