@@ -111,7 +111,7 @@ namespace NntpApp.util.layout {
                     }
                     else if (HAlign == HAlignEnum.Center) {
                         // Center
-                        lineLayout.PosX = (ctx.CurX + (ctx.Right - width) / 2);
+                        lineLayout.PosX = (ctx.CurX + (ctx.Right - ctx.CurX - width) / 2);
                     }
 
                     lineLayout.PosY = ctx.CurY;
