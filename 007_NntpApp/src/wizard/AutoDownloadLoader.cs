@@ -221,7 +221,7 @@ namespace NntpApp.wizard
                 // only when it is 3 MiB or less. Later ones must fit what is left of the 500,000
                 // budget. Example: first 400,000, then the second may be up to 100,000.
                 if (a.Size > (pars.Count > 0 ? budget1 : budget2) && (pars.Count > 0 || a.Size > 3 * 1024 * 1024))
-                    break;
+                    continue;
                 budget1 -= a.Size;
                 budget2 -= a.Size;
                 DoDownload(a, newsgroup);
