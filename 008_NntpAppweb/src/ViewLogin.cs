@@ -112,7 +112,7 @@ namespace NntpApp.web
 
         private string NormalizePassword(string str)
         {
-            return str == null ? "" : str.Trim().ToLower();
+            return str == null ? "" : str.Trim();
         }
     }
 
