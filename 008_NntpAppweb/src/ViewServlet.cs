@@ -83,11 +83,13 @@ namespace NntpApp.web {
 
 			if (decoder.FileName == null) {
 				// text file
-				tmpArticle = article;
-				tmpArticleText = decoder.Text;
-				// The subject is passed as title because a text post has no file path to take a
-				// title from.
-				SendInline(req, res, new ViewHandler("text/plain", ArticleViewer, false), null, null, article.Subject);
+				lock (this) {
+					tmpArticle = article;
+					tmpArticleText = decoder.Text;
+					// The subject is passed as title because a text post has no file path to take a
+					// title from.
+					SendInline(req, res, new ViewHandler("text/plain", ArticleViewer, false), null, null, article.Subject);
+				}
 				return;
 			}
 
