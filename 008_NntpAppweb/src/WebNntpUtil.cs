@@ -363,7 +363,7 @@ namespace NntpApp.web
 				s = "a.b." + s.Substring("alt.binaries.".Length);
 
 			return string.Format("<a href=\"/newsgroup/{0}\">{1}</a>",
-				newsgroup, HttpUtil.Escape(s));
+				HttpUtil.Escape(newsgroup), HttpUtil.Escape(s));
 		}
 
 		public static string LinkViewArticle(long ID)
