@@ -47,7 +47,12 @@ namespace NntpApp.web
 
 		public static string CalcSessionID(string username, string password)
 		{
-			string str = string.Format("{0}/{1}/zalrador", username, password);
+			byte[] nonce = new byte[32];
+			using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+			{
+				rng.GetBytes(nonce);
+			}
+			string str = string.Format("{0}/{1}/zalrador/{2}", username, password, Convert.ToBase64String(nonce));
 			byte[] hash;
 			using (SHA256 sha = SHA256.Create())
 			{
