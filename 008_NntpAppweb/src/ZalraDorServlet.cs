@@ -95,7 +95,7 @@ namespace NntpApp.web {
 			string cmd = ctx.Request.Path.Substring("/cmd/".Length);
 
 			string redirectTo = ctx.Request.Params.Get("r"); // redirect to after action
-			if (redirectTo == null || !redirectTo.StartsWith("/")) {
+			if (redirectTo == null || !redirectTo.StartsWith("/") || redirectTo.StartsWith("//") || redirectTo.StartsWith("/\\")) {
 				redirectTo = "/";
 			}
 
