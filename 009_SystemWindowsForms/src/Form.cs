@@ -460,8 +460,11 @@ namespace System.Windows.Forms
             set
             {
                 _wxRatio = value;
-                // Applied at once, and again when the native window is created.
-                WXApplyRatio();
+                // Applied at once if the native window exists, and again when it is created.
+                if (this.WxWidgetsTopLevelWindow != null)
+                {
+                    WXApplyRatio();
+                }
             }
         }
 
