@@ -148,7 +148,7 @@ namespace wxNntpApp.controls
 						x = 0;
 						y++;
 					}
-				} while (itemImageRectangle != previousItemRectangle);
+				} while (!itemImageRectangle.IsEmpty && itemImageRectangle != previousItemRectangle);
 			}
 		}
 		
