@@ -12,7 +12,7 @@ namespace wxNntpApp.garnefen {
     /// Arranges the comment panel, the rating summary and the new-comment group. It also relays out
     /// when rating values change.
     /// </summary>
-    [CustomizationAttribute(typeof(ThreadCommentControl))]
+    [CustomizationAttribute(typeof(global::NntpApp.garnefen.ThreadCommentControl))]
     public class ThreadCommentControl: ILayout, IBeforeCreateControl {
 
         public ThreadCommentControl() {}
