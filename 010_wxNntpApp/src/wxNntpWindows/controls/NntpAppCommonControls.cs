@@ -114,7 +114,7 @@ namespace wxNntpWindows.controls
 		}
 	}
 
-	[Customization(typeof(SplitterComponent))]
+	[Customization(typeof(NntpApp.controls.SplitterComponent))]
 	public class SplitterComponent: ICreateWxWidgetsControl
 	{
 		/// <summary>
@@ -141,7 +141,7 @@ namespace wxNntpWindows.controls
 	/// WX Wrapper for multicolor control.
 	/// </summary>
 	[Customization(typeof(NntpApp.controls.XFrameControl))]
-	public class XFrameControl : ICreateWxWidgetsControl, ILayout
+	public class XFrameControl : ICreateWxWidgetsControl, ILayout, IPaint
 	{
 		public void CreateWxWidgetsControl(Control Control)
 		{
