@@ -339,7 +339,7 @@ namespace NntpApp.nntp.autodl
 			foreach (FileItem item in FileItems)
 			{
 				string path = item.Path;
-				if (NfoFile == null && FileNameUtil.GetExtension(item.Name) == "nfo") NfoFile = path;
+				if (NfoFile == null && FileNameUtil.GetExtension(item.Name) == ".nfo") NfoFile = path;
 				UnRarUtil.RarPart part = UnRarUtil.GetPartInfo(item.Name);
 				if (part != null && part.Part == 0 && UnRarUtil.FileHasRarHeader(path))
 				{
