@@ -61,5 +61,30 @@ namespace NntpApp.Tests
 				player.Stop();
 			}
 		}
+
+		[Fact]
+		public void AudioPlayedWhileAStopFadesOutKeepsPlaying()
+		{
+			string first = Path.Combine(folder, "first.mp3"), second = Path.Combine(folder, "second.mp3");
+			File.WriteAllBytes(first, new byte[64000]);
+			File.WriteAllBytes(second, new byte[64000]);
+			AudioPlayer player = AudioPlayer.Instance ?? PlatformSpecific.Instance.CreateAudioPlayer();
+			try
+			{
+				player.Play(AudioPlayerObject.FromFile(first));
+				for (int i = 0; i < 50 && !player.IsPlaying(AudioPlayerObject.FromFile(first), true); i++)
+					Thread.Sleep(100);
+				player.Stop();
+				player.Play(AudioPlayerObject.FromFile(second));
+				// past the stop's fade-out
+				Thread.Sleep(AudioPlayer.FadeOutTimeStop + TimeSpan.FromSeconds(1.5));
+				Assert.True(player.IsPlaying(AudioPlayerObject.FromFile(second), true));
+			}
+			finally
+			{
+				player.Stop();
+				Thread.Sleep(AudioPlayer.FadeOutTimeStop + TimeSpan.FromSeconds(0.5));
+			}
+		}
 	}
 }
