@@ -25,6 +25,26 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void LoginPageRefusesPasswordInOtherCase()
+		{
+			int port = WebTestApp.StartWebServer();
+			AppConfig.Instance.SetLogin("webuser", "secret");
+
+			string refused = WebTestApp.Request(port, "POST", "/login?r=/transferlist", "username=webuser&password=SECRET");
+			Assert.Contains("Login failed", refused);
+		}
+
+		[Fact]
+		public void CommandRedirectStaysOnThisHost()
+		{
+			int port = WebTestApp.StartWebServer();
+			AppConfig.Instance.SetLogin("webuser", "secret");
+
+			string reply = WebTestApp.Request(port, "GET", "/cmd/none?r=//example.invalid/a", null);
+			Assert.Contains("\r\nLocation: /\r\n", reply);
+		}
+
+		[Fact]
 		public void ResourcesServeOnlyFilesOfTheResourcesFolder()
 		{
 			int port = WebTestApp.StartWebServer();
