@@ -96,6 +96,29 @@ namespace NntpApp.Tests
 		}
 
 		[Fact]
+		public void RefusedThumbnailDeleteIsAskedAgain()
+		{
+			bool stored = true;
+			JobsWindow.Run("tester", new string[0], main => {
+				// the user ticks "Never ask again", then presses Cancel to refuse the delete
+				Timer t = new Timer();
+				t.Interval = 100;
+				t.Tick += delegate {
+					Form f = Application.OpenForms.OfType<NntpApp.nntp.server.ConfirmDeleteThumbnailForm>().FirstOrDefault(x => x.Visible);
+					if (f == null) return;
+					t.Stop();
+					((CheckBox)GroupsJob.Field(f, "m_dontAskCheckBox")).Checked = true;
+					((Button)GroupsJob.Field(f, "m_cancelButton")).PerformClick();
+				};
+				t.Start();
+				Assert.False(NntpApp.nntp.server.ConfirmDeleteThumbnailForm.Confirm(main));
+				stored = AppConfig.Instance.GetBool(AppConfig.CONFIRM_DELETE_THUMBNAIL, false);
+				AppConfig.Instance.SetBool(AppConfig.CONFIRM_DELETE_THUMBNAIL, false);
+			});
+			Assert.False(stored);
+		}
+
+		[Fact]
 		public void ArticleSearchOpensTheSearchPageOfItsText()
 		{
 			JobsWindow.Run(new string[0], main => {
