@@ -130,6 +130,25 @@ namespace NntpApp.Tests
 			Assert.Contains(stored, w => w.QueryStr == word);
 		}
 
+		/// <summary>A stored watch whose category is not in the list is saved with its category.</summary>
+		[Fact]
+		public void WatchWithAnUnlistedCategoryIsSaved()
+		{
+			bool saved = false;
+			NntpApp.nntp.watch.Watch watch = new NntpApp.nntp.watch.Watch();
+			watch.QueryStr = "w" + Guid.NewGuid().ToString("N").Substring(0, 10);
+			watch.Category = "unlisted";
+			watch.MaxResults = 10;
+			JobsWindow.Run("tester", new string[0], main => {
+				using (NntpApp.nntp.watch.WatchEditForm f = new NntpApp.nntp.watch.WatchEditForm(watch, new List<NntpApp.nntp.watch.Watch>()))
+					saved = f.Save();
+				using (NntpApp.nntp.server.RpcClient rpc = new NntpApp.nntp.server.RpcClient())
+					rpc.WatchDelete(watch.WatchID);
+			});
+			Assert.True(saved);
+			Assert.Equal("unlisted", watch.Category);
+		}
+
 		/// <summary>An action added in the scheduler and confirmed is saved, the scheduler switched on.</summary>
 		[Fact]
 		public void ActionAddedInTheSchedulerIsSaved()
