@@ -81,8 +81,10 @@ namespace NntpApp.util {
 				return false;
 			}
 
-			// The login is stored before the server check, so it stays set even when the check
-			// fails and false is returned.
+			// The login is stored before the server check; when the check fails the previous
+			// login is put back and false is returned.
+			string prevLogin = AppConfig.Instance.GetLogin();
+			string prevPassword = AppConfig.Instance.GetPassword();
 			AppConfig.Instance.SetLogin(login, password);
 
 			AccountStatusEnum status;
@@ -103,16 +105,19 @@ namespace NntpApp.util {
 			try {
 				if(status == AccountStatusEnum.InvalidName || status == AccountStatusEnum.PasswordIncorrect) {
 					AppCommands.Instance.ShowAccountInvalidInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 
 				if(status == AccountStatusEnum.NotExists) {
 					AppCommands.Instance.ShowAccountNotExistsInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 
 				if(status == AccountStatusEnum.Disabled || status == AccountStatusEnum.TrialExpired) {
 					AppCommands.Instance.ShowAccountDisabledInfo();
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 
@@ -120,10 +125,12 @@ namespace NntpApp.util {
 					var resources = new XResource("Config: Server");
 					MessageBox.Show(WinUtil.MainWindow.GetForm(), resources["no_connect1"] + "\n" + resources["no_connect2"],
 					                new XResource("Config")["error_title"], MessageBoxButtons.OK, MessageBoxIcon.Information);
+					AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 					return false;
 				}
 			} catch(Exception e) {
 				AppLog.Log(e);
+				AppConfig.Instance.SetLogin(prevLogin, prevPassword);
 				return false;
 			}
 
