@@ -369,8 +369,12 @@ namespace NntpApp.admin {
 					}
 
 					if (entry.IsError) {
-						listBoxItems.Items.Add(entry.ErrMessage);
-						listBoxItems.Items.Add(entry.ErrType);
+						if (entry.ErrMessage != null) {
+							listBoxItems.Items.Add(entry.ErrMessage);
+						}
+						if (entry.ErrType != null) {
+							listBoxItems.Items.Add(entry.ErrType);
+						}
 
 						foreach (string s in StringUtil.SplitLines(entry.ErrStacktrace)) {
 							listBoxItems.Items.Add(s);
