@@ -246,6 +246,29 @@ namespace NntpApp.Tests
 			Assert.NotEqual(folder, other);
 		}
 
+		/// <summary>An ampersand in a toolbar item shows as one however often the toolbar (the settings' page marks) is built again.</summary>
+		[Fact]
+		public void ToolbarItemKeepsItsAmpersandWhenRebuilt()
+		{
+			string text = null;
+			JobsWindow.Run(new string[0], main => {
+				using (Form form = new Form()) {
+					NntpApp.controls.XToolbar bar = new NntpApp.controls.XToolbar();
+					NntpApp.controls.XToolbarItem item = bar.AddItem("b", null, "Up & Down", null, null);
+					form.Controls.Add(bar);
+					form.Show();
+					for (int i = 0; i < 2; i++) {
+						Control shown = item.Control;
+						item.Checked = true;
+						bar.Invalidate();
+						Assert.True(GroupsJob.WaitFor(() => item.Control != shown));
+					}
+					text = item.Control.Text;
+				}
+			});
+			Assert.Equal("Up && Down", text);
+		}
+
 		/// <summary>Acts on the next screen of type T that shows (a modal dialog) from within its message loop.</summary>
 		private static void OnForm<T>(Action<T> act) where T : Form
 		{
