@@ -363,6 +363,30 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
+		/// A category deleted in the category dialog is gone from the list once OK is pressed.
+		/// </summary>
+		[Fact]
+		public void CategoryDeletedInTheDialogIsGoneAfterOk()
+		{
+			NewsgroupList.Category category = new NewsgroupList.Category("deleted " + Guid.NewGuid().ToString("N").Substring(0, 6));
+			bool kept = true;
+			GroupsJob.Run(main => {
+				NewsgroupList.Subscribed.AddCategory(category);
+				NntpApp.forms.GroupCategoriesForm form = new NntpApp.forms.GroupCategoriesForm(category);
+				try {
+					form.Show();
+					form.DeleteCategory(category);
+					form.GetType().GetMethod("buttonOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+					kept = NewsgroupList.Subscribed.CategoriesFiltered.Contains(category);
+				} finally {
+					if (!form.IsDisposed) form.Close();
+					NewsgroupList.Subscribed.RemoveCategory(category);
+				}
+			});
+			Assert.False(kept);
+		}
+
+		/// <summary>
 		/// Commands that showed their raw key are named in words: the article menu's Download, the
 		/// category dialog's menu, the playlist info's links, the unpack destination dialog and the
 		/// message of Find files.
