@@ -62,8 +62,8 @@ namespace NntpApp.forms
             }
 
             /// <summary>
-            /// All errors, including a server failure or Invoke on a panel disposed meanwhile, are
-            /// swallowed, so a failed load leaves the table empty.
+            /// A failed load is shown to the user in a message, unless the loader was canceled or
+            /// the panel disposed meanwhile.
             /// </summary>
             private void Run()
             {
@@ -108,8 +108,10 @@ namespace NntpApp.forms
                         WinUtil.SetBusy(false);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (!CheckCanceled())
+                        ThreadUtilWindows.RunInMainThreadNoWait(panel, delegate { MessageBox.Show(panel, ex.Message); });
                 }
             }
 
