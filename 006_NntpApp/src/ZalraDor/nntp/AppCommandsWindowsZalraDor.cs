@@ -73,7 +73,9 @@ namespace ZalraDor.nntp
 
 		private void OpenAccountTab1()
 		{
-			GetBrowserPanel().OpenAccountURL();
+			ZalraDorInternetPanel browserPanel = GetBrowserPanel();
+			if (browserPanel != null)
+				browserPanel.OpenAccountURL();
 		}
 
 		public override void OpenSupportPage()
@@ -93,7 +95,9 @@ namespace ZalraDor.nntp
 
 		private void OpenUpgradePage1()
 		{
-			GetBrowserPanel().OpenUpgradeURL();
+			ZalraDorInternetPanel browserPanel = GetBrowserPanel();
+			if (browserPanel != null)
+				browserPanel.OpenUpgradeURL();
 		}
 
 		private void OpenFAQ1()
