@@ -675,7 +675,7 @@ namespace NntpApp.nntp
         }
 
         AppCommandsWindows.Instance.CreateNZB(WinUtil.MainWindow.GetControl(), fileList,
-                                              FileNameUtil.FixDownloadFilename(thread.Title));
+                                              FileNameUtil.FixDownloadFilename(thread != null ? thread.Title : ""));
       }
     }
 
