@@ -247,7 +247,8 @@ namespace ZalraDor.upload
 				// The clipboard is cleared only after a link was accepted, so the same text is not
 				// pasted again.
 				linksTextBox.Text = link;
-				upload.Title = link;
+				if (StringUtil.IsEmpty(upload.Title))
+					upload.Title = link;
 				Clipboard.Clear();
 			}
 			catch (Exception exception) 
