@@ -199,7 +199,11 @@ namespace NntpApp.nntp.chat {
 
             // notify ui
             if (msg.MessageType != ChatMessage.MessageTypeEnum.Ping) {
-                foreach (RpcClient.ChatMessageReceivedDlg listener in _listeners) {
+                RpcClient.ChatMessageReceivedDlg[] current;
+                lock (this) {
+                    current = _listeners.ToArray();
+                }
+                foreach (RpcClient.ChatMessageReceivedDlg listener in current) {
                     listener.Invoke(msg);
                 }
             }
