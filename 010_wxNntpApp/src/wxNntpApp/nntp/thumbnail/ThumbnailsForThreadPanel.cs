@@ -21,9 +21,6 @@ namespace wxNntpApp.nntp.thumbnail {
 
 			sizerNew = new BoxSizer(Orientation.Horizontal);
 			sizerNew.Add(Control.Controls["navigationButtons"].WxWidgetsControl, 0, SizerFlags.Right, 10);
-			// thumbnailControl is added here and again to the outer sizer below, so the same
-			// window is held by two sizers.
-			sizerNew.Add(Control.Controls["thumbnailControl"].WxWidgetsControl);
 			sizer.Add(sizerNew, 0, SizerFlags.Left | SizerFlags.Right | SizerFlags.Top, 10);
 
 			sizer.Add(Control.Controls["thumbnailControl"].WxWidgetsControl, 1, SizerFlags.Expand | SizerFlags.All | SizerFlags.Left | SizerFlags.Bottom, 10);
