@@ -6,7 +6,7 @@ namespace wxNntpApp.nntp.zalrador
 	using ZalraDor.search;
 	
 	
-	[CustomizationAttribute(typeof(ZalraDorNoResultsControl))]
+	[CustomizationAttribute(typeof(global::ZalraDor.search.ZalraDorNoResultsControl))]
 	public class ZalraDorNoResultsControlCustomization : ILayout, IBeforeCreateControl
 	{
 		#region IBeforeCreateControl implementation.
