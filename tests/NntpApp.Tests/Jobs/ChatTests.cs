@@ -204,6 +204,32 @@ namespace NntpApp.Tests
 			});
 		}
 
+		/// <summary>
+		/// A listener that leaves while a message is delivered does not keep that message from the
+		/// listeners after it.
+		/// </summary>
+		[Fact]
+		public void ListenerLeavingDuringDeliveryKeepsTheOthers()
+		{
+			string text = "leave " + Guid.NewGuid().ToString("N");
+			bool got = false;
+			JobsWindow.Run("tester", new string[0], main => {
+				OpenChat(main);
+				RpcClient.ChatMessageReceivedDlg leaving = null;
+				leaving = m => { ChatServerConnection.Instance.RemoveListener(leaving); return true; };
+				RpcClient.ChatMessageReceivedDlg after = m => { got |= m.Message == text; return true; };
+				ChatServerConnection.Instance.AddListener(leaving);
+				ChatServerConnection.Instance.AddListener(after);
+				try {
+					ChatUtilWindows.SendMessage(text);
+					WaitFor(() => got);
+				} finally {
+					ChatServerConnection.Instance.RemoveListener(after);
+				}
+			});
+			Assert.True(got);
+		}
+
 		/// <summary>Opens the chat tab by its link and waits for the chat connection; returns the tab's view.</summary>
 		private static ChatMessageControl OpenChat(ZalraDor.forms.ZalraDorForm main)
 		{
