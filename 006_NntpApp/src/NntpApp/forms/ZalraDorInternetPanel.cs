@@ -12,7 +12,7 @@ namespace NntpApp.forms {
   using NntpApp.util;
 
   public class ZalraDorInternetPanel : System.Windows.Forms.UserControl {
-    private static XResource Undlof8H = new XResource("UnN.xml");
+    private static XResource resources = new XResource("UnN.xml");
     private XToolbarItem cmdPartner;
     private XToolbarItem cmdForward;
     private PartnerInfoChangedHandler PartnerInfoChangedHandler0;
@@ -54,21 +54,21 @@ namespace NntpApp.forms {
       int yOffset = 2;
 
       toolbar.SetDefaultStyle(XToolbarStyle.Text);
-      XToolbarItem item = toolbar.AddItem(Undlof8H.TranslateAppName(Undlof8H["LogoText"], true), null, new EventHandler(CmdLogo));
+      XToolbarItem item = toolbar.AddItem(resources.TranslateAppName(resources["LogoText"], true), null, new EventHandler(CmdLogo));
       item.OffsetY = yOffset;
       item.OffsetX = 5;
 
-      cmdPartner = toolbar.AddItem(Undlof8H["PartnerText"], null, new EventHandler(CmdPartner));
+      cmdPartner = toolbar.AddItem(resources["PartnerText"], null, new EventHandler(CmdPartner));
       // Hidden until an account is configured. The AccountChanged handler updates it later.
       cmdPartner.Visible = AppConfig.Instance.IsAccountConfigured;
       
       
       cmdPartner.OffsetY = yOffset;
 
-      item = toolbar.AddItem(Undlof8H["SupportText"], null, new EventHandler(CmdSupport));
+      item = toolbar.AddItem(resources["SupportText"], null, new EventHandler(CmdSupport));
       item.OffsetY = yOffset;
 
-      item = toolbar.AddItem(Undlof8H["MyAccountText"], null, new EventHandler(CmdAccount));
+      item = toolbar.AddItem(resources["MyAccountText"], null, new EventHandler(CmdAccount));
       item.OffsetY = yOffset;
 
       // A placeholder for the partner link. openDefaultURL gives it its text and shows it only
