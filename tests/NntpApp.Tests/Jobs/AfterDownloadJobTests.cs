@@ -34,7 +34,7 @@ namespace NntpApp.Tests
 				fs.Position = 500;
 				fs.Write(new byte[100], 0, 100);
 			}
-			// written as a download with a missing part is (issue 17.1)
+			// written as a download with a missing part is
 			File.Move(Path.Combine(folder, "movie.bin"), Path.Combine(folder, "movie.bin.incomplete"));
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.001"), new byte[] { 1, 2, 3 });
 			File.WriteAllBytes(Path.Combine(folder, "split.dat.002"), new byte[] { 4, 5 });
@@ -49,12 +49,12 @@ namespace NntpApp.Tests
 					repair.PerformClick();
 					Assert.True(WaitFor(() => File.Exists(Path.Combine(folder, "movie.bin")) && data.Length == new FileInfo(Path.Combine(folder, "movie.bin")).Length
 						&& Convert.ToBase64String(data) == Convert.ToBase64String(File.ReadAllBytes(Path.Combine(folder, "movie.bin")))), "repaired");
-					// the file's row follows the repair (issue 17.2)
+					// the file's row follows the repair
 					NntpApp.controls.TableFileDescription rows = Field<NntpApp.controls.TableFileDescription>(FindForm<NntpApp.par.Par2RepairForm>(), "table");
 					Assert.True(WaitFor(() => rows.Items.Count == 1 && rows.Items[0].Status == NntpApp.par.FileStatus.Complete), "row complete");
 					FindForm<NntpApp.par.Par2RepairForm>().Close();
 
-					// opened as a double click in the Files list does (issue 17.4)
+					// opened as a double click in the Files list does
 					AppCommandsWindows.Instance.OpenFile(Path.Combine(folder, "split.dat.001"), false, null, null);
 					Form join = FindForm<NntpApp.nntp.rar.JoinFilesForm>();
 					Assert.NotNull(join);
@@ -73,7 +73,7 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// The Files list holds the files in the download folder (issue 22.1): none for a download's
+		/// The Files list holds the files in the download folder: none for a download's
 		/// .incomplete file renamed at once, and the files that the repair and the join screen write.
 		/// </summary>
 		[Fact]
@@ -119,7 +119,7 @@ namespace NntpApp.Tests
 
 		/// <summary>
 		/// An encrypted RAR archive opened as the download history does asks for its password; a
-		/// wrong one fails and is not kept, so opening it again asks again (issue 17.3). (The test's
+		/// wrong one fails and is not kept, so opening it again asks again. (The test's
 		/// own encrypted archive is refused by unar whatever the password, so any password is wrong.)
 		/// </summary>
 		[Fact]

@@ -34,7 +34,7 @@ namespace NntpApp.Tests
 					string nzb = Path.Combine(Path.GetTempPath(), "dljob-" + Guid.NewGuid().ToString("N") + ".nzb");
 					new NewzbinFileCreate().Export(new List<NewzbinFile.NFile> { PostedFile() }, nzb);
 
-					// the task events come one at a time on the window's thread (issue 17.7)
+					// the task events come one at a time on the window's thread
 					Thread ui = Thread.CurrentThread;
 					List<Thread> finishedOn = new List<Thread>();
 					TaskManager.Instance.TaskFinished += delegate(Task t) { lock (finishedOn) finishedOn.Add(Thread.CurrentThread); };
@@ -54,7 +54,7 @@ namespace NntpApp.Tests
 					Assert.True(WaitFor(() => DownloadHistory.Instance.GetAllFiles(true).Contains(file)));
 					Assert.True(WaitFor(() => finishedOn.Count > 0));
 					Assert.All(finishedOn, t => Assert.Same(ui, t));
-					// no row for the download folder itself (issue 17.6)
+					// no row for the download folder itself
 					Assert.DoesNotContain(DownloadHistory.Instance.GetAllFiles(false), f => Directory.Exists(f));
 					byte[] expected = new byte[3000];
 					for (int i = 0; i < expected.Length; i++) expected[i] = (byte)((i * 7 + i / 256) % 256);

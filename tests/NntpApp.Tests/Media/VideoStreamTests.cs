@@ -70,8 +70,8 @@ namespace NntpApp.Tests
 		}
 
 		/// <summary>
-		/// A video stored in a RAR archive streams the video's bytes (issue 17.5), and only them when
-		/// a note is stored before it (issue 22.4).
+		/// A video stored in a RAR archive streams the video's bytes, and only them when
+		/// a note is stored before it.
 		/// </summary>
 		[Theory]
 		[InlineData(false)]

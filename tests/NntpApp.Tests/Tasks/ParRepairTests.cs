@@ -105,7 +105,7 @@ namespace NntpApp.Tests
 			Assert.True(neededBytes > 0);
 		}
 
-		/// <summary>A file written as .incomplete beside the set is scanned for its blocks (issue 17.1).</summary>
+		/// <summary>A file written as .incomplete beside the set is scanned for its blocks.</summary>
 		[Fact]
 		public void IncompleteFileBesideTheSetIsScanned()
 		{
@@ -121,7 +121,7 @@ namespace NntpApp.Tests
 			Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "data.bin")));
 		}
 
-		/// <summary>The list first reported follows the files' states, as the repair screen keeps it (issue 17.2).</summary>
+		/// <summary>The list first reported follows the files' states, as the repair screen keeps it.</summary>
 		[Fact]
 		public void FirstReportedListFollowsTheRepair()
 		{
@@ -138,7 +138,7 @@ namespace NntpApp.Tests
 			Assert.Equal(FileStatus.Complete, Assert.Single(first).Status);
 		}
 
-		/// <summary>Each file carries its size, unknown (-1) while it is not there (issue 22.2).</summary>
+		/// <summary>Each file carries its size, unknown (-1) while it is not there.</summary>
 		[Fact]
 		public void ReportedFilesCarryTheirSize()
 		{

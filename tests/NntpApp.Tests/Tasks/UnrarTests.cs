@@ -38,7 +38,7 @@ namespace NntpApp.Tests
 			Unrar.UnrarException e1 = Assert.Throws<Unrar.UnrarException>(() => refused.Open(archive, Unrar.OpenMode.Extract));
 			Assert.Equal(UnRarErrorCode.Encrypted, e1.ErrorCode);
 
-			// a wrong password is not taken: the opening fails and the next one asks again (issue 17.3)
+			// a wrong password is not taken: the opening fails and the next one asks again
 			Unrar unrar = new Unrar();
 			int asked = 0;
 			unrar.PasswordRequired += delegate(object sender, PasswordRequiredEventArgs e) { asked++; e.Password = "wrong"; };
@@ -50,7 +50,7 @@ namespace NntpApp.Tests
 
 		/// <summary>
 		/// An archive whose headers are encrypted (rar -hp) asks for its password as well, and a wrong
-		/// one is refused and not kept: the next opening asks again (issue 22.3).
+		/// one is refused and not kept: the next opening asks again.
 		/// </summary>
 		[Fact]
 		public void HeaderEncryptedArchiveAsksForItsPassword()

@@ -29,7 +29,7 @@ namespace NntpApp.Tests
 			}
 		}
 
-		/// <summary>The keys these screens look up have an English text (issue 22.5).</summary>
+		/// <summary>The keys these screens look up have an English text.</summary>
 		[Theory]
 		[InlineData("Transferlist Tab", "status_error")]
 		[InlineData("ZalraDor.forms.ArticleContextMenu", "ArticleContextMenu.mnParFiles.Text")]
