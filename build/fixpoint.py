@@ -6,7 +6,7 @@ import os, re, subprocess, sys, glob
 root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 out = sys.argv[sys.argv.index('--out') + 1] if '--out' in sys.argv else os.path.join(root, 'build', 'NotYetBuilt.props')
 os.chdir(root)
-parts = ['002_NntpApp', '003_NntpApp', '006_NntpApp', '007_NntpApp', '008_NntpAppweb', 'src']
+parts = ['src']
 removed = set(re.findall(r'<Compile Remove="([^"]+)"', open('build/OutOfBuild.props').read()))
 files = sorted(f for p in parts for f in glob.glob(p + '/**/*.cs', recursive=True) if f not in removed)
 diag = os.environ.get('DIAG') or os.path.join(root, '..', 'shared', 'tools', 'diag', 'diag.sh')

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the BASS audio library (bass.dll / libbass.so), which no package registry serves.
- * It exports the functions that 002 util/bass/Bass.cs calls, with the same signatures and error
+ * It exports the functions that src/NntpApp/util/bass/Bass.cs calls, with the same signatures and error
  * codes (BassErrorCode.cs), and keeps the state a player needs: streams from a file or a URL,
  * playing / paused / stopped, volume, a position that runs with the clock while playing and a
  * length worked out from the data size at 128 kbit/s. It plays no sound and loads no plugins.

@@ -1,7 +1,7 @@
 namespace NntpApp.util
 {
 	/// <summary>
-	/// Names used by the upload tab (006 nntp/upload): its strings section with the keys read
+	/// Names used by the upload tab (nntp/upload): its strings section with the keys read
 	/// from it, and the name of its worker threads.
 	/// </summary>
 	public static class XU

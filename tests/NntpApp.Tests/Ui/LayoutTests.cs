@@ -6,7 +6,7 @@ using Xunit;
 namespace NntpApp.Tests
 {
 	/// <summary>
-	/// The sizer rules the code-built forms are laid out with (007 forms/AF*, BoxSizer).
+	/// The sizer rules the code-built forms are laid out with (forms/AF*, BoxSizer).
 	/// </summary>
 	public class LayoutTests
 	{
