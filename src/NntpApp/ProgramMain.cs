@@ -35,9 +35,9 @@ namespace NntpApp {
 				// change the original; if copying fails, the original path is used.
 				ZalraDorController.Instance.OpenNZBFile(CreateTempCopy(cmdline));
 			} else if (cmdline == "--standby") {
-				ZalraDorController.Instance.Pause(false);
-			} else if (cmdline == "--active") {
 				ZalraDorController.Instance.Pause(true);
+			} else if (cmdline == "--active") {
+				ZalraDorController.Instance.Pause(false);
 			}
 		}
 

@@ -6,6 +6,7 @@ using Control = System.Windows.Forms.Control;
 
 namespace wxNntpWindows.controls
 {
+    [Customization(typeof(NntpApp.controls.LinkListControl))]
     public class LinkListControl : IBeforeCreateControl
     {
         /// <summary>

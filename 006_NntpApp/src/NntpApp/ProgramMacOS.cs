@@ -384,11 +384,11 @@ namespace NntpApp
                 }
                 else if (file == "--standby")
                 {
-                    ZalraDorController.Instance.Pause(false);
+                    ZalraDorController.Instance.Pause(true);
                 }
                 else if (file == "--active")
                 {
-                    ZalraDorController.Instance.Pause(true);
+                    ZalraDorController.Instance.Pause(false);
                 }
             }
         }

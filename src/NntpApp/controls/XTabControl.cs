@@ -229,7 +229,6 @@ namespace NntpApp.controls {
             // Removed from history before choosing a successor, so the closing tab is never
             // reselected.
             history.Remove(tab);
-            OnTabsChanged();
 
             if (SelectedTab == tab) {
                 if (history.Count > 0) {
@@ -243,6 +242,7 @@ namespace NntpApp.controls {
             }
 
             Tabs.Remove(tab);
+            OnTabsChanged();
             Refresh();
 
             AppLog.Trace("tab", "CloseTab " + tab.ToString());

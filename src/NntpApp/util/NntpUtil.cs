@@ -357,12 +357,12 @@ namespace NntpApp.util
 		}
 
 		/// <summary>
-		/// A comment's rating: below 0 bad, 0 neutral, above good.
+		/// A comment's rating: 0 bad, 50 neutral, 100 good, as the web pages show it.
 		/// </summary>
 		public static XImage GetRatingIcon(int rating)
 		{
-			if (rating < 0) return XImage.RatingBad;
-			if (rating == 0) return XImage.RatingNeutral;
+			if (rating < 25) return XImage.RatingBad;
+			if (rating < 75) return XImage.RatingNeutral;
 			return XImage.RatingGood;
 		}
 		#endregion

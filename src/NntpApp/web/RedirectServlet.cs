@@ -35,6 +35,11 @@ namespace NntpApp.web
       if (!uri.StartsWith("http://") && !uri.StartsWith("https://"))
         return null;
 
+      // Only a link on one of this server's own pages is sent on.
+      string referer = req.Header["Referer"];
+      if (referer == null || !referer.StartsWith("http://" + req.Header["Host"] + "/"))
+        return null;
+
       return uri;
     }
   }

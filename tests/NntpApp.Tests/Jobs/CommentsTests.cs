@@ -25,7 +25,7 @@ namespace NntpApp.Tests
 				comment.ThreadID = thread.GarnefenID;
 				comment.Author = "reader";
 				comment.Text = text;
-				comment.Rating = 100;
+				comment.Rating = 50;
 				comment.Language = Settings.Language;
 				using (RpcClient rpc = RpcClient.Edit())
 					rpc.CreateComment(comment, false);
@@ -40,6 +40,12 @@ namespace NntpApp.Tests
 					return shown != null && shown.Exists(c => c.Text == text);
 				}));
 				Assert.True(((NntpApp.controls.RatingControl)GroupsJob.Field(view, "avgRatingComments")).SelectedStar > 0);
+				// a neutral verdict is shown with the neutral icon
+				NntpApp.nntp.chat.ChatMessageControl messages = (NntpApp.nntp.chat.ChatMessageControl)GroupsJob.Field(view, "messageComment");
+				List<NntpApp.nntp.chat.ChatMessage> added = (List<NntpApp.nntp.chat.ChatMessage>)typeof(NntpApp.nntp.chat.ChatMessageControl)
+					.GetField("addedMessages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(messages);
+				Assert.True(GroupsJob.WaitFor(() => added.Exists(m => m.Message == text)));
+				Assert.Equal(XImage.RatingNeutral, added.Find(m => m.Message == text).Image);
 
 				List<string> opened = JobsWindow.Open(() => ((Control)GroupsJob.Field(view, "commentText")).Text = "mine");
 				Assert.Contains("InfoFeatureNotAvailable", opened);

@@ -35,6 +35,17 @@ namespace NntpApp.Tests
 			Assert.True(queued, "queued");
 		}
 
+		/// <summary>The standby switch of the command line pauses the downloads, the active switch resumes them.</summary>
+		[Fact]
+		public void StandbyAndActiveSwitchesPauseAndResumeTheDownloads()
+		{
+			bool paused = false, resumed = false;
+			JobsWindow.Run(new string[] { "--standby" }, main => paused = AppEvents.IsPaused);
+			JobsWindow.Run(new string[] { "--active" }, main => resumed = !AppEvents.IsPaused);
+			Assert.True(paused, "paused");
+			Assert.True(resumed, "resumed");
+		}
+
 		/// <summary>The start sends the system calls (web pages, files) to Windows on Windows, elsewhere to the dummy.</summary>
 		[Fact]
 		public void StartChoosesTheSystemCallsOfThePlatform()

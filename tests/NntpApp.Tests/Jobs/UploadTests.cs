@@ -60,6 +60,8 @@ namespace NntpApp.Tests
 					UploadTab.Instance.ShowMyUploads();
 					NntpApp.controls.Table<Upload> mine = Field<NntpApp.controls.Table<Upload>>(Field<Control>(UploadTab.Instance, "panelMy"), "tableUploads");
 					Assert.True(WaitFor(() => mine.Items.Exists(u => u.Title == title)));
+					// the column that shows each upload's category is headed so
+					Assert.Equal("Category", mine.GetColumns().Find(c => c.Name == "articles").Caption);
 				} catch (Exception e) {
 					error = e;
 				}

@@ -6,8 +6,8 @@ using Xunit;
 namespace NntpApp.Tests
 {
 	/// <summary>
-	/// Rules of the screens' tables and choosers: how group names are fitted into a column and
-	/// which icon a category's stored icon number stands for.
+	/// Rules of the screens' tables, choosers and tabs: how group names are fitted into a column,
+	/// which icon a category's stored icon number stands for, and when a closed tab is gone.
 	/// </summary>
 	public class ScreenRulesTests
 	{
@@ -67,6 +67,18 @@ namespace NntpApp.Tests
 			Assert.Equal(new[] { "Holiday", "Video" }, FindMoreFilesUtil.FindKeywords(names, 4));
 			Assert.Equal(new[] { "Holiday" }, FindMoreFilesUtil.FindKeywords(names, 1));
 			Assert.Empty(FindMoreFilesUtil.FindKeywords(new string[0], 4));
+		}
+
+		[Fact]
+		public void ClosedTabIsGoneWhenTheTabsAreSaidToHaveChanged()
+		{
+			NntpApp.controls.XTabControl tabs = new NntpApp.controls.XTabControl();
+			tabs.SetContentArea(new System.Windows.Forms.Panel());
+			NntpApp.controls.XTabControl.Tab tab = tabs.AddTab("a", "A", new System.Windows.Forms.Panel());
+			bool listed = true;
+			tabs.TabsChanged += delegate { listed = tabs.Tabs.Contains(tab); };
+			tabs.CloseTab(tab);
+			Assert.False(listed);
 		}
 	}
 }

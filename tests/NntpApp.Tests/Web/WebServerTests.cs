@@ -65,7 +65,7 @@ namespace NntpApp.Tests
 		[InlineData("/res/1/web.exe", "HTTP/1.1 404", "")]
 		[InlineData("/res/9/web.css", "HTTP/1.1 404", "")]
 		[InlineData("/redirect/ftp://example.invalid/", "HTTP/1.1 404", "")]
-		[InlineData("/redirect/http://example.invalid/a?b=c", "HTTP/1.1 302", "\r\nLocation: http://example.invalid/a?b=c\r\n")]
+		[InlineData("/redirect/http://example.invalid/a?b=c", "HTTP/1.1 404", "")]
 		public void ResourcesAndRedirectsAnswerByPath(string path, string statusLine, string content)
 		{
 			int port = WebTestApp.StartWebServer();
@@ -73,6 +73,18 @@ namespace NntpApp.Tests
 			string reply = WebTestApp.Request(port, "GET", path, null);
 			Assert.StartsWith(statusLine, reply);
 			Assert.Contains(content, reply);
+		}
+
+		[Fact]
+		public void RedirectSendsOnOnlyTheLinksOfItsOwnPages()
+		{
+			int port = WebTestApp.StartWebServer();
+
+			string path = "/redirect/http://example.invalid/a?b=c";
+			string reply = WebTestApp.Request(port, "GET", path, null, null, "http://127.0.0.1/view/info");
+			Assert.StartsWith("HTTP/1.1 302", reply);
+			Assert.Contains("\r\nLocation: http://example.invalid/a?b=c\r\n", reply);
+			Assert.StartsWith("HTTP/1.1 404", WebTestApp.Request(port, "GET", path, null, null, "http://example.invalid/mail"));
 		}
 	}
 }

@@ -88,7 +88,7 @@ namespace NntpApp.Tests
 		/// Sends one request (a form body and a cookie when given) and returns the whole response
 		/// as text; retries the connection for up to 10 s while the server starts.
 		/// </summary>
-		public static string Request(int port, string method, string path, string formBody, string cookie = null)
+		public static string Request(int port, string method, string path, string formBody, string cookie = null, string referer = null)
 		{
 			DateTime until = DateTime.Now.AddSeconds(10);
 			while (true)
@@ -103,6 +103,7 @@ namespace NntpApp.Tests
 						byte[] body = Encoding.ASCII.GetBytes(formBody ?? "");
 						string head = method + " " + path + " HTTP/1.1\r\nHost: 127.0.0.1\r\nConnection: close\r\n" +
 							(cookie == null ? "" : "Cookie: " + cookie + "\r\n") +
+							(referer == null ? "" : "Referer: " + referer + "\r\n") +
 							(formBody == null ? "" : "Content-Type: application/x-www-form-urlencoded\r\nContent-Length: " + body.Length + "\r\n") + "\r\n";
 						byte[] h = Encoding.ASCII.GetBytes(head);
 						stream.Write(h, 0, h.Length);

@@ -80,7 +80,7 @@ namespace wxNntpAppCommon.config
 		/// </summary>
 		public override void AfterCreateWxWidgetsControl(Control Control)
 		{
-			if (Control.TopLevelControl is ConfigForm)
+			if (Control.TopLevelControl is NntpApp.config.ConfigForm)
 				base.AfterCreateWxWidgetsControl(Control);
 		}
 	}

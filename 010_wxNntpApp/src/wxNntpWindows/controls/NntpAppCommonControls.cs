@@ -81,6 +81,7 @@ namespace wxNntpWindows.controls
 		}
 	}
 
+	[Customization(typeof(NntpApp.controls.LinkListControl))]
 	public class LinkListControl: IBeforeCreateControl
 	{
 		public void BeforeCreateControl(Control Control)

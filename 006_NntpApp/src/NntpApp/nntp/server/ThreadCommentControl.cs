@@ -689,11 +689,11 @@ namespace NntpApp.nntp.server
 				} 
 				else if (radioButton_neutral.Checked) 
 				{
-					newComment.Rating = 0;
+					newComment.Rating = 50;
 				} 
 				else if (radioButton_negative.Checked) 
 				{
-					newComment.Rating = 50;
+					newComment.Rating = 0;
 				}
 
 				newComment.Created = System.DateTime.Now;

@@ -24,7 +24,7 @@ namespace wxNntpApp.nntp.autodl
 		
 		public void Layout(Control Control)
 		{
-			Sizer verticalSizer = Control.WxWidgetsControl.Sizer;
+			Sizer verticalSizer = Control.WxWidgetsControl.RootContentPane.Sizer;
 			
 			verticalSizer.Add(Control.Controls["labelInfo"].WxWidgetsControl, 0, SizerFlags.Left | SizerFlags.Right | SizerFlags.Top, 10);
 			
