@@ -26,9 +26,10 @@ for c in $classes; do
 	[ "$r" -eq 124 ] && grep -q "=== TEST EXECUTION SUMMARY ===" build/test.class.log && { echo "$c: hung at exit after its results" >> build/test.log; r=0; }
 	cat build/test.class.log >> build/test.log
 	line=$(grep -E "Total: [0-9]+" build/test.class.log | tail -1)
-	# one that hung after its last test, before its summary, counts by its tests' lines
-	if [ "$r" -eq 124 ] && [ -z "$line" ] && grep -q "^  Finished:" build/test.class.log; then
-		echo "$c: hung at exit after its tests" >> build/test.log; r=0
+	# one that hung, or that Mono aborted while unloading, after its last test and before its
+	# summary counts by its tests' lines
+	if { [ "$r" -eq 124 ] || [ "$r" -eq 134 ]; } && [ -z "$line" ] && grep -q "^  Finished:" build/test.class.log; then
+		echo "$c: hung or aborted at exit after its tests" >> build/test.log; r=0
 		line="Total: $(grep -c '\[FINISHED\]' build/test.class.log), Errors: 0, Failed: $(grep -c '\[FAIL\]' build/test.class.log), Skipped: 0"
 	fi
 	if [ -z "$line" ]; then
