@@ -20,8 +20,17 @@ done | sort -u)
 : > build/test.log
 total=0; failed=0; rc=0
 for c in $classes; do
-	timeout 300 mono "$runner" $dll -noshadow -parallel none -verbose -class "NntpApp.Tests.$c" > build/test.class.log 2>&1
-	r=$?
+	# each class has 300 s; one whose results are out but that hangs in Mono's Windows Forms at exit
+	# is ended 20 s later, so that such hangs do not add up to the CI's own bound
+	mono "$runner" $dll -noshadow -parallel none -verbose -class "NntpApp.Tests.$c" > build/test.class.log 2>&1 &
+	pid=$!; n=0; w=0; r=
+	while kill -0 $pid 2>/dev/null; do
+		grep -qE "=== TEST EXECUTION SUMMARY ===|^  Finished:" build/test.class.log && w=$((w + 1))
+		if [ $n -ge 300 ] || [ $w -gt 20 ]; then kill -9 $pid; r=124; fi
+		sleep 1; n=$((n + 1))
+	done
+	wait $pid; st=$?; [ -n "$r" ] || r=$st
+	echo "$c: exit $r after ${n}s"
 	# a process that reported its results but hung in Mono's Windows Forms at exit counts by its results
 	[ "$r" -eq 124 ] && grep -q "=== TEST EXECUTION SUMMARY ===" build/test.class.log && { echo "$c: hung at exit after its results" >> build/test.log; r=0; }
 	cat build/test.class.log >> build/test.log
